@@ -1,0 +1,184 @@
+using System;
+using System.Drawing;
+using App.Text;
+using Acoustics.Charting;
+using Controls;
+
+namespace Experiments
+{
+    internal class HorizontalAxis : AxisRenderer
+    {
+        public HorizontalAxis(ViewState d界面) : base(d界面)
+        {
+        }
+
+        protected override void DrawGridLines(Graphics g)
+        {
+            ViewState d界面 = this.target;
+
+            PointF f起始 = d界面.GetOffset();
+            RectangleF fr = d界面.GetBounds();
+
+            PointF f左 = new PointF(fr.X, f起始.Y), f右 = new PointF(fr.Right, f起始.Y);
+
+            Pen p实 = this.CreateMajorPen(), p虚 = this.CreateGridPen(), p = this.CreateMinorPen();
+
+            Boolean b = true; int i间刻 = 0;
+            if (this.showGrid)
+            {
+                float fg = this.GetDivisionSpacing(); b = true; i间刻 = 0;
+                while (b)
+                {
+                    i间刻++;
+                    if (i间刻 % this.divisions != 0)
+                    {
+                        float f位移 = i间刻 * fg;
+                        PointF fz = new PointF(f起始.X + f位移, fr.Y), fzz = new PointF(f起始.X + f位移, fr.Bottom),
+                            foo = new PointF(f起始.X - f位移, fr.Y), fo2 = new PointF(f起始.X - f位移, fr.Bottom);
+
+                        if (fr.Contains(fz))
+                        {
+                            g.DrawLine(p虚, fz, fzz);
+                        }
+                        if (fr.Contains(foo))
+                        {
+                            g.DrawLine(p虚, foo, fo2);
+                        }
+                        b = fz.X <= fr.Right || foo.X >= fr.X;
+                    }
+                }
+            }
+
+            i间刻 = 0; b = true;
+            while (b)
+            {
+                i间刻++;
+                float f位移 = i间刻 * this.extent;
+                //上下两方
+                PointF fz = new PointF(f起始.X + f位移, fr.Y), fzz = new PointF(f起始.X + f位移, fr.Bottom),
+                foo = new PointF(f起始.X - f位移, fr.Y), fo2 = new PointF(f起始.X - f位移, fr.Bottom);
+                if (fr.Contains(fz))
+                {
+                    g.DrawLine(p, fz, fzz);
+                }
+                if (fr.Contains(foo))
+                {
+                    g.DrawLine(p, foo, fo2);
+                }
+                b = fz.X <= fr.Right || foo.X >= fr.X;
+            }
+            //---原点
+            if (fr.Contains(f左))
+            {
+                g.DrawLine(p实, f左, f右);
+            }
+            p.Dispose(); p虚.Dispose(); p实.Dispose();
+        }
+
+        protected override void DrawTickLabels(Graphics g)
+        {
+            ViewState d界面 = this.target;
+            PointF f起始 = d界面.GetOffset();
+            RectangleF fr = d界面.GetBounds();
+
+            PointF f上 = new PointF(fr.X, f起始.Y);
+            SolidBrush brush = d界面.CreateTextBrush();
+            //---
+            PointF fzu = f上;
+            Boolean b = true; int f = 0;
+            while (b)
+            {
+                f++;
+                float f位移 = f * this.extent;
+                PointF fz = new PointF(f起始.X + f位移, fr.Y),
+               foo = new PointF(f起始.X - f位移, fr.Y);
+
+                if (fr.Contains(fz))
+                {
+                    string s = this.FormatTickLabel(f);
+                    SizeF all = ImageExtensions.MeasureStringSize(s, d界面.GetLabelFont(), 0, 0);
+                    //---
+                    PointF fq1 = new PointF(fz.X - all.Width / 2, f上.Y + this.majorWidth);
+                    fq1 = new PointF(fq1.X, Math.Min(fq1.Y, fr.Bottom - all.Height));//---右下
+                    fq1 = new PointF(fq1.X, Math.Max(fq1.Y, fr.Y));//---左上
+                    fzu = fq1;
+
+                    g.DrawString(s, d界面.GetLabelFont(), brush, fq1);
+                }
+                if (fr.Contains(foo))
+                {
+                    string s = this.FormatTickLabel(-f);
+                    SizeF all = ImageExtensions.MeasureStringSize(s, d界面.GetLabelFont(), 0, 0);
+
+                    PointF fq1 = new PointF(foo.X - all.Width / 2, f上.Y + this.majorWidth);
+                    fq1 = new PointF(fq1.X, Math.Min(fq1.Y, fr.Bottom - all.Height));//---右下
+                    fq1 = new PointF(fq1.X, Math.Max(fq1.Y, fr.Y));//---左上
+                    fzu = fq1;
+
+                    g.DrawString(s, d界面.GetLabelFont(), brush, fq1);
+                }
+                b = fz.X <= fr.Right || foo.X >= fr.X;
+            }
+            //---单位处理
+            string s单位 = StringTable.GetString105();
+            SizeF sizef = ImageExtensions.MeasureStringSize(s单位, d界面.GetLabelFont(), 0, 0);
+
+            PointF fq = new PointF(f起始.X - sizef.Width - this.majorWidth - 2, f起始.Y + this.majorWidth);
+            fq = new PointF(fq.X, Math.Min(fq.Y, fr.Bottom - sizef.Height));//---右下
+            fq = new PointF(fq.X, Math.Max(fq.Y, fr.Y));//---左上
+            g.DrawString(s单位, d界面.GetLabelFont(), brush, fq);
+
+            //---信息处理
+            if (!string.IsNullOrEmpty(this.title))
+            {
+                SizeF all = ImageExtensions.MeasureStringSize(this.title, d界面.GetAxisFont(), 0, 0);
+                PointF fq2 = new PointF(fr.Right - all.Width - 20, f起始.Y + all.Height);
+
+                if ((fq2.Y + all.Height) > fr.Bottom)//---上界始不满足可移
+                {
+                    float fDown = Math.Min(f上.Y, fzu.Y) - all.Height;//---实际的最下
+                    fq2 = new PointF(fq2.X, fDown);
+                }
+                else if ((fq2.Y - all.Height) < fr.Y)//---超出界面可移
+                {
+                    fq2 = new PointF(fq2.X, fr.Y + all.Height);
+                }
+                g.DrawString(this.title, d界面.GetAxisFont(), brush, fq2);
+            }
+            //---
+            brush.Dispose();
+        }
+
+        public override float PixelToValue(float fx)
+        {
+            ViewState d界面 = this.target;
+            PointF f起始 = d界面.GetOffset();
+            float f底 = fx - f起始.X, f每单位累计 = this.GetStepCount();
+            return f底 / f每单位累计;
+        }
+        public override void SetRange(AxisScale 数列)
+        {
+            this.title = 数列.Label;
+            this.extent = this.target.GetBounds().Width / 数列.CountTicksExact();
+            this.stepSize = 数列.Step;
+
+            float f新x移 = -this.GetStepCount() * 数列.Min;
+
+            this.target.SetOffset(new PointF(f新x移, this.target.GetOffset().Y));
+        }
+        public override AxisScale GetRange()
+        {
+            AxisScale cpThis = new AxisScale(StringTable.GetString0(), -2, 8, 1)
+            {
+                Label = this.title,
+                Step = (float)Math.Round(this.stepSize, 5)
+            };
+
+            float ik = -this.target.GetOffset().X / this.GetStepCount();
+            cpThis.Min = (float)Math.Round(ik, 4, MidpointRounding.AwayFromZero);
+            float ik2 = this.target.GetBounds().Width / this.extent * this.stepSize + ik;
+            cpThis.Max = (float)Math.Round(ik2, 4, MidpointRounding.AwayFromZero);
+            return cpThis;
+        }
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Drawing;
+using App.Controls;
+using App.Text;
+using Controls;
+
+namespace App.Experiments
+{
+    class GridAxis : ScaleBase
+    {
+        public GridAxis(SvgDocument vz)
+        {
+            Drawing = vz;
+            RectangleF ado = vz.registry.alj.GetBounds2();
+            vz.registry.alj.AddChildFromXml(BuildGridLines(ado, false, 5, 100), -1);
+        }
+
+        public static string BuildGridPath(RectangleF clc, string ef = "", bool ih = false, int ie = 5, int id = 100)
+        {
+            if (string.IsNullOrEmpty(ef))
+            {
+                ef = ScaleBase.RandomLetters(20);
+            }
+            string eah = BuildGridLines(clc, ih, ie, id);
+
+            return string.Format(StringTable.jwd(), clc.X, clc.Y, clc.Width, clc.Height, eah, ef);
+        }
+
+        /// <param name="ie">小分度数</param>
+        /// <param name="id">最大位置</param>
+        public static string BuildGridLines(RectangleF clc, bool ih = false, int ie = 5, int id = 100)
+        {
+            float roCenterX = clc.X;
+            float roCenterY = clc.Y;
+            float Right = clc.Right;
+            float Bottom = clc.Bottom;
+            float Width = clc.Width;
+            float Height = clc.Height;
+            bool status = Width > Height;
+
+            string t = StringTable.GetString0();
+            string t2 = StringTable.GetString0();
+            Font sb = new Font(FontDefaults.htt, FontDefaults.hto, FontStyle.Regular);
+            Bitmap vk = new Bitmap(2, 2);
+            Graphics qn = Graphics.FromImage(vk);
+
+            int ro = id;
+            int ro2 = 0;
+            int roSc = ro - ro2 * 2;
+
+            int ro3 = ro2 + roSc;
+            int rr = ro3 + 1;
+
+            int dc = ie;//小分度
+
+            if (status)
+            {
+                float dp = Height / 6;
+                float dt = Height * 1 / 4;
+                float dy = Height * 1 / 3;
+                float df = Width / ro;
+                for (int i = 0; i < rr; i++)
+                {
+                    float dr = i * df + roCenterX;
+                    float a1 = roCenterY;
+                    float a2 = dr;
+                    float dh = Bottom;
+                    float dd = 0;
+                    if (i % 10 == 0)
+                    {
+                        dd = dy;
+                    }
+                    else if (i % 5 == 0)
+                    {
+                        dd = dt;
+                    }
+                    else
+                    {
+                        dd = dp;
+                    }
+                    if ((i % 10 == 0 || ih) && i > 0 && i < rr - 1)
+                    {
+                        string ds = Convert.ToInt32(i).ToString() ?? StringTable.GetString0();//中心文本
+                        PointF dw = ScaleBase.GetMiddleCenterAnchor(ds, dr, Height / 2 + roCenterY, sb, qn);
+                        t2 += string.Format(StringTable.jwe(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, FontDefaults.htt, FontDefaults.htn);
+                    }
+
+                    t += string.Format(StringTable.jwf(), dr, a1, dd, a2, dh, -dd);
+                    if (ih)
+                    {
+                        if (i < rr - 1)
+                        {
+                            for (var ri = 1; ri < dc; ri++)
+                            {
+                                float fo = dp * 0.6f;//内部分度
+                                var newdr = dr + ri * df / dc;
+                                t += string.Format(StringTable.jwf(), newdr, a1, fo, newdr, dh, -fo);
+                            }
+                        }
+
+                    }
+                }
+            }
+            else
+            {
+                float dp = Width / 6;
+                float dq = Width * 1 / 5;
+                float dr = Width * 1 / 4;
+                float dt = Height / ro;
+                for (int i = 0; i < rr; i++)
+                {
+                    float a1 = roCenterX;
+                    float dv = i * dt + roCenterY;
+                    float a2 = Right;
+                    float dx = dv;
+                    float dh = 0;
+                    if (i % 10 == 0)
+                    {
+                        dh = dr;
+                    }
+                    else if (i % 5 == 0)
+                    {
+                        dh = dq;
+                    }
+                    else
+                    {
+                        dh = dp;
+                    }
+                    if ((i % 10 == 0 || ih) && i > 0 && i < rr - 1)
+                    {
+                        string ds = Convert.ToInt32(i).ToString() ?? StringTable.GetString0();//中心文本
+                        PointF dw = ScaleBase.GetMiddleCenterAnchor(ds, roCenterX + Width / 2, dv, sb, qn);
+                        t2 += string.Format(StringTable.jwe(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, FontDefaults.htt, FontDefaults.htn);
+                    }
+
+                    t += string.Format(StringTable.jwg(), a1, dv, dh, a2, dx, -dh);
+                    if (ih)
+                    {
+                        if (i < rr - 1)
+                        {
+                            for (var ri = 1; ri < dc; ri++)
+                            {
+                                float fo = dp * 0.6f;//内部分度
+                                var newdv = dv + ri * dt / dc;
+                                t += string.Format(StringTable.jwg(), a1, newdv, fo, a2, newdv, -fo);
+                            }
+                        }
+                    }
+                }
+            }
+
+            qn.Dispose();
+            vk.Dispose();
+            return string.Format(StringTable.jvo(), t, ScaleBase.DefaultUnit, ScaleBase.DefaultScale, t2);
+        }
+
+        public override int TickCount()
+        {
+            return 1000;
+        }
+
+        public override void OnGridChanged(int fy, int fz)
+        {
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using Controls;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Xml.Linq;
+
+namespace App.Controls
+{
+    /// <summary>
+    /// Path fragments of the Polyline diagram
+    /// 画图片段 Polyline
+    /// </summary>
+    class Polyline:SvgElement
+    {
+        public Polyline(ElementRegistry registry, XElement xElement, SvgElement parent, int num)
+            : base(registry, xElement, parent, num)
+        {
+
+        }
+
+        public PointF[] GetPolylinePoints()
+        {
+            int num = Attributes.Points.Length;
+            PointF[] pfs = new PointF[num / 2];
+            int cnt = 0;
+            num = pfs.Length * 2;
+            for (int i = 0; i < num; i += 2)
+            {
+                pfs[cnt] = new PointF(Attributes.Points[i], Attributes.Points[i + 1]);
+                cnt++;
+            }
+
+            return pfs;
+        }
+
+        public override void Draw(Graphics g)
+        {
+            PointF[] pfs = GetPolylinePoints();
+
+            if (HasFill())
+            {
+                Brush brush = FillBrush();
+                g.FillPolygon(brush, pfs);
+                brush.Dispose();
+            }
+
+            if (HasStroke())
+            {
+                Pen strokePen = CreateStrokePen();
+                g.DrawPath(strokePen, BuildPath());
+                strokePen.Dispose();
+            }
+        }
+
+        public override RectangleF GetBounds()
+        {
+            GraphicsPath gps = new GraphicsPath();
+            gps.AddLines(GetPolylinePoints());
+            gps.CloseFigure();
+            RectangleF rf = gps.GetBounds();
+            gps.Dispose();
+            return rf;
+        }
+
+        public override GraphicsPath GetPath()
+        {
+            GraphicsPath gps = new GraphicsPath();
+            gps.AddLines(GetPolylinePoints());
+
+            return gps;
+        }
+    }
+}

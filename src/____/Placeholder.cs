@@ -1,0 +1,6 @@
+namespace Acoustics.Charting
+{
+    class Placeholder
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Acoustics.Charting
+{
+    abstract class SizeProvider
+    {
+        public abstract int Measure();
+
+        public abstract int Measure(int value);
+    }
+}

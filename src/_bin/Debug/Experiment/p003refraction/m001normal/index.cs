@@ -1,0 +1,291 @@
+namespace Experiments {
+    using System.Collections.Generic;
+    
+    
+    internal partial class RefractionDiagram : Acoustics.Charting.ExperimentBase {
+        
+        public RefractionDiagram(string name) : 
+                base(name) {
+            this.grq = 1F;
+            this.grr = 0.25F;
+            this.grs = 0.1F;
+            this.grt = 0.3F;
+            this.gru = 0.4F;
+            this.grv = 0.2F;
+            this.grw = 0.3F;
+            this.grx = 0.55F;
+            this.gry = 0.55F;
+            this.IsHighlighted = true;
+        }
+        
+        public override void BuildLayout() {
+            Controls.SvgElement r = this.Document.alc(App.Text.StringTable.jrm());
+            Controls.SvgElement op = this.Document.alc(App.Text.StringTable.jqq());
+            Controls.SvgElement r0 = this.Document.alc(App.Text.StringTable.jrn());
+            Controls.SvgElement r1 = this.Document.alc(App.Text.StringTable.jro());
+            Controls.SvgElement r2 = this.Document.alc(App.Text.StringTable.jrp());
+            Controls.SvgElement op0 = this.Document.alc();
+            op.SetAttribute(App.Text.StringTable.GetString146(), 0.5F, true);
+            this.gqc = r.GetBounds2();
+            this.gqa = op.GetBounds2();
+            this.gqb = r0.GetBounds2();
+            this.gqd = r1.GetBounds2();
+            this.gqe = r2.GetBounds2();
+            float nn = this.Graph.GetValue(App.Text.StringTable.jja());
+            this.grq = ((100F * this.gqa.Height) 
+                        / nn);
+            System.Drawing.PointF pt = this.gqa.Location;
+            System.Drawing.PointF pt0 = new System.Drawing.PointF(this.gqa.Right, this.gqa.Y);
+            System.Drawing.PointF pt1 = new System.Drawing.PointF(this.gqa.Right, this.gqa.Bottom);
+            System.Drawing.PointF pt2 = new System.Drawing.PointF(this.gqa.X, this.gqa.Bottom);
+            this.gsb = this.gqa.Height;
+            this.gqk = new System.Drawing.PointF((this.gqa.X + (this.grr * this.gqa.Width)), this.gqa.Bottom);
+            this.gql = new System.Drawing.PointF(this.gqk.X, (this.gqk.Y - (this.grs * this.gqa.Width)));
+            Acoustics.Charting.ExperimentBase.AddRectangleBox(r, this.gqa);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.ixz()), this.gql, new System.Drawing.PointF(this.gqk.X, (this.gqk.Y + (this.grs * this.gqa.Width))));
+            this.grd = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
+            this.gre = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
+            this.grf = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
+            this.grh = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.ixz());
+            this.grg = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
+            this.gri = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.ixz());
+            Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.GetString369(), pt, System.Drawing.ContentAlignment.BottomRight);
+            Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.iif(), pt0, System.Drawing.ContentAlignment.BottomLeft);
+            Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.ipd(), pt1, System.Drawing.ContentAlignment.TopLeft);
+            Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jsm(), pt2, System.Drawing.ContentAlignment.TopRight);
+            Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jtw(), this.gqk, System.Drawing.ContentAlignment.TopLeft);
+            Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jtx(), this.gql, System.Drawing.ContentAlignment.BottomCenter);
+            this.gqv = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jlj(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.grc = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jta(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.gqw = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jrr(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.gqx = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jrs(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.gqy = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jrt(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.gqz = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jru(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.grb = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jty(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.gra = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jtz(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.grj = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jrv(), this.gqk, 6F);
+            this.grk = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jrw(), this.gqk, 6F);
+            this.grl = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jrx(), this.gqk, 6F);
+            this.grm = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jry(), this.gqk, 6F);
+            this.grp = Acoustics.Charting.ExperimentBase.AddOptionalBold(op0, false, App.Text.StringTable.jrq());
+            this.gro = Acoustics.Charting.ExperimentBase.AddTextLabel(op0, App.Text.StringTable.jrw());
+            this.grn = Acoustics.Charting.ExperimentBase.AddTextLabel(op0, App.Text.StringTable.jrv());
+            System.Drawing.Drawing2D.GraphicsPath gp = new System.Drawing.Drawing2D.GraphicsPath();
+            gp.AddRectangle(this.gqb);
+            this.grp.ClipPath = gp;
+            this.grn.ClipPath = gp;
+            this.gro.ClipPath = gp;
+            this.gqu = new System.Drawing.PointF((this.gqb.X + (this.gqb.Width / 2F)), this.gqb.Bottom);
+            float da = (this.grq / 25F);
+            System.Drawing.RectangleF rt = new System.Drawing.RectangleF(0F, 0F, da, this.grq);
+            System.Drawing.RectangleF rt0 = new System.Drawing.RectangleF(0F, 0F, this.grq, da);
+            this.gsd = op0.AddChildFromXml(App.Experiments.GridAxis.BuildGridPath(rt0, App.Text.StringTable.GetString0(), true, 5, 100), -1);
+			this.gsc = op0.AddChildFromXml(App.Experiments.GridAxis.BuildGridPath(rt, App.Text.StringTable.GetString0(), true, 5, 100), -1);
+			System.Drawing.Drawing2D.GraphicsPath gp0 = new System.Drawing.Drawing2D.GraphicsPath();
+            gp0.AddRectangle(this.gqc);
+            this.gsc.ClipPath = gp0;
+            this.gsc.SetVisibility(false);
+            this.gsd.SetVisibility(false);
+            this.gsc.AlignTo(this.gqa.Location, System.Drawing.ContentAlignment.TopRight, true);
+            this.gsd.AlignTo(this.gqk, System.Drawing.ContentAlignment.TopLeft, true);
+            this.gse = ((ArcDialScale)(App.Controls.ApparatusDefinition.CreateInstrument(App.Text.StringTable.jdf())));
+            this.gsf = ((ArcDialScale)(App.Controls.ApparatusDefinition.CreateInstrument(App.Text.StringTable.jdf())));
+            this.gse.Canvas().alc().SetVisibility(false);
+            this.gsf.Canvas().alc().SetVisibility(false);
+            this.Annotations.Add(this.gse.Canvas().alc());
+            this.Annotations.Add(this.gsf.Canvas().alc());
+        }
+        
+        private float PercentToLength(float percent) {
+            return ((percent * this.grq) 
+                        / 100F);
+        }
+        
+        public override void UpdateView() {
+            this.Document.alc().ResetComputedStyles();
+            this.ComputeGeometry();
+            this.Document.alc(App.Text.StringTable.jrm());
+            Controls.SvgElement r0 = this.Document.alc(App.Text.StringTable.jro());
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grd, this.gqj, this.gqk);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.gre, this.gqk, this.gqm);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grf, this.gqm, this.gqo);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.gri, this.gqm, this.gqn);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grg, this.gqo, this.gqq);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grh, this.gqp, new System.Drawing.PointF(this.gqo.X, (this.gqo.Y + (this.grs * this.gqa.Width))));
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grp, this.gqu, this.gqt);
+            this.grj.AlignTo(this.gqf, System.Drawing.ContentAlignment.MiddleCenter, true);
+            this.grk.AlignTo(this.gqg, System.Drawing.ContentAlignment.MiddleCenter, true);
+            this.grl.AlignTo(this.gqh, System.Drawing.ContentAlignment.MiddleCenter, true);
+            this.grm.AlignTo(this.gqi, System.Drawing.ContentAlignment.MiddleCenter, true);
+            this.grn.Attributes.aiz = null;
+            this.gro.Attributes.aiz = null;
+            this.grn.ScaleBy(0.5F, 0.5F, false);
+            this.gro.ScaleBy(0.5F, 0.5F, false);
+            this.grn.AlignTo(this.gqr, System.Drawing.ContentAlignment.BottomCenter, true);
+            this.gro.AlignTo(this.gqs, System.Drawing.ContentAlignment.BottomCenter, true);
+            this.gqv.AlignTo(this.gqj, System.Drawing.ContentAlignment.TopRight, true);
+            this.gqw.AlignTo(new System.Drawing.PointF((this.gqf.X + 6F), (this.gqf.Y + 6F)), System.Drawing.ContentAlignment.TopLeft, true);
+            this.gqx.AlignTo(new System.Drawing.PointF((this.gqg.X + 6F), (this.gqg.Y + 6F)), System.Drawing.ContentAlignment.TopLeft, true);
+            this.grc.AlignTo(new System.Drawing.PointF(this.gqm.X, (this.gqm.Y - this.gqe.Height)), System.Drawing.ContentAlignment.BottomCenter, true);
+            this.gra.AlignTo(this.gqo, System.Drawing.ContentAlignment.TopRight, true);
+            this.gqy.AlignTo(new System.Drawing.PointF((this.gqh.X - 6F), (this.gqh.Y + 6F)), System.Drawing.ContentAlignment.TopRight, true);
+            this.gqz.AlignTo(new System.Drawing.PointF((this.gqi.X - 6F), (this.gqi.Y + 6F)), System.Drawing.ContentAlignment.TopRight, true);
+            this.grb.AlignTo(this.gqp, System.Drawing.ContentAlignment.BottomCenter, true);
+            r0.Attributes.aiz = null;
+            r0.AlignTo(this.gqq, System.Drawing.ContentAlignment.MiddleCenter, true);
+            r0.Rotate((90F 
+                        - this.grz), this.gqq, true);
+            float nn = this.Graph.GetValueByName(App.Text.StringTable.jro());
+            this.gse.RotateDial(this.gqm, 0.25F, (90F + nn));
+            this.gsf.RotateDial(this.gqo, 0.3F, 90F);
+            System.Drawing.Drawing2D.GraphicsPath gp = new System.Drawing.Drawing2D.GraphicsPath();
+            gp.AddRectangle(new System.Drawing.RectangleF(0F, 0F, this.gqo.X, this.grq));
+            if ((this.gsd.ClipPath != null)) {
+                this.gsd.ClipPath.Dispose();
+            }
+            this.gsd.ClipPath = gp;
+        }
+        
+        private void ComputeGeometry() {
+            this.grz = this.Graph.GetValueByName(App.Text.StringTable.jjl());
+            float nn = this.Graph.GetValueByName(App.Text.StringTable.jro());
+            float nn0 = this.Graph.GetValue(App.Text.StringTable.jkl());
+            float nn1 = this.gqa.Height;
+            float nn2 = ((this.grz * 3.1415927F) / 180F);
+            float nn3 = ((float)(System.Math.Tan(nn2)));
+            float nn4 = ((float)(System.Math.Cos(nn2)));
+            float nn5 = ((float)(System.Math.Sin(nn2)));
+            float nn6 = ((float)(System.Math.Tan(((nn * 3.141592653589793D) / 180))));
+            float nn7 = this.gqa.Width;
+            this.gqj = new System.Drawing.PointF((this.gqk.X - ((this.grx * nn7) 
+                                * nn5)), (this.gqk.Y + ((this.grx * nn7) 
+                                * nn4)));
+            this.gqf = new System.Drawing.PointF((this.gqk.X - ((this.grt * nn7) 
+                                * nn5)), (this.gqk.Y + ((this.grt * nn7) 
+                                * nn4)));
+            this.gqg = new System.Drawing.PointF((this.gqk.X - ((this.gru * nn7) 
+                                * nn5)), (this.gqk.Y + ((this.gru * nn7) 
+                                * nn4)));
+            this.gqm = new System.Drawing.PointF((this.gqk.X + (nn6 * nn1)), this.gqa.Y);
+            this.gqo = new System.Drawing.PointF((this.gqm.X + (nn6 * nn1)), this.gqa.Bottom);
+            this.gqp = new System.Drawing.PointF(this.gqo.X, (this.gqo.Y - (this.grs * nn7)));
+            this.gqh = new System.Drawing.PointF((this.gqo.X + ((this.grv * nn7) 
+                                * nn5)), (this.gqo.Y + ((this.grv * nn7) 
+                                * nn4)));
+            this.gqi = new System.Drawing.PointF((this.gqo.X + ((this.grw * nn7) 
+                                * nn5)), (this.gqo.Y + ((this.grw * nn7) 
+                                * nn4)));
+            this.gqq = new System.Drawing.PointF((this.gqo.X + ((this.gry * nn7) 
+                                * nn5)), (this.gqo.Y + ((this.gry * nn7) 
+                                * nn4)));
+            this.gqn = new System.Drawing.PointF(this.gqm.X, (this.gqm.Y + nn1));
+            this.gsa = ((float)(((System.Math.Asin(((double)(nn5 / nn0))) 
+                        * 180 / System.Math.PI))));
+            double nn10 = ((((this.gsa - nn) 
+                        * System.Math.PI) 
+                        / 180));
+            float nn8 = ((float)(((System.Math.Abs(nn10) / System.Math.PI))));
+            float nn9 = (nn1 / 2);
+            float nn11 = ((float)(System.Math.Tan(nn10)));
+            this.gqs = new System.Drawing.PointF((this.gqu.X - (((nn8 * nn9) 
+                                * nn11) 
+                                * 1F)), (this.gqu.Y - (nn8 * nn9)));
+            this.gqr = new System.Drawing.PointF((this.gqu.X 
+                                - (((0.2F * nn8) 
+                                    * nn9) 
+                                    * nn11)), (this.gqu.Y - ((0.2F * nn8) * nn9)));
+            this.gqt = new System.Drawing.PointF((this.gqu.X - ((0.5F * nn9) * nn11)), (this.gqu.Y - (0.5F * nn9)));
+        }
+        
+        protected override Acoustics.Charting.Chart2 CreateSeries() {
+            List<System.Collections.Generic.KeyValuePair<string, string>> dtrs = new List<System.Collections.Generic.KeyValuePair<string, string>>();
+            List<Experiment.LineShape> chs = new List<Experiment.LineShape>();
+            chs.Add(Experiment.LineShape.LINEAR);
+            dtrs.Add(new System.Collections.Generic.KeyValuePair<string, string>(App.Text.StringTable.jkl(), App.Text.StringTable.GetString52()));
+            return new Acoustics.Charting.Chart2(dtrs, chs);
+        }
+        
+        public override Acoustics.Charting.SweepTable CloneTable() {
+            Acoustics.Charting.SweepTable dtrs = this.Table.Clone();
+            dtrs.FillFirstVariable();
+            int len = dtrs.CountSteps();
+            float nn = this.Graph.GetValue(App.Text.StringTable.jkl());
+            float nn0 = this.Graph.GetValue(App.Text.StringTable.jja());
+            for (int i = 0; (i < len); i = (i + 1)) {
+                float nn1 = dtrs.GetResults()[App.Text.StringTable.jjl()][i];
+                float nn2 = ((float)(System.Math.Sin(((nn1 * 3.141592653589793D) / 180))));
+                float nn3 = ((float)(System.Math.Asin(((double)(nn2 / nn)))));
+                float nn4 = ((float)(System.Math.Cos(((double)(nn3)))));
+                float nn5 = (((float)(System.Math.Tan(((double)(nn3))))) 
+                            * nn0);
+                float nn6 = (((float)((nn3 * 180F) 
+                                / System.Math.PI)) 
+                                * 2F);
+                float nn7 = (2F * nn5);
+                float nn8 = nn2;
+                float nn9 = (nn7 * nn4);
+                dtrs.GetResults()[App.Text.StringTable.iwq()][i] = Acoustics.Charting.AcousticMath.RoundSignificant(((double)(nn7)));
+                dtrs.GetResults()[App.Text.StringTable.GetString52()][i] = Acoustics.Charting.AcousticMath.RoundSignificant(((double)(nn8)));
+                dtrs.GetResults()[App.Text.StringTable.jjm()][i] = Acoustics.Charting.AcousticMath.RoundSignificant(((double)(nn6)));
+                dtrs.GetResults()[App.Text.StringTable.jcu()][i] = Acoustics.Charting.AcousticMath.RoundSignificant(((double)(nn1)));
+                dtrs.GetResults()[App.Text.StringTable.jkl()][i] = Acoustics.Charting.AcousticMath.RoundSignificant(((double)(nn9)));
+            }
+            return dtrs;
+        }
+        
+        protected override Acoustics.Charting.SweepTable CreateDataTable() {
+            Acoustics.Charting.SweepTable gp = new Acoustics.Charting.SweepTable();
+            gp.AddVariable(new Acoustics.Charting.ReadingItem(App.Text.StringTable.jjl(), App.Text.StringTable.jrz(), App.Text.StringTable.jky(), 0F, Experiment.ConstantGroup.None, false));
+            gp.AddVariable(new Acoustics.Charting.ReadingItem(App.Text.StringTable.iwq(), App.Text.StringTable.jua(), App.Text.StringTable.jkp(), 0F, Experiment.ConstantGroup.None, false));
+            gp.AddVariable(new Acoustics.Charting.ReadingItem(App.Text.StringTable.jjm(), App.Text.StringTable.jub(), App.Text.StringTable.jky(), 0F, Experiment.ConstantGroup.None, false));
+            gp.AddVariable(new Acoustics.Charting.ReadingItem(App.Text.StringTable.jcu(), App.Text.StringTable.jsb(), App.Text.StringTable.jky(), 0F, Experiment.ConstantGroup.None, false));
+            gp.AddVariable(new Acoustics.Charting.ReadingItem(App.Text.StringTable.GetString52(), App.Text.StringTable.juc(), App.Text.StringTable.GetString0(), 0F, Experiment.ConstantGroup.None, false));
+            gp.AddVariable(new Acoustics.Charting.ReadingItem(App.Text.StringTable.jkl(), App.Text.StringTable.jud(), App.Text.StringTable.GetString0(), 0F, Experiment.ConstantGroup.None, false));
+            gp.SetMinValue(10F);
+            gp.SetMaxValue(50F);
+            gp.SetStepValue(10F);
+            return gp;
+        }
+        
+        protected override Acoustics.Charting.ExperimentSession CreateVariables() {
+            Acoustics.Charting.ExperimentSession dtrs = new Acoustics.Charting.ExperimentSession();
+            Acoustics.Charting.ReadingItem gp = new Acoustics.Charting.ReadingItem(App.Text.StringTable.jjl(), App.Text.StringTable.jrz(), App.Text.StringTable.jky(), 10F, Experiment.ConstantGroup.None, false);
+            gp.Max(80F);
+            gp.Min(5F);
+            gp.Step(0.1F);
+            dtrs.AddVariable(gp);
+            dtrs.VariableNames().Add(gp.Key());
+            Acoustics.Charting.ReadingItem gp0 = new Acoustics.Charting.ReadingItem(App.Text.StringTable.jro(), App.Text.StringTable.jsc(), App.Text.StringTable.jky(), 20F, Experiment.ConstantGroup.None, false);
+            gp0.Max(40F);
+            gp0.Min(5F);
+            gp0.Step(0.1F);
+            dtrs.AddVariable(gp0);
+            dtrs.VariableNames().Add(gp0.Key());
+            Acoustics.Charting.ReadingItem gp1 = new Acoustics.Charting.ReadingItem(App.Text.StringTable.jja(), App.Text.StringTable.jts(), App.Text.StringTable.jkp(), 6F, Experiment.ConstantGroup.None, true);
+            Acoustics.Charting.ReadingItem gp2 = new Acoustics.Charting.ReadingItem(App.Text.StringTable.jkl(), App.Text.StringTable.jse(), App.Text.StringTable.GetString0(), 1.6F, Experiment.ConstantGroup.RefractiveIndex, false);
+            dtrs.AddVariable(gp1);
+            dtrs.AddVariable(gp2);
+            return dtrs;
+        }
+        
+        public override void OnChangedFlagSet() {
+            this.gsc.SetVisibility(this.IsChanged);
+            this.gsd.SetVisibility(this.IsChanged);
+            this.gse.Canvas().alc().SetVisibility(this.IsChanged);
+            this.gsf.Canvas().alc().SetVisibility(this.IsChanged);
+            this.Document.alc(App.Text.StringTable.jqq()).SetVisibility((this.IsChanged == false));
+        }
+        
+        public override Dictionary<int, float> __n537257adfe56263f50e0da3d() {
+            Dictionary<int, float> dtrs = new Dictionary<int, float>();
+            Acoustics.Charting.SweepTable np = this.CloneTable();
+            var nn = this.Series.Items();
+            var nn0 = nn[0];
+            App.Controls.LinearFit nn1 = nn0.fjg(np);
+            float nn2 = this.Graph.GetValue(App.Text.StringTable.jja());
+            dtrs[0] = Acoustics.Charting.AcousticMath.RoundSignificant(((double)(((2F * nn2) 
+                        * nn1.Slope()))));
+            return dtrs;
+        }
+    }
+}
