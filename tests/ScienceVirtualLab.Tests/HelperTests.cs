@@ -1,0 +1,41 @@
+using Acoustics.Charting;
+using Controls;
+using Xunit;
+
+namespace ScienceVirtualLab.Tests
+{
+    public class HelperTests
+    {
+        [Fact]
+        public void RunTimeClockTextParsesBackToSeconds()
+        {
+            string clock = "3725".ToClockText();
+            Assert.Equal("01:02:05", clock);
+            Assert.Equal("3725", clock.ParseDurationSeconds());
+            Assert.Equal("65", "1 min 5 secs".ParseDurationSeconds());
+            Assert.Equal("1 hour 2 mins 5 secs", "3725".ToShortDurationText());
+        }
+
+        [Theory]
+        [InlineData("student@school.edu", true)]
+        [InlineData(" Student.Name@lab.example.org ", true)]
+        [InlineData("student@school", false)]
+        [InlineData("no-at-sign.com", false)]
+        public void SignInEmailCheckAcceptsOnlyAddresses(string email, bool valid)
+        {
+            // The sign-in form reports an error when DoesNotMatchIgnoreCase returns false.
+            Assert.Equal(valid, TextUtils.DoesNotMatchIgnoreCase(email.Trim()));
+        }
+
+        [Fact]
+        public void AxisScaleChoosesNiceRangeAndRoundTripsJson()
+        {
+            AxisScale scale = AxisScale.CreateScale(0, 50);
+            Assert.Equal(10f, scale.Step);
+            Assert.True(scale.Min <= 0 && scale.Max >= 50);
+            AxisScale copy = AxisScale.CreateScale(1, 2);
+            copy.FromJson(scale.ToJson());
+            Assert.Equal(new[] { scale.Min, scale.Max, scale.Step }, new[] { copy.Min, copy.Max, copy.Step });
+        }
+    }
+}
