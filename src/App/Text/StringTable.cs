@@ -182,6 +182,20 @@ namespace App.Text
 
         // ---- Experiment model (readings, tables, graphs, fits, questions) ----
 
-        // ---- Experiments ----
+        // ---- Experiment core (ExperimentBase, ChartSeries, the free sample experiment) ----
+
+        // ---- Experiments: mechanics 1-6 ----
+
+        // ---- Experiments: mechanics 7-12 ----
+
+        // ---- Experiments: heat and waves ----
+
+        // ---- Experiments: optics 1-5 ----
+
+        // ---- Experiments: optics 6-11 ----
+
+        // ---- Experiments: electricity 1-6 ----
+
+        // ---- Experiments: electricity 7-12 ----
     }
 }
