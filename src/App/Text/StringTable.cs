@@ -195,6 +195,71 @@ namespace App.Text
         // ---- Experiments: optics 6-11 ----
 
         // ---- Experiments: electricity 1-6 ----
+        public static string GetString1052() => "ρ";
+        public static string GetString1108() => "cm";
+        public static string GetString1128() => "R";
+        public static string GetString1174() => "ruler";
+        public static string GetString1346() => "E";
+        public static string GetString1395() => "Ω";
+        public static string GetString1618() => "resistor";
+        public static string GetString1619() => "cell";
+        public static string GetString1620() => "V";
+        public static string GetString1621() => "1/I";
+        public static string GetString1622() => "1/V";
+        public static string GetString1623() => "r";
+        public static string GetString1624() => "I";
+        public static string GetString1625() => "E.m.f.";
+        public static string GetString1626() => "Current";
+        public static string GetString1627() => "Voltage";
+        public static string GetString1628() => "Reciprocal of current";
+        public static string GetString1629() => "1/A";
+        public static string GetString1630() => "Reciprocal of voltage";
+        public static string GetString1631() => "E.m.f. of the cell";
+        public static string GetString1632() => "Internal resistance";
+        public static string GetString1633() => "Resistance of the resistor";
+        public static string GetString1636() => "jockey";
+        public static string GetString1642() => "#B71C1C";
+        public static string GetString1643() => "R0";
+        public static string GetString1650() => "Length";
+        public static string GetString1660() => "Ω·m";
+        public static string GetString1680() => "Resistivity of the wire";
+        public static string GetString1692() => "Box resistance";
+        public static string GetString1693() => "Resistance in the box";
+        public static string GetString1694() => "ammeter_1";
+        public static string GetString1695() => "ammeter_2";
+        public static string GetString1696() => "I";
+        public static string GetString1697() => "I_R";
+        public static string GetString1698() => "Main current";
+        public static string GetString1699() => "Current through the box";
+        public static string GetString1700() => "Current ratio";
+        public static string GetString1701() => "resistance_box_1";
+        public static string GetString1702() => "resistance_box_2";
+        public static string GetString1703() => "1/V";
+        public static string GetString1704() => "terminal";
+        public static string GetString1705() => "Slider position";
+        public static string GetString1706() => "Current";
+        public static string GetString1707() => "Slider position";
+        public static string GetString1708() => "Resistivity of the wire";
+        public static string GetString1709() => "Diameter of the wire";
+        public static string GetString1710() => "Length of the wire";
+        public static string GetString1711() => "Diameter of the wire";
+        public static string jdo() => "resistance_box";
+        public static string jdq() => "voltmeter";
+        public static string jdx() => "standard_resistor";
+        public static string jlj() => "R";
+        public static string jtt() => "E";
+        public static string kef() => "resistor";
+        public static string keg() => "cell";
+        public static string kej() => "1/V";
+        public static string kek() => "r";
+        public static string keo() => "Voltage across R0";
+        public static string ker() => "Reciprocal of voltage";
+        public static string kes() => "E.m.f. of the cell";
+        public static string ket() => "Internal resistance";
+        public static string keu() => "Fixed resistance";
+        public static string kfe() => "R0";
+        public static string khb() => "Box resistance";
+        public static string khc() => "Resistance in the box";
 
         // ---- Experiments: electricity 7-12 ----
     }

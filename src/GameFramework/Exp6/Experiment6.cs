@@ -17,7 +17,7 @@ namespace App.Experiments
         private RectangleF labelBounds;
         private PointF labelCenter;
         private SvgElement lockedIndicator;
-        private SvgElement sourceLabel;
+        private Text2 sourceLabel;
         private MeterScaleStandard ammeter;
         private MeterScaleCompact voltmeter;
         private LogLabelAxis resistanceDial;
@@ -45,15 +45,15 @@ namespace App.Experiments
             dialBounds = dialElement.GetBounds2();
             labelBounds = labelAnchor.GetTransformedPath().GetBounds();
             labelCenter = new PointF(labelBounds.X + labelBounds.Width / 2f, labelBounds.Y + labelBounds.Height / 2f);
-            sourceLabel = ChartSeries.CreateCenterLabel(Document.GetRoot());
+            sourceLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
 
             ammeter = (MeterScaleStandard)ApparatusDefinition.CreateInstrument(StringTable.GetString921());
             voltmeter = (MeterScaleCompact)ApparatusDefinition.CreateInstrument(StringTable.GetString927());
             resistanceDial = (LogLabelAxis)ApparatusDefinition.CreateInstrument(StringTable.GetString934());
 
-            Annotations.Add(ammeter.Canvas.GetRoot());
-            Annotations.Add(voltmeter.Canvas.GetRoot());
-            Annotations.Add(resistanceDial.Canvas.GetRoot());
+            Annotations.Add(ammeter.Canvas.GetRootElement());
+            Annotations.Add(voltmeter.Canvas.GetRootElement());
+            Annotations.Add(resistanceDial.Canvas.GetRootElement());
 
             resistanceDial.CurrentValue = Graph.GetValue(StringTable.GetString1128());
         }
@@ -61,10 +61,10 @@ namespace App.Experiments
         public override void UpdateView()
         {
             Render();
-            Document.GetRoot().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
 
             ReadingItem source = Graph.GetVariableByName(StringTable.GetString1346());
-            sourceLabel.Text = source.RoundedValue.ToString() + StringTable.GetString1620();
+            sourceLabel.Text = source.RoundedValue().ToString() + StringTable.GetString1620();
             sourceLabel.Attributes.Transform = null;
             sourceLabel.AlignTo(labelCenter, ContentAlignment.MiddleCenter, true);
 
@@ -111,7 +111,7 @@ namespace App.Experiments
             return table;
         }
 
-        protected override SweepTable BuildColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString1346(), StringTable.GetString1625(), StringTable.GetString126(), 0f, Experiment.ConstantGroup.None, false));
@@ -125,7 +125,7 @@ namespace App.Experiments
             return table;
         }
 
-        protected override ExperimentSession BuildParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem source = new ReadingItem(StringTable.GetString1346(), StringTable.GetString1631(), StringTable.GetString126(), 1.5f, Experiment.ConstantGroup.None, false);
@@ -147,7 +147,7 @@ namespace App.Experiments
             voltage = 0f;
         }
 
-        protected override void ComputeReadings()
+        protected override void RenderLocked()
         {
             float internalResistance = Graph.GetValue(StringTable.GetString1623());
             float resistance = Graph.GetValue(StringTable.GetString1128());
@@ -156,12 +156,12 @@ namespace App.Experiments
             voltage = current * resistance;
         }
 
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = CloneTable();
-            LinearFit fit = Series.Items[0].FitLine(table);
-            results[0] = AcousticMath.RoundSignificant(1f / fit.Slope);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(table);
+            results[0] = AcousticMath.RoundSignificant(1f / fit.Slope());
             return results;
         }
     }

@@ -33,7 +33,7 @@ namespace App.Experiments
 			this.secondResistanceBoxBounds = secondBoxFrame.GetBounds2();
 			RectangleF bounds = sourceFrame.GetTransformedPath().GetBounds();
 			this.sourceCenter = new PointF(bounds.X + bounds.Width / 2f, bounds.Y + bounds.Height / 2f);
-			this.emfLabel = ChartSeries.CreateCenterLabel(Document.GetRoot());
+			this.emfLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
 			float emf = Graph.GetVariable(StringTable.GetString1346()).RoundedValue();
 			this.emfLabel.Text = emf.ToString() + StringTable.GetString126();
 			this.emfLabel.AlignTo(this.sourceCenter, ContentAlignment.MiddleCenter, true);
@@ -45,11 +45,11 @@ namespace App.Experiments
 			options[StringTable.GetString1428()] = 10;
 			options[StringTable.GetString1050()] = 6;
 			this.voltmeter.ApplyOptions(options);
-			this.Annotations.Add(this.firstResistanceBox.Canvas().GetRoot());
-			this.Annotations.Add(this.secondResistanceBox.Canvas().GetRoot());
-			this.Annotations.Add(this.voltmeter.Canvas().GetRoot());
-			this.Annotations.Add(this.fixedResistorDisplay.Canvas().GetRoot());
-			this.fixedResistorDisplay.CurrentValue(Graph.GetValue(StringTable.GetString1643()));
+			this.Annotations.Add(this.firstResistanceBox.Canvas.GetRootElement());
+			this.Annotations.Add(this.secondResistanceBox.Canvas.GetRootElement());
+			this.Annotations.Add(this.voltmeter.Canvas.GetRootElement());
+			this.Annotations.Add(this.fixedResistorDisplay.Canvas.GetRootElement());
+			this.fixedResistorDisplay.CurrentValue = Graph.GetValue(StringTable.GetString1643());
 			this.firstResistanceBox.RenderInBounds(this.firstResistanceBoxBounds, ContentAlignment.MiddleCenter);
 			this.secondResistanceBox.RenderInBounds(this.secondResistanceBoxBounds, ContentAlignment.MiddleCenter);
 			this.fixedResistorDisplay.RenderInBounds(this.fixedResistorBounds, ContentAlignment.MiddleCenter);
@@ -62,11 +62,11 @@ namespace App.Experiments
 		public override void UpdateView()
 		{
 			base.Render();
-			Document.GetRoot().ResetComputedStyles();
+			Document.GetRootElement().ResetComputedStyles();
 			float loadResistance = Graph.GetValue(StringTable.GetString1128());
-			this.firstResistanceBox.CurrentValue(loadResistance);
-			this.secondResistanceBox.CurrentValue(loadResistance);
-			this.voltmeter.CurrentValue(this.voltage);
+			this.firstResistanceBox.CurrentValue = loadResistance;
+			this.secondResistanceBox.CurrentValue = loadResistance;
+			this.voltmeter.CurrentValue = this.voltage;
 			this.lockOverlay.SetVisibility(IsLocked);
 			this.voltmeter.RefreshDefault();
 			this.firstResistanceBox.RefreshDefault();
@@ -82,8 +82,8 @@ namespace App.Experiments
 			};
 			axes.Add(new KeyValuePair<string, string>(StringTable.GetString1128(), StringTable.GetString1622()));
 			Chart2 chart = new Chart2(axes, shapes);
-			chart.Items()[0].SetFitVisible(true);
-			chart.Items()[0].SetEquationVisible(true);
+			chart.Items[0].HasSlope = true;
+			chart.Items[0].HasIntercept = true;
 			return chart;
 		}
 
@@ -105,7 +105,7 @@ namespace App.Experiments
 			return table;
 		}
 
-		protected override SweepTable CreateParameterTable()
+		protected override SweepTable CreateTable()
 		{
 			SweepTable table = new SweepTable();
 			table.AddVariable(new ReadingItem(StringTable.GetString1128(), StringTable.GetString1692(), StringTable.GetString1395(), 0f, ConstantGroup.None, false));
@@ -117,15 +117,15 @@ namespace App.Experiments
 			return table;
 		}
 
-		protected override ExperimentSession CreateVariableGroup()
+		protected override ExperimentSession CreateGraph()
 		{
 			ExperimentSession session = new ExperimentSession();
 			ReadingItem loadResistance = new ReadingItem(StringTable.GetString1128(), StringTable.GetString1692(), StringTable.GetString1395(), 2f, ConstantGroup.None, false);
-			loadResistance.Max(10f);
-			loadResistance.Min(1f);
-			loadResistance.Step(1f);
+			loadResistance.Max = 10f;
+			loadResistance.Min = 1f;
+			loadResistance.Step = 1f;
 			session.AddVariable(loadResistance);
-			session.VariableNames().Add(loadResistance.Key());
+			session.VariableNames.Add(loadResistance.Key);
 			ReadingItem internalResistance = new ReadingItem(StringTable.GetString1623(), StringTable.GetString1632(), StringTable.GetString1395(), 0.5f, ConstantGroup.None, false);
 			ReadingItem fixedResistance = new ReadingItem(StringTable.GetString1643(), StringTable.GetString1633(), StringTable.GetString1395(), 2f, ConstantGroup.None, false);
 			ReadingItem emf = new ReadingItem(StringTable.GetString1346(), StringTable.GetString1631(), StringTable.GetString126(), 3f, ConstantGroup.None, true);
@@ -140,7 +140,7 @@ namespace App.Experiments
 			this.voltage = 0f;
 		}
 
-		protected override void ComputeReadings()
+		protected override void RenderLocked()
 		{
 			float internalResistance = Graph.GetValue(StringTable.GetString1623());
 			float fixedResistance = Graph.GetValue(StringTable.GetString1643());
@@ -149,11 +149,11 @@ namespace App.Experiments
 			this.voltage = current * fixedResistance;
 		}
 
-		public override Dictionary<int, float> ComputeResults()
+		public override Dictionary<int, float> GetExtraValues()
 		{
 			Dictionary<int, float> results = new Dictionary<int, float>();
 			SweepTable table = this.CloneTable();
-			LinearFit fit = Series.Items()[0].FitLine(table);
+			LinearFit fit = Series.Items[0].BuildLinearFunction(table);
 			float emf = Graph.GetValue(StringTable.GetString1346());
 			results[0] = AcousticMath.RoundSignificant((0.5 / (double)fit.Slope()) / (double)emf);
 			return results;

@@ -32,7 +32,7 @@ namespace App.Experiments
 			this.resistanceBoxBounds = resistanceBoxFrame.GetBounds2();
 			RectangleF bounds = sourceFrame.GetTransformedPath().GetBounds();
 			this.sourceCenter = new PointF(bounds.X + bounds.Width / 2f, bounds.Y + bounds.Height / 2f);
-			this.emfLabel = ChartSeries.CreateCenterLabel(Document.GetRoot());
+			this.emfLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
 			float emf = Graph.GetVariable(StringTable.GetString1346()).RoundedValue();
 			this.emfLabel.Text = emf.ToString() + StringTable.GetString126();
 			this.emfLabel.AlignTo(this.sourceCenter, ContentAlignment.MiddleCenter, true);
@@ -45,11 +45,11 @@ namespace App.Experiments
 			options[StringTable.GetString1050()] = 6;
 			this.mainAmmeter.ApplyOptions(options);
 			this.branchAmmeter.ApplyOptions(options);
-			this.Annotations.Add(this.mainAmmeter.Canvas().GetRoot());
-			this.Annotations.Add(this.branchAmmeter.Canvas().GetRoot());
-			this.Annotations.Add(this.fixedResistorDisplay.Canvas().GetRoot());
-			this.Annotations.Add(this.resistanceBox.Canvas().GetRoot());
-			this.fixedResistorDisplay.CurrentValue(Graph.GetValue(StringTable.GetString1643()));
+			this.Annotations.Add(this.mainAmmeter.Canvas.GetRootElement());
+			this.Annotations.Add(this.branchAmmeter.Canvas.GetRootElement());
+			this.Annotations.Add(this.fixedResistorDisplay.Canvas.GetRootElement());
+			this.Annotations.Add(this.resistanceBox.Canvas.GetRootElement());
+			this.fixedResistorDisplay.CurrentValue = Graph.GetValue(StringTable.GetString1643());
 			this.fixedResistorDisplay.RenderInBounds(this.fixedResistorBounds, ContentAlignment.MiddleCenter);
 			this.fixedResistorDisplay.RefreshDefault();
 		}
@@ -57,15 +57,15 @@ namespace App.Experiments
 		public override void UpdateView()
 		{
 			base.Render();
-			Document.GetRoot().ResetComputedStyles();
+			Document.GetRootElement().ResetComputedStyles();
 			float loadResistance = Graph.GetValue(StringTable.GetString1128());
-			this.resistanceBox.CurrentValue(loadResistance);
+			this.resistanceBox.CurrentValue = loadResistance;
 			this.mainAmmeter.RenderInBounds(this.mainAmmeterBounds, ContentAlignment.MiddleCenter);
 			this.branchAmmeter.RenderInBounds(this.branchAmmeterBounds, ContentAlignment.MiddleCenter);
 			this.resistanceBox.RenderInBounds(this.resistanceBoxBounds, ContentAlignment.MiddleCenter);
 			this.lockOverlay.SetVisibility(IsLocked);
-			this.mainAmmeter.CurrentValue(this.mainCurrent);
-			this.branchAmmeter.CurrentValue(this.branchCurrent);
+			this.mainAmmeter.CurrentValue = this.mainCurrent;
+			this.branchAmmeter.CurrentValue = this.branchCurrent;
 			this.resistanceBox.RefreshDefault();
 			this.mainAmmeter.RefreshDefault();
 			this.branchAmmeter.RefreshDefault();
@@ -81,8 +81,8 @@ namespace App.Experiments
 			};
 			axes.Add(new KeyValuePair<string, string>(StringTable.GetString120(), StringTable.GetString1128()));
 			Chart2 chart = new Chart2(axes, shapes);
-			chart.Items()[0].SetFitVisible(true);
-			chart.Items()[0].SetEquationVisible(true);
+			chart.Items[0].HasSlope = true;
+			chart.Items[0].HasIntercept = true;
 			return chart;
 		}
 
@@ -107,7 +107,7 @@ namespace App.Experiments
 			return table;
 		}
 
-		protected override SweepTable CreateParameterTable()
+		protected override SweepTable CreateTable()
 		{
 			SweepTable table = new SweepTable();
 			table.AddVariable(new ReadingItem(StringTable.GetString1128(), StringTable.GetString1692(), StringTable.GetString1395(), 0f, ConstantGroup.None, false));
@@ -120,15 +120,15 @@ namespace App.Experiments
 			return table;
 		}
 
-		protected override ExperimentSession CreateVariableGroup()
+		protected override ExperimentSession CreateGraph()
 		{
 			ExperimentSession session = new ExperimentSession();
 			ReadingItem loadResistance = new ReadingItem(StringTable.GetString1128(), StringTable.GetString1693(), StringTable.GetString1395(), 3f, ConstantGroup.None, false);
-			loadResistance.Max(20f);
-			loadResistance.Min(1f);
-			loadResistance.Step(1f);
+			loadResistance.Max = 20f;
+			loadResistance.Min = 1f;
+			loadResistance.Step = 1f;
 			session.AddVariable(loadResistance);
-			session.VariableNames().Add(loadResistance.Key());
+			session.VariableNames.Add(loadResistance.Key);
 			ReadingItem internalResistance = new ReadingItem(StringTable.GetString1623(), StringTable.GetString1632(), StringTable.GetString1395(), 0.5f, ConstantGroup.None, false);
 			ReadingItem fixedResistance = new ReadingItem(StringTable.GetString1643(), StringTable.GetString1633(), StringTable.GetString1395(), 2f, ConstantGroup.None, false);
 			ReadingItem emf = new ReadingItem(StringTable.GetString1346(), StringTable.GetString1631(), StringTable.GetString126(), 6f, ConstantGroup.None, true);
@@ -144,7 +144,7 @@ namespace App.Experiments
 			this.branchCurrent = 0f;
 		}
 
-		protected override void ComputeReadings()
+		protected override void RenderLocked()
 		{
 			float internalResistance = Graph.GetValue(StringTable.GetString1623());
 			float fixedResistance = Graph.GetValue(StringTable.GetString1643());
@@ -156,11 +156,11 @@ namespace App.Experiments
 			this.branchCurrent = parallelVoltage / loadResistance;
 		}
 
-		public override Dictionary<int, float> ComputeResults()
+		public override Dictionary<int, float> GetExtraValues()
 		{
 			Dictionary<int, float> results = new Dictionary<int, float>();
 			SweepTable table = this.CloneTable();
-			LinearFit fit = Series.Items()[0].FitLine(table);
+			LinearFit fit = Series.Items[0].BuildLinearFunction(table);
 			results[0] = AcousticMath.RoundSignificant((double)fit.Slope());
 			return results;
 		}

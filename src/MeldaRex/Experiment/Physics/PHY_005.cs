@@ -25,7 +25,7 @@ namespace App.Experiments
 			this.sliderContact = Document.GetElementById(StringTable.GetString1636());
 			SvgElement sourceFrame = Document.GetElementById(StringTable.GetString1619());
 			this.lockOverlay = Document.GetElementById(StringTable.GetString300());
-			SvgElement root = Document.GetRoot();
+			SvgElement root = Document.GetRootElement();
 			this.sliderLead = ExperimentBase.AddOptionalBold(root, false, StringTable.GetString1642());
 			this.sliderLead.SetAttribute(StringTable.GetString154(), 5, false);
 			ammeterFrame.SetVisibility(false);
@@ -41,7 +41,7 @@ namespace App.Experiments
 			this.sourceBounds = sourceFrame.GetTransformedPath().GetBounds();
 			this.sourceCenter = new PointF(this.sourceBounds.X + this.sourceBounds.Width / 2f, this.sourceBounds.Y + this.sourceBounds.Height / 2f);
 			this.leadStart = this.leadAnchorBounds.Location;
-			this.emfLabel = ChartSeries.CreateCenterLabel(Document.GetRoot());
+			this.emfLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
 			float emf = Graph.GetVariable(StringTable.GetString1346()).RoundedValue();
 			this.emfLabel.Text = emf.ToString() + StringTable.GetString126();
 			this.emfLabel.AlignTo(this.sourceCenter, ContentAlignment.MiddleCenter, true);
@@ -57,10 +57,10 @@ namespace App.Experiments
 			this.ammeter.RenderInBounds(this.ammeterBounds, ContentAlignment.MiddleCenter);
 			this.voltmeter.RenderInBounds(this.voltmeterBounds, ContentAlignment.MiddleCenter);
 			this.fixedResistorDisplay.RenderInBounds(this.fixedResistorBounds, ContentAlignment.MiddleCenter);
-			this.Annotations.Add(this.ammeter.Canvas().GetRoot());
-			this.Annotations.Add(this.voltmeter.Canvas().GetRoot());
-			this.Annotations.Add(this.fixedResistorDisplay.Canvas().GetRoot());
-			this.fixedResistorDisplay.CurrentValue(Graph.GetValue(StringTable.GetString1643()));
+			this.Annotations.Add(this.ammeter.Canvas.GetRootElement());
+			this.Annotations.Add(this.voltmeter.Canvas.GetRootElement());
+			this.Annotations.Add(this.fixedResistorDisplay.Canvas.GetRootElement());
+			this.fixedResistorDisplay.CurrentValue = Graph.GetValue(StringTable.GetString1643());
 			this.fixedResistorDisplay.RefreshDefault();
 			this.wireWidth = this.wireBounds.Width;
 		}
@@ -73,10 +73,10 @@ namespace App.Experiments
 		public override void UpdateView()
 		{
 			base.Render();
-			Document.GetRoot().ResetComputedStyles();
+			Document.GetRootElement().ResetComputedStyles();
 			this.lockOverlay.SetVisibility(IsLocked);
-			this.ammeter.CurrentValue(this.current);
-			this.voltmeter.CurrentValue(this.voltage);
+			this.ammeter.CurrentValue = this.current;
+			this.voltmeter.CurrentValue = this.voltage;
 			float sliderPercent = Graph.GetValue(StringTable.GetString247());
 			float offset = this.PercentToWireOffset(sliderPercent);
 			this.sliderPosition = new PointF(this.wireBounds.X + offset, this.sliderBounds.Y);
@@ -97,7 +97,7 @@ namespace App.Experiments
 			};
 			axes.Add(new KeyValuePair<string, string>(StringTable.GetString1624(), StringTable.GetString126()));
 			Chart2 chart = new Chart2(axes, shapes);
-			chart.Items()[0].SetFitVisible(true);
+			chart.Items[0].HasSlope = true;
 			return chart;
 		}
 
@@ -124,7 +124,7 @@ namespace App.Experiments
 			return table;
 		}
 
-		protected override SweepTable CreateParameterTable()
+		protected override SweepTable CreateTable()
 		{
 			SweepTable table = new SweepTable();
 			table.AddVariable(new ReadingItem(StringTable.GetString247(), StringTable.GetString1705(), StringTable.GetString1108(), 0f, ConstantGroup.None, false));
@@ -136,15 +136,15 @@ namespace App.Experiments
 			return table;
 		}
 
-		protected override ExperimentSession CreateVariableGroup()
+		protected override ExperimentSession CreateGraph()
 		{
 			ExperimentSession session = new ExperimentSession();
 			ReadingItem sliderPercent = new ReadingItem(StringTable.GetString247(), StringTable.GetString1707(), StringTable.GetString1108(), 40f, ConstantGroup.None, false);
-			sliderPercent.Max(100f);
-			sliderPercent.Min(1f);
-			sliderPercent.Step(1f);
+			sliderPercent.Max = 100f;
+			sliderPercent.Min = 1f;
+			sliderPercent.Step = 1f;
 			session.AddVariable(sliderPercent);
-			session.VariableNames().Add(sliderPercent.Key());
+			session.VariableNames.Add(sliderPercent.Key);
 			ReadingItem internalResistance = new ReadingItem(StringTable.GetString1623(), StringTable.GetString1632(), StringTable.GetString1395(), 0.5f, ConstantGroup.None, false);
 			ReadingItem fixedResistance = new ReadingItem(StringTable.GetString1643(), StringTable.GetString1633(), StringTable.GetString1395(), 2f, ConstantGroup.None, true);
 			ReadingItem emf = new ReadingItem(StringTable.GetString1346(), StringTable.GetString1631(), StringTable.GetString126(), 3f, ConstantGroup.None, true);
@@ -166,7 +166,7 @@ namespace App.Experiments
 			this.current = 0f;
 		}
 
-		protected override void ComputeReadings()
+		protected override void RenderLocked()
 		{
 			float crossSection = AcousticMath.CrossSectionArea(Graph.GetValue(StringTable.GetString745()));
 			float resistivity = Graph.GetValue(StringTable.GetString1052());
@@ -180,11 +180,11 @@ namespace App.Experiments
 			this.voltage = this.current * wireResistance;
 		}
 
-		public override Dictionary<int, float> ComputeResults()
+		public override Dictionary<int, float> GetExtraValues()
 		{
 			Dictionary<int, float> results = new Dictionary<int, float>();
 			SweepTable table = this.CloneTable();
-			LinearFit fit = Series.Items()[0].FitLine(table);
+			LinearFit fit = Series.Items[0].BuildLinearFunction(table);
 			float fixedResistance = Graph.GetValue(StringTable.GetString1643());
 			results[0] = AcousticMath.RoundSignificant((double)(-fit.Slope() - fixedResistance));
 			results[1] = AcousticMath.RoundSignificant((double)fit.Invert(0f));

@@ -30,7 +30,7 @@ namespace App.Experiments
 			this.resistanceBoxBounds = resistanceBoxFrame.GetBounds2();
 			this.sourceBounds = sourceFrame.GetTransformedPath().GetBounds();
 			this.sourceCenter = new PointF(this.sourceBounds.X + this.sourceBounds.Width / 2f, this.sourceBounds.Y + this.sourceBounds.Height / 2f);
-			this.emfLabel = ChartSeries.CreateCenterLabel(Document.GetRoot());
+			this.emfLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
 			float emf = Graph.GetVariable(StringTable.GetString1346()).RoundedValue();
 			this.emfLabel.Text = emf.ToString() + StringTable.GetString126();
 			this.emfLabel.AlignTo(this.sourceCenter, ContentAlignment.MiddleCenter, true);
@@ -42,23 +42,23 @@ namespace App.Experiments
 			options[StringTable.GetString1050()] = 6;
 			this.ammeter.ApplyOptions(options);
 			this.voltmeter.ApplyOptions(options);
-			this.Annotations.Add(this.resistanceBox.Canvas().GetRoot());
-			this.Annotations.Add(this.voltmeter.Canvas().GetRoot());
-			this.Annotations.Add(this.ammeter.Canvas().GetRoot());
+			this.Annotations.Add(this.resistanceBox.Canvas.GetRootElement());
+			this.Annotations.Add(this.voltmeter.Canvas.GetRootElement());
+			this.Annotations.Add(this.ammeter.Canvas.GetRootElement());
 		}
 
 		public override void UpdateView()
 		{
 			base.Render();
-			Document.GetRoot().ResetComputedStyles();
+			Document.GetRootElement().ResetComputedStyles();
 			float loadResistance = Graph.GetValue(StringTable.GetString1128());
-			this.resistanceBox.CurrentValue(loadResistance);
+			this.resistanceBox.CurrentValue = loadResistance;
 			this.voltmeter.RenderInBounds(this.voltmeterBounds, ContentAlignment.MiddleCenter);
 			this.ammeter.RenderInBounds(this.ammeterBounds, ContentAlignment.MiddleCenter);
 			this.resistanceBox.RenderInBounds(this.resistanceBoxBounds, ContentAlignment.MiddleCenter);
 			this.lockOverlay.SetVisibility(IsLocked);
-			this.ammeter.CurrentValue(this.current);
-			this.voltmeter.CurrentValue(this.voltage);
+			this.ammeter.CurrentValue = this.current;
+			this.voltmeter.CurrentValue = this.voltage;
 			this.resistanceBox.RefreshDefault();
 			this.voltmeter.RefreshDefault();
 			this.ammeter.RefreshDefault();
@@ -96,7 +96,7 @@ namespace App.Experiments
 			return table;
 		}
 
-		protected override SweepTable CreateParameterTable()
+		protected override SweepTable CreateTable()
 		{
 			SweepTable table = new SweepTable();
 			table.AddVariable(new ReadingItem(StringTable.GetString1128(), StringTable.GetString1692(), StringTable.GetString1395(), 0f, ConstantGroup.None, false));
@@ -108,15 +108,15 @@ namespace App.Experiments
 			return table;
 		}
 
-		protected override ExperimentSession CreateVariableGroup()
+		protected override ExperimentSession CreateGraph()
 		{
 			ExperimentSession session = new ExperimentSession();
 			ReadingItem loadResistance = new ReadingItem(StringTable.GetString1128(), StringTable.GetString1693(), StringTable.GetString1395(), 3f, ConstantGroup.None, false);
-			loadResistance.Max(100f);
-			loadResistance.Min(1f);
-			loadResistance.Step(1f);
+			loadResistance.Max = 100f;
+			loadResistance.Min = 1f;
+			loadResistance.Step = 1f;
 			session.AddVariable(loadResistance);
-			session.VariableNames().Add(loadResistance.Key());
+			session.VariableNames.Add(loadResistance.Key);
 			ReadingItem internalResistance = new ReadingItem(StringTable.GetString1623(), StringTable.GetString1632(), StringTable.GetString1395(), 0.5f, ConstantGroup.None, false);
 			ReadingItem emf = new ReadingItem(StringTable.GetString1346(), StringTable.GetString1631(), StringTable.GetString126(), 6f, ConstantGroup.None, true);
 			ReadingItem resistivity = new ReadingItem(StringTable.GetString1052(), StringTable.GetString1680(), StringTable.GetString1660(), 4.9E-07f, ConstantGroup.Resistivity, false);
@@ -136,7 +136,7 @@ namespace App.Experiments
 			this.voltage = 0f;
 		}
 
-		protected override void ComputeReadings()
+		protected override void RenderLocked()
 		{
 			float crossSection = AcousticMath.CrossSectionArea(Graph.GetValue(StringTable.GetString745()));
 			float resistivity = Graph.GetValue(StringTable.GetString1052());
@@ -149,11 +149,11 @@ namespace App.Experiments
 			this.voltage = this.current * wireResistance;
 		}
 
-		public override Dictionary<int, float> ComputeResults()
+		public override Dictionary<int, float> GetExtraValues()
 		{
 			Dictionary<int, float> results = new Dictionary<int, float>();
 			SweepTable table = this.CloneTable();
-			LinearFit fit = Series.Items()[0].FitLine(table);
+			LinearFit fit = Series.Items[0].BuildLinearFunction(table);
 			float crossSection = AcousticMath.CrossSectionArea(Graph.GetValue(StringTable.GetString745()));
 			float wireLength = Graph.GetValue(StringTable.GetString54());
 			results[0] = AcousticMath.RoundSignificant((double)(fit.Slope() * crossSection / (wireLength * 0.01f) * 1E+06f));

@@ -17,7 +17,7 @@ namespace App.Experiments
         private RectangleF resistorScaleBounds;
         private RectangleF sourceBounds;
         private PointF sourceCenter;
-        private SvgElement sourceLabel;
+        private Text2 sourceLabel;
         private MeterScaleCompact voltageMeter;
         private LogLabelAxis loadScale;
         private LogTickAxis resistorScale;
@@ -29,11 +29,11 @@ namespace App.Experiments
 
         public override void BuildLayout()
         {
-            SvgElement voltageMeterArea = Document.alc(StringTable.jdq());
-            SvgElement loadScaleArea = Document.alc(StringTable.kef());
-            SvgElement resistorScaleArea = Document.alc(StringTable.jdo());
-            SvgElement source = Document.alc(StringTable.keg());
-            lockOverlay = Document.alc(StringTable.GetString300());
+            SvgElement voltageMeterArea = Document.GetElementById(StringTable.jdq());
+            SvgElement loadScaleArea = Document.GetElementById(StringTable.kef());
+            SvgElement resistorScaleArea = Document.GetElementById(StringTable.jdo());
+            SvgElement source = Document.GetElementById(StringTable.keg());
+            lockOverlay = Document.GetElementById(StringTable.GetString300());
             voltageMeterArea.SetVisibility(false);
             resistorScaleArea.SetVisibility(false);
             loadScaleArea.SetVisibility(false);
@@ -42,30 +42,30 @@ namespace App.Experiments
             resistorScaleBounds = resistorScaleArea.GetBounds2();
             sourceBounds = source.GetTransformedPath().GetBounds();
             sourceCenter = new PointF(sourceBounds.X + sourceBounds.Width / 2f, sourceBounds.Y + sourceBounds.Height / 2f);
-            sourceLabel = ChartSeries.CreateCenterLabel(Document.alc());
+            sourceLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
             float emf = Graph.GetVariable(StringTable.jtt()).RoundedValue();
-            sourceLabel.aoq = emf.ToString() + StringTable.GetString126();
+            sourceLabel.Text = emf.ToString() + StringTable.GetString126();
             sourceLabel.AlignTo(sourceCenter, ContentAlignment.MiddleCenter, true);
             voltageMeter = (MeterScaleCompact)ApparatusDefinition.CreateInstrument(StringTable.jdq());
             loadScale = (LogLabelAxis)ApparatusDefinition.CreateInstrument(StringTable.jdx());
             resistorScale = (LogTickAxis)ApparatusDefinition.CreateInstrument(StringTable.jdo());
-            Annotations.Add(resistorScale.Canvas().alc());
-            Annotations.Add(voltageMeter.Canvas().alc());
-            Annotations.Add(loadScale.Canvas().alc());
-            loadScale.CurrentValue(Graph.GetValue(StringTable.kfe()));
+            Annotations.Add(resistorScale.Canvas.GetRootElement());
+            Annotations.Add(voltageMeter.Canvas.GetRootElement());
+            Annotations.Add(loadScale.Canvas.GetRootElement());
+            loadScale.CurrentValue = Graph.GetValue(StringTable.kfe());
         }
 
         public override void UpdateView()
         {
             Render();
-            Document.alc().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             float resistance = Graph.GetValue(StringTable.jlj());
-            resistorScale.CurrentValue(resistance);
+            resistorScale.CurrentValue = resistance;
             voltageMeter.RenderInBounds(voltageMeterBounds, ContentAlignment.MiddleCenter);
             loadScale.RenderInBounds(loadScaleBounds, ContentAlignment.MiddleCenter);
             resistorScale.RenderInBounds(resistorScaleBounds, ContentAlignment.MiddleCenter);
             lockOverlay.SetVisibility(IsLocked);
-            voltageMeter.CurrentValue(voltage);
+            voltageMeter.CurrentValue = voltage;
             resistorScale.RefreshDefault();
             voltageMeter.RefreshDefault();
             loadScale.RefreshDefault();
@@ -78,8 +78,8 @@ namespace App.Experiments
             shapes.Add(LineShape.LINEAR);
             axes.Add(new KeyValuePair<string, string>(StringTable.kej(), StringTable.jlj()));
             Chart2 chart = new Chart2(axes, shapes);
-            chart.Items()[0].fjj(true);
-            chart.Items()[0].fji(true);
+            chart.Items[0].HasSlope = true;
+            chart.Items[0].HasIntercept = true;
             return chart;
         }
 
@@ -101,7 +101,7 @@ namespace App.Experiments
             return table;
         }
 
-        protected override SweepTable CreateColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.jlj(), StringTable.khb(), StringTable.jvq(), 0f, ConstantGroup.None, false));
@@ -113,15 +113,15 @@ namespace App.Experiments
             return table;
         }
 
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem resistance = new ReadingItem(StringTable.jlj(), StringTable.khc(), StringTable.jvq(), 3f, ConstantGroup.None, false);
-            resistance.Max(50f);
-            resistance.Min(1f);
-            resistance.Step(1f);
+            resistance.Max = 50f;
+            resistance.Min = 1f;
+            resistance.Step = 1f;
             session.AddVariable(resistance);
-            session.VariableNames().Add(resistance.Key());
+            session.VariableNames.Add(resistance.Key);
             ReadingItem internalResistance = new ReadingItem(StringTable.kek(), StringTable.ket(), StringTable.jvq(), 0.5f, ConstantGroup.None, false);
             ReadingItem loadResistance = new ReadingItem(StringTable.kfe(), StringTable.keu(), StringTable.jvq(), 2f, ConstantGroup.None, true);
             ReadingItem emf = new ReadingItem(StringTable.jtt(), StringTable.kes(), StringTable.GetString126(), 6f, ConstantGroup.None, true);
@@ -136,7 +136,7 @@ namespace App.Experiments
             voltage = 0f;
         }
 
-        protected override void CalculateReading()
+        protected override void RenderLocked()
         {
             float internalResistance = Graph.GetValue(StringTable.kek());
             float loadResistance = Graph.GetValue(StringTable.kfe());
@@ -145,11 +145,11 @@ namespace App.Experiments
             voltage = current * loadResistance;
         }
 
-        public override Dictionary<int, float> CalculateResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = CloneTable();
-            LinearFit fit = Series.Items()[0].fjg(table);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(table);
             float loadResistance = Graph.GetValue(StringTable.kfe());
             results[0] = AcousticMath.RoundSignificant(fit.Slope() / loadResistance);
             results[1] = AcousticMath.RoundSignificant(-fit.Intercept() - loadResistance);
