@@ -13,9 +13,9 @@ namespace Experiments
             this.trigType = trigType;
         }
 
-        public override double Evaluate2()
+        public override double Evaluate()
         {
-            double value = Terms()[0].hes();
+            double value = Terms[0].Sum();
             switch (trigType)
             {
                 case Scientific.TrigType.Sin:

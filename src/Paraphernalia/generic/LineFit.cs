@@ -402,7 +402,7 @@ namespace Acoustics.Charting {
             Dictionary<string, string> coefs = new Dictionary<string, string>();
             if (this.IsLinear()) {
                 LinearFit pureLine = this.BuildLinearFunction(data);
-                List<PointF> slopePts = this.GetSegmentPoints(data, lm.Step());
+                List<PointF> slopePts = this.GetSegmentPoints(data, lm.Step);
                 if (this.DrawLine) {
                     coefs[StringTable.GetString746()] = (AcousticMath.RoundSignificant(slopePts[0].Y)).ToString();
                     coefs[StringTable.GetString747()] = (AcousticMath.RoundSignificant(slopePts[1].Y)).ToString();

@@ -1,0 +1,10 @@
+namespace Scientific
+{
+    /**
+     * Named mathematical constants
+     * */
+    public enum ConstantType {
+        PI,
+        Euler
+    }
+}

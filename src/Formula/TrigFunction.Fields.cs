@@ -1,0 +1,7 @@
+namespace Experiments
+{
+    partial class TrigFunction
+    {
+        private Scientific.TrigType trigType;
+    }
+}
