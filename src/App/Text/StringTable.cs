@@ -309,7 +309,7 @@ namespace App.Text
         public static string StateKey() => "cstate";
         public static string TimeKey() => "time";
         public static string UserAnswersKey() => "uans";
-        public static string WhiteSpaceBetweenMultiCharOpts() => "\\s+";
+        public static string WhiteSpaceBetweenMultiCharOpts() => @"^\s+|\s+$|\s(?=\s)";
 
         // ---- Experiments ----
     }
