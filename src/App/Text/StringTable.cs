@@ -311,6 +311,20 @@ namespace App.Text
         public static string UserAnswersKey() => "uans";
         public static string WhiteSpaceBetweenMultiCharOpts() => @"^\s+|\s+$|\s(?=\s)";
 
-        // ---- Experiments ----
+        // ---- Experiment core (ExperimentBase, ChartSeries, the free sample experiment) ----
+
+        // ---- Experiments: mechanics 1-6 ----
+
+        // ---- Experiments: mechanics 7-12 ----
+
+        // ---- Experiments: heat and waves ----
+
+        // ---- Experiments: optics 1-5 ----
+
+        // ---- Experiments: optics 6-11 ----
+
+        // ---- Experiments: electricity 1-6 ----
+
+        // ---- Experiments: electricity 7-12 ----
     }
 }
