@@ -177,6 +177,8 @@ namespace App.Text
         // ---- SVG engine (tags, attributes, CSS keys) ----
 
         // ---- Local database ----
+        public static string GetEf6ProviderInvariantName() => "System.Data.SQLite.EF6";
+        public static string GetProviderInvariantName() => "System.Data.SQLite";
 
         // ---- Virtual instruments ----
 

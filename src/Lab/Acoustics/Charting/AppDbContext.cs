@@ -170,6 +170,7 @@ namespace Acoustics.Charting
             SetProviderFactory(App.Text.StringTable.GetProviderInvariantName(), SQLiteFactory.Instance);
             SetProviderFactory(App.Text.StringTable.GetEf6ProviderInvariantName(), SQLiteProviderFactory.Instance);
             SetProviderServices(App.Text.StringTable.GetProviderInvariantName(), (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices)));
+            SetProviderFactoryResolver(new SQLiteFactoryResolver());
         }
     }
 }
