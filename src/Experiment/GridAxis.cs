@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 
@@ -11,8 +12,8 @@ namespace App.Experiments
         public GridAxis(SvgDocument vz)
         {
             Drawing = vz;
-            RectangleF ado = vz.registry.alj.GetBounds2();
-            vz.registry.alj.AddChildFromXml(BuildGridLines(ado, false, 5, 100), -1);
+            RectangleF ado = vz.registry.transformTarget.GetBounds2();
+            vz.registry.transformTarget.AddChildFromXml(BuildGridLines(ado, false, 5, 100), -1);
         }
 
         public static string BuildGridPath(RectangleF clc, string ef = "", bool ih = false, int ie = 5, int id = 100)
@@ -40,7 +41,7 @@ namespace App.Experiments
 
             string t = StringTable.GetString0();
             string t2 = StringTable.GetString0();
-            Font sb = new Font(FontDefaults.htt, FontDefaults.hto, FontStyle.Regular);
+            Font sb = new Font(Theme.FontFamilyName, Theme.FontSizeSmall, FontStyle.Regular);
             Bitmap vk = new Bitmap(2, 2);
             Graphics qn = Graphics.FromImage(vk);
 
@@ -82,7 +83,7 @@ namespace App.Experiments
                     {
                         string ds = Convert.ToInt32(i).ToString() ?? StringTable.GetString0();//中心文本
                         PointF dw = ScaleBase.GetMiddleCenterAnchor(ds, dr, Height / 2 + roCenterY, sb, qn);
-                        t2 += string.Format(StringTable.jwe(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, FontDefaults.htt, FontDefaults.htn);
+                        t2 += string.Format(StringTable.jwe(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, Theme.FontFamilyName, Theme.FontSizeTiny);
                     }
 
                     t += string.Format(StringTable.jwf(), dr, a1, dd, a2, dh, -dd);
@@ -130,7 +131,7 @@ namespace App.Experiments
                     {
                         string ds = Convert.ToInt32(i).ToString() ?? StringTable.GetString0();//中心文本
                         PointF dw = ScaleBase.GetMiddleCenterAnchor(ds, roCenterX + Width / 2, dv, sb, qn);
-                        t2 += string.Format(StringTable.jwe(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, FontDefaults.htt, FontDefaults.htn);
+                        t2 += string.Format(StringTable.jwe(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, Theme.FontFamilyName, Theme.FontSizeTiny);
                     }
 
                     t += string.Format(StringTable.jwg(), a1, dv, dh, a2, dx, -dh);
@@ -159,7 +160,7 @@ namespace App.Experiments
             return 1000;
         }
 
-        public override void OnGridChanged(int fy, int fz)
+        public override void Refresh(int fy, int fz)
         {
         }
     }

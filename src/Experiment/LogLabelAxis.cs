@@ -55,7 +55,7 @@ namespace App.Experiments
 
         void UpdateLabels()
         {
-            double qb = RoundSignificant(CurrentValue(), precision);
+            double qb = RoundSignificant(CurrentValue, precision);
             int qm = qb == 0 ? 0 : Convert.ToInt32(Math.Floor(Math.Log10(qb)));
             string qd = Convert.ToInt32(qb.ToString().Replace(StringTable.GetString51(), StringTable.GetString0())).ToString().PadLeft(precision, '0').Substring(0, precision);//先取整数，再左对齐的方法来进行裁剪操作
             int qe = Convert.ToInt32(qd);
@@ -89,7 +89,7 @@ namespace App.Experiments
             return Convert.ToInt32(range / StepSize);
         }
 
-        public override void OnStepChanged(int fy, int fz)
+        public override void Refresh(int fy, int fz)
         {
             UpdateLabels();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 
@@ -17,7 +18,7 @@ namespace App.Experiments
             StepSize = 1;
             foreach (SvgElement vl in vz.GetRootElement().FindDescendantsByTag(StringTable.GetString208()))
             {
-                vl.SetAttribute(StringTable.GetString172(), FontDefaults.htt, false);
+                vl.SetAttribute(StringTable.GetString172(), Theme.FontFamilyName, false);
             }
             UnitLabel = StringTable.jvq();
         }
@@ -42,7 +43,7 @@ namespace App.Experiments
         List<string> GetHiddenLabels()
         {
             List<string> bpz = new List<string>();
-            int qa = Convert.ToInt32(this.CurrentValue());
+            int qa = Convert.ToInt32(this.CurrentValue);
             List<int> bqb = SplitIntoSteps(qa, new List<int>());
             for (int qd = bqb.Count, qe = 0; qe < qd; qe++)
             {
@@ -98,7 +99,7 @@ namespace App.Experiments
             return maxSteps;
         }
 
-        public override void OnStepChanged(int fy, int fz)
+        public override void Refresh(int fy, int fz)
         {
             UpdateVisibleLabels();
         }

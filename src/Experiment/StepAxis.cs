@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 
@@ -15,22 +16,22 @@ namespace App.Experiments
             labelStep = 50;
             Precision = 0.01f;
             Drawing = vz;
-            SvgElement by = vz.registry.alk(StringTable.jwk());
-            SvgElement ofk = vz.registry.alk(StringTable.jwl());
+            SvgElement by = vz.registry.GetElement(StringTable.jwk());
+            SvgElement ofk = vz.registry.GetElement(StringTable.jwl());
             by.SetVisibility(false);
             ofk.SetVisibility(false);
             labelWidths = new float[2] {
                 by.GetBounds2().Width,
                 ofk.GetBounds2().Width
             };
-            labelOrigin = vz.registry.alk(StringTable.jwm()).GetBounds2();
-            RectangleF clc = vz.registry.alj.GetBounds2();
+            labelOrigin = vz.registry.GetElement(StringTable.jwm()).GetBounds2();
+            RectangleF clc = vz.registry.transformTarget.GetBounds2();
             plotArea = clc;
             StepSize = 1;
             int ro = Convert.ToInt32(divisions) + 1;
             StepAngle = plotArea.Height / maxHeight;
-            vz.registry.alj.AddChildFromXml(BuildFrame(clc.X, clc.Y, clc.Width, clc.Height), -1);
-            vz.registry.alj.AddChildFromXml(BuildTicks(ro, labelStep), -1);
+            vz.registry.transformTarget.AddChildFromXml(BuildFrame(clc.X, clc.Y, clc.Width, clc.Height), -1);
+            vz.registry.transformTarget.AddChildFromXml(BuildTicks(ro, labelStep), -1);
             UnitLabel = StringTable.jwn();
         }
 
@@ -48,7 +49,7 @@ namespace App.Experiments
             float bqv = plotArea.Height / (iw - 1);
             string bqw = StringTable.GetString0();
             string bqx = StringTable.GetString0();
-            Font bqy = new Font(FontDefaults.htt, FontDefaults.htp, FontStyle.Regular);
+            Font bqy = new Font(Theme.FontFamilyName, Theme.FontSizeBody, FontStyle.Regular);
             Bitmap vk = new Bitmap(2, 2);
             Graphics qn = Graphics.FromImage(vk);
             for (int i = 2, j = iw - 2; i < j; i++)
@@ -63,7 +64,7 @@ namespace App.Experiments
                     string ru = i == 0 ? StringTable.jwp() : StringTable.GetString0();
                     PointF rv = ScaleBase.GetMiddleLeftAnchor(k.ToString() ?? StringTable.GetString0(), rr, bqz, bqy, qn);
 
-                    bqx += string.Format(StringTable.jwq(), k.ToString() + ru, ScaleBase.DefaultUnit, rv.X, rv.Y, FontDefaults.htt, FontDefaults.htp);
+                    bqx += string.Format(StringTable.jwq(), k.ToString() + ru, ScaleBase.DefaultUnit, rv.X, rv.Y, Theme.FontFamilyName, Theme.FontSizeBody);
                 }
                 else
                 {
@@ -85,26 +86,26 @@ namespace App.Experiments
         {
             return Convert.ToInt32(maxHeight);
         }
-        public override void OnLayoutChanged(int fy, int fz)
+        public override void Refresh(int fy, int fz)
         {
             float zc = plotArea.Height - StepIndex * StepAngle;
             float zd = plotArea.Height - zc + 1;
-            Drawing.registry.alk(StringTable.juz()).Attributes.akc(StringTable.GetString162(), StringTable.jwu(), true);
-            SvgElement bl = Drawing.registry.alk(StringTable.GetString303());
-            bl.Attributes.akc(StringTable.GetString150(), zd.ToString() ?? StringTable.GetString0(), true);
-            bl.Attributes.akc(StringTable.GetString304(), zc.ToString() ?? StringTable.GetString0(), true);
+            Drawing.registry.GetElement(StringTable.juz()).Attributes.SetProperty(StringTable.GetString162(), StringTable.jwu(), true);
+            SvgElement bl = Drawing.registry.GetElement(StringTable.GetString303());
+            bl.Attributes.SetProperty(StringTable.GetString150(), zd.ToString() ?? StringTable.GetString0(), true);
+            bl.Attributes.SetProperty(StringTable.GetString304(), zc.ToString() ?? StringTable.GetString0(), true);
         }
 
 
         public void SetTitle(string t)
         {
-            Drawing.registry.alk(StringTable.juz()).SetAttribute(StringTable.GetString117(), t, false);
+            Drawing.registry.GetElement(StringTable.juz()).SetAttribute(StringTable.GetString117(), t, false);
         }
 
 
         public void SetValue(float ia)
         {
-            Drawing.registry.alk(StringTable.juz()).SetAttribute(StringTable.GetString146(), ia, false);
+            Drawing.registry.GetElement(StringTable.juz()).SetAttribute(StringTable.GetString146(), ia, false);
         }
 
 
@@ -112,7 +113,7 @@ namespace App.Experiments
         {
             float zc = plotArea.Height - StepIndex * StepAngle;
             float zd = plotArea.Height - zc + 1;
-            RectangleF ado = Drawing.registry.alk(StringTable.juz()).GetTransformedPath().GetBounds();
+            RectangleF ado = Drawing.registry.GetElement(StringTable.juz()).GetTransformedPath().GetBounds();
 
             return new RectangleF(ado.X, zc, ado.Width, zd);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 
@@ -26,7 +27,7 @@ namespace Experiments
             origin = new PointF(bc.Width / 2, clc.Bottom);
             by.AlignTo(origin, ContentAlignment.BottomCenter, false);
             clc = by.GetTransformedPath().GetBounds();
-            vz.registry.alj.AddChildFromXml(BuildArcPath(clc), -1);
+            vz.registry.transformTarget.AddChildFromXml(BuildArcPath(clc), -1);
 
             plotRect = new RectangleF(bc.X, clc.Bottom, bc.Width, bc.Height - clc.Bottom);
             UnitLabel = StringTable.jky();
@@ -51,7 +52,7 @@ namespace Experiments
 
             string t = StringTable.GetString0();
             string t2 = StringTable.GetString0();
-            Font sb = new Font(FontDefaults.htt, FontDefaults.htp, FontStyle.Regular, GraphicsUnit.Pixel);
+            Font sb = new Font(Theme.FontFamilyName, Theme.FontSizeBody, FontStyle.Regular, GraphicsUnit.Pixel);
             Bitmap vk = new Bitmap(2, 2);
             Graphics qn = Graphics.FromImage(vk);
             int ro = 180;
@@ -89,13 +90,13 @@ namespace Experiments
                     PointF dw = ScaleBase.GetMiddleCenterAnchor(ds, e, f, sb, qn);
                     float angle = -90 + a * 180 / (float)Math.PI;
                     string rotate = string.Format(StringTable.jvl(), angle, e, f);
-                    t2 += string.Format(StringTable.jvm(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, FontDefaults.htt, FontDefaults.htp, rotate);
+                    t2 += string.Format(StringTable.jvm(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, Theme.FontFamilyName, Theme.FontSizeBody, rotate);
 
                     string di = (180 - i).ToString() ?? StringTable.GetString0();
                     PointF innerPos = ScaleBase.GetMiddleCenterAnchor(di, g, h, sb, qn);
                     float dke = -90 + a * 180 / (float)Math.PI;
                     string dl = string.Format(StringTable.jvl(), dke, g, h);
-                    t2 += string.Format(StringTable.jvm(), di, ScaleBase.DefaultUnit, innerPos.X, innerPos.Y, FontDefaults.htt, FontDefaults.htp, dl);
+                    t2 += string.Format(StringTable.jvm(), di, ScaleBase.DefaultUnit, innerPos.X, innerPos.Y, Theme.FontFamilyName, Theme.FontSizeBody, dl);
                 }
             }
 
@@ -113,20 +114,20 @@ namespace Experiments
         public override int MinorTickCount() { return 1; }
         public override int MajorTickCount() { return 10; }
 
-        public override void OnValueRangeChanged(int fy, int fz)
+        public override void Refresh(int fy, int fz)
         {
         }
 
         public void SetLabelsScale(float ia)
         {
-            Drawing.registry.alk(StringTable.jvj()).SetAttribute(StringTable.GetString146(), ia, true);
-            Drawing.registry.alk(StringTable.jvp()).SetAttribute(StringTable.GetString146(), ia, true);
+            Drawing.registry.GetElement(StringTable.jvj()).SetAttribute(StringTable.GetString146(), ia, true);
+            Drawing.registry.GetElement(StringTable.jvp()).SetAttribute(StringTable.GetString146(), ia, true);
         }
 
         public void RotateDial(PointF ig, float ik = 1, float ii = 0)
         {
             SvgElement ij = Drawing.GetRootElement();
-            ij.Attributes.aiz = null;
+            ij.Attributes.Transform = null;
             ij.SetPosition(origin, ig);
             if (ik != 1)
             {

@@ -133,7 +133,7 @@ namespace App.Controls
             Drawing.RenderFitted(bounds.Width, bounds.Height, alignment);
             Matrix matrix = new Matrix();
             matrix.Translate(bounds.X, bounds.Y);
-            root.Attributes.akc(matrix);
+            root.Attributes.PrependTransform(matrix);
             matrix.Dispose();
         }
 

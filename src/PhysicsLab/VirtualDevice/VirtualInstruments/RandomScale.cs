@@ -12,8 +12,8 @@ namespace App.Experiments {
         }
 
         public override float PickRandomReading(int level = 1, int mode = 3) {
-            int tick = ScaleBase.random.Next(0, TickCount);
-            float max = StepSize * TickCount + StartValue;
+            int tick = ScaleBase.random.Next(0, TickCount());
+            float max = StepSize * TickCount() + StartValue;
             float value = StepSize * tick + StartValue;
             if (level == 1) {
                 value = (int)Math.Floor(value / 10f) * 10f;

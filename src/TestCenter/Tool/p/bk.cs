@@ -1,4 +1,5 @@
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 using Experiments;
@@ -394,17 +395,17 @@ namespace App.Experiments
             ScaleText = scaleText;
             UnitLabel = scaleText;
             StartValue = startValue;
-            SvgElement marker1 = document.registry.alk(StringTable.jwv());
+            SvgElement marker1 = document.registry.GetElement(StringTable.jwv());
             Marker1Bounds = marker1.GetBounds2();
-            SvgElement marker2 = document.registry.alk(StringTable.jww());
+            SvgElement marker2 = document.registry.GetElement(StringTable.jww());
             Marker2Bounds = marker2.GetBounds2();
             marker1.SetVisibility(false);
             marker2.SetVisibility(false);
             TickLengths = new float[2];
-            TickLengths[0] = document.registry.alk(StringTable.juj()).GetLength();
-            TickLengths[1] = document.registry.alk(StringTable.juk()).GetLength();
+            TickLengths[0] = document.registry.GetElement(StringTable.juj()).GetLength();
+            TickLengths[1] = document.registry.GetElement(StringTable.juk()).GetLength();
             scaleGroupId = RandomLetters(20);
-            document.registry.alj.AddChildFromXml(string.Format(StringTable.jwh(), scaleGroupId), -1);
+            document.registry.transformTarget.AddChildFromXml(string.Format(StringTable.jwh(), scaleGroupId), -1);
             ApplyOptions(new System.Collections.Generic.Dictionary<string, object>());
         }
 
@@ -445,18 +446,18 @@ namespace App.Experiments
             StepAngle = System.Convert.ToSingle((System.Math.PI - 2f * StartAngle) / (double)TotalDivisions);
             PivotX = Marker2Bounds.X;
             PivotY = Marker2Bounds.Y + Marker2Bounds.Height;
-            SvgElement group = Drawing.registry.alk(scaleGroupId);
+            SvgElement group = Drawing.registry.GetElement(scaleGroupId);
             group.UnregisterChildren();
             group.AddChildFromXml(BuildTickMarkup(), -1);
-            Text2 label = (Text2)Drawing.registry.alk(StringTable.jxa());
+            Text2 label = (Text2)Drawing.registry.GetElement(StringTable.jxa());
             label.aoq = ScaleText;
-            label.Attributes.aiz = null;
-            label.Attributes.akc(StringTable.GetString172(), FontDefaults.htt, true);
-            label.Attributes.akc(StringTable.GetString161(), FontDefaults.hts.ToString() ?? StringTable.GetString0(), true);
-            label.Attributes.akc(StringTable.GetString173(), StringTable.GetString183(), true);
-            System.Drawing.SizeF labelSize = label.Attributes.akg(ScaleText);
-            label.Attributes.akc(StringTable.GetString247(), (PivotX - labelSize.Width / 2f).ToString() ?? StringTable.GetString0(), true);
-            label.Attributes.akc(StringTable.GetString304(), (PivotY - Marker2Bounds.Height / 2f + labelSize.Height / 2f).ToString() ?? StringTable.GetString0(), true);
+            label.Attributes.Transform = null;
+            label.Attributes.SetProperty(StringTable.GetString172(), Theme.FontFamilyName, true);
+            label.Attributes.SetProperty(StringTable.GetString161(), Theme.FontSizeLarge.ToString() ?? StringTable.GetString0(), true);
+            label.Attributes.SetProperty(StringTable.GetString173(), StringTable.GetString183(), true);
+            System.Drawing.SizeF labelSize = label.Attributes.MeasureText(ScaleText);
+            label.Attributes.SetProperty(StringTable.GetString247(), (PivotX - labelSize.Width / 2f).ToString() ?? StringTable.GetString0(), true);
+            label.Attributes.SetProperty(StringTable.GetString304(), (PivotY - Marker2Bounds.Height / 2f + labelSize.Height / 2f).ToString() ?? StringTable.GetString0(), true);
         }
 
         protected string BuildTickMarkup()
@@ -468,7 +469,7 @@ namespace App.Experiments
             float radius = Marker2Bounds.Height;
             string ticks = StringTable.GetString0();
             string labels = StringTable.GetString0();
-            System.Drawing.Font font = new System.Drawing.Font(FontDefaults.htt, FontDefaults.htr, System.Drawing.FontStyle.Regular);
+            System.Drawing.Font font = new System.Drawing.Font(Theme.FontFamilyName, Theme.FontSizeMedium, System.Drawing.FontStyle.Regular);
             System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(2, 2);
             System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
             for (int i = 0; i < tickTotal; i++)
@@ -482,11 +483,11 @@ namespace App.Experiments
                 float innerY = System.Convert.ToSingle(outerY - System.Math.Sin(angle) * (double)tickLength);
                 if (i % MinorPerMajor == 0)
                 {
-                    float labelOffset = FontDefaults.htr;
+                    float labelOffset = Theme.FontSizeMedium;
                     float labelX = System.Convert.ToSingle(innerX - System.Math.Cos(angle) * (double)labelOffset);
                     float labelY = System.Convert.ToSingle(innerY - System.Math.Sin(angle) * (double)labelOffset);
                     System.Drawing.PointF anchor = GetMiddleCenterAnchor(value.ToString() ?? StringTable.GetString0(), labelX, labelY, font, graphics);
-                    labels += string.Format(StringTable.jxb(), value, DefaultUnit, anchor.X, anchor.Y, FontDefaults.htt, labelOffset, -90f + angle * 180f / (float)System.Math.PI, labelX, labelY);
+                    labels += string.Format(StringTable.jxb(), value, DefaultUnit, anchor.X, anchor.Y, Theme.FontFamilyName, labelOffset, -90f + angle * 180f / (float)System.Math.PI, labelX, labelY);
                 }
                 ticks += string.Format(StringTable.jvk(), outerX, outerY, innerX, innerY);
             }
@@ -505,10 +506,10 @@ namespace App.Experiments
             float angle = StartAngle + StepAngle * (float)StepIndex;
             angle = System.Math.Max(System.Math.Min(EndAngle, angle), StartAngle);
             float degrees = System.Convert.ToSingle(180.0 * ((double)angle + 4.71238898038469) / System.Math.PI);
-            SvgElement needle = Drawing.registry.alk(StringTable.jxc());
+            SvgElement needle = Drawing.registry.GetElement(StringTable.jxc());
             System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix();
             matrix.RotateAt(degrees, new System.Drawing.PointF(PivotX, PivotY));
-            needle.Attributes.aiz = matrix;
+            needle.Attributes.Transform = matrix;
         }
 
         public override float PickRandomReading(int mode = 1, int digits = 3)

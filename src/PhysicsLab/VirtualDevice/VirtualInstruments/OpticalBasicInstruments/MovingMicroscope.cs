@@ -18,20 +18,16 @@ namespace App.Experiments {
             Drawing.GetElementById(StringTable.GetString300()).SetVisibility(CurrentValue == 1f);
         }
 
-        public override string DisplayText {
-            get {
+        public override string DisplayText() {
                 if (CurrentValue != 0f) {
                     return StringTable.GetString307();
                 } else {
                     return StringTable.GetString308();
                 }
-            }
         }
 
-        public override int TickCount {
-            get {
+        public override int TickCount() {
                 return 1;
-            }
         }
 
         public override void Refresh(int width, int height) {

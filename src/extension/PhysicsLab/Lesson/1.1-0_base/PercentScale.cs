@@ -1,4 +1,5 @@
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 using System;
@@ -21,22 +22,22 @@ namespace App.Experiments
         {
             this.maxRatio = 0.97F;
             this.Drawing = __xamlTable;
-            this.scaleRect = __xamlTable.registry.Find(StringTable.GetString1417()).GetBounds2();
+            this.scaleRect = __xamlTable.registry.GetElement(StringTable.GetString1417()).GetBounds2();
 
             this.tickLengths = new float[3];
-            this.tickLengths[0] = __xamlTable.registry.Find(StringTable.GetString1462()).GetBounds2().Width;
-            this.tickLengths[1] = __xamlTable.registry.Find(StringTable.GetString1463()).GetBounds2().Width;
-            this.tickLengths[2] = __xamlTable.registry.Find(StringTable.GetString1481()).GetBounds2().Width;
+            this.tickLengths[0] = __xamlTable.registry.GetElement(StringTable.GetString1462()).GetBounds2().Width;
+            this.tickLengths[1] = __xamlTable.registry.GetElement(StringTable.GetString1463()).GetBounds2().Width;
+            this.tickLengths[2] = __xamlTable.registry.GetElement(StringTable.GetString1481()).GetBounds2().Width;
 
             this.StepSize = 0.01F;
             int howManyVertical = System.Convert.ToInt32(this.maxRatio * 100);
             this.StepAngle = this.scaleRect.Height / howManyVertical;
 
-            __xamlTable.registry.Find(StringTable.GetString1480()).AddChildFromXml(this.BuildScale(howManyVertical + 1), -1);
+            __xamlTable.registry.GetElement(StringTable.GetString1480()).AddChildFromXml(this.BuildScale(howManyVertical + 1), -1);
             // 正式开始
-            var theRect = __xamlTable.registry.Root.GetBounds2();
+            var theRect = __xamlTable.registry.transformTarget.GetBounds2();
             this.areaRect = theRect;
-            __xamlTable.registry.Root.AddChildFromXml(this.BuildFrame(theRect.X, theRect.Y, theRect.Width, theRect.Height), -1);
+            __xamlTable.registry.transformTarget.AddChildFromXml(this.BuildFrame(theRect.X, theRect.Y, theRect.Width, theRect.Height), -1);
 
             UnitLabel = StringTable.GetString1418();
         }
@@ -71,11 +72,11 @@ namespace App.Experiments
                         ScaleBase.DefaultUnit,
                         x + this.areaRect.Width / 4,
                         y - uwidth * 10,
-                        FontDefaults.FamilyName,
-                        FontDefaults.NormalSize,
+                        Theme.FontFamilyName,
+                        Theme.FontSizeNormal,
                 });
 
-            var font = new System.Drawing.Font(FontDefaults.FamilyName, (float)FontDefaults.NormalSize, System.Drawing.FontStyle.Regular);
+            var font = new System.Drawing.Font(Theme.FontFamilyName, (float)Theme.FontSizeNormal, System.Drawing.FontStyle.Regular);
             var size = new System.Drawing.Bitmap(2, 2);
             var g = System.Drawing.Graphics.FromImage(size);
 
@@ -98,8 +99,8 @@ namespace App.Experiments
                         ScaleBase.DefaultUnit,
                         pr.X,
                         pr.Y,
-                        FontDefaults.FamilyName,
-                        FontDefaults.NormalSize,
+                        Theme.FontFamilyName,
+                        Theme.FontSizeNormal,
                         });
                 }
                 else if (i % 5 == 0)
@@ -136,13 +137,13 @@ namespace App.Experiments
             var tX = this.scaleRect.Y + StepIndex * this.StepAngle;
             var fillHeight = this.areaRect.Height - tX;
 
-            this.Drawing.registry.Find(StringTable.GetString1378()).Attributes.SetValue(
+            this.Drawing.registry.GetElement(StringTable.GetString1378()).Attributes.SetProperty(
                 StringTable.GetString162(), StringTable.GetString1425(), true);
 
 
-            var info = this.Drawing.registry.Find(StringTable.GetString303());
-            info.Attributes.SetValue(StringTable.GetString150(), fillHeight.ToString() ?? StringTable.GetString0(), true);
-            info.Attributes.SetValue(StringTable.GetString304(), tX.ToString() ?? StringTable.GetString0(), true);
+            var info = this.Drawing.registry.GetElement(StringTable.GetString303());
+            info.Attributes.SetProperty(StringTable.GetString150(), fillHeight.ToString() ?? StringTable.GetString0(), true);
+            info.Attributes.SetProperty(StringTable.GetString304(), tX.ToString() ?? StringTable.GetString0(), true);
         }
 
         public override int TickCount()

@@ -24,15 +24,15 @@ namespace App.Experiments
             this.maxValue = 100;
             this.Precision = 0.05F;
             this.Drawing = __xamlTable;
-            this.scaleRect = __xamlTable.registry.Find(StringTable.GetString1417()).GetBounds2();
+            this.scaleRect = __xamlTable.registry.GetElement(StringTable.GetString1417()).GetBounds2();
             this.StepSize = 1.0F;
             this.StepAngle = this.scaleRect.Height / this.maxValue;
 
-            var theRect = __xamlTable.registry.Root.GetBounds2();
+            var theRect = __xamlTable.registry.transformTarget.GetBounds2();
             this.areaRect = theRect;
-            __xamlTable.registry.Root.AddChildFromXml(this.BuildFrame(theRect.X, theRect.Y, theRect.Width, theRect.Height), -1);
-            this.levelMarker = __xamlTable.registry.Find(StringTable.GetString1477());
-            this.overflowMarker = __xamlTable.registry.Find(StringTable.GetString1478());
+            __xamlTable.registry.transformTarget.AddChildFromXml(this.BuildFrame(theRect.X, theRect.Y, theRect.Width, theRect.Height), -1);
+            this.levelMarker = __xamlTable.registry.GetElement(StringTable.GetString1477());
+            this.overflowMarker = __xamlTable.registry.GetElement(StringTable.GetString1478());
             this.levelMarker.SetVisibility(false);
             this.overflowMarker.SetVisibility(false);
 
@@ -57,13 +57,13 @@ namespace App.Experiments
             var tX = scaleRect.Y + scaleRect.Height - StepIndex * this.StepAngle;
             var fillHeight = this.areaRect.Height - tX;
 
-            this.Drawing.registry.Find(StringTable.GetString1477()).Attributes.SetValue(
+            this.Drawing.registry.GetElement(StringTable.GetString1477()).Attributes.SetProperty(
                 StringTable.GetString162(), StringTable.GetString1425(), true);
 
 
-            var info = this.Drawing.registry.Find(StringTable.GetString303());
-            info.Attributes.SetValue(StringTable.GetString150(), fillHeight.ToString() ?? StringTable.GetString0(), true);
-            info.Attributes.SetValue(StringTable.GetString304(), tX.ToString() ?? StringTable.GetString0(), true);
+            var info = this.Drawing.registry.GetElement(StringTable.GetString303());
+            info.Attributes.SetProperty(StringTable.GetString150(), fillHeight.ToString() ?? StringTable.GetString0(), true);
+            info.Attributes.SetProperty(StringTable.GetString304(), tX.ToString() ?? StringTable.GetString0(), true);
             
             this.overflowMarker.SetVisibility(tX < this.scaleRect.Y);
             this.levelMarker.SetVisibility(this.CurrentValue != 0);

@@ -1,4 +1,5 @@
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 using System;
@@ -32,21 +33,21 @@ namespace App.Experiments
             this.Precision = 0.02F;
             this.Drawing = __xamlTable;
 
-            var temp1 = __xamlTable.registry.Find(StringTable.GetString1362());
-            var temp2 = __xamlTable.registry.Find(StringTable.GetString1363());
-            var temp3 = __xamlTable.registry.Find(StringTable.GetString1364());
+            var temp1 = __xamlTable.registry.GetElement(StringTable.GetString1362());
+            var temp2 = __xamlTable.registry.GetElement(StringTable.GetString1363());
+            var temp3 = __xamlTable.registry.GetElement(StringTable.GetString1364());
             this.tickLengths = new float[] { temp1.GetBounds2().Width, temp2.GetBounds2().Width, temp3.GetBounds2().Width };
 
-            this.scaleRect = __xamlTable.registry.Find(StringTable.GetString1417()).GetBounds2();
+            this.scaleRect = __xamlTable.registry.GetElement(StringTable.GetString1417()).GetBounds2();
             this.StepSize = 1.0F;
             int howManyVertical = System.Convert.ToInt32(this.maxTens * 10) + 1;
             this.StepAngle = this.scaleRect.Height / this.maxLength;
 
-            __xamlTable.registry.Find(StringTable.GetString1480()).AddChildFromXml(this.BuildScale(howManyVertical, this.labelStep), -1);
+            __xamlTable.registry.GetElement(StringTable.GetString1480()).AddChildFromXml(this.BuildScale(howManyVertical, this.labelStep), -1);
             // 正式开始
-            var theRect = __xamlTable.registry.Root.GetBounds2();
+            var theRect = __xamlTable.registry.transformTarget.GetBounds2();
             this.areaRect = theRect;
-            __xamlTable.registry.Root.AddChildFromXml(this.BuildFrame(theRect.X, theRect.Y, theRect.Width, theRect.Height), -1);
+            __xamlTable.registry.transformTarget.AddChildFromXml(this.BuildFrame(theRect.X, theRect.Y, theRect.Width, theRect.Height), -1);
 
             UnitLabel = StringTable.GetString1418();
         }
@@ -73,7 +74,7 @@ namespace App.Experiments
             var result = StringTable.GetString0();
             var fontResult = StringTable.GetString0();
 
-            var font = new System.Drawing.Font(FontDefaults.FamilyName, (float)FontDefaults.NormalSize, System.Drawing.FontStyle.Regular);
+            var font = new System.Drawing.Font(Theme.FontFamilyName, (float)Theme.FontSizeNormal, System.Drawing.FontStyle.Regular);
             var size = new System.Drawing.Bitmap(2, 2);
             var g = System.Drawing.Graphics.FromImage(size);
 
@@ -97,8 +98,8 @@ namespace App.Experiments
                         ScaleBase.DefaultUnit,
                         pr.X,
                         pr.Y,
-                        FontDefaults.FamilyName,
-                        FontDefaults.NormalSize,
+                        Theme.FontFamilyName,
+                        Theme.FontSizeNormal,
                         });
                 }
                 else if (i % 5 == 0)
@@ -135,13 +136,13 @@ namespace App.Experiments
             var tX = scaleRect.Y + scaleRect.Height - StepIndex * this.StepAngle;
             var fillHeight = areaRect.Height - tX;
 
-            this.Drawing.registry.Find(StringTable.GetString1378()).Attributes.SetValue(
+            this.Drawing.registry.GetElement(StringTable.GetString1378()).Attributes.SetProperty(
                 StringTable.GetString162(), StringTable.GetString1425(), true);
 
 
-            var info = this.Drawing.registry.Find(StringTable.GetString303());
-            info.Attributes.SetValue(StringTable.GetString150(), fillHeight.ToString() ?? StringTable.GetString0(), true);
-            info.Attributes.SetValue(StringTable.GetString304(), tX.ToString() ?? StringTable.GetString0(), true);
+            var info = this.Drawing.registry.GetElement(StringTable.GetString303());
+            info.Attributes.SetProperty(StringTable.GetString150(), fillHeight.ToString() ?? StringTable.GetString0(), true);
+            info.Attributes.SetProperty(StringTable.GetString304(), tX.ToString() ?? StringTable.GetString0(), true);
         }
 
         public override int TickCount()

@@ -1,4 +1,5 @@
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 using System;
@@ -37,16 +38,16 @@ namespace App.Experiments
             this.Precision = 0.02F;
             this.Drawing = __xamlTable;
 
-            var hour2 = __xamlTable.registry.Find(StringTable.GetString1468());
-            var minute2 = __xamlTable.registry.Find(StringTable.GetString1469());
+            var hour2 = __xamlTable.registry.GetElement(StringTable.GetString1468());
+            var minute2 = __xamlTable.registry.GetElement(StringTable.GetString1469());
 
             this.hourDialRect = hour2.GetBounds2();
             this.minuteDialRect = minute2.GetBounds2();
 
-            var hour = __xamlTable.registry.Find(StringTable.GetString1470());
-            var minute = __xamlTable.registry.Find(StringTable.GetString1471());
-            var hourLine = __xamlTable.registry.Find(StringTable.GetString1472());
-            var minuteLine = __xamlTable.registry.Find(StringTable.GetString1473());
+            var hour = __xamlTable.registry.GetElement(StringTable.GetString1470());
+            var minute = __xamlTable.registry.GetElement(StringTable.GetString1471());
+            var hourLine = __xamlTable.registry.GetElement(StringTable.GetString1472());
+            var minuteLine = __xamlTable.registry.GetElement(StringTable.GetString1473());
 
             hour.GetBounds2();
             minute.GetBounds2();
@@ -63,8 +64,8 @@ namespace App.Experiments
             hour.AlignTo(this.hourCenter, System.Drawing.ContentAlignment.MiddleCenter, true);
             minute.AlignTo(this.minuteCenter, System.Drawing.ContentAlignment.MiddleCenter, true);
 
-            var xhourLine = __xamlTable.registry.Find(StringTable.GetString1474());
-            var xminuteLine = __xamlTable.registry.Find(StringTable.GetString1475());
+            var xhourLine = __xamlTable.registry.GetElement(StringTable.GetString1474());
+            var xminuteLine = __xamlTable.registry.GetElement(StringTable.GetString1475());
 
             this.hourTickLength = xhourLine.GetBounds2().Width;
             this.minuteTickLength = xminuteLine.GetBounds2().Width;
@@ -72,9 +73,9 @@ namespace App.Experiments
             this.StepSize = 0.1F;
             this.StepAngle = this.StepSize / minutesPerTurn;
 
-            var hourLabel = __xamlTable.registry.Find(StringTable.GetString1476());
-            hourLabel.AddChildFromXml(this.BuildDial(this.minuteDialRect, this.minutesPerTurn, this.minuteTickLength, 5, FontDefaults.LargeSize), -1);
-            hourLabel.AddChildFromXml(this.BuildDial(this.hourDialRect, this.hoursPerTurn, this.hourTickLength, 5, FontDefaults.NormalSize), -1);
+            var hourLabel = __xamlTable.registry.GetElement(StringTable.GetString1476());
+            hourLabel.AddChildFromXml(this.BuildDial(this.minuteDialRect, this.minutesPerTurn, this.minuteTickLength, 5, Theme.FontSizeLarge), -1);
+            hourLabel.AddChildFromXml(this.BuildDial(this.hourDialRect, this.hoursPerTurn, this.hourTickLength, 5, Theme.FontSizeNormal), -1);
 
             UnitLabel = StringTable.GetString44();
         }
@@ -90,7 +91,7 @@ namespace App.Experiments
             var result = StringTable.GetString0();
             var fontRes = StringTable.GetString0();
 
-            var font2 = new System.Drawing.Font(FontDefaults.FamilyName, (float)font, System.Drawing.FontStyle.Regular);
+            var font2 = new System.Drawing.Font(Theme.FontFamilyName, (float)font, System.Drawing.FontStyle.Regular);
             var s = new System.Drawing.Bitmap(2, 2);
             var g = System.Drawing.Graphics.FromImage(s);
 
@@ -135,7 +136,7 @@ namespace App.Experiments
                             ScaleBase.DefaultUnit,
                             pr.X,
                             pr.Y,
-                            FontDefaults.FamilyName,
+                            Theme.FontFamilyName,
                             font,
                         });
                 }
@@ -172,10 +173,10 @@ namespace App.Experiments
 
             var hourAngle = (360 * m / this.hoursPerTurn);
 
-            this.Drawing.registry.Find(StringTable.GetString1470());
-            this.Drawing.registry.Find(StringTable.GetString1471());
-            var hourLine = this.Drawing.registry.Find(StringTable.GetString1472());
-            var minuteLine = this.Drawing.registry.Find(StringTable.GetString1473());
+            this.Drawing.registry.GetElement(StringTable.GetString1470());
+            this.Drawing.registry.GetElement(StringTable.GetString1471());
+            var hourLine = this.Drawing.registry.GetElement(StringTable.GetString1472());
+            var minuteLine = this.Drawing.registry.GetElement(StringTable.GetString1473());
             hourLine.Attributes.Transform = null;
             minuteLine.Attributes.Transform = null;
 

@@ -1,4 +1,5 @@
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 using System;
@@ -49,9 +50,9 @@ namespace App.Experiments
             this.lineValue = bupinLine;
             this.segmentDivisions = bupinDuan;
 
-            var mainLine = __xamlTable.registry.Find(StringTable.GetString1458());
-            this.horizontalRect = __xamlTable.registry.Find(StringTable.GetString1459()).GetBounds2();
-            this.verticalRect = __xamlTable.registry.Find(StringTable.GetString1460()).GetBounds2();
+            var mainLine = __xamlTable.registry.GetElement(StringTable.GetString1458());
+            this.horizontalRect = __xamlTable.registry.GetElement(StringTable.GetString1459()).GetBounds2();
+            this.verticalRect = __xamlTable.registry.GetElement(StringTable.GetString1460()).GetBounds2();
             this.mainLineBounds = mainLine.GetBounds2();
 
             var xStart = this.horizontalRect.X;
@@ -67,7 +68,7 @@ namespace App.Experiments
             mainLine.AlignTo(cursorOrigin, System.Drawing.ContentAlignment.MiddleCenter, true);
 
             this.labelGroupId = ScaleBase.RandomLetters(20);
-            __xamlTable.registry.Root.AddChildFromXml(string.Format(StringTable.GetString1412(), this.labelGroupId), -1);
+            __xamlTable.registry.transformTarget.AddChildFromXml(string.Format(StringTable.GetString1412(), this.labelGroupId), -1);
             this.ApplyOptions(new System.Collections.Generic.Dictionary<string, object>());
         }
 
@@ -88,22 +89,22 @@ namespace App.Experiments
                 this.scale = System.Convert.ToSingle(theArgs[StringTable.GetString1124()]);
             }
 
-            this.Drawing.registry.Root.ResetComputedStyles();
-            this.tickLengths = new float[] { this.Drawing.registry.Find(StringTable.GetString1462()).GetBounds2().Width, this.Drawing.registry.Find(StringTable.GetString1463()).GetBounds2().Width };
-            this.Drawing.registry.Find(StringTable.GetString1464());
+            this.Drawing.registry.transformTarget.ResetComputedStyles();
+            this.tickLengths = new float[] { this.Drawing.registry.GetElement(StringTable.GetString1462()).GetBounds2().Width, this.Drawing.registry.GetElement(StringTable.GetString1463()).GetBounds2().Width };
+            this.Drawing.registry.GetElement(StringTable.GetString1464());
 
             this.StepAngle = this.horizontalRect.Height / this.segmentCount / this.segmentDivisions;
             this.StepSize = this.lineValue * 1.0F / this.segmentDivisions;
 
             int howManyXulun = 2;
 
-            var hGuai = (Text2)this.Drawing.registry.Find(StringTable.GetString1465());
-            hGuai.Attributes.FontFamily = FontDefaults.FamilyName;
-            hGuai.Attributes.FontSize = FontDefaults.TitleSize;
+            var hGuai = (Text2)this.Drawing.registry.GetElement(StringTable.GetString1465());
+            hGuai.Attributes.FontFamily = Theme.FontFamilyName;
+            hGuai.Attributes.FontSize = Theme.FontSizeXLarge;
 
-            var vGuai = (Text2)this.Drawing.registry.Find(StringTable.GetString1466());
-            vGuai.Attributes.FontFamily = FontDefaults.FamilyName;
-            vGuai.Attributes.FontSize = FontDefaults.TitleSize;
+            var vGuai = (Text2)this.Drawing.registry.GetElement(StringTable.GetString1466());
+            vGuai.Attributes.FontFamily = Theme.FontFamilyName;
+            vGuai.Attributes.FontSize = Theme.FontSizeXLarge;
 
             int bs = 1;
 
@@ -113,7 +114,7 @@ namespace App.Experiments
                 hGuai.Text = StringTable.GetString691();
             }
 
-            var label = this.Drawing.registry.Find(this.labelGroupId);
+            var label = this.Drawing.registry.GetElement(this.labelGroupId);
             label.UnregisterChildren();
             var h = BuildAxis(this.horizontalRect, howManyXulun, true, this.lineValue / bs);
 
@@ -138,7 +139,7 @@ namespace App.Experiments
             var fontResult = StringTable.GetString0();
             int sign = isHorizontal ? -1 : 1;
 
-            var font = new System.Drawing.Font(FontDefaults.FamilyName, (float)FontDefaults.NormalSize, System.Drawing.FontStyle.Regular);
+            var font = new System.Drawing.Font(Theme.FontFamilyName, (float)Theme.FontSizeNormal, System.Drawing.FontStyle.Regular);
             var size = new System.Drawing.Bitmap(2, 2);
             var g = System.Drawing.Graphics.FromImage(size);
 
@@ -170,8 +171,8 @@ namespace App.Experiments
                         ScaleBase.DefaultUnit,
                         point.X,
                         point.Y,
-                        FontDefaults.FamilyName,
-                        FontDefaults.LargeSize,
+                        Theme.FontFamilyName,
+                        Theme.FontSizeLarge,
                         });
                 }
 
@@ -202,7 +203,7 @@ namespace App.Experiments
         public override void Refresh(int width, int height)
         {
             float yOffset = StepIndex * this.StepAngle;
-            var label = this.Drawing.registry.Find(StringTable.GetString1458());
+            var label = this.Drawing.registry.GetElement(StringTable.GetString1458());
             System.Drawing.PointF p = new System.Drawing.PointF(this.cursorOrigin.X, this.cursorOrigin.Y + yOffset);
 
             label.Attributes.Transform = null;

@@ -1,4 +1,5 @@
 using App.Controls;
+using Acoustics.Charting;
 using App.Text;
 using Controls;
 using System;
@@ -51,28 +52,28 @@ namespace App.Experiments
             this.Drawing = __xamlTable;
 
             // 数值计算
-            var leftLine = __xamlTable.registry.Find(StringTable.GetString1448());
+            var leftLine = __xamlTable.registry.GetElement(StringTable.GetString1448());
             leftLine.Attributes.Display = StringTable.GetString128();
 
-            var rightLine = __xamlTable.registry.Find(StringTable.GetString1449());
+            var rightLine = __xamlTable.registry.GetElement(StringTable.GetString1449());
             rightLine.Attributes.Display = StringTable.GetString128();
 
-            var l1 = __xamlTable.registry.Find(StringTable.GetString1450());
+            var l1 = __xamlTable.registry.GetElement(StringTable.GetString1450());
             l1.Attributes.Display = StringTable.GetString128();
 
-            var l2 = __xamlTable.registry.Find(StringTable.GetString1451());
+            var l2 = __xamlTable.registry.GetElement(StringTable.GetString1451());
             l2.Attributes.Display = StringTable.GetString128();
 
-            var l3 = __xamlTable.registry.Find(StringTable.GetString1452());
+            var l3 = __xamlTable.registry.GetElement(StringTable.GetString1452());
             l3.Attributes.Display = StringTable.GetString128();
 
-            var l6 = __xamlTable.registry.Find(StringTable.GetString1453());
+            var l6 = __xamlTable.registry.GetElement(StringTable.GetString1453());
             l6.Attributes.Display = StringTable.GetString128();
 
-            var l7 = __xamlTable.registry.Find(StringTable.GetString1454());
+            var l7 = __xamlTable.registry.GetElement(StringTable.GetString1454());
             l7.Attributes.Display = StringTable.GetString128();
 
-            var l8 = __xamlTable.registry.Find(StringTable.GetString1455());
+            var l8 = __xamlTable.registry.GetElement(StringTable.GetString1455());
             l8.Attributes.Display = StringTable.GetString128();
 
             this.upperWidth = leftLine.GetBounds2().Width;
@@ -92,10 +93,10 @@ namespace App.Experiments
             this.StepSize = 0.1F / minuteSplitCount;
 
             var upperScale = this.BuildUpperScale(visMinuteWidth);
-            __xamlTable.registry.Find(StringTable.GetString1456()).AddChildFromXml(upperScale, -1);
+            __xamlTable.registry.GetElement(StringTable.GetString1456()).AddChildFromXml(upperScale, -1);
 
             var lowerScale = this.BuildLowerScale(labelWidthEachLine);
-            __xamlTable.registry.Find(StringTable.GetString1457()).AddChildFromXml(lowerScale, -1);
+            __xamlTable.registry.GetElement(StringTable.GetString1457()).AddChildFromXml(lowerScale, -1);
 
             UnitLabel = StringTable.GetString1445();
         }
@@ -108,7 +109,7 @@ namespace App.Experiments
             var result = StringTable.GetString0();
             var fontRes = StringTable.GetString0();
 
-            var font = new System.Drawing.Font(FontDefaults.FamilyName, (float)FontDefaults.NormalSize, System.Drawing.FontStyle.Regular);
+            var font = new System.Drawing.Font(Theme.FontFamilyName, (float)Theme.FontSizeNormal, System.Drawing.FontStyle.Regular);
             var size = new System.Drawing.Bitmap(2, 2);
             var g = System.Drawing.Graphics.FromImage(size);
 
@@ -131,8 +132,8 @@ namespace App.Experiments
                                 ScaleBase.DefaultUnit,
                                 pr.X,
                                 pr.Y,
-                                FontDefaults.FamilyName,
-                                FontDefaults.NormalSize,
+                                Theme.FontFamilyName,
+                                Theme.FontSizeNormal,
                     });
                 }
                 else if (this.lowerSplitCount == 10 && i % (this.lowerSplitCount / 2) == 0) // 如果是10个刻度每分钟，则需要更短的辅助尺
@@ -177,7 +178,7 @@ namespace App.Experiments
             var result = StringTable.GetString0();
             var fontRes = StringTable.GetString0();
 
-            var font = new System.Drawing.Font(FontDefaults.FamilyName, (float)FontDefaults.LargeSize, System.Drawing.FontStyle.Regular);
+            var font = new System.Drawing.Font(Theme.FontFamilyName, (float)Theme.FontSizeLarge, System.Drawing.FontStyle.Regular);
             var size = new System.Drawing.Bitmap(2, 2);
             var g = System.Drawing.Graphics.FromImage(size);
 
@@ -205,8 +206,8 @@ namespace App.Experiments
                             ScaleBase.DefaultUnit,
                             pr.X,
                             pr.Y,
-                            FontDefaults.FamilyName,
-                            FontDefaults.LargeSize,
+                            Theme.FontFamilyName,
+                            Theme.FontSizeLarge,
                         });
                 }
                 else if (i % (this.upperTicksPerLabel / 2) == 0)     // 长线
@@ -246,7 +247,7 @@ namespace App.Experiments
         {
             float yOffset = StepIndex * this.StepAngle;
 
-            var ruler = this.Drawing.registry.Find(StringTable.GetString1457());
+            var ruler = this.Drawing.registry.GetElement(StringTable.GetString1457());
 
             var m = new System.Drawing.Drawing2D.Matrix();
             m.Translate(yOffset, 0);
