@@ -38,7 +38,7 @@ namespace App.Controls
         }
 
 
-        public override void Paint(Graphics g)
+        public override void RenderContent(Graphics g)
         {
 
             if (message.Length != 0)
@@ -53,7 +53,7 @@ namespace App.Controls
         }
 
 
-        public override RectangleF GetBounds9()
+        public override RectangleF GetBounds2()
         {
             if (message.Length == 0)
                 return new RectangleF();
@@ -67,7 +67,7 @@ namespace App.Controls
 
 
 
-        public override GraphicsPath ToPath()
+        public override GraphicsPath BuildPath()
         {
             var path = new GraphicsPath();
             Font font_ = GetFont();
@@ -87,7 +87,7 @@ namespace App.Controls
 
         }
 
-        public override void Paint(Graphics g)
+        public override void RenderContent(Graphics g)
         {
             SvgElement test = Document.GetElement(Attributes.Href.Substring(1));
             SvgProperties ss = test.Attributes.Clone();
@@ -101,7 +101,7 @@ namespace App.Controls
 
 
 
-        public override GraphicsPath ToPath()
+        public override GraphicsPath BuildPath()
         {
 
             SvgElement test = Document.GetElement(Attributes.Href.Substring(1));

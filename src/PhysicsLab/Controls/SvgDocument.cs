@@ -155,7 +155,7 @@ namespace Controls
             matrix.Scale(r, r);
             if (appendTransform)
             {
-                this.registry.transformTarget.Attributes.MultiplyTransform(matrix);
+                this.registry.transformTarget.Attributes.PrependTransform(matrix);
             } else
             {
                 this.registry.transformTarget.Attributes.Transform = matrix;
@@ -170,7 +170,7 @@ namespace Controls
                 foreach (var label in labels)
                 {
                     var bwopmat = label.Attributes.Transform;
-                    label.Attributes.MultiplyTransform(matrix);
+                    label.Attributes.PrependTransform(matrix);
                     label.Render(g);
                     label.Attributes.Transform = bwopmat;
                 }
@@ -192,7 +192,7 @@ namespace Controls
             matrix.Translate(rect.X, rect.Y, MatrixOrder.Append);
             if (appendTransform)
             {
-                this.registry.transformTarget.Attributes.MultiplyTransform(matrix);
+                this.registry.transformTarget.Attributes.PrependTransform(matrix);
             }
             else
             {
@@ -208,7 +208,7 @@ namespace Controls
                 foreach (var label in labels)
                 {
                     var label_bwopmat = label.Attributes.Transform;
-                    label.Attributes.MultiplyTransform(matrix);
+                    label.Attributes.PrependTransform(matrix);
                     label.Render(g);
                     label.Attributes.Transform = label_bwopmat;
                 }
@@ -233,7 +233,7 @@ namespace Controls
             matrix.Translate(offsetX, offsetY, MatrixOrder.Append);
             if (appendTransform)
             {
-                this.registry.transformTarget.Attributes.MultiplyTransform(matrix);
+                this.registry.transformTarget.Attributes.PrependTransform(matrix);
             }
             else
             {
@@ -268,7 +268,7 @@ namespace Controls
                 foreach (var label in labels)
                 {
                     var label_bwopmat = label.Attributes.Transform;
-                    label.Attributes.MultiplyTransform(matrix);
+                    label.Attributes.PrependTransform(matrix);
                     label.Render(g);
                     label.Attributes.Transform = label_bwopmat;
                 }
@@ -312,9 +312,9 @@ namespace Controls
             {
                 SvgElement c = cl[cl.Count - 1];
                 cl.RemoveAt(cl.Count - 1);
-                if (c.IsRenderable() && c.IsVisible2())
+                if (c.IsRenderable && c.IsVisible2)
                 {
-                    if (c.SkipRendering() || !requireSkipRendering)
+                    if (c.SkipRendering || !requireSkipRendering)
                     {
                         if (c.HasId() || !requireId)
                         {

@@ -17,7 +17,7 @@ namespace App.Controls
             RenderEnabled = false;
         }
 
-        public override void Draw(Graphics g)
+        public override void RenderContent(Graphics g)
         {
             foreach (SvgElement svgItem in Children)
             {
@@ -25,7 +25,7 @@ namespace App.Controls
             }
         }
 
-        public override GraphicsPath GetPath()
+        public override GraphicsPath BuildPath()
         {
             return new GraphicsPath();
         }   

@@ -32,7 +32,7 @@ namespace App.Controls
             return pfs;
         }
 
-        public override void Draw(Graphics g)
+        public override void RenderContent(Graphics g)
         {
             PointF[] pfs = GetPolygonPoints();
 
@@ -51,7 +51,7 @@ namespace App.Controls
             }
         }
 
-        public override RectangleF GetBounds()
+        public override RectangleF GetBounds2()
         {
             GraphicsPath gps = BuildPath();
             RectangleF rf = gps.GetBounds();
@@ -59,7 +59,7 @@ namespace App.Controls
             return rf;
         }
 
-        public override GraphicsPath GetPath()
+        public override GraphicsPath BuildPath()
         {
             GraphicsPath gps = new GraphicsPath();
             gps.AddLines(GetPolygonPoints());

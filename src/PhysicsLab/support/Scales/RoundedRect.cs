@@ -43,7 +43,7 @@ namespace App.Controls
             return GraphicsExtensions.RoundedRectanglePath(x, y, wid, hei, rx, ry);
         }
 
-        public override void Draw(Graphics g)
+        public override void RenderContent(Graphics g)
         {
             GraphicsPath gps = CreateRoundedPath();
 
@@ -64,12 +64,12 @@ namespace App.Controls
             gps.Dispose(); 
         }
 
-        public override RectangleF GetBounds()
+        public override RectangleF GetBounds2()
         {
             return GetRect();
         }
 
-        public override GraphicsPath GetPath()
+        public override GraphicsPath BuildPath()
         {
             GraphicsPath gps = new GraphicsPath();
             gps.AddRectangle(GetRect());

@@ -40,7 +40,7 @@ namespace App.Controls
             return colorTmp;
         }        
 
-        public override GraphicsPath GetPath()
+        public override GraphicsPath BuildPath()
         {
             return new GraphicsPath();
         }

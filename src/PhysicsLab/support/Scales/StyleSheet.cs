@@ -46,7 +46,7 @@ namespace App.Controls
             return styles.ContainsKey(keyName);
         }
 
-        public override GraphicsPath GetPath()
+        public override GraphicsPath BuildPath()
         {
             return new GraphicsPath();
         }

@@ -134,7 +134,7 @@ namespace App.Controls
         /// Original easy to understand about svg path please refer to 
         /// https://www.w3.org/TR/SVG/images/paths/arcs02.svg
         /// </summary>
-        public override GraphicsPath GetPath()
+        public override GraphicsPath BuildPath()
         {
             GraphicsPath p = new GraphicsPath();
             float lastX = 0;
@@ -530,7 +530,7 @@ namespace App.Controls
             return Math.Sign(dx1 * dy2 - dy1 * dx2) * Math.Acos(Math.Max(-1, Math.Min(1, x / (ang1 * ang2))));
         }
 
-        public override void Draw(Graphics g)
+        public override void RenderContent(Graphics g)
         {
             GraphicsPath gps = BuildPath();
 
@@ -556,7 +556,7 @@ namespace App.Controls
             gps.Dispose(); 
         }
 
-        public override RectangleF GetBounds()
+        public override RectangleF GetBounds2()
         {
             GraphicsPath gps = BuildPath();
             RectangleF rf = gps.GetBounds();

@@ -45,7 +45,7 @@ namespace App.Controls
             return new PointF(ComputedAttributes.X, ComputedAttributes.Y - sf.Height);
         }
 
-        public override void Draw(Graphics g)
+        public override void RenderContent(Graphics g)
         {
             if (Children.Count > 0)
             {
@@ -75,7 +75,7 @@ namespace App.Controls
             }
         }
 
-        public override RectangleF GetBounds()
+        public override RectangleF GetBounds2()
         {
             if (ComputedAttributes == null)
             {
@@ -96,7 +96,7 @@ namespace App.Controls
             return new RectangleF(GetTextOrigin(), sf);
         }
 
-        public override GraphicsPath GetPath()
+        public override GraphicsPath BuildPath()
         {
             GraphicsPath gps = new GraphicsPath();
             if (Children.Count == 0)

@@ -20,16 +20,16 @@ namespace App.Controls
         {
             if (Attributes.Width == 0)
             {
-                Attributes.Width = Attributes.ViewBox.app;
+                Attributes.Width = Attributes.ViewBox.Width;
             }
 
             if (Attributes.Height == 0)
             {
-                Attributes.Height = Attributes.ViewBox.apq;
+                Attributes.Height = Attributes.ViewBox.Height;
             }
         }
 
-        public override void Draw(Graphics g)
+        public override void RenderContent(Graphics g)
         {
             foreach (SvgElement svgItem in Children)
             {
@@ -37,17 +37,17 @@ namespace App.Controls
             }
         }
 
-        public override RectangleF GetBounds()
+        public override RectangleF GetBounds2()
         {
             return new RectangleF(0, 0, Attributes.Width, Attributes.Height); 
         }
 
-        public override GraphicsPath GetPath()
+        public override GraphicsPath BuildPath()
         {
             GraphicsPath gps = new GraphicsPath();
             foreach (SvgElement svgItem in Children)
             {
-                if (svgItem!=null && !svgItem.IsStyleTag() && !svgItem.IsDefsTag() && !svgItem.IsClipPathTag() && !svgItem.IsDefinitionNode())
+                if (svgItem!=null && !svgItem.IsStyleTag && !svgItem.IsDefsTag && !svgItem.IsClipPathTag && !svgItem.IsDefinitionNode)
                 {
                     GraphicsPath gpsItem = svgItem.BuildPath();
                     if (gpsItem.PointCount > 0)

@@ -1,0 +1,13 @@
+namespace App.Controls
+{
+    partial class Text2
+    {
+        private string myText;
+
+        public string Text
+        {
+            get { return myText; }
+            set { myText = value; }
+        }
+    }
+}
