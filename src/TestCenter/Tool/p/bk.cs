@@ -450,7 +450,7 @@ namespace App.Experiments
             group.UnregisterChildren();
             group.AddChildFromXml(BuildTickMarkup(), -1);
             Text2 label = (Text2)Drawing.registry.GetElement(StringTable.jxa());
-            label.aoq = ScaleText;
+            label.Text = ScaleText;
             label.Attributes.Transform = null;
             label.Attributes.SetProperty(StringTable.GetString172(), Theme.FontFamilyName, true);
             label.Attributes.SetProperty(StringTable.GetString161(), Theme.FontSizeLarge.ToString() ?? StringTable.GetString0(), true);
