@@ -439,16 +439,6 @@ namespace App.Text
         public static string GetQuadraticFitFormat() => "y = {0}x² {1} {2}x {3} {4}";
         public static string GetResultsKey() => "result";
         public static string GetStepKey() => "step_input";
-        public static string GetString135() => "x1";
-        public static string GetString136() => "x2";
-        public static string GetString137() => "y1";
-        public static string GetString138() => "y2";
-        public static string GetString139() => "dx";
-        public static string GetString140() => "dy";
-        public static string GetString148() => "name";
-        public static string GetString182() => "#";
-        public static string GetString247() => "x";
-        public static string GetString304() => "y";
         public static string GetString335() => "1";
         public static string GetString361() => "2";
         public static string GetString438() => "Lab";
@@ -483,7 +473,6 @@ namespace App.Text
         public static string GetString688() => "Carbon Disulphide";
         public static string GetString689() => "Chloroform";
         public static string GetString690() => "Ethylene Dibromide";
-        public static string GetString691() => "kg";
         public static string GetString692() => "Steel";
         public static string GetString693() => "Brass";
         public static string GetString694() => "Iron";
@@ -574,12 +563,14 @@ namespace App.Text
         // ---- Experiments: optics 6-11 ----
 
         // ---- Experiments: electricity 1-6 ----
+        public static string GetString1050() => "division";
         public static string GetString1052() => "ρ";
         public static string GetString1108() => "cm";
         public static string GetString1128() => "R";
         public static string GetString1174() => "ruler";
         public static string GetString1346() => "E";
         public static string GetString1395() => "Ω";
+        public static string GetString1428() => "subdivision";
         public static string GetString1618() => "resistor";
         public static string GetString1619() => "cell";
         public static string GetString1620() => "V";
