@@ -247,7 +247,7 @@ namespace Acoustics.Charting
         // 文本列表
         protected static SvgElement AddBoldLabel(SvgElement parent, String text, PointF position, ContentAlignment alignment)
         {
-            Font font = new Font(FontDefaults.FontName, FontDefaults.FontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+            Font font = new Font(Theme.FontFamilyName, Theme.FontSizeNormal, FontStyle.Bold, GraphicsUnit.Pixel);
             SvgElement label = parent.AddChildFromXml(string.Format(StringTable.GetBoldLabelFormat(), text), -1);
             label.ApplyFont(font);
             label.AlignTo(position, alignment, false);
@@ -393,7 +393,7 @@ namespace Acoustics.Charting
                 return StringTable.GetZeroColor();
             }
             HslColor color = (HslColor)(ColorTranslator.FromHtml(StringTable.GetBaseColor()));
-            color.SetHue(((0.6) * value + 0.4) * 240);
+            color.Hue = ((0.6) * value + 0.4) * 240;
             return (String)(ColorTranslator.ToHtml((Color)color));
         }
 
@@ -449,25 +449,25 @@ namespace Acoustics.Charting
                 if (item.Shape.Equals(Experiment.LineShape.LINEAR))
                 {
                     LinearFit linear = item.BuildLinearFunction(table);
-                    map[string.Format(format, StringTable.GetSlopeKeyPrefix() + index)] = AcousticMath.RoundSignificant(linear.Slope).ToString();
-                    map[string.Format(format, StringTable.GetXInterceptKeyPrefix() + index)] = AcousticMath.RoundSignificant(linear.XIntercept).ToString();
-                    map[string.Format(format, StringTable.GetInterceptKeyPrefix() + index)] = AcousticMath.RoundSignificant(linear.Intercept).ToString();
+                    map[string.Format(format, StringTable.GetSlopeKeyPrefix() + index)] = AcousticMath.RoundSignificant(linear.Slope()).ToString();
+                    map[string.Format(format, StringTable.GetXInterceptKeyPrefix() + index)] = AcousticMath.RoundSignificant(linear.XIntercept()).ToString();
+                    map[string.Format(format, StringTable.GetInterceptKeyPrefix() + index)] = AcousticMath.RoundSignificant(linear.Intercept()).ToString();
                     if (index == 1)
                     {
-                        map[string.Format(format, StringTable.GetSlopeKey())] = AcousticMath.RoundSignificant(linear.Slope).ToString();
-                        map[string.Format(format, StringTable.GetXInterceptKey())] = AcousticMath.RoundSignificant(linear.XIntercept).ToString();
-                        map[string.Format(format, StringTable.GetInterceptKey())] = AcousticMath.RoundSignificant(linear.Intercept).ToString();
+                        map[string.Format(format, StringTable.GetSlopeKey())] = AcousticMath.RoundSignificant(linear.Slope()).ToString();
+                        map[string.Format(format, StringTable.GetXInterceptKey())] = AcousticMath.RoundSignificant(linear.XIntercept()).ToString();
+                        map[string.Format(format, StringTable.GetInterceptKey())] = AcousticMath.RoundSignificant(linear.Intercept()).ToString();
                     }
                 }
                 if (item.Shape.Equals(Experiment.LineShape.QUADRATIC))
                 {
                     QuadraticFit quadratic = item.BuildQuadraticFunction(table);
-                    map[string.Format(format, StringTable.GetVertexPositionKeyPrefix() + index)] = AcousticMath.RoundSignificant(quadratic.VertexPosition).ToString();
-                    map[string.Format(format, StringTable.GetVertexValueKeyPrefix() + index)] = AcousticMath.RoundSignificant(quadratic.ValueAtVertex).ToString();
+                    map[string.Format(format, StringTable.GetVertexPositionKeyPrefix() + index)] = AcousticMath.RoundSignificant(quadratic.VertexPosition()).ToString();
+                    map[string.Format(format, StringTable.GetVertexValueKeyPrefix() + index)] = AcousticMath.RoundSignificant(quadratic.ValueAtVertex()).ToString();
                     if (index == 1)
                     {
-                        map[string.Format(format, StringTable.GetVertexPositionKey())] = AcousticMath.RoundSignificant(quadratic.VertexPosition).ToString();
-                        map[string.Format(format, StringTable.GetVertexValueKey())] = AcousticMath.RoundSignificant(quadratic.ValueAtVertex).ToString();
+                        map[string.Format(format, StringTable.GetVertexPositionKey())] = AcousticMath.RoundSignificant(quadratic.VertexPosition()).ToString();
+                        map[string.Format(format, StringTable.GetVertexValueKey())] = AcousticMath.RoundSignificant(quadratic.ValueAtVertex()).ToString();
                     }
                 }
             }

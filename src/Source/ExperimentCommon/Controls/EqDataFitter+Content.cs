@@ -33,7 +33,7 @@ namespace Experiments
             /* 显示值 */
             RectangleF rect = lineFitting.GetBounds2();
             PointF p = new PointF(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
-            string format = string.Format(StringTable.GetCenterLabelFormat(), FontDefaults.FontFamily, FontDefaults.FontSize);
+            string format = string.Format(StringTable.GetCenterLabelFormat(), Theme.FontFamilyName, Theme.FontSizeNormal);
             Text2 text = (Text2)lineFitting.AddChildFromXml(format, -1);
             text.AlignTo(p, ContentAlignment.MiddleCenter, false);
             return text;
