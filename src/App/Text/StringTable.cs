@@ -241,9 +241,9 @@ namespace App.Text
         public static string GetString190() => "<!DOCTYPE[^>]*>";
         public static string GetString191() => @"(\s)[\w\-]+:([\w\-]+\s*=)";
         public static string GetString192() => "$1$2";
-        public static string GetString193() => "symbol";
+        public static string GetString193() => "defs";
         public static string GetString194() => "g";
-        public static string GetString195() => "defs";
+        public static string GetString195() => "symbol";
         public static string GetString196() => "use";
         public static string GetString197() => "clipPath";
         public static string GetString198() => "tspan";

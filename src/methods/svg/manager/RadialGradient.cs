@@ -66,8 +66,8 @@ namespace App.Experiments
 
             if (num > 1)
             {
-                cb.Colors = colors;
-                cb.Positions = floats;
+                cb.Colors = Enumerable.Reverse(colors).ToArray();
+                cb.Positions = floats.Select(f => 1 - f).Reverse().ToArray();
                 pgb.InterpolationColors = cb;
                 //The default color location is outside
                 pgb.SurroundColors = colors;
