@@ -134,5 +134,16 @@ namespace ScienceVirtualLab.Tests
             AssertColour("#FF0000", bmp.GetPixel(160, 160));
             Assert.Equal(0, bmp.GetPixel(160, 130).A);
         }
+
+        [Fact]
+        public void IconButtonPaintsItsSelectedElementsInTheCheckedColour()
+        {
+            SvgButton button = new SvgButton { Size = new Size(40, 40), IsCheckable = true, FillSelector = "icon", CheckedColor = Color.Red };
+            button.SvgSource = "<svg width=\"40\" height=\"40\"><rect class=\"icon\" width=\"40\" height=\"40\"/></svg>";
+            button.IsChecked = true;
+            Bitmap bmp = new Bitmap(40, 40);
+            button.DrawToBitmap(bmp, new Rectangle(0, 0, 40, 40));
+            AssertColour("#FF0000", bmp.GetPixel(20, 20));
+        }
     }
 }
