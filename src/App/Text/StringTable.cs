@@ -184,12 +184,6 @@ namespace App.Text
         public static string GetString132() => "cy";
         public static string GetString133() => "rx";
         public static string GetString134() => "ry";
-        public static string GetString135() => "x1";
-        public static string GetString136() => "x2";
-        public static string GetString137() => "y1";
-        public static string GetString138() => "y2";
-        public static string GetString139() => "dx";
-        public static string GetString140() => "dy";
         public static string GetString141() => "fx";
         public static string GetString142() => "fy";
         public static string GetString143() => "class";
@@ -197,7 +191,6 @@ namespace App.Text
         public static string GetString145() => "display";
         public static string GetString146() => "opacity";
         public static string GetString147() => "viewBox";
-        public static string GetString148() => "name";
         public static string GetString149() => "href";
         public static string GetString150() => "height";
         public static string GetString151() => "offset";
@@ -230,7 +223,6 @@ namespace App.Text
         public static string GetString179() => "px";
         public static string GetString180() => "%";
         public static string GetString181() => "(";
-        public static string GetString182() => "#";
         public static string GetString183() => "bold";
         public static string GetString184() => "butt";
         public static string GetString185() => "round";
@@ -241,9 +233,9 @@ namespace App.Text
         public static string GetString190() => "<!DOCTYPE[^>]*>";
         public static string GetString191() => @"(\s)[\w\-]+:([\w\-]+\s*=)";
         public static string GetString192() => "$1$2";
-        public static string GetString193() => "symbol";
+        public static string GetString193() => "defs";
         public static string GetString194() => "g";
-        public static string GetString195() => "defs";
+        public static string GetString195() => "symbol";
         public static string GetString196() => "use";
         public static string GetString197() => "clipPath";
         public static string GetString198() => "tspan";
