@@ -23,12 +23,11 @@ namespace App.Experiments {
             beamMaxima = new float[] { 500f, 100f, 10f };
             notchValues = new float[] { 100f, 10f, 0.1f };
             beams = new RectangleF[3];
-            string markup = StringTable.GetString0();
+            SvgElement group = drawing.GetElementById(TicksKey);
             for (int b = 0; b < 3; b++) {
                 beams[b] = drawing.GetElementById(BeamKey + (b + 1)).GetBounds2();
-                markup += BuildBeam(beams[b], beamMaxima[b], notchValues[b]);
+                group.AddChildFromXml(BuildBeam(beams[b], beamMaxima[b], notchValues[b]), -1);
             }
-            drawing.GetElementById(TicksKey).AddChildFromXml(markup, -1);
             UnitLabel = GramUnit;
         }
 
