@@ -18,7 +18,7 @@ namespace Experiments
             IsReady = true;
         }
         float lengthScale;
-        ApparatusDefinition apparatus;
+        ScaleBase apparatus;
         RectangleF pivotBounds;
         RectangleF apparatusBounds;
         float pendulumLength;
@@ -26,24 +26,24 @@ namespace Experiments
         public override void BuildLayout()
         {
             apparatus = ApparatusDefinition.CreateInstrument(StringTable.GetString918());
-            pivotBounds = Document.Tree.FindElement(StringTable.GetString1100()).GetBounds2();
-            apparatusBounds = Document.Tree.FindElement(StringTable.GetString918()).GetBounds2();
-            SvgElement rope = Document.Tree.FindElement(StringTable.GetString1101());
-            Document.Tree.FindElement(StringTable.GetString918()).SetVisibility(false);
+            pivotBounds = Document.GetElementById(StringTable.GetString1100()).GetBounds2();
+            apparatusBounds = Document.GetElementById(StringTable.GetString918()).GetBounds2();
+            SvgElement rope = Document.GetElementById(StringTable.GetString1101());
+            Document.GetElementById(StringTable.GetString918()).SetVisibility(false);
             RectangleF ropeBounds = rope.GetBounds2();
             GraphicsPath clip = new GraphicsPath();
             clip.AddRectangle(ropeBounds);
             rope.ClipPath = clip;
             Annotations.Clear();
-            Annotations.Add(apparatus.GetDocument().Tree.RootElement);
-            apparatus.PlaceIn(apparatusBounds, ContentAlignment.MiddleCenter);
+            Annotations.Add(apparatus.Canvas.GetRootElement());
+            apparatus.RenderInBounds(apparatusBounds, ContentAlignment.MiddleCenter);
         }
         public override void UpdateView()
         {
-            Document.GetRoot().ResetComputedStyles();
-            apparatus.GetDocument().GetRoot().ResetComputedStyles();
-            float ratio = Graph.GetValueAt(0) / Graph.GetVariableAt(0).Max();
-            SvgElement rope = Document.Tree.FindElement(StringTable.GetString1101());
+            Document.GetRootElement().ResetComputedStyles();
+            apparatus.Canvas.GetRootElement().ResetComputedStyles();
+            float ratio = Graph.GetValueAt(0) / Graph.GetVariableAt(0).Max;
+            SvgElement rope = Document.GetElementById(StringTable.GetString1101());
             rope.Attributes.Transform = null;
             rope.ResetComputedStyles();
             rope.GetBounds2();
@@ -55,8 +55,8 @@ namespace Experiments
             rope.Attributes.Transform = ropeTransform;
             Matrix bobTransform = new Matrix();
             bobTransform.Translate(0f, -offset);
-            Document.Tree.FindElement(StringTable.GetString1102()).Attributes.Transform = bobTransform;
-            apparatus.Refresh();
+            Document.GetElementById(StringTable.GetString1102()).Attributes.Transform = bobTransform;
+            apparatus.RefreshDefault();
             pendulumLength = length;
         }
         protected override Chart2 CreateSeries()
@@ -66,8 +66,8 @@ namespace Experiments
             shapes.Add(LineShape.LINEAR);
             pairs.Add(new KeyValuePair<string, string>(StringTable.GetString54(), StringTable.GetString1103()));
             Chart2 chart = new Chart2(pairs, shapes);
-            chart.Items()[0].SetShowGrid(false);
-            chart.Items()[0].SetShowOrigin(false);
+            chart.Items[0].HasSlope = false;
+            chart.Items[0].HasIntercept = false;
             return chart;
         }
         public override SweepTable CloneTable()
@@ -75,8 +75,8 @@ namespace Experiments
             SweepTable table = Table.Clone();
             table.FillFirstVariable();
             int steps = table.CountSteps();
-            float gravity = Graph.GetVariable(StringTable.GetString194()).Value();
-            float oscillations = Graph.GetVariable(StringTable.GetString1104()).Value();
+            float gravity = Graph.GetVariable(StringTable.GetString194()).Value;
+            float oscillations = Graph.GetVariable(StringTable.GetString1104()).Value;
             for (int i = 0; i < steps; i++)
             {
                 float length = table.GetResults()[StringTable.GetString54()][i];
@@ -91,7 +91,7 @@ namespace Experiments
             }
             return table;
         }
-        protected override SweepTable CreateDataColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString54(), StringTable.GetString1107(), StringTable.GetString1108(), 0f, ConstantGroup.None, false));
@@ -105,15 +105,15 @@ namespace Experiments
             table.SetStepValue(20f);
             return table;
         }
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem length = new ReadingItem(StringTable.GetString54(), StringTable.GetString1115(), StringTable.GetString1108(), 20f, ConstantGroup.None, false);
-            length.Max(100f);
-            length.Min(20f);
-            length.Step(1f);
+            length.Max = 100f;
+            length.Min = 20f;
+            length.Step = 1f;
             session.AddVariable(length);
-            session.VariableNames().Add(length.Key());
+            session.VariableNames.Add(length.Key);
             ReadingItem amplitude = new ReadingItem(StringTable.GetString728(), StringTable.GetString1116(), StringTable.GetString1117(), 30f, ConstantGroup.None, true);
             ReadingItem gravity = new ReadingItem(StringTable.GetString194(), StringTable.GetString1118(), StringTable.GetString1119(), 10f, ConstantGroup.Gravity, false);
             ReadingItem oscillations = new ReadingItem(StringTable.GetString1104(), StringTable.GetString1120(), StringTable.GetString0(), 10f, ConstantGroup.None, true);
@@ -135,28 +135,28 @@ namespace Experiments
         public override void OnResetting()
         {
             Count = 0;
-            Document.Tree.FindElement(StringTable.GetString1121()).Attributes.Transform = null;
+            Document.GetElementById(StringTable.GetString1121()).Attributes.Transform = null;
         }
         private void UpdatePendulum()
         {
-            apparatus.SetReading(Count / 1000f);
-            float amplitude = Graph.GetVariable(StringTable.GetString728()).Value();
-            float gravity = Graph.GetVariable(StringTable.GetString194()).Value();
+            apparatus.CurrentValue = Count / 1000f;
+            float amplitude = Graph.GetVariable(StringTable.GetString728()).Value;
+            float gravity = Graph.GetVariable(StringTable.GetString194()).Value;
             float complement = 90f - amplitude;
             double horizontal = pendulumLength * Math.Cos(complement / 180f * 3.141592653589793);
             double period = 6.283185307179586 * Math.Sqrt((double)(Graph.GetValueAt(0) * lengthScale / gravity));
             double seconds = Count / 1000f;
             double angle = Math.Acos(horizontal * Math.Cos(6.283185307179586 * seconds / period) / pendulumLength) * 180d / 3.141592653589793 - 90d;
-            SvgElement arm = Document.Tree.FindElement(StringTable.GetString1121());
+            SvgElement arm = Document.GetElementById(StringTable.GetString1121());
             Matrix rotation = new Matrix();
             rotation.RotateAt(Convert.ToSingle(angle), new PointF(pivotBounds.X, pivotBounds.Y));
             arm.Attributes.Transform = rotation;
         }
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = CloneTable();
-            LinearFit fit = Series.Items()[0].FitLine(table);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(table);
             results[0] = AcousticMath.RoundSignificant(39.47841760435743 / fit.Slope() / 100d);
             float intercept = AcousticMath.RoundSignificant((double)fit.Invert(1f));
             results[1] = intercept;

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using Acoustics.Charting;
+using App.Text;
+using Experiments;
+using Xunit;
+
+namespace ScienceVirtualLab.Tests
+{
+    public class SpringPendulumLabTests
+    {
+        static string ScenePath(string topic, string title)
+        {
+            string folder = Path.GetDirectoryName(typeof(SpringPendulumLabTests).Assembly.Location);
+            return Path.Combine(folder, "plab", "experiment", "svgs", topic, title + ".svg");
+        }
+
+        [Fact]
+        public void PendulumTableGivesGravityAsSet()
+        {
+            var lab = new SpringPendulumLab(ScenePath("mechanics", "SimplePendulum_1"));
+            lab.LoadFile();
+            System.Console.WriteLine("StartupPath=" + System.Windows.Forms.Application.StartupPath);
+            lab.GetGraph().GetVariableAt(0).Value = 80f;
+            lab.UpdateView();
+            using (Bitmap bitmap = lab.CreateBitmap(400, 400))
+            {
+                bitmap.Save(Path.Combine(Path.GetTempPath(), "pendulum.png"));
+            }
+            SweepTable table = lab.CloneTable();
+            float length = table.GetResults()[StringTable.GetString54()][4];
+            float period = table.GetResults()[StringTable.GetString1057()][4];
+            Assert.Equal(100f, length);
+            Assert.Equal(2 * Math.PI * Math.Sqrt(1.0 / 10), period, 2);
+            Dictionary<int, float> results = lab.GetExtraValues();
+            Assert.Equal(10f, results[0], 1);
+        }
+    }
+}
