@@ -1,11 +1,11 @@
 using App.Text;
-using System;
 using System.IO;
+using System.Windows.Forms;
 
 namespace App.Controls {
     static class ResourcePaths {
         public static string GetVirtualDeviceDirectory() {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString511(), StringTable.GetString512());
+            return Path.Combine(Application.StartupPath, StringTable.GetString511(), StringTable.GetString512());
         }
     }
 }
