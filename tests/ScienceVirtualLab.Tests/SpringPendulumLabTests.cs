@@ -22,12 +22,13 @@ namespace ScienceVirtualLab.Tests
         {
             var lab = new SpringPendulumLab(ScenePath("mechanics", "SimplePendulum_1"));
             lab.LoadFile();
-            System.Console.WriteLine("StartupPath=" + System.Windows.Forms.Application.StartupPath);
             lab.GetGraph().GetVariableAt(0).Value = 80f;
             lab.UpdateView();
+            lab.OnBeforeRender();
+            lab.OnAfterRender();
             using (Bitmap bitmap = lab.CreateBitmap(400, 400))
             {
-                bitmap.Save(Path.Combine(Path.GetTempPath(), "pendulum.png"));
+                Assert.Equal(400, bitmap.Width);
             }
             SweepTable table = lab.CloneTable();
             float length = table.GetResults()[StringTable.GetString54()][4];

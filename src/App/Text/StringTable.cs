@@ -175,6 +175,14 @@ namespace App.Text
         public static string ith() => "#DDDDDD";
 
         // ---- SVG engine (tags, attributes, CSS keys) ----
+        public static string GetString182() => "#";
+        public static string GetString148() => "name";
+        public static string GetString140() => "dy";
+        public static string GetString139() => "dx";
+        public static string GetString138() => "y2";
+        public static string GetString137() => "y1";
+        public static string GetString136() => "x2";
+        public static string GetString135() => "x1";
         public static string GetString116() => @"<svg width=""40"" height=""40"" > <rect x=""5"" y=""5"" width=""30"" height=""30"" stroke=""gray"" stroke-width=""4"" /> </svg>";
         public static string GetString117() => "fill";
         public static string GetString118() => "stroke";
