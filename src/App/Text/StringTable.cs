@@ -175,6 +175,14 @@ namespace App.Text
         public static string ith() => "#DDDDDD";
 
         // ---- SVG engine (tags, attributes, CSS keys) ----
+        public static string GetString182() => "#";
+        public static string GetString148() => "name";
+        public static string GetString140() => "dy";
+        public static string GetString139() => "dx";
+        public static string GetString138() => "y2";
+        public static string GetString137() => "y1";
+        public static string GetString136() => "x2";
+        public static string GetString135() => "x1";
         public static string GetString116() => @"<svg width=""40"" height=""40"" > <rect x=""5"" y=""5"" width=""30"" height=""30"" stroke=""gray"" stroke-width=""4"" /> </svg>";
         public static string GetString117() => "fill";
         public static string GetString118() => "stroke";
@@ -431,14 +439,6 @@ namespace App.Text
         public static string GetQuadraticFitFormat() => "y = {0}x² {1} {2}x {3} {4}";
         public static string GetResultsKey() => "result";
         public static string GetStepKey() => "step_input";
-        public static string GetString135() => "x1";
-        public static string GetString136() => "x2";
-        public static string GetString137() => "y1";
-        public static string GetString138() => "y2";
-        public static string GetString139() => "dx";
-        public static string GetString140() => "dy";
-        public static string GetString148() => "name";
-        public static string GetString182() => "#";
         public static string GetString335() => "1";
         public static string GetString361() => "2";
         public static string GetString438() => "Lab";
@@ -551,6 +551,58 @@ namespace App.Text
         public static string WhiteSpaceBetweenMultiCharOpts() => @"^\s+|\s+$|\s(?=\s)";
 
         // ---- Experiment core (ExperimentBase, ChartSeries, the free sample experiment) ----
+        public static string GetString724() => "t";
+        public static string GetString728() => "a";
+        public static string GetString1057() => "T";
+        public static string GetString1100() => "pivot";
+        public static string GetString1101() => "rope";
+        public static string GetString1102() => "bob";
+        public static string GetString1103() => "T2";
+        public static string GetString1104() => "n";
+        public static string GetString1105() => "t1";
+        public static string GetString1106() => "t2";
+        public static string GetString1107() => "Length of pendulum";
+        public static string GetString1108() => "cm";
+        public static string GetString1109() => "Time for oscillations (1st)";
+        public static string GetString1110() => "Time for oscillations (2nd)";
+        public static string GetString1111() => "Mean time";
+        public static string GetString1112() => "Period";
+        public static string GetString1113() => "Period squared";
+        public static string GetString1114() => "s²";
+        public static string GetString1115() => "Length of pendulum";
+        public static string GetString1116() => "Amplitude";
+        public static string GetString1117() => "°";
+        public static string GetString1118() => "Acceleration due to gravity";
+        public static string GetString1119() => "m/s²";
+        public static string GetString1120() => "Number of oscillations";
+        public static string GetString1121() => "pendulum";
+        public static string GetAnnotationFormat() => @"<frame x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}""/>";
+        public static string GetBackgroundFillValue() => "#888888";
+        public static string GetBaseColor() => "#FF0000";
+        public static string GetBoldLabelFormat() => @"<text font-weight=""bold"">{0}</text>";
+        public static string GetBoldValue() => "4 2";
+        public static string GetCenterLabelFormat() => @"<text font-family=""{0}"" font-size=""{1}"" fill=""black""> </text>";
+        public static string GetFrameRectangleFormat() => @"<rect x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}"" fill=""none"" stroke=""gray"" stroke-width=""1""/>";
+        public static string GetInterceptKey() => "intercept";
+        public static string GetInterceptKeyPrefix() => "intercept";
+        public static string GetOptionalBoldFormat() => @"<line x1=""0"" y1=""0"" x2=""0"" y2=""0"" stroke=""{0}"" stroke-width=""1""/>";
+        public static string GetPointMarkerFormat() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""black""/>";
+        public static string GetPositionedTextFormat() => @"<text x=""{0}"" y=""{1}"" font-size=""{2}"">{3}</text>";
+        public static string GetRandomPointFormat() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""#FFD700""/>";
+        public static string GetRectangleBoxFormat() => @"<rect x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}"" fill=""#CCE8F4"" fill-opacity=""0.6"" stroke=""black"" stroke-width=""1""/>";
+        public static string GetSlopeKey() => "slope";
+        public static string GetSlopeKeyPrefix() => "slope";
+        public static string GetTextLabelFormat() => @"<text font-size=""6"">{0}</text>";
+        public static string GetTrianglePointsFormat() => @"<polygon points=""{0},{1} {2},{3} {4},{5}""/>";
+        public static string GetVertexPositionKey() => "vertexx";
+        public static string GetVertexPositionKeyPrefix() => "vertexx";
+        public static string GetVertexValueKey() => "vertexy";
+        public static string GetVertexValueKeyPrefix() => "vertexy";
+        public static string GetXInterceptKey() => "xintercept";
+        public static string GetXInterceptKeyPrefix() => "xintercept";
+        public static string GetZeroColor() => "#808080";
+        public static string juw() => "sonometer";
+        public static string jva() => "resonance";
 
         // ---- Experiments: mechanics 1-6 ----
 
