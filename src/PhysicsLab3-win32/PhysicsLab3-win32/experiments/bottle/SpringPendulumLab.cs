@@ -66,8 +66,8 @@ namespace Experiments
             shapes.Add(LineShape.LINEAR);
             pairs.Add(new KeyValuePair<string, string>(StringTable.GetString54(), StringTable.GetString1103()));
             Chart2 chart = new Chart2(pairs, shapes);
-            chart.Items[0].HasSlope = false;
-            chart.Items[0].HasIntercept = false;
+            chart.Items[0].DrawLine = false;
+            chart.Items[0].ShowIntercepts = false;
             return chart;
         }
         public override SweepTable CloneTable()
