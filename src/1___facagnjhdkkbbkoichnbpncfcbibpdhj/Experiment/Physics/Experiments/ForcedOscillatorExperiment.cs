@@ -28,26 +28,26 @@ namespace Experiments {
     }
 
     public override void BuildLayout() {
-      SvgElement mass = Document.Svg.FindElement(StringTable.GetString1175());
-      SvgElement spring = Document.Svg.FindElement(StringTable.GetString1176());
+      SvgElement mass = Document.GetElementById(StringTable.GetString1175());
+      SvgElement spring = Document.GetElementById(StringTable.GetString1176());
       BarRect = mass.GetBounds2();
       TrackRect = spring.GetBounds2();
-      TrackOffset = Document.Svg.RootElement.Attributes.Height - TrackRect.Y;
+      TrackOffset = Document.GetRootElement().Attributes.Height - TrackRect.Y;
       Annotations.Clear();
       Simulator = ApparatusDefinition.CreateInstrument(StringTable.GetString918());
-      ForceLabelRect = Document.Svg.FindElement(StringTable.GetString918()).GetBounds2();
-      Annotations.Add(Simulator.Canvas().Svg.RootElement);
+      ForceLabelRect = Document.GetElementById(StringTable.GetString918()).GetBounds2();
+      Annotations.Add(Simulator.Canvas.GetRootElement());
       Simulator.RenderInBounds(ForceLabelRect, ContentAlignment.MiddleCenter);
     }
 
     public override void UpdateView() {
-      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value();
-      float gravity = Graph.GetVariable(StringTable.GetString194()).Value();
-      SvgElement mass = Document.Svg.FindElement(StringTable.GetString1175());
-      SvgElement spring = Document.Svg.FindElement(StringTable.GetString1176());
+      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value;
+      float gravity = Graph.GetVariable(StringTable.GetString194()).Value;
+      SvgElement mass = Document.GetElementById(StringTable.GetString1175());
+      SvgElement spring = Document.GetElementById(StringTable.GetString1176());
       float load = Graph.GetValueAt(0);
       float massScale = Graph.GetVariableAt(0).NormalizedValue() * 1f + 0.4f;
-      float restLength = Graph.GetVariable(StringTable.GetString1177()).Value();
+      float restLength = Graph.GetVariable(StringTable.GetString1177()).Value;
       mass.SetVisibility(load > 0f);
       if (load > 0f) {
         Matrix massMatrix = new Matrix();
@@ -66,12 +66,12 @@ namespace Experiments {
       float massTop = mass.GetTransformedPath().GetBounds().Y;
       Matrix massOffset = new Matrix();
       massOffset.Translate(0f, bottom - massTop);
-      mass.Attributes.MultiplyTransform(massOffset);
+      mass.Attributes.PrependTransform(massOffset);
       if (Displacement != 0f) {
         spring.ScaleToSize(1f, Displacement, false);
         Matrix swing = new Matrix();
         swing.Translate(0f, Displacement, MatrixOrder.Append);
-        mass.Attributes.MultiplyTransform(swing);
+        mass.Attributes.PrependTransform(swing);
       }
       Simulator.RefreshDefault();
     }
@@ -97,9 +97,9 @@ namespace Experiments {
     }
 
     private void UpdateSimulation() {
-      Simulator.CurrentValue(ElapsedTime / 1000f);
-      float amplitude = Graph.GetVariable(StringTable.GetString745()).Value();
-      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value();
+      Simulator.CurrentValue = ElapsedTime / 1000f;
+      float amplitude = Graph.GetVariable(StringTable.GetString745()).Value;
+      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value;
       float mass = Graph.GetValueAt(0) / 1000f;
       double peak = amplitude;
       double period = 2 * Math.PI * Math.Sqrt(mass / stiffness);
@@ -114,8 +114,8 @@ namespace Experiments {
       shapes.Add(LineShape.LINEAR);
       axes.Add(new KeyValuePair<string, string>(StringTable.GetString52(), StringTable.GetString1103()));
       Chart2 chart = new Chart2(axes, shapes);
-      chart.Items()[0].SetSupportAdjust(false);
-      chart.Items()[0].SetShowPoint(false);
+      chart.Items[0].DrawLine = false;
+      chart.Items[0].ShowIntercepts = false;
       return chart;
     }
 
@@ -123,8 +123,8 @@ namespace Experiments {
       SweepTable table = Table.Clone();
       table.FillFirstVariable();
       int steps = table.CountSteps();
-      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value();
-      float cycles = Graph.GetVariable(StringTable.GetString1104()).Value();
+      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value;
+      float cycles = Graph.GetVariable(StringTable.GetString1104()).Value;
       for (int i = 0; i < steps; i++) {
         float mass = table.GetResults()[StringTable.GetString52()][i] / 1000f;
         float period = AcousticMath.RoundSignificant(2 * Math.PI * Math.Sqrt(mass / stiffness));
@@ -137,7 +137,7 @@ namespace Experiments {
       return table;
     }
 
-    protected override SweepTable CreateColumns() {
+    protected override SweepTable CreateTable() {
       SweepTable table = new SweepTable();
       table.AddVariable(new ReadingItem(StringTable.GetString52(), StringTable.GetString1178(), StringTable.GetString194(), 0f, ConstantGroup.None, false));
       table.AddVariable(new ReadingItem(StringTable.GetString724(), StringTable.GetString1145(), StringTable.GetString44(), 0f, ConstantGroup.None, false));
@@ -149,13 +149,13 @@ namespace Experiments {
       return table;
     }
 
-    protected override ExperimentSession CreateParameters() {
+    protected override ExperimentSession CreateGraph() {
       ExperimentSession session = new ExperimentSession();
       ReadingItem reading = new ReadingItem(StringTable.GetString52(), StringTable.GetString1178(), StringTable.GetString194(), 50f, ConstantGroup.None, false);
-      reading.Max(300f);
-      reading.Min(50f);
-      reading.Step(5f);
-      session.VariableNames().Add(reading.Key());
+      reading.Max = 300f;
+      reading.Min = 50f;
+      reading.Step = 5f;
+      session.VariableNames.Add(reading.Key);
       session.AddVariable(reading);
       ReadingItem restLength = new ReadingItem(StringTable.GetString1177(), StringTable.GetString1189(), StringTable.GetString1108(), 35f, ConstantGroup.None, true);
       ReadingItem stiffness = new ReadingItem(StringTable.GetString676(), StringTable.GetString1185(), StringTable.GetString1186(), 10f, ConstantGroup.None, false);
@@ -170,10 +170,10 @@ namespace Experiments {
       return session;
     }
 
-    public override Dictionary<int, float> ComputeResults() {
+    public override Dictionary<int, float> GetExtraValues() {
       Dictionary<int, float> results = new Dictionary<int, float>();
       SweepTable table = CloneTable();
-      LinearFit fit = Series.Items()[0].Fit(table);
+      LinearFit fit = Series.Items[0].BuildLinearFunction(table);
       results[0] = AcousticMath.RoundSignificant(0.039478417604357434 / fit.Slope());
       return results;
     }

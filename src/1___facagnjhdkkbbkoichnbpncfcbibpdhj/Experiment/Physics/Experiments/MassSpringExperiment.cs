@@ -22,28 +22,28 @@ namespace Experiments {
     }
 
     public override void BuildLayout() {
-      SvgElement ruler = Document.Svg.FindElement(StringTable.GetString1174());
+      SvgElement ruler = Document.GetElementById(StringTable.GetString1174());
       ScaleRect = ruler.GetBounds2();
       string gridPath = GridAxis.BuildGridPath(ScaleRect, StringTable.GetString0(), false, 5, 100);
       ruler.Children.Clear();
       ruler.AddChildFromXml(gridPath, -1);
-      SvgElement mass = Document.Svg.FindElement(StringTable.GetString1175());
-      SvgElement spring = Document.Svg.FindElement(StringTable.GetString1176());
-      SvgElement marker = Document.Svg.FindElement(StringTable.GetString253());
+      SvgElement mass = Document.GetElementById(StringTable.GetString1175());
+      SvgElement spring = Document.GetElementById(StringTable.GetString1176());
+      SvgElement marker = Document.GetElementById(StringTable.GetString253());
       TopHeight = mass.GetBounds2().Height;
       WeightRect = spring.GetBounds2();
       SpringRect = marker.GetBounds2();
     }
 
     public override void UpdateView() {
-      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value();
-      float gravity = Graph.GetVariable(StringTable.GetString194()).Value();
-      SvgElement mass = Document.Svg.FindElement(StringTable.GetString1175());
-      SvgElement spring = Document.Svg.FindElement(StringTable.GetString1176());
-      SvgElement marker = Document.Svg.FindElement(StringTable.GetString253());
+      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value;
+      float gravity = Graph.GetVariable(StringTable.GetString194()).Value;
+      SvgElement mass = Document.GetElementById(StringTable.GetString1175());
+      SvgElement spring = Document.GetElementById(StringTable.GetString1176());
+      SvgElement marker = Document.GetElementById(StringTable.GetString253());
       float load = Graph.GetValueAt(0);
       float massScale = Graph.GetVariableAt(0).NormalizedValue() * 1.2f + 0.4f;
-      float restLength = Graph.GetVariable(StringTable.GetString1177()).Value();
+      float restLength = Graph.GetVariable(StringTable.GetString1177()).Value;
       mass.SetVisibility(load > 0f);
       if (load > 0f) {
         Matrix massMatrix = new Matrix();
@@ -61,7 +61,7 @@ namespace Experiments {
       float massTop = mass.GetTransformedPath().GetBounds().Y;
       Matrix massOffset = new Matrix();
       massOffset.Translate(0f, bottom - massTop);
-      mass.Attributes.MultiplyTransform(massOffset);
+      mass.Attributes.PrependTransform(massOffset);
       Matrix markerOffset = new Matrix();
       markerOffset.Translate(0f, bottom - (SpringRect.Y + SpringRect.Height / 2f));
       marker.Attributes.Transform = markerOffset;
@@ -73,8 +73,8 @@ namespace Experiments {
       shapes.Add(LineShape.LINEAR);
       axes.Add(new KeyValuePair<string, string>(StringTable.GetString905(), StringTable.GetString52()));
       Chart2 chart = new Chart2(axes, shapes);
-      chart.Items()[0].SetSupportAdjust(false);
-      chart.Items()[0].SetShowPoint(false);
+      chart.Items[0].DrawLine = false;
+      chart.Items[0].ShowIntercepts = false;
       return chart;
     }
 
@@ -82,9 +82,9 @@ namespace Experiments {
       SweepTable table = Table.Clone();
       table.FillFirstVariable();
       int steps = table.CountSteps();
-      float restLength = Graph.GetVariable(StringTable.GetString1177()).Value();
-      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value();
-      float gravity = Graph.GetVariable(StringTable.GetString194()).Value();
+      float restLength = Graph.GetVariable(StringTable.GetString1177()).Value;
+      float stiffness = Graph.GetVariable(StringTable.GetString676()).Value;
+      float gravity = Graph.GetVariable(StringTable.GetString194()).Value;
       for (int i = 0; i < steps; i++) {
         float extension = table.GetResults()[StringTable.GetString52()][i] / 1000f * gravity / stiffness * 100f;
         float length = restLength + extension;
@@ -97,7 +97,7 @@ namespace Experiments {
       return table;
     }
 
-    protected override SweepTable CreateColumns() {
+    protected override SweepTable CreateTable() {
       SweepTable table = new SweepTable();
       table.AddVariable(new ReadingItem(StringTable.GetString52(), StringTable.GetString1178(), StringTable.GetString194(), 0f, ConstantGroup.None, false));
       table.AddVariable(new ReadingItem(StringTable.GetString1177(), StringTable.GetString1179(), StringTable.GetString1108(), 0f, ConstantGroup.None, false));
@@ -111,13 +111,13 @@ namespace Experiments {
       return table;
     }
 
-    protected override ExperimentSession CreateParameters() {
+    protected override ExperimentSession CreateGraph() {
       ExperimentSession session = new ExperimentSession();
       ReadingItem reading = new ReadingItem(StringTable.GetString52(), StringTable.GetString1178(), StringTable.GetString194(), 50f, ConstantGroup.None, false);
-      reading.Max(400f);
-      reading.Min(0f);
-      reading.Step(5f);
-      session.VariableNames().Add(reading.Key());
+      reading.Max = 400f;
+      reading.Min = 0f;
+      reading.Step = 5f;
+      session.VariableNames.Add(reading.Key);
       session.AddVariable(reading);
       ReadingItem restLength = new ReadingItem(StringTable.GetString1177(), StringTable.GetString1184(), StringTable.GetString1108(), 35f, ConstantGroup.None, true);
       ReadingItem stiffness = new ReadingItem(StringTable.GetString676(), StringTable.GetString1185(), StringTable.GetString1186(), 10f, ConstantGroup.None, false);
@@ -128,10 +128,10 @@ namespace Experiments {
       return session;
     }
 
-    public override Dictionary<int, float> ComputeResults() {
+    public override Dictionary<int, float> GetExtraValues() {
       Dictionary<int, float> results = new Dictionary<int, float>();
       SweepTable table = CloneTable();
-      LinearFit fit = Series.Items()[0].Fit(table);
+      LinearFit fit = Series.Items[0].BuildLinearFunction(table);
       float gravity = Graph.GetValue(StringTable.GetString194());
       results[0] = AcousticMath.RoundSignificant((double)(gravity * fit.Slope() / 10f));
       return results;

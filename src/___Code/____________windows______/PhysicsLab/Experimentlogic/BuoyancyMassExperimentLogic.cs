@@ -33,11 +33,11 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            var labBase = Document.Elements.Find(StringTable.GetString1174());
-            var shelf = Document.Elements.Find(StringTable.GetString1204());
-            Document.Elements.Find(StringTable.GetString1205());
-            Document.Elements.Find(StringTable.GetString1206());
-            var springBox = Document.Elements.Find(StringTable.GetString932());
+            var labBase = Document.registry.GetElement(StringTable.GetString1174());
+            var shelf = Document.registry.GetElement(StringTable.GetString1204());
+            Document.registry.GetElement(StringTable.GetString1205());
+            Document.registry.GetElement(StringTable.GetString1206());
+            var springBox = Document.registry.GetElement(StringTable.GetString932());
             springBox.SetVisibility(false);
 
             m_labBasePascRec = labBase.GetBounds2();
@@ -45,15 +45,15 @@ namespace Experiments
 
             Annotations = new List<SvgElement>();
             m_spring = (StepAxis)ApparatusDefinition.CreateInstrument(StringTable.GetString932());
-            m_spring.CurrentValue(500f);
+            m_spring.CurrentValue = 500f;
             m_spring.SetValue(0.3f);
             m_spring.RefreshDefault();
-            Annotations.Add(m_spring.Canvas().Elements.Root);
+            Annotations.Add(m_spring.Canvas.GetRootElement());
 
             m_massPasRec = springBox.GetBounds2();
-            float boardLength = Graph.GetVariable(StringTable.GetString54()).Value();
+            float boardLength = Graph.GetVariable(StringTable.GetString54()).Value;
             m_k = m_labBasePascRec.Width / boardLength * 100f;
-            float guideX = Graph.GetVariable(StringTable.GetString1207()).Value();
+            float guideX = Graph.GetVariable(StringTable.GetString1207()).Value;
             guideX = G2pas(guideX) + m_labBasePascRec.X;
             float guideY = m_labBasePascRec.Height / 2f + m_labBasePascRec.Y;
             float guideSize = m_labBasePascRec.Height / 4f;
@@ -63,14 +63,14 @@ namespace Experiments
 
         public override void UpdateView()
         {
-            Document.GetRoot().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             ProductSprintPoint();
 
-            var labBase = Document.Elements.Find(StringTable.GetString1174());
-            Document.Elements.Find(StringTable.GetString1204());
-            var shelfLink = Document.Elements.Find(StringTable.GetString1205());
-            var handle = Document.Elements.Find(StringTable.GetString1206());
-            var springBox = Document.Elements.Find(StringTable.GetString932());
+            var labBase = Document.registry.GetElement(StringTable.GetString1174());
+            Document.registry.GetElement(StringTable.GetString1204());
+            var shelfLink = Document.registry.GetElement(StringTable.GetString1205());
+            var handle = Document.registry.GetElement(StringTable.GetString1206());
+            var springBox = Document.registry.GetElement(StringTable.GetString932());
 
             labBase.Attributes.Transform = null;
             labBase.AlignTo(m_labBasePoint, ContentAlignment.TopLeft, true);
@@ -81,15 +81,15 @@ namespace Experiments
 
             Matrix eMatrix = new Matrix();
             eMatrix.RotateAt(m_equipmentAngle, m_rotatePoint);
-            labBase.Attributes.AppendTransform(eMatrix);
+            labBase.Attributes.PrependTransform(eMatrix);
 
             springBox.AlignTo(m_springBoxPoint, ContentAlignment.TopCenter, true);
-            var springRoot = m_spring.Canvas().Elements.Root;
-            m_spring.Canvas().FitTo(m_massPasRec.Width, m_massPasRec.Height, ContentAlignment.MiddleCenter);
+            var springRoot = m_spring.Canvas.GetRootElement();
+            m_spring.Canvas.RenderFitted(m_massPasRec.Width, m_massPasRec.Height, ContentAlignment.MiddleCenter);
             Matrix sMatrix = new Matrix();
             sMatrix.Translate(m_massPasRec.X, m_massPasRec.Y);
-            springRoot.Attributes.AppendTransform(sMatrix);
-            springRoot.Attributes.AppendTransform(springBox.Attributes.Transform);
+            springRoot.Attributes.PrependTransform(sMatrix);
+            springRoot.Attributes.PrependTransform(springBox.Attributes.Transform);
 
             int icLock = Convert.ToInt32(Graph.GetValueByName(StringTable.GetString1226()));
             springRoot.SetVisibility(icLock > 0);
@@ -97,7 +97,7 @@ namespace Experiments
 
         private void ProductSprintPoint()
         {
-            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value();
+            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value;
             m_labBasePoint = new PointF(m_shelfPascRec.X + m_shelfPascRec.Width / 2f - G2pas(pivot), m_labBasePascRec.Y);
 
             float rotateX = m_shelfPascRec.X + m_shelfPascRec.Width / 2f;
@@ -147,13 +147,13 @@ namespace Experiments
         private float CalcAngle()
         {
             float dis = 0;
-            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value();
+            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value;
             float firstPos = Graph.GetValueByName(StringTable.GetString1212());
             float secondPos = Graph.GetValueByName(StringTable.GetString1213());
-            float boardMass = Graph.GetVariable(StringTable.GetString52()).Value();
-            float firstMass = Graph.GetVariable(StringTable.GetString1126()).Value();
-            float secondMass = Graph.GetVariable(StringTable.GetString1209()).Value();
-            float boardCenter = Graph.GetVariable(StringTable.GetString1207()).Value();
+            float boardMass = Graph.GetVariable(StringTable.GetString52()).Value;
+            float firstMass = Graph.GetVariable(StringTable.GetString1126()).Value;
+            float secondMass = Graph.GetVariable(StringTable.GetString1209()).Value;
+            float boardCenter = Graph.GetVariable(StringTable.GetString1207()).Value;
             float buoyancy = GetBuoyancy();
 
             if (firstPos < pivot)
@@ -179,13 +179,13 @@ namespace Experiments
         private float CalcAngleInverse()
         {
             float totalForce = 0;
-            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value();
+            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value;
             float firstPos = Graph.GetValueByName(StringTable.GetString1212());
             float secondPos = Graph.GetValueByName(StringTable.GetString1213());
-            float boardMass = Graph.GetVariable(StringTable.GetString52()).Value();
-            float firstMass = Graph.GetVariable(StringTable.GetString1126()).Value();
-            float secondMass = Graph.GetVariable(StringTable.GetString1209()).Value();
-            float boardCenter = Graph.GetVariable(StringTable.GetString1207()).Value();
+            float boardMass = Graph.GetVariable(StringTable.GetString52()).Value;
+            float firstMass = Graph.GetVariable(StringTable.GetString1126()).Value;
+            float secondMass = Graph.GetVariable(StringTable.GetString1209()).Value;
+            float boardCenter = Graph.GetVariable(StringTable.GetString1207()).Value;
             float buoyancy = GetBuoyancy();
 
             if (firstPos > pivot)
@@ -225,8 +225,8 @@ namespace Experiments
                 return 0f;
             }
             float firstMass = Graph.GetValueByName(StringTable.GetString1126());
-            float solidDensity = Graph.GetVariable(StringTable.GetString1227()).Value();
-            return Graph.GetVariable(StringTable.GetString1052()).Value() / solidDensity * firstMass;
+            float solidDensity = Graph.GetVariable(StringTable.GetString1227()).Value;
+            return Graph.GetVariable(StringTable.GetString1052()).Value / solidDensity * firstMass;
         }
 
         /// <summary>
@@ -235,12 +235,12 @@ namespace Experiments
         /// <returns></returns>
         private float GetBalanceForce()
         {
-            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value();
+            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value;
             float firstPos = Graph.GetValueByName(StringTable.GetString1212());
-            float boardMass = Graph.GetVariable(StringTable.GetString52()).Value();
-            float firstMass = Graph.GetVariable(StringTable.GetString1126()).Value();
-            float secondMass = Graph.GetVariable(StringTable.GetString1209()).Value();
-            float boardCenter = Graph.GetVariable(StringTable.GetString1207()).Value();
+            float boardMass = Graph.GetVariable(StringTable.GetString52()).Value;
+            float firstMass = Graph.GetVariable(StringTable.GetString1126()).Value;
+            float secondMass = Graph.GetVariable(StringTable.GetString1209()).Value;
+            float boardCenter = Graph.GetVariable(StringTable.GetString1207()).Value;
             float firstArm = pivot - firstPos;
             float boardArm = pivot - boardCenter;
             float buoyancy = GetBuoyancy();
@@ -254,8 +254,8 @@ namespace Experiments
             lines.Add(Experiment.LineShape.LINEAR);
             map.Add(new KeyValuePair<string, string>(StringTable.GetString745(), StringTable.GetString1210()));
             var temStructt = new Chart2(map, lines);
-            temStructt.Items()[0].SetIsCalculate(false);
-            temStructt.Items()[0].SetIsValid(false);
+            temStructt.Items[0].DrawLine = false;
+            temStructt.Items[0].ShowIntercepts = false;
             return temStructt;
         }
 
@@ -287,7 +287,7 @@ namespace Experiments
             return structt;
         }
 
-        protected override SweepTable CreateDataTemplate()
+        protected override SweepTable CreateTable()
         {
             // 添加表格
             SweepTable structt = new SweepTable();
@@ -314,32 +314,32 @@ namespace Experiments
             return structt;
         }
 
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession sr = new ExperimentSession();
 
             var liquid = new ReadingItem(StringTable.GetString1226(), StringTable.GetString1226(), StringTable.GetString0(), 0f, Experiment.ConstantGroup.None, false);
-            liquid.Max(1f);
-            liquid.Min(0f);
-            liquid.Step(1f);
-            liquid.IsCategorical(true);
-            liquid.Categories(new List<string>() { StringTable.GetString1233(), StringTable.GetString1226() });
+            liquid.Max = 1f;
+            liquid.Min = 0f;
+            liquid.Step = 1f;
+            liquid.IsCategorical = true;
+            liquid.Categories = new List<string>() { StringTable.GetString1233(), StringTable.GetString1226() };
             sr.AddVariable(liquid);
-            sr.VariableNames().Add(liquid.Key());
+            sr.VariableNames.Add(liquid.Key);
 
             var firstPos = new ReadingItem(StringTable.GetString1212(), StringTable.GetString1214(), StringTable.GetString1108(), 12f, Experiment.ConstantGroup.None, false);
-            firstPos.Max(35f);
-            firstPos.Min(2f);
-            firstPos.Step(0.1f);
+            firstPos.Max = 35f;
+            firstPos.Min = 2f;
+            firstPos.Step = 0.1f;
             sr.AddVariable(firstPos);
-            sr.VariableNames().Add(firstPos.Key());
+            sr.VariableNames.Add(firstPos.Key);
 
             var secondPos = new ReadingItem(StringTable.GetString1213(), StringTable.GetString1215(), StringTable.GetString1108(), 70f, Experiment.ConstantGroup.None, false);
-            secondPos.Max(100f);
-            secondPos.Min(52f);
-            secondPos.Step(0.1f);
+            secondPos.Max = 100f;
+            secondPos.Min = 52f;
+            secondPos.Step = 0.1f;
             sr.AddVariable(secondPos);
-            sr.VariableNames().Add(secondPos.Key());
+            sr.VariableNames.Add(secondPos.Key);
 
             var boardCenter = new ReadingItem(StringTable.GetString1207(), StringTable.GetString1218(), StringTable.GetString1108(), 50f, Experiment.ConstantGroup.None, true);
             var gravity = new ReadingItem(StringTable.GetString194(), StringTable.GetString1118(), StringTable.GetString1119(), 10f, Experiment.ConstantGroup.Gravity, false);
@@ -388,13 +388,13 @@ namespace Experiments
         {
             float secondPos = Graph.GetValueByName(StringTable.GetString1213());
             float balancePos = GetBalanceForce();
-            float err = Graph.GetVariable(StringTable.GetString1224()).Value();
+            float err = Graph.GetVariable(StringTable.GetString1224()).Value;
             if (Math.Abs(secondPos - balancePos) <= err)
             {
                 m_equipmentAngle = 0f;
                 return;
             }
-            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value();
+            float pivot = Graph.GetVariable(StringTable.GetString1208()).Value;
             float distance = CalcAngle();
             float inverse = CalcAngleInverse();
             float height = m_shelfPascRec.Height;
@@ -410,11 +410,11 @@ namespace Experiments
             m_equipmentAngle = Convert.ToSingle(Math.Min(negativeMaxAngle, negativeMaxAngle * Count / 1000d));
         }
 
-        public override Dictionary<int, float> GetCurveData()
+        public override Dictionary<int, float> GetExtraValues()
         {
             var result = new Dictionary<int, float>();
             SweepTable structt = CloneTable();
-            LinearFit fit = Series.Items()[0].FitLine(structt);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(structt);
             result[0] = AcousticMath.RoundSignificant(fit.Slope());
             return result;
         }

@@ -25,8 +25,8 @@ namespace Experiments
         //图形实验方案
         public override void BuildLayout()
         {
-            SvgElement bdFAN = Document.alb.alk(StringTable.jnd());
-            SvgElement bdJZD = Document.alb.alk(StringTable.GetString253());
+            SvgElement bdFAN = Document.registry.GetElement(StringTable.jnd());
+            SvgElement bdJZD = Document.registry.GetElement(StringTable.GetString253());
             fyo = bdJZD.GetBounds2();
             fyp = bdFAN.GetBounds2();
 
@@ -41,13 +41,13 @@ namespace Experiments
             float x = fyq.X + fyq.Width / 2;
             float y = fyq.Y + fyq.Height / 2;
             float radius = 4;
-            Document.alb.alj.AddChildFromXml(string.Format(StringTable.jnu(), fyo.X + fyo.Width / 2, fyo.Y + fyo.Height / 2, radius), -1);
+            Document.GetRootElement().AddChildFromXml(string.Format(StringTable.jnu(), fyo.X + fyo.Width / 2, fyo.Y + fyo.Height / 2, radius), -1);
             bdFAN.AddChildFromXml(string.Format(StringTable.jnv(), x, y, radius), -1);
 
             fyx = ApparatusDefinition.CreateInstrument(StringTable.jdh());
-            fyr = Document.alb.alk(StringTable.jdh()).GetBounds2();
+            fyr = Document.registry.GetElement(StringTable.jdh()).GetBounds2();
             Annotations.Clear();
-            Annotations.Add(fyx.Canvas.alb.alj);
+            Annotations.Add(fyx.Canvas.GetRootElement());
             fyx.RenderInBounds(fyr, ContentAlignment.MiddleCenter);
         }
         #endregion
@@ -55,21 +55,21 @@ namespace Experiments
         //执行逻辑
         public override void UpdateView()
         {
-            Document.alc().ResetComputedStyles();
-            fyx.Canvas.alc().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
+            fyx.Canvas.GetRootElement().ResetComputedStyles();
 
-            SvgElement dAN = Document.alb.alk(StringTable.jnd());
+            SvgElement dAN = Document.registry.GetElement(StringTable.jnd());
             float offset = Graph.GetValueAt(0);
             float length = fyt - offset;
             float y = ToPixels(length) + fyo.Y + fyo.Height / 2;
             float x = fyo.X + fyo.Width / 2;
-            dAN.Attributes.aiz = null;
+            dAN.Attributes.Transform = null;
             dAN.MoveCenterTo(new PointF(x, y));
             if (fys != 0)
             {
                 System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix();
                 matrix.RotateAt(Convert.ToSingle(fys), new PointF(fyo.X + fyo.Width / 2, fyo.Y + fyo.Height / 2));
-                dAN.Attributes.akc(matrix);
+                dAN.Attributes.PrependTransform(matrix);
             }
             fyx.RefreshDefault();
         }
@@ -89,8 +89,8 @@ namespace Experiments
             list.Add(new KeyValuePair<string, string>(StringTable.jnw(), StringTable.jnx()));
 
             Chart2 chart = new Chart2(list, list2);
-            chart.Items[0].fjj(true);
-            chart.Items[0].fji(true);
+            chart.Items[0].HasSlope = true;
+            chart.Items[0].HasIntercept = true;
             return chart;
         }
         #endregion
@@ -130,7 +130,7 @@ namespace Experiments
             return table;
         }
         //定义模拟常量
-        protected override SweepTable CreateTable2()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.iwq(), StringTable.jny(), StringTable.jkp(), 0f, ConstantGroup.None, false));
@@ -150,7 +150,7 @@ namespace Experiments
             return table;
         }
         //定义模拟变量
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem q = new ReadingItem(StringTable.iwq(), StringTable.jod(), StringTable.jkp(), 5, ConstantGroup.None, false);
@@ -207,12 +207,12 @@ namespace Experiments
         }
         #endregion
         #region 实验数据
-        public override Dictionary<int, float> huo_Shiyan_Shuju()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> dictionary2 = new Dictionary<int, float>();
             SweepTable model = CloneTable();
-            LinearFit fit = Series.Items[0].fjg(model);
-            dictionary2[0] = AcousticMath.RoundSignificant(39.47841760435743 / fit.Slope / 100d);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(model);
+            dictionary2[0] = AcousticMath.RoundSignificant(39.47841760435743 / fit.Slope() / 100d);
             return dictionary2;
         }
         #endregion

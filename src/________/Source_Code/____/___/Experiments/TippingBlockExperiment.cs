@@ -24,10 +24,10 @@ namespace Experiments
         /// </summary>
         public override void BuildLayout()
         {
-            SvgElement bar = Document.alb.alk(StringTable.jnd());
-            SvgElement support = Document.alb.alk(StringTable.joh());
-            Document.alb.alk(StringTable.joi());
-            Document.alb.alk(StringTable.joj());
+            SvgElement bar = Document.registry.GetElement(StringTable.jnd());
+            SvgElement support = Document.registry.GetElement(StringTable.joh());
+            Document.registry.GetElement(StringTable.joi());
+            Document.registry.GetElement(StringTable.joj());
             fzj = bar.GetBounds2();
             fzk = support.GetBounds2();
             float chm = Graph.GetVariable(StringTable.GetString54()).Value;
@@ -43,21 +43,21 @@ namespace Experiments
 
         public override void UpdateView()
         {
-            Document.alc().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             UpdateAnchors();
-            SvgElement bar = Document.alb.alk(StringTable.jnd());
-            Document.alb.alk(StringTable.joh());
-            SvgElement firstMark = Document.alb.alk(StringTable.joi());
-            SvgElement secondMark = Document.alb.alk(StringTable.joj());
-            bar.Attributes.aiz = null;
+            SvgElement bar = Document.registry.GetElement(StringTable.jnd());
+            Document.registry.GetElement(StringTable.joh());
+            SvgElement firstMark = Document.registry.GetElement(StringTable.joi());
+            SvgElement secondMark = Document.registry.GetElement(StringTable.joj());
+            bar.Attributes.Transform = null;
             bar.AlignTo(fzn, ContentAlignment.TopLeft, true);
-            firstMark.Attributes.aiz = null;
+            firstMark.Attributes.Transform = null;
             firstMark.AlignTo(fzo, ContentAlignment.TopCenter, true);
-            secondMark.Attributes.aiz = null;
+            secondMark.Attributes.Transform = null;
             secondMark.AlignTo(fzp, ContentAlignment.TopCenter, true);
             System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix();
             matrix.RotateAt(fzq, fzr);
-            bar.Attributes.akc(matrix);
+            bar.Attributes.PrependTransform(matrix);
         }
 
         private void UpdateAnchors()
@@ -179,8 +179,8 @@ namespace Experiments
             list.Add(new KeyValuePair<string, string>(StringTable.jon(), StringTable.joo()));
 
             Chart2 chart = new Chart2(list, list2);
-            chart.Items[0].fjj(true);
-            chart.Items[0].fji(true);
+            chart.Items[0].HasSlope = true;
+            chart.Items[0].HasIntercept = true;
             return chart;
         }
         #endregion
@@ -217,7 +217,7 @@ namespace Experiments
         /// 定义模拟常量。
         /// </summary>
         /// <returns></returns>
-        protected override SweepTable CreateTable3()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.jop(), StringTable.jor(), StringTable.jkp(), 0, ConstantGroup.None, false));
@@ -235,7 +235,7 @@ namespace Experiments
         /// 定义模拟变量。
         /// </summary>
         /// <returns></returns>
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem q = new ReadingItem(StringTable.jop(), StringTable.jor(), StringTable.jkp(), 12, ConstantGroup.None, false);
@@ -330,18 +330,18 @@ namespace Experiments
         /// 获取虚拟实验的数据判定值数组和真实值数组。
         /// </summary>
         /// <returns>虚拟实验的数据判定值数组和真实值数组。</returns>
-        public override Dictionary<int, float> huo_Shiyan_Shuju()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> dictionary = new Dictionary<int, float>();
             SweepTable dataTable = CloneTable();
-            LinearFit fit = Series.Items[0].fjg(dataTable);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(dataTable);
             float weight = Graph.GetValue(StringTable.jlh());
             float pivot = Graph.GetValue(StringTable.jol());
             float loadPosition = Graph.GetValue(StringTable.jok());
             float arm = pivot - loadPosition;
             float load = Graph.GetValue(StringTable.GetString52());
-            dictionary[0] = AcousticMath.RoundSignificant(weight * fit.Slope);
-            dictionary[1] = AcousticMath.RoundSignificant(arm == 0 ? load : -weight * fit.Intercept / arm);
+            dictionary[0] = AcousticMath.RoundSignificant(weight * fit.Slope());
+            dictionary[1] = AcousticMath.RoundSignificant(arm == 0 ? load : -weight * fit.Intercept() / arm);
             return dictionary;
         }
         #endregion
