@@ -551,6 +551,31 @@ namespace App.Text
         public static string WhiteSpaceBetweenMultiCharOpts() => @"^\s+|\s+$|\s(?=\s)";
 
         // ---- Experiment core (ExperimentBase, ChartSeries, the free sample experiment) ----
+        public static string GetString724() => "t";
+        public static string GetString728() => "a";
+        public static string GetString1057() => "T";
+        public static string GetString1100() => "pivot";
+        public static string GetString1101() => "rope";
+        public static string GetString1102() => "bob";
+        public static string GetString1103() => "T2";
+        public static string GetString1104() => "n";
+        public static string GetString1105() => "t1";
+        public static string GetString1106() => "t2";
+        public static string GetString1107() => "Length of pendulum";
+        public static string GetString1108() => "cm";
+        public static string GetString1109() => "Time for oscillations (1st)";
+        public static string GetString1110() => "Time for oscillations (2nd)";
+        public static string GetString1111() => "Mean time";
+        public static string GetString1112() => "Period";
+        public static string GetString1113() => "Period squared";
+        public static string GetString1114() => "s²";
+        public static string GetString1115() => "Length of pendulum";
+        public static string GetString1116() => "Amplitude";
+        public static string GetString1117() => "°";
+        public static string GetString1118() => "Acceleration due to gravity";
+        public static string GetString1119() => "m/s²";
+        public static string GetString1120() => "Number of oscillations";
+        public static string GetString1121() => "pendulum";
         public static string GetAnnotationFormat() => @"<frame x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}""/>";
         public static string GetBackgroundFillValue() => "#888888";
         public static string GetBaseColor() => "#FF0000";
@@ -581,18 +606,9 @@ namespace App.Text
 
         // ---- Experiments: mechanics 1-6 ----
         public static string GetString253() => "pointer";
-        public static string GetString724() => "t";
         public static string GetString905() => "e";
         public static string GetString1052() => "ρ";
-        public static string GetString1057() => "T";
         public static string GetString1073() => "Density of liquid";
-        public static string GetString1103() => "T²";
-        public static string GetString1104() => "n";
-        public static string GetString1108() => "cm";
-        public static string GetString1114() => "s²";
-        public static string GetString1118() => "Acceleration due to gravity";
-        public static string GetString1119() => "m/s²";
-        public static string GetString1120() => "Number of oscillations";
         public static string GetString1126() => "m1";
         public static string GetString1145() => "Time";
         public static string GetString1174() => "rule";
@@ -648,7 +664,7 @@ namespace App.Text
         public static string ivz() => "θ";
         public static string jdh() => "stop_watch";
         public static string jiq() => "T";
-        public static string jkk() => "T²";
+        public static string jkk() => "T2";
         public static string jkl() => "n";
         public static string jkm() => "t1";
         public static string jkn() => "t2";
@@ -666,8 +682,8 @@ namespace App.Text
         public static string jnd() => "rule";
         public static string jnu() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""black""/>";
         public static string jnv() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""red""/>";
-        public static string jnw() => "h²";
-        public static string jnx() => "T²h";
+        public static string jnw() => "h2";
+        public static string jnx() => "T2h";
         public static string jny() => "Distance of hole from end";
         public static string jnz() => "Distance of hole from centre of gravity";
         public static string joa() => "cm²";
