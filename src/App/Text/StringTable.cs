@@ -611,7 +611,7 @@ namespace App.Text
         public static string GetString1073() => "Density of liquid";
         public static string GetString1126() => "m1";
         public static string GetString1145() => "Time";
-        public static string GetString1174() => "rule";
+        public static string GetString1174() => "ruler";
         public static string GetString1175() => "mass";
         public static string GetString1176() => "spring";
         public static string GetString1177() => "l0";
@@ -679,7 +679,7 @@ namespace App.Text
         public static string jla() => "m/s²";
         public static string jlb() => "Number of oscillations";
         public static string jlh() => "m1";
-        public static string jnd() => "rule";
+        public static string jnd() => "ruler";
         public static string jnu() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""black""/>";
         public static string jnv() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""red""/>";
         public static string jnw() => "h2";
