@@ -579,7 +579,7 @@ namespace App.Text
         public static string GetAnnotationFormat() => @"<frame x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}""/>";
         public static string GetBackgroundFillValue() => "#888888";
         public static string GetBaseColor() => "#FF0000";
-        public static string GetBoldLabelFormat() => @"<text font-weight=""bold"">{0}</text>";
+        public static string GetBoldLabelFormat() => @"<text font-weight=""bold"" fill=""black"">{0}</text>";
         public static string GetBoldValue() => "4 2";
         public static string GetCenterLabelFormat() => @"<text font-family=""{0}"" font-size=""{1}"" fill=""black""> </text>";
         public static string GetFrameRectangleFormat() => @"<rect x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}"" fill=""none"" stroke=""gray"" stroke-width=""1""/>";
@@ -587,12 +587,12 @@ namespace App.Text
         public static string GetInterceptKeyPrefix() => "intercept";
         public static string GetOptionalBoldFormat() => @"<line x1=""0"" y1=""0"" x2=""0"" y2=""0"" stroke=""{0}"" stroke-width=""1""/>";
         public static string GetPointMarkerFormat() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""black""/>";
-        public static string GetPositionedTextFormat() => @"<text x=""{0}"" y=""{1}"" font-size=""{2}"">{3}</text>";
+        public static string GetPositionedTextFormat() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""{3}"" stroke=""black"" stroke-width=""0.5""/>";
         public static string GetRandomPointFormat() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""#FFD700""/>";
         public static string GetRectangleBoxFormat() => @"<rect x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}"" fill=""#CCE8F4"" fill-opacity=""0.6"" stroke=""black"" stroke-width=""1""/>";
         public static string GetSlopeKey() => "slope";
         public static string GetSlopeKeyPrefix() => "slope";
-        public static string GetTextLabelFormat() => @"<text font-size=""6"">{0}</text>";
+        public static string GetTextLabelFormat() => @"<g><rect x=""-1"" y=""0"" width=""2"" height=""40"" fill=""#9E9E9E""/><circle cx=""0"" cy=""0"" r=""6"" fill=""{0}"" stroke=""black"" stroke-width=""0.5""/></g>";
         public static string GetTrianglePointsFormat() => @"<polygon points=""{0},{1} {2},{3} {4},{5}""/>";
         public static string GetVertexPositionKey() => "vertexx";
         public static string GetVertexPositionKeyPrefix() => "vertexx";
