@@ -26,11 +26,11 @@ namespace Experiments {
         }
 
         public override void BuildLayout() {
-            SvgElement objectElement=this.Document.GetElement(StringTable.GetString1274());
-            SvgElement lens=this.Document.GetElement(StringTable.GetString1275());
-            SvgElement screen=this.Document.GetElement(StringTable.GetString1276());
-            SvgElement image=this.Document.GetElement(StringTable.GetString49());
-            SvgElement imageArea=this.Document.GetElement(StringTable.GetString1277());
+            SvgElement objectElement=this.Document.GetElementById(StringTable.GetString1274());
+            SvgElement lens=this.Document.GetElementById(StringTable.GetString1275());
+            SvgElement screen=this.Document.GetElementById(StringTable.GetString1276());
+            SvgElement image=this.Document.GetElementById(StringTable.GetString49());
+            SvgElement imageArea=this.Document.GetElementById(StringTable.GetString1277());
 
             RectangleF lensBounds=lens.GetBounds2();
 
@@ -53,11 +53,11 @@ namespace Experiments {
 
         public override void UpdateView() {
             this.ComputePositions();
-            this.Document.GetRoot().ResetComputedStyles();
-            SvgElement objectElement=this.Document.GetElement(StringTable.GetString1274());
-            this.Document.GetElement(StringTable.GetString1275());
-            SvgElement screen=this.Document.GetElement(StringTable.GetString1276());
-            SvgElement image=this.Document.GetElement(StringTable.GetString49());
+            this.Document.GetRootElement().ResetComputedStyles();
+            SvgElement objectElement=this.Document.GetElementById(StringTable.GetString1274());
+            this.Document.GetElementById(StringTable.GetString1275());
+            SvgElement screen=this.Document.GetElementById(StringTable.GetString1276());
+            SvgElement image=this.Document.GetElementById(StringTable.GetString49());
             objectElement.Attributes.Transform = null;
             objectElement.AlignTo(this.objectPosition, ContentAlignment.TopRight, false);
             screen.Attributes.Transform = null;
@@ -118,7 +118,7 @@ namespace Experiments {
             return table;
         }
 
-        protected override SweepTable CreateTableSchema() {
+        protected override SweepTable CreateTable() {
             SweepTable table=new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString1278(), StringTable.GetString1282(), StringTable.GetString1108(), 0, ConstantGroup.None, false));
             table.AddVariable(new ReadingItem(StringTable.GetString125(), StringTable.GetString1283(), StringTable.GetString1108(), 0, ConstantGroup.None, false));
@@ -131,7 +131,7 @@ namespace Experiments {
             return table;
         }
 
-        protected override ExperimentSession CreateControlSet() {
+        protected override ExperimentSession CreateGraph() {
             ExperimentSession session=new ExperimentSession();
 
             ReadingItem objectDistance=new ReadingItem(StringTable.GetString1278(), StringTable.GetString1282(), StringTable.GetString1108(), 50, ConstantGroup.None, false);
@@ -153,12 +153,12 @@ namespace Experiments {
             return session;
         }
 
-        public override Dictionary<int, float> ComputeResults() {
+        public override Dictionary<int, float> GetExtraValues() {
             Dictionary<int, float> results=new Dictionary<int, float>();
             SweepTable table=this.CloneTable();
-            LinearFit fit=this.Series.Items[0].FitLine(table);
-            results[0]=AcousticMath.RoundSignificant(1f / fit.Slope);
-            results[1]=AcousticMath.RoundSignificant(100f * fit.Slope);
+            LinearFit fit=this.Series.Items[0].BuildLinearFunction(table);
+            results[0]=AcousticMath.RoundSignificant(1f / fit.Slope());
+            results[1]=AcousticMath.RoundSignificant(100f * fit.Slope());
             return results;
         }
     }

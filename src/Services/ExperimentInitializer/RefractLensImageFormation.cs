@@ -19,13 +19,13 @@ IsHighlighted = false;
 }
 
 public override void BuildLayout() {
-SvgElement leftElement = Document.alc(StringTable.jqz());
-SvgElement arrowElement = Document.alc(StringTable.jra());
-SvgElement rightElement = Document.alc(StringTable.jrb());
-SvgElement imageElement = Document.alc(StringTable.GetString49());
-SvgElement clipElement = Document.alc(StringTable.jrc());
-Document.alc(StringTable.jsf());
-SvgElement labelElement = Document.alc(StringTable.jsg());
+SvgElement leftElement = Document.GetElementById(StringTable.jqz());
+SvgElement arrowElement = Document.GetElementById(StringTable.jra());
+SvgElement rightElement = Document.GetElementById(StringTable.jrb());
+SvgElement imageElement = Document.GetElementById(StringTable.GetString49());
+SvgElement clipElement = Document.GetElementById(StringTable.jrc());
+Document.GetElementById(StringTable.jsf());
+SvgElement labelElement = Document.GetElementById(StringTable.jsg());
 RectangleF arrowBounds = arrowElement.GetBounds2();
 leftBounds = leftElement.GetBounds2();
 rightBounds = rightElement.GetBounds2();
@@ -48,18 +48,18 @@ return value * gapWidth / 100F;
 
 public override void UpdateView() {
 UpdatePositions();
-Document.alc().ResetComputedStyles();
-Document.alc(StringTable.jqz());
-SvgElement arrowElement = Document.alc(StringTable.jra());
-SvgElement rightElement = Document.alc(StringTable.jrb());
-SvgElement imageElement = Document.alc(StringTable.GetString49());
-arrowElement.Attributes.aiz = null;
+Document.GetRootElement().ResetComputedStyles();
+Document.GetElementById(StringTable.jqz());
+SvgElement arrowElement = Document.GetElementById(StringTable.jra());
+SvgElement rightElement = Document.GetElementById(StringTable.jrb());
+SvgElement imageElement = Document.GetElementById(StringTable.GetString49());
+arrowElement.Attributes.Transform = null;
 arrowElement.AlignTo(arrowPoint, ContentAlignment.BottomCenter, false);
-rightElement.Attributes.aiz = null;
+rightElement.Attributes.Transform = null;
 rightElement.AlignTo(rightLocation, ContentAlignment.TopLeft, false);
 imageElement.SetAttribute(StringTable.GetString146(), intensity, true);
 imageElement.SetAttribute(StringTable.GetString155(), intensity, true);
-imageElement.Attributes.aiz = null;
+imageElement.Attributes.Transform = null;
 imageElement.ScaleBy(magnification, magnification, false);
 imageElement.Rotate(180F, labelPoint, true);
 imageElement.AlignTo(labelPoint, ContentAlignment.MiddleCenter, true);
@@ -139,7 +139,7 @@ table.GetResults()[StringTable.jsm()][index] = AcousticMath.RoundSignificant(eff
 return table;
 }
 
-protected override SweepTable CreateDataTemplate() {
+protected override SweepTable CreateTable() {
 SweepTable template = new SweepTable();
 template.AddVariable(new ReadingItem(StringTable.iwq(), StringTable.jsr(), StringTable.jkp(), 0F, ConstantGroup.None, false));
 template.AddVariable(new ReadingItem(StringTable.jsn(), StringTable.jss(), StringTable.joa(), 0F, ConstantGroup.None, false));
@@ -154,29 +154,29 @@ template.SetStepValue(10);
 return template;
 }
 
-protected override ExperimentSession CreateParameters() {
+protected override ExperimentSession CreateGraph() {
 ExperimentSession session = new ExperimentSession();
 ReadingItem distance = new ReadingItem(StringTable.iwq(), StringTable.jsr(), StringTable.jkp(), 100F, ConstantGroup.None, false);
-distance.Max(100);
-distance.Min(50);
-distance.Step(0.1F);
+distance.Max = 100;
+distance.Min = 50;
+distance.Step = 0.1F;
 session.AddVariable(distance);
-session.VariableNames().Add(distance.Key());
+session.VariableNames.Add(distance.Key);
 ReadingItem position = new ReadingItem(StringTable.GetString53(), StringTable.jsy(), StringTable.jkp(), 50F, ConstantGroup.None, false);
-position.Max(90);
-position.Min(10);
-position.Step(0.1F);
+position.Max = 90;
+position.Min = 10;
+position.Step = 0.1F;
 session.AddVariable(position);
-session.VariableNames().Add(position.Key());
+session.VariableNames.Add(position.Key);
 ReadingItem focalLength = new ReadingItem(StringTable.jre(), StringTable.jrl(), StringTable.jkp(), 11.5F, ConstantGroup.None, false);
 session.AddVariable(focalLength);
 return session;
 }
 
-public override Dictionary<int, float> __n537257adfe56263f50e0da3d() {
+public override Dictionary<int, float> GetExtraValues() {
 Dictionary<int, float> results = new Dictionary<int, float>();
 SweepTable table = CloneTable();
-LinearFit fit = Series.Items()[0].fjg(table);
+LinearFit fit = Series.Items[0].BuildLinearFunction(table);
 results[0] = AcousticMath.RoundSignificant(fit.Slope() / 4);
 return results;
 }

@@ -21,11 +21,11 @@ IsHighlighted = false;
 #region private methods
 
 public override void BuildLayout() {
-SvgElement lensElement = Document.alc(StringTable.jqz());
-SvgElement objectElement = Document.alc(StringTable.jrb());
-SvgElement sourceElement = Document.alc(StringTable.jrp());
-SvgElement imageElement = Document.alc(StringTable.jth());
-SvgElement clipElement = Document.alc(StringTable.jrc());
+SvgElement lensElement = Document.GetElementById(StringTable.jqz());
+SvgElement objectElement = Document.GetElementById(StringTable.jrb());
+SvgElement sourceElement = Document.GetElementById(StringTable.jrp());
+SvgElement imageElement = Document.GetElementById(StringTable.jth());
+SvgElement clipElement = Document.GetElementById(StringTable.jrc());
 RectangleF sourceBounds = sourceElement.GetBounds2();
 objectBounds = objectElement.GetBounds2();
 sourceLocation = sourceBounds.Location;
@@ -48,18 +48,18 @@ return value * gapWidth / 100F;
 
 public override void UpdateView() {
 UpdatePositions();
-Document.alc().ResetComputedStyles();
-SvgElement lensElement = Document.alc(StringTable.jqz());
-SvgElement sourceElement = Document.alc(StringTable.jrp());
-SvgElement objectElement = Document.alc(StringTable.jrb());
-SvgElement imageElement = Document.alc(StringTable.jth());
-lensElement.Attributes.aiz = null;
+Document.GetRootElement().ResetComputedStyles();
+SvgElement lensElement = Document.GetElementById(StringTable.jqz());
+SvgElement sourceElement = Document.GetElementById(StringTable.jrp());
+SvgElement objectElement = Document.GetElementById(StringTable.jrb());
+SvgElement imageElement = Document.GetElementById(StringTable.jth());
+lensElement.Attributes.Transform = null;
 lensElement.AlignTo(leftLocation, ContentAlignment.TopRight, false);
-objectElement.Attributes.aiz = null;
+objectElement.Attributes.Transform = null;
 objectElement.AlignTo(rightLocation, ContentAlignment.TopRight, false);
 imageElement.SetAttribute(StringTable.GetString146(), intensity, true);
 imageElement.SetAttribute(StringTable.GetString155(), intensity, true);
-imageElement.Attributes.aiz = null;
+imageElement.Attributes.Transform = null;
 imageElement.ScaleBy(scaleFactor, scaleFactor, false);
 imageElement.AlignTo(labelPoint, ContentAlignment.MiddleCenter, true);
 imageElement.Rotate(180F, labelPoint, true);
@@ -110,7 +110,7 @@ table.GetResults()[StringTable.jtj()][index] = AcousticMath.RoundSignificant(ima
 return table;
 }
 
-protected override SweepTable CreateDataTemplate() {
+protected override SweepTable CreateTable() {
 SweepTable template = new SweepTable();
 template.AddVariable(new ReadingItem(StringTable.jrd(), StringTable.jrh(), StringTable.jkp(), 0F, ConstantGroup.None, false));
 template.AddVariable(new ReadingItem(StringTable.GetString125(), StringTable.jri(), StringTable.jkp(), 0F, ConstantGroup.None, false));
@@ -122,20 +122,20 @@ template.SetStepValue(5);
 return template;
 }
 
-protected override ExperimentSession CreateParameters() {
+protected override ExperimentSession CreateGraph() {
 ExperimentSession session = new ExperimentSession();
 ReadingItem objectDistance = new ReadingItem(StringTable.jrd(), StringTable.jrh(), StringTable.jkp(), 20F, ConstantGroup.None, false);
-objectDistance.Max(80);
-objectDistance.Min(15);
-objectDistance.Step(0.1F);
+objectDistance.Max = 80;
+objectDistance.Min = 15;
+objectDistance.Step = 0.1F;
 session.AddVariable(objectDistance);
-session.VariableNames().Add(objectDistance.Key());
+session.VariableNames.Add(objectDistance.Key);
 ReadingItem imageDistance = new ReadingItem(StringTable.GetString125(), StringTable.jri(), StringTable.jkp(), 10F, ConstantGroup.None, false);
-imageDistance.Max(80);
-imageDistance.Min(12);
-imageDistance.Step(0.1F);
+imageDistance.Max = 80;
+imageDistance.Min = 12;
+imageDistance.Step = 0.1F;
 session.AddVariable(imageDistance);
-session.VariableNames().Add(imageDistance.Key());
+session.VariableNames.Add(imageDistance.Key);
 ReadingItem focalLength = new ReadingItem(StringTable.jre(), StringTable.jrl(), StringTable.jkp(), 11F, ConstantGroup.None, false);
 session.AddVariable(focalLength);
 return session;
@@ -143,10 +143,10 @@ return session;
 #endregion
 
 #region output
-public override Dictionary<int, float> __n537257adfe56263f50e0da3d() {
+public override Dictionary<int, float> GetExtraValues() {
 Dictionary<int, float> results = new Dictionary<int, float>();
 SweepTable table = CloneTable();
-LinearFit fit = Series.Items()[0].fjg(table);
+LinearFit fit = Series.Items[0].BuildLinearFunction(table);
 float average = (fit.XIntercept() + fit.Intercept()) / 2;
 results[0] = AcousticMath.RoundSignificant(average);
 results[1] = AcousticMath.RoundSignificant(1 / average);

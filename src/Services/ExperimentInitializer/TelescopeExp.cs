@@ -21,10 +21,10 @@ IsHighlighted = true;
 }
 
 public override void BuildLayout() {
-SvgElement source = Document.alc(StringTable.jrm());
-SvgElement aperture = Document.alc(StringTable.jrp());
-Document.alc(StringTable.jro());
-SvgElement pointer = Document.alc(StringTable.jsz());
+SvgElement source = Document.GetElementById(StringTable.jrm());
+SvgElement aperture = Document.GetElementById(StringTable.jrp());
+Document.GetElementById(StringTable.jro());
+SvgElement pointer = Document.GetElementById(StringTable.jsz());
 sourceBounds = source.GetBounds2();
 RectangleF apertureRect = aperture.GetBounds2();
 center = new PointF(sourceBounds.X + sourceBounds.Width / 2F, sourceBounds.Y + sourceBounds.Height / 2F);
@@ -32,7 +32,7 @@ apertureBounds = new RectangleF(center.X - apertureRect.Width / 2F, sourceBounds
 leftPoint = new PointF(apertureBounds.X, center.Y);
 rightPoint = new PointF(apertureBounds.Right, center.Y);
 bottomPoint = new PointF(center.X, apertureBounds.Bottom * 0.95F);
-SvgElement root = Document.alc();
+SvgElement root = Document.GetRootElement();
 aperture.AlignTo(center, ContentAlignment.BottomCenter, true);
 SetLineEndpoints(AddOptionalBold(source, false, StringTable.ixz()), center, bottomPoint);
 SetLineEndpoints(AddOptionalBold(source, false, StringTable.ixz()), apertureBounds.Location, new PointF(leftPoint.X, apertureBounds.Bottom));
@@ -70,21 +70,21 @@ upperSize = upperItem.GetBounds2().Size;
 lowerItem.AlignTo(anchor, ContentAlignment.BottomCenter, true);
 leftGraphic = (ArcDialScale)(object)ApparatusDefinition.CreateInstrument(StringTable.jdf());
 rightGraphic = (ArcDialScale)(object)ApparatusDefinition.CreateInstrument(StringTable.jdf());
-leftGraphic.Canvas().alc().SetVisibility(false);
-rightGraphic.Canvas().alc().SetVisibility(false);
-Annotations.Add(rightGraphic.Canvas().alc());
-Annotations.Add(leftGraphic.Canvas().alc());
+leftGraphic.Canvas.GetRootElement().SetVisibility(false);
+rightGraphic.Canvas.GetRootElement().SetVisibility(false);
+Annotations.Add(rightGraphic.Canvas.GetRootElement());
+Annotations.Add(leftGraphic.Canvas.GetRootElement());
 leftGraphic.SetLabelsScale(0.15F);
 rightGraphic.SetLabelsScale(0.15F);
 }
 
 public override void UpdateView() {
-Document.alc().ResetComputedStyles();
-SvgElement mirror = Document.alc(StringTable.jro());
+Document.GetRootElement().ResetComputedStyles();
+SvgElement mirror = Document.GetElementById(StringTable.jro());
 ComputeGeometry();
 SetLineEndpoints(ray1Label, incidentEnd, center);
 SetLineEndpoints(ray2Label, reflectedEnd, normalEnd);
-incidentLabel.Attributes.aiz = null;
+incidentLabel.Attributes.Transform = null;
 incidentLabel.AlignTo(new PointF(incidentEnd.X - 10F, incidentEnd.Y), ContentAlignment.MiddleRight, true);
 reflectedLabel.AlignTo(new PointF(reflectedEnd.X - 10F, reflectedEnd.Y), ContentAlignment.MiddleRight, true);
 leftArcLabel.AlignTo(new PointF(arcPointA.X + 6F, arcPointA.Y + 6F), ContentAlignment.TopLeft, true);
@@ -96,10 +96,10 @@ centerLabelB.AlignTo(arcPointB, ContentAlignment.MiddleCenter, true);
 centerLabelC.AlignTo(arcPointC, ContentAlignment.MiddleCenter, true);
 centerLabelD.AlignTo(arcPointD, ContentAlignment.MiddleCenter, true);
 float mirrorAngle = Graph.GetValueByName(StringTable.jro());
-mirror.Attributes.aiz = null;
+mirror.Attributes.Transform = null;
 mirror.AlignTo(normalEnd, ContentAlignment.MiddleCenter, true);
 mirror.Rotate(mirrorAngle, normalEnd, true);
-lowerItem.Attributes.aiz = null;
+lowerItem.Attributes.Transform = null;
 SetLineEndpoints(titleLabel, anchor, arcMarkC);
 upperItem.AlignTo(arcMarkA, ContentAlignment.BottomCenter, true);
 lowerItem.AlignTo(arcMarkB, ContentAlignment.BottomCenter, true);
@@ -165,7 +165,7 @@ table.GetResults()[StringTable.jtb()][count] = AcousticMath.RoundSignificant(rat
 return table;
 }
 
-protected override SweepTable CreateDataTemplate() {
+protected override SweepTable CreateTable() {
 SweepTable template = new SweepTable();
 template.AddVariable(new ReadingItem(StringTable.GetString247(), StringTable.jnc(), StringTable.jkp(), 0.0F, ConstantGroup.None, false));
 template.AddVariable(new ReadingItem(StringTable.jir(), StringTable.jtc(), StringTable.jky(), 0.0F, ConstantGroup.None, false));
@@ -179,20 +179,20 @@ template.SetStepValue(1);
 return template;
 }
 
-protected override ExperimentSession CreateParameters() {
+protected override ExperimentSession CreateGraph() {
 ExperimentSession session = new ExperimentSession();
 ReadingItem focal = new ReadingItem(StringTable.GetString247(), StringTable.jnc(), StringTable.jkp(), 1, ConstantGroup.None, false);
-focal.Max(6);
-focal.Min(1);
-focal.Step(0.1F);
+focal.Max = 6;
+focal.Min = 1;
+focal.Step = 0.1F;
 session.AddVariable(focal);
-session.VariableNames().Add(focal.Key());
+session.VariableNames.Add(focal.Key);
 ReadingItem angle = new ReadingItem(StringTable.jro(), StringTable.jsc(), StringTable.jky(), 10F, ConstantGroup.None, false);
-angle.Max(30);
-angle.Min(5);
-angle.Step(0.1F);
+angle.Max = 30;
+angle.Min = 5;
+angle.Step = 0.1F;
 session.AddVariable(angle);
-session.VariableNames().Add(angle.Key());
+session.VariableNames.Add(angle.Key);
 ReadingItem height = new ReadingItem(StringTable.GetString53(), StringTable.jtg(), StringTable.jkp(), 20, ConstantGroup.None, true);
 session.AddVariable(height);
 return session;
@@ -208,15 +208,15 @@ return value / height * apertureBounds.Width;
 #endregion
 
 public override void OnChangedFlagSet() {
-leftGraphic.Canvas().alc().SetVisibility(IsChanged);
-rightGraphic.Canvas().alc().SetVisibility(IsChanged);
+leftGraphic.Canvas.GetRootElement().SetVisibility(IsChanged);
+rightGraphic.Canvas.GetRootElement().SetVisibility(IsChanged);
 }
 
 #region output
-public override Dictionary<int, float> __n537257adfe56263f50e0da3d() {
+public override Dictionary<int, float> GetExtraValues() {
 Dictionary<int, float> results = new Dictionary<int, float>();
 SweepTable table = CloneTable();
-LinearFit fit = Series.Items()[0].fjg(table);
+LinearFit fit = Series.Items[0].BuildLinearFunction(table);
 results[0] = AcousticMath.RoundSignificant(fit.Slope() * 2);
 return results;
 }

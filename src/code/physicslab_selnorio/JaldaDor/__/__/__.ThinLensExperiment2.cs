@@ -57,7 +57,7 @@ namespace Experiments
 			
 			RectangleF img1area = img1.GetBounds2();
 			RectangleF img2area = img2.GetBounds2();
-			SvgElement autobd = Document.GetRoot();
+			SvgElement autobd = Document.GetRootElement();
 			RectangleF img1r = new RectangleF(img1area.X + img1area.Width / 2, img1area.Y, span / 20, span);
 			RectangleF img2r = new RectangleF(imageCenter.X, img2area.Y, span / 20, span);
 			objectRuler = autobd.AddChildFromXml(GridAxis.BuildGridPath(img1r, StringTable.GetString0(), false, 5, 100), -1);
@@ -79,7 +79,7 @@ namespace Experiments
 		public override void UpdateView()
 		{
 			ComputeLensPositions();
-			Document.GetRoot().ResetComputedStyles();
+			Document.GetRootElement().ResetComputedStyles();
 			SvgElement mirrorL = Document.GetElementById(StringTable.GetObjectElementId());
 			SvgElement incline = Document.GetElementById(StringTable.GetScreenElementId());
 			SvgElement framethr = Document.GetElementById(StringTable.GetString49());
@@ -124,8 +124,8 @@ namespace Experiments
 
 			kv.Add(new KeyValuePair<string, string>(StringTable.GetObjectDistanceKey(), StringTable.GetReciprocalKey()));
 			Chart2 Lines = new Chart2(kv, lines);
-			Lines.Items()[0].SetShowTrendLine(true);
-			Lines.Items()[0].SetShowMarkers(true);
+			Lines.Items[0].HasSlope = true;
+			Lines.Items[0].HasIntercept = true;
 			return Lines;
 		}
 
@@ -151,7 +151,7 @@ namespace Experiments
 			return Data;
 		}
 
-		protected override SweepTable CreateDataColumns()
+		protected override SweepTable CreateTable()
 		{
 			SweepTable Data = new SweepTable();
 			Data.AddVariable(new ReadingItem(StringTable.GetObjectDistanceKey(), StringTable.GetObjectDistanceLabel(), StringTable.GetCentimeterUnit(), 0, Experiment.ConstantGroup.None, false));
@@ -165,23 +165,23 @@ namespace Experiments
 			return Data;
 		}
 
-		protected override ExperimentSession BuildParameterSet()
+		protected override ExperimentSession CreateGraph()
 		{
 			ExperimentSession Man = new ExperimentSession();
 			
 			ReadingItem k1 = new ReadingItem(StringTable.GetObjectDistanceKey(), StringTable.GetObjectDistanceLabel(), StringTable.GetCentimeterUnit(), 50, Experiment.ConstantGroup.None, false);
-			k1.Max(50);
-			k1.Min(20);
-			k1.Step(0.1f);
+			k1.Max = 50;
+			k1.Min = 20;
+			k1.Step = 0.1f;
 			Man.AddVariable(k1);
-			Man.VariableNames().Add(k1.Key());
+			Man.VariableNames.Add(k1.Key);
 			ReadingItem k2 = new ReadingItem(StringTable.GetString125(), StringTable.GetImageDistanceLabel(), StringTable.GetCentimeterUnit(), 50, Experiment.ConstantGroup.None, false);
-			k2.Max(60);
-			k2.Min(15);
-			k2.Step(0.1f);
+			k2.Max = 60;
+			k2.Min = 15;
+			k2.Step = 0.1f;
 			Man.AddVariable(k2);
 			
-			Man.VariableNames().Add(k2.Key());
+			Man.VariableNames.Add(k2.Key);
 			ReadingItem k3 = new ReadingItem(StringTable.GetFocalLengthKey(), StringTable.GetFocalLengthLabel(), StringTable.GetCentimeterUnit(), 12, Experiment.ConstantGroup.None, false);
 			Man.AddVariable(k3);
 			return Man;
@@ -191,12 +191,12 @@ namespace Experiments
 			objectRuler.SetVisibility(IsChanged);
 			imageRuler.SetVisibility(IsChanged);
 		}
-		public override Dictionary<int, float> GetSolutions()
+		public override Dictionary<int, float> GetExtraValues()
 		{
 			Dictionary<int, float> params2sol = new Dictionary<int, float>();
 			
 			SweepTable Data = CloneTable();
-			LinearFit q = Series.Items()[0].FitLinear(Data);
+			LinearFit q = Series.Items[0].BuildLinearFunction(Data);
 			params2sol[0] = AcousticMath.RoundSignificant((float)1 / q.Slope());
 			params2sol[1] = AcousticMath.RoundSignificant(q.XIntercept());
 			return params2sol;
