@@ -184,12 +184,6 @@ namespace App.Text
         public static string GetString132() => "cy";
         public static string GetString133() => "rx";
         public static string GetString134() => "ry";
-        public static string GetString135() => "x1";
-        public static string GetString136() => "x2";
-        public static string GetString137() => "y1";
-        public static string GetString138() => "y2";
-        public static string GetString139() => "dx";
-        public static string GetString140() => "dy";
         public static string GetString141() => "fx";
         public static string GetString142() => "fy";
         public static string GetString143() => "class";
@@ -197,7 +191,6 @@ namespace App.Text
         public static string GetString145() => "display";
         public static string GetString146() => "opacity";
         public static string GetString147() => "viewBox";
-        public static string GetString148() => "name";
         public static string GetString149() => "href";
         public static string GetString150() => "height";
         public static string GetString151() => "offset";
@@ -230,7 +223,6 @@ namespace App.Text
         public static string GetString179() => "px";
         public static string GetString180() => "%";
         public static string GetString181() => "(";
-        public static string GetString182() => "#";
         public static string GetString183() => "bold";
         public static string GetString184() => "butt";
         public static string GetString185() => "round";
@@ -241,9 +233,9 @@ namespace App.Text
         public static string GetString190() => "<!DOCTYPE[^>]*>";
         public static string GetString191() => @"(\s)[\w\-]+:([\w\-]+\s*=)";
         public static string GetString192() => "$1$2";
-        public static string GetString193() => "symbol";
+        public static string GetString193() => "defs";
         public static string GetString194() => "g";
-        public static string GetString195() => "defs";
+        public static string GetString195() => "symbol";
         public static string GetString196() => "use";
         public static string GetString197() => "clipPath";
         public static string GetString198() => "tspan";
@@ -551,6 +543,31 @@ namespace App.Text
         public static string WhiteSpaceBetweenMultiCharOpts() => @"^\s+|\s+$|\s(?=\s)";
 
         // ---- Experiment core (ExperimentBase, ChartSeries, the free sample experiment) ----
+        public static string GetString724() => "t";
+        public static string GetString728() => "a";
+        public static string GetString1057() => "T";
+        public static string GetString1100() => "pivot";
+        public static string GetString1101() => "rope";
+        public static string GetString1102() => "bob";
+        public static string GetString1103() => "T2";
+        public static string GetString1104() => "n";
+        public static string GetString1105() => "t1";
+        public static string GetString1106() => "t2";
+        public static string GetString1107() => "Length of pendulum";
+        public static string GetString1108() => "cm";
+        public static string GetString1109() => "Time for oscillations (1st)";
+        public static string GetString1110() => "Time for oscillations (2nd)";
+        public static string GetString1111() => "Mean time";
+        public static string GetString1112() => "Period";
+        public static string GetString1113() => "Period squared";
+        public static string GetString1114() => "s²";
+        public static string GetString1115() => "Length of pendulum";
+        public static string GetString1116() => "Amplitude";
+        public static string GetString1117() => "°";
+        public static string GetString1118() => "Acceleration due to gravity";
+        public static string GetString1119() => "m/s²";
+        public static string GetString1120() => "Number of oscillations";
+        public static string GetString1121() => "pendulum";
         public static string GetAnnotationFormat() => @"<frame x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}""/>";
         public static string GetBackgroundFillValue() => "#888888";
         public static string GetBaseColor() => "#FF0000";
