@@ -72,7 +72,7 @@ float focalLength = Graph.GetValue(StringTable.jre());
 float objectOffset = ToPixels(objectDistance);
 float imageOffset = ToPixels(imageDistance);
 leftLocation = new PointF(sourceLocation.X - objectOffset, lensBounds.Y);
-rightLocation = new PointF(sourceLocation.X - imageOffset, objectBounds.Y);
+rightLocation = new PointF(sourceLocation.X + imageOffset, objectBounds.Y);
 float epsilon = 1E-05F;
 float expected = focalLength * objectDistance / (objectDistance - focalLength + epsilon);
 if (expected < 0) {
