@@ -647,7 +647,7 @@ namespace App.Text
         public static string ipd() => "C";
         public static string jcb() => "1/x";
         public static string jir() => "i";
-        public static string jjm() => "θ";
+        public static string jjm() => "α";
         public static string jjx() => "r";
         public static string jkp() => "cm";
         public static string jnc() => "Distance AC";
@@ -662,15 +662,15 @@ namespace App.Text
         public static string jri() => "Image distance";
         public static string jrl() => "Focal length";
         public static string jrm() => "paper";
-        public static string jro() => "observer";
-        public static string jrp() => "stand";
+        public static string jro() => "marker";
+        public static string jrp() => "source";
         public static string jrr() => "P1";
         public static string jrs() => "P2";
         public static string jrt() => "P3";
         public static string jru() => "P4";
         public static string jrv() => "#FF00FF";
-        public static string jry() => "#00FFFF";
-        public static string jsc() => "Observer angle";
+        public static string jry() => "#00CED1";
+        public static string jsc() => "Marker angle";
         public static string jsf() => "object_area";
         public static string jsg() => "image_area";
         public static string jsh() => "N";
@@ -688,7 +688,7 @@ namespace App.Text
         public static string jsx() => "D² - d²";
         public static string jsy() => "Lens position";
         public static string jsz() => "eye_view";
-        public static string jta() => "M";
+        public static string jta() => "Q";
         public static string jtb() => "h/2x";
         public static string jtc() => "Angle of incidence";
         public static string jtd() => "Angle of reflection";
