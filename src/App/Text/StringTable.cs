@@ -812,9 +812,7 @@ namespace App.Text
 
         // ---- Experiments: electricity 1-6 ----
         public static string GetString1050() => "division";
-        public static string GetString1052() => "ρ";
         public static string GetString1128() => "R";
-        public static string GetString1174() => "ruler";
         public static string GetString1346() => "E";
         public static string GetString1395() => "Ω";
         public static string GetString1428() => "subdivision";
