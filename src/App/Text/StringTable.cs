@@ -439,8 +439,6 @@ namespace App.Text
         public static string GetQuadraticFitFormat() => "y = {0}x² {1} {2}x {3} {4}";
         public static string GetResultsKey() => "result";
         public static string GetStepKey() => "step_input";
-        public static string GetString247() => "x";
-        public static string GetString304() => "y";
         public static string GetString335() => "1";
         public static string GetString361() => "2";
         public static string GetString438() => "Lab";
@@ -475,7 +473,6 @@ namespace App.Text
         public static string GetString688() => "Carbon Disulphide";
         public static string GetString689() => "Chloroform";
         public static string GetString690() => "Ethylene Dibromide";
-        public static string GetString691() => "kg";
         public static string GetString692() => "Steel";
         public static string GetString693() => "Brass";
         public static string GetString694() => "Iron";
