@@ -27,10 +27,10 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            SvgElement source = Document.GetElement(StringTable.SourceGroupId());
-            SvgElement prism = Document.GetElement(StringTable.PrismGroupId());
-            SvgElement target = Document.GetElement(StringTable.TargetGroupId());
-            SvgElement extra = Document.GetElement(StringTable.PrismAngleKey());
+            SvgElement source = Document.GetElementById(StringTable.SourceGroupId());
+            SvgElement prism = Document.GetElementById(StringTable.PrismGroupId());
+            SvgElement target = Document.GetElementById(StringTable.TargetGroupId());
+            SvgElement extra = Document.GetElementById(StringTable.PrismAngleKey());
             SourceBounds = source.GetBounds2();
             TargetBounds = target.GetBounds2();
             ExtraBounds = extra.GetBounds2();
@@ -42,7 +42,7 @@ namespace Experiments
             float diameterOfTrueSimulation = Graph.GetValue(StringTable.GetString53());
             ScalePercent = (100f * PrismBounds.Width / diameterOfTrueSimulation);
 
-            SvgElement root = Document.GetElement();
+            SvgElement root = Document.GetRootElement();
 
             float cosTheta = (float)Math.Cos(Math.PI / 3f);
             float sinTheta = (float)Math.Sin(Math.PI / 3f);
@@ -99,19 +99,19 @@ namespace Experiments
 
             IncidenceHandle = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.DialApparatusName());
             EmergenceHandle = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.DialApparatusName());
-            IncidenceHandle.Canvas().GetElement().SetVisibility(false);
-            EmergenceHandle.Canvas().GetElement().SetVisibility(false);
+            IncidenceHandle.Canvas.GetRootElement().SetVisibility(false);
+            EmergenceHandle.Canvas.GetRootElement().SetVisibility(false);
             IncidenceHandle.SetLabelsScale(0.8f);
             EmergenceHandle.SetLabelsScale(0.2f);
-            Annotations.Add(EmergenceHandle.Canvas().GetElement());
-            Annotations.Add(IncidenceHandle.Canvas().GetElement());
+            Annotations.Add(EmergenceHandle.Canvas.GetRootElement());
+            Annotations.Add(IncidenceHandle.Canvas.GetRootElement());
         }
 
         public override void UpdateView()
         {
-            Document.GetElement().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             ComputeGeometry();
-            SvgElement protractor = Document.GetElement(StringTable.PrismAngleKey());
+            SvgElement protractor = Document.GetElementById(StringTable.PrismAngleKey());
 
             SetLineEndpoints(IncidentRayLine, RayStartPoint, ApexPoint);
             SetLineEndpoints(ExitRayLine, ApexPoint, ExitPoint);
@@ -238,7 +238,7 @@ namespace Experiments
             lineShapes.Add(LineShape.LINEAR);
             lineRelationships.Add(new KeyValuePair<string, string>(StringTable.AngleSumKey(), StringTable.DeviationKey()));
             Chart2 trueSimulation = new Chart2(lineRelationships, lineShapes);
-            trueSimulation.Items()[0].SetIsSelected(true);
+            trueSimulation.Items[0].HasIntercept = true;
             return trueSimulation;
         }
 
@@ -262,7 +262,7 @@ namespace Experiments
             return fieldsDataTable;
         }
 
-        protected override SweepTable CreateTableSchema()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.IncidenceAngleKey(), StringTable.IncidenceAngleName(), StringTable.DegreeUnit(), 0f, ConstantGroup.None, false));
@@ -275,21 +275,21 @@ namespace Experiments
             return table;
         }
 
-        protected override ExperimentSession CreateVariableList()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession containedFields = new ExperimentSession();
             ReadingItem degreesTopField = new ReadingItem(StringTable.IncidenceAngleKey(), StringTable.IncidenceAngleName(), StringTable.DegreeUnit(), 5f, ConstantGroup.None, false);
-            degreesTopField.Max(25f);
-            degreesTopField.Min(2f);
-            degreesTopField.Step(0.1f);
+            degreesTopField.Max = 25f;
+            degreesTopField.Min = 2f;
+            degreesTopField.Step = 0.1f;
             containedFields.AddVariable(degreesTopField);
-            containedFields.VariableNames().Add(degreesTopField.Key());
+            containedFields.VariableNames.Add(degreesTopField.Key);
             ReadingItem nonIsoscelesField = new ReadingItem(StringTable.PrismAngleKey(), StringTable.PrismAngleName(), StringTable.DegreeUnit(), 20f, ConstantGroup.None, false);
-            nonIsoscelesField.Max(86f);
-            nonIsoscelesField.Min(2f);
-            nonIsoscelesField.Step(0.1f);
+            nonIsoscelesField.Max = 86f;
+            nonIsoscelesField.Min = 2f;
+            nonIsoscelesField.Step = 0.1f;
             containedFields.AddVariable(nonIsoscelesField);
-            containedFields.VariableNames().Add(nonIsoscelesField.Key());
+            containedFields.VariableNames.Add(nonIsoscelesField.Key);
             ReadingItem widthField = new ReadingItem(StringTable.GetString53(), StringTable.WidthName(), StringTable.WidthUnit(), 15f, ConstantGroup.None, true);
             ReadingItem indexOfRefractionField = new ReadingItem(StringTable.RefractiveIndexKey(), StringTable.RefractiveIndexName(), StringTable.GetString0(), 1.5f, ConstantGroup.RefractiveIndex, false);
             containedFields.AddVariable(widthField);
@@ -299,16 +299,16 @@ namespace Experiments
 
         public override void OnChangedFlagSet()
         {
-            IncidenceHandle.Canvas().GetElement().SetVisibility(IsChanged);
-            EmergenceHandle.Canvas().GetElement().SetVisibility(IsChanged);
-            Document.GetElement(StringTable.PrismGroupId()).SetVisibility(!IsChanged);
+            IncidenceHandle.Canvas.GetRootElement().SetVisibility(IsChanged);
+            EmergenceHandle.Canvas.GetRootElement().SetVisibility(IsChanged);
+            Document.GetElementById(StringTable.PrismGroupId()).SetVisibility(!IsChanged);
         }
 
-        public override Dictionary<int, float> GetInitialValues()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> initialValues = new Dictionary<int, float>();
             SweepTable fieldsDataTable = CloneTable();
-            LinearFit fit = Series.Items()[0].GetFit(fieldsDataTable);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(fieldsDataTable);
             initialValues[0] = AcousticMath.RoundSignificant((double)(fit.Intercept() / 2f));
             return initialValues;
         }

@@ -103,10 +103,10 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            SvgElement paper = Document.alc(StringTable.jrm());
-            SvgElement prism = Document.alc(StringTable.jqq());
-            SvgElement view = Document.alc(StringTable.jrn());
-            SvgElement marker = Document.alc(StringTable.jro());
+            SvgElement paper = Document.GetElementById(StringTable.jrm());
+            SvgElement prism = Document.GetElementById(StringTable.jqq());
+            SvgElement view = Document.GetElementById(StringTable.jrn());
+            SvgElement marker = Document.GetElementById(StringTable.jro());
 
             paperBounds = paper.GetBounds2();
             viewBounds = view.GetBounds2();
@@ -117,7 +117,7 @@ namespace Experiments
             prismBounds = prism.GetBounds2();
             float sideLength = Graph.GetValue(StringTable.GetString53());
             screenScale = 100 * prismBounds.Width / sideLength;
-            SvgElement root = Document.alc();
+            SvgElement root = Document.GetRootElement();
             float cos60 = (float)Math.Cos(Math.PI / 3);
             float sin60 = (float)Math.Sin(Math.PI / 3);
             float halfWidth = prismBounds.Width / 2;
@@ -169,12 +169,12 @@ namespace Experiments
 
             deviationDial = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.jdf());
             exitDial = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.jdf());
-            deviationDial.Canvas().alc().SetVisibility(false);
-            exitDial.Canvas().alc().SetVisibility(false);
+            deviationDial.Canvas.GetRootElement().SetVisibility(false);
+            exitDial.Canvas.GetRootElement().SetVisibility(false);
             deviationDial.SetLabelsScale(0.6f);
             exitDial.SetLabelsScale(0.2f);
-            Annotations.Add(exitDial.Canvas().alc());
-            Annotations.Add(deviationDial.Canvas().alc());
+            Annotations.Add(exitDial.Canvas.GetRootElement());
+            Annotations.Add(deviationDial.Canvas.GetRootElement());
         }
 
         /// <summary>物理单位转换为屏幕单位
@@ -187,11 +187,11 @@ namespace Experiments
 
         public override void UpdateView()
         {
-            Document.alc().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             ComputeRays();
 
-            SvgElement paper = Document.alc(StringTable.jrm());
-            SvgElement marker = Document.alc(StringTable.jro());
+            SvgElement paper = Document.GetElementById(StringTable.jrm());
+            SvgElement marker = Document.GetElementById(StringTable.jro());
 
             // 放置器件
             SetLineEndpoints(incidentRay, incidentStart, entryPoint);
@@ -214,8 +214,8 @@ namespace Experiments
             pin2Marker.AlignTo(pin2, ContentAlignment.MiddleCenter, true);
             pin3Marker.AlignTo(pin3, ContentAlignment.MiddleCenter, true);
             pin4Marker.AlignTo(pin4, ContentAlignment.MiddleCenter, true);
-            viewPin1Marker.Attributes.aiz = null;
-            viewPin2Marker.Attributes.aiz = null;
+            viewPin1Marker.Attributes.Transform = null;
+            viewPin2Marker.Attributes.Transform = null;
             viewPin1Marker.ScaleBy(0.5f, 0.5f, false);
             viewPin2Marker.ScaleBy(0.5f, 0.5f, false);
             viewPin1Marker.AlignTo(viewPin1, ContentAlignment.BottomCenter, true);
@@ -230,7 +230,7 @@ namespace Experiments
 
             float surfaceAngle = Graph.GetValueByName(StringTable.jjm());
             Graph.GetValueByName(StringTable.jro());
-            marker.Attributes.aiz = null;
+            marker.Attributes.Transform = null;
             marker.AlignTo(emergentEnd, ContentAlignment.MiddleCenter, true);
             float slopeAngle = GetSlopeAngle(new PointF[] { pin3, pin4 });
             if (slopeAngle < 0) {
@@ -353,7 +353,7 @@ namespace Experiments
             return table;
         }
 
-        protected override SweepTable CreateDefaultTable()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.jjm(), StringTable.jto(), StringTable.jky(), 0, Experiment.ConstantGroup.None, false));
@@ -365,21 +365,21 @@ namespace Experiments
             return table;
         }
 
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem surfaceAngle = new ReadingItem(StringTable.jjm(), StringTable.jto(), StringTable.jky(), 35, Experiment.ConstantGroup.None, false);
-            surfaceAngle.Max(80);
-            surfaceAngle.Min(5);
-            surfaceAngle.Step(0.1f);
+            surfaceAngle.Max = 80;
+            surfaceAngle.Min = 5;
+            surfaceAngle.Step = 0.1f;
             session.AddVariable(surfaceAngle);
-            session.VariableNames().Add(surfaceAngle.Key());
+            session.VariableNames.Add(surfaceAngle.Key);
             ReadingItem bottomAngle = new ReadingItem(StringTable.jro(), StringTable.jsc(), StringTable.jky(), 20, Experiment.ConstantGroup.None, false);
-            bottomAngle.Max(80);
-            bottomAngle.Min(2);
-            bottomAngle.Step(0.1f);
+            bottomAngle.Max = 80;
+            bottomAngle.Min = 2;
+            bottomAngle.Step = 0.1f;
             session.AddVariable(bottomAngle);
-            session.VariableNames().Add(bottomAngle.Key());
+            session.VariableNames.Add(bottomAngle.Key);
             ReadingItem sideLength = new ReadingItem(StringTable.GetString53(), StringTable.jsd(), StringTable.jkp(), 15, Experiment.ConstantGroup.None, true);
             ReadingItem refractiveIndex = new ReadingItem(StringTable.jkl(), StringTable.jse(), StringTable.GetString0(), 1.5f, Experiment.ConstantGroup.RefractiveIndex, false);
             session.AddVariable(sideLength);
@@ -389,17 +389,17 @@ namespace Experiments
 
         public override void OnChangedFlagSet()
         {
-            deviationDial.Canvas().alc().SetVisibility(IsChanged);
-            exitDial.Canvas().alc().SetVisibility(IsChanged);
-            Document.alc(StringTable.jqq()).SetVisibility(!IsChanged);
+            deviationDial.Canvas.GetRootElement().SetVisibility(IsChanged);
+            exitDial.Canvas.GetRootElement().SetVisibility(IsChanged);
+            Document.GetElementById(StringTable.jqq()).SetVisibility(!IsChanged);
         }
 
-        public override Dictionary<int, float> __n537257adfe56263f50e0da3d()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
 
             var table = CloneTable();
-            float minDeviation = Series.Items()[0].fjh(table).ard();
+            float minDeviation = Series.Items[0].BuildQuadraticFunction(table).ValueAtVertex();
 
             double refractiveIndex = Math.Sin((60 + minDeviation) / 2 * Math.PI / 180) / Math.Sin(Math.PI / 6);
             results[0] = AcousticMath.RoundSignificant(refractiveIndex);

@@ -19,12 +19,12 @@ namespace Experiments {
         }
         
         public override void BuildLayout() {
-            Controls.SvgElement r = this.Document.alc(App.Text.StringTable.jrm());
-            Controls.SvgElement op = this.Document.alc(App.Text.StringTable.jqq());
-            Controls.SvgElement r0 = this.Document.alc(App.Text.StringTable.jrn());
-            Controls.SvgElement r1 = this.Document.alc(App.Text.StringTable.jro());
-            Controls.SvgElement r2 = this.Document.alc(App.Text.StringTable.jrp());
-            Controls.SvgElement op0 = this.Document.alc();
+            Controls.SvgElement r = this.Document.GetElementById(App.Text.StringTable.jrm());
+            Controls.SvgElement op = this.Document.GetElementById(App.Text.StringTable.jqq());
+            Controls.SvgElement r0 = this.Document.GetElementById(App.Text.StringTable.jrn());
+            Controls.SvgElement r1 = this.Document.GetElementById(App.Text.StringTable.jro());
+            Controls.SvgElement r2 = this.Document.GetElementById(App.Text.StringTable.jrp());
+            Controls.SvgElement op0 = this.Document.GetRootElement();
             op.SetAttribute(App.Text.StringTable.GetString146(), 0.5F, true);
             this.gqc = r.GetBounds2();
             this.gqa = op.GetBounds2();
@@ -90,10 +90,10 @@ namespace Experiments {
             this.gsd.AlignTo(this.gqk, System.Drawing.ContentAlignment.TopLeft, true);
             this.gse = ((ArcDialScale)(App.Controls.ApparatusDefinition.CreateInstrument(App.Text.StringTable.jdf())));
             this.gsf = ((ArcDialScale)(App.Controls.ApparatusDefinition.CreateInstrument(App.Text.StringTable.jdf())));
-            this.gse.Canvas().alc().SetVisibility(false);
-            this.gsf.Canvas().alc().SetVisibility(false);
-            this.Annotations.Add(this.gse.Canvas().alc());
-            this.Annotations.Add(this.gsf.Canvas().alc());
+            this.gse.Canvas.GetRootElement().SetVisibility(false);
+            this.gsf.Canvas.GetRootElement().SetVisibility(false);
+            this.Annotations.Add(this.gse.Canvas.GetRootElement());
+            this.Annotations.Add(this.gsf.Canvas.GetRootElement());
         }
         
         private float PercentToLength(float percent) {
@@ -102,10 +102,10 @@ namespace Experiments {
         }
         
         public override void UpdateView() {
-            this.Document.alc().ResetComputedStyles();
+            this.Document.GetRootElement().ResetComputedStyles();
             this.ComputeGeometry();
-            this.Document.alc(App.Text.StringTable.jrm());
-            Controls.SvgElement r0 = this.Document.alc(App.Text.StringTable.jro());
+            this.Document.GetElementById(App.Text.StringTable.jrm());
+            Controls.SvgElement r0 = this.Document.GetElementById(App.Text.StringTable.jro());
             Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grd, this.gqj, this.gqk);
             Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.gre, this.gqk, this.gqm);
             Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grf, this.gqm, this.gqo);
@@ -117,8 +117,8 @@ namespace Experiments {
             this.grk.AlignTo(this.gqg, System.Drawing.ContentAlignment.MiddleCenter, true);
             this.grl.AlignTo(this.gqh, System.Drawing.ContentAlignment.MiddleCenter, true);
             this.grm.AlignTo(this.gqi, System.Drawing.ContentAlignment.MiddleCenter, true);
-            this.grn.Attributes.aiz = null;
-            this.gro.Attributes.aiz = null;
+            this.grn.Attributes.Transform = null;
+            this.gro.Attributes.Transform = null;
             this.grn.ScaleBy(0.5F, 0.5F, false);
             this.gro.ScaleBy(0.5F, 0.5F, false);
             this.grn.AlignTo(this.gqr, System.Drawing.ContentAlignment.BottomCenter, true);
@@ -131,7 +131,7 @@ namespace Experiments {
             this.gqy.AlignTo(new System.Drawing.PointF((this.gqh.X - 6F), (this.gqh.Y + 6F)), System.Drawing.ContentAlignment.TopRight, true);
             this.gqz.AlignTo(new System.Drawing.PointF((this.gqi.X - 6F), (this.gqi.Y + 6F)), System.Drawing.ContentAlignment.TopRight, true);
             this.grb.AlignTo(this.gqp, System.Drawing.ContentAlignment.BottomCenter, true);
-            r0.Attributes.aiz = null;
+            r0.Attributes.Transform = null;
             r0.AlignTo(this.gqq, System.Drawing.ContentAlignment.MiddleCenter, true);
             r0.Rotate((90F 
                         - this.grz), this.gqq, true);
@@ -233,7 +233,7 @@ namespace Experiments {
             return dtrs;
         }
         
-        protected override Acoustics.Charting.SweepTable CreateDataTable() {
+        protected override Acoustics.Charting.SweepTable CreateTable() {
             Acoustics.Charting.SweepTable gp = new Acoustics.Charting.SweepTable();
             gp.AddVariable(new Acoustics.Charting.ReadingItem(App.Text.StringTable.jjl(), App.Text.StringTable.jrz(), App.Text.StringTable.jky(), 0F, Experiment.ConstantGroup.None, false));
             gp.AddVariable(new Acoustics.Charting.ReadingItem(App.Text.StringTable.iwq(), App.Text.StringTable.jua(), App.Text.StringTable.jkp(), 0F, Experiment.ConstantGroup.None, false));
@@ -247,20 +247,20 @@ namespace Experiments {
             return gp;
         }
         
-        protected override Acoustics.Charting.ExperimentSession CreateVariables() {
+        protected override Acoustics.Charting.ExperimentSession CreateGraph() {
             Acoustics.Charting.ExperimentSession dtrs = new Acoustics.Charting.ExperimentSession();
             Acoustics.Charting.ReadingItem gp = new Acoustics.Charting.ReadingItem(App.Text.StringTable.jjl(), App.Text.StringTable.jrz(), App.Text.StringTable.jky(), 10F, Experiment.ConstantGroup.None, false);
-            gp.Max(80F);
-            gp.Min(5F);
-            gp.Step(0.1F);
+            gp.Max = 80F;
+            gp.Min = 5F;
+            gp.Step = 0.1F;
             dtrs.AddVariable(gp);
-            dtrs.VariableNames().Add(gp.Key());
+            dtrs.VariableNames.Add(gp.Key);
             Acoustics.Charting.ReadingItem gp0 = new Acoustics.Charting.ReadingItem(App.Text.StringTable.jro(), App.Text.StringTable.jsc(), App.Text.StringTable.jky(), 20F, Experiment.ConstantGroup.None, false);
-            gp0.Max(40F);
-            gp0.Min(5F);
-            gp0.Step(0.1F);
+            gp0.Max = 40F;
+            gp0.Min = 5F;
+            gp0.Step = 0.1F;
             dtrs.AddVariable(gp0);
-            dtrs.VariableNames().Add(gp0.Key());
+            dtrs.VariableNames.Add(gp0.Key);
             Acoustics.Charting.ReadingItem gp1 = new Acoustics.Charting.ReadingItem(App.Text.StringTable.jja(), App.Text.StringTable.jts(), App.Text.StringTable.jkp(), 6F, Experiment.ConstantGroup.None, true);
             Acoustics.Charting.ReadingItem gp2 = new Acoustics.Charting.ReadingItem(App.Text.StringTable.jkl(), App.Text.StringTable.jse(), App.Text.StringTable.GetString0(), 1.6F, Experiment.ConstantGroup.RefractiveIndex, false);
             dtrs.AddVariable(gp1);
@@ -271,17 +271,17 @@ namespace Experiments {
         public override void OnChangedFlagSet() {
             this.gsc.SetVisibility(this.IsChanged);
             this.gsd.SetVisibility(this.IsChanged);
-            this.gse.Canvas().alc().SetVisibility(this.IsChanged);
-            this.gsf.Canvas().alc().SetVisibility(this.IsChanged);
-            this.Document.alc(App.Text.StringTable.jqq()).SetVisibility((this.IsChanged == false));
+            this.gse.Canvas.GetRootElement().SetVisibility(this.IsChanged);
+            this.gsf.Canvas.GetRootElement().SetVisibility(this.IsChanged);
+            this.Document.GetElementById(App.Text.StringTable.jqq()).SetVisibility((this.IsChanged == false));
         }
         
-        public override Dictionary<int, float> __n537257adfe56263f50e0da3d() {
+        public override Dictionary<int, float> GetExtraValues() {
             Dictionary<int, float> dtrs = new Dictionary<int, float>();
             Acoustics.Charting.SweepTable np = this.CloneTable();
-            var nn = this.Series.Items();
+            var nn = this.Series.Items;
             var nn0 = nn[0];
-            App.Controls.LinearFit nn1 = nn0.fjg(np);
+            App.Controls.LinearFit nn1 = nn0.BuildLinearFunction(np);
             float nn2 = this.Graph.GetValue(App.Text.StringTable.jja());
             dtrs[0] = Acoustics.Charting.AcousticMath.RoundSignificant(((double)(((2F * nn2) 
                         * nn1.Slope()))));

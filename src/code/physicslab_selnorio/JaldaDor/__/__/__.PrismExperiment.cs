@@ -116,7 +116,7 @@ namespace Experiments
 			float totOP = Graph.GetValue(StringTable.GetString53());
 			unitScale = 100 * prismBounds.Width / totOP;
 			
-			SvgElement semicircle_auxiliary = Document.GetRoot();
+			SvgElement semicircle_auxiliary = Document.GetRootElement();
 			float cos60 = (float)Math.Cos(Math.PI / 3);
 			float sin60 = (float)Math.Sin(Math.PI / 3);
 
@@ -173,17 +173,17 @@ namespace Experiments
 			criticalAngle = ExperimentBase.ToDegrees((float)Math.Asin(1 / refractiveIndex));
 			dial1 = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.GetProtractorName());
 			dial2 = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.GetProtractorName());
-			dial1.Canvas().GetRoot().SetVisibility(false);
-			dial2.Canvas().GetRoot().SetVisibility(false);
+			dial1.Canvas.GetRootElement().SetVisibility(false);
+			dial2.Canvas.GetRootElement().SetVisibility(false);
 			dial1.SetLabelsScale(0.8f);
 			dial2.SetLabelsScale(0.2f);
-			Annotations.Add(dial2.Canvas().GetRoot());
-			Annotations.Add(dial1.Canvas().GetRoot());
+			Annotations.Add(dial2.Canvas.GetRootElement());
+			Annotations.Add(dial1.Canvas.GetRootElement());
 		}
 
 		public override void UpdateView()
 		{	
-			Document.GetRoot().ResetComputedStyles();
+			Document.GetRootElement().ResetComputedStyles();
 			ComputeRayGeometry();
 			
 			SvgElement observer = Document.GetElementById(StringTable.GetObserverAngleKey());
@@ -308,8 +308,8 @@ namespace Experiments
 
 			kv.Add(new KeyValuePair<string, string>(StringTable.GetDeviationColumnKey(), StringTable.GetAngleColumnKey()));
 			Chart2 Lines = new Chart2(kv, lines);
-			Lines.Items()[0].SetShowTrendLine(true);
-			Lines.Items()[0].SetShowMarkers(true);
+			Lines.Items[0].HasSlope = true;
+			Lines.Items[0].HasIntercept = true;
 			return Lines;
 		}
 
@@ -331,7 +331,7 @@ namespace Experiments
 			return Data;
 		}
 
-		protected override SweepTable CreateDataColumns()
+		protected override SweepTable CreateTable()
 		{
 			SweepTable Data = new SweepTable();
 			Data.AddVariable(new ReadingItem(StringTable.GetIncidenceAngleKey(), StringTable.GetIncidenceAngleLabel(), StringTable.GetDegreeUnit(), 0, Experiment.ConstantGroup.None, false));
@@ -343,23 +343,23 @@ namespace Experiments
 			return Data;
 		}
 
-		protected override ExperimentSession BuildParameterSet()
+		protected override ExperimentSession CreateGraph()
 		{
 			ExperimentSession Man = new ExperimentSession();
 			
 			ReadingItem totAN = new ReadingItem(StringTable.GetIncidenceAngleKey(), StringTable.GetIncidenceAngleLabel(), StringTable.GetDegreeUnit(), 5, Experiment.ConstantGroup.None, false);
-			totAN.Max(60);
-			totAN.Min(20);
-			totAN.Step(0.1f);
+			totAN.Max = 60;
+			totAN.Min = 20;
+			totAN.Step = 0.1f;
 			Man.AddVariable(totAN);
-			Man.VariableNames().Add(totAN.Key());
+			Man.VariableNames.Add(totAN.Key);
 			ReadingItem theta_o_x = new ReadingItem(StringTable.GetObserverAngleKey(), StringTable.GetObserverAngleLabel(), StringTable.GetDegreeUnit(), 20, Experiment.ConstantGroup.None, false);
-			theta_o_x.Max(82);
-			theta_o_x.Min(2);
-			theta_o_x.Step(0.1f);
+			theta_o_x.Max = 82;
+			theta_o_x.Min = 2;
+			theta_o_x.Step = 0.1f;
 			Man.AddVariable(theta_o_x);
 			
-			Man.VariableNames().Add(theta_o_x.Key());
+			Man.VariableNames.Add(theta_o_x.Key);
 			ReadingItem totOP = new ReadingItem(StringTable.GetString53(), StringTable.GetSideLengthLabel(), StringTable.GetCentimeterUnit(), 15, Experiment.ConstantGroup.None, true);
 			ReadingItem refractiveIndex = new ReadingItem(StringTable.GetRefractiveIndexKey(), StringTable.GetRefractiveIndexLabel(), StringTable.GetString0(), 1.5f, Experiment.ConstantGroup.RefractiveIndex, false);
 			Man.AddVariable(totOP);
@@ -371,16 +371,16 @@ namespace Experiments
 
         public override void OnChangedFlagSet()
         {
-            dial1.Canvas().GetRoot().SetVisibility(IsChanged);
-            dial2.Canvas().GetRoot().SetVisibility(IsChanged);
+            dial1.Canvas.GetRootElement().SetVisibility(IsChanged);
+            dial2.Canvas.GetRootElement().SetVisibility(IsChanged);
             Document.GetElementById(StringTable.GetPrismShapeId()).SetVisibility(!IsChanged);
         }
 
-        public override Dictionary<int, float> GetSolutions()
+        public override Dictionary<int, float> GetExtraValues()
 		{
 			Dictionary<int, float> params2sol = new Dictionary<int, float>();
 			SweepTable Data = CloneTable();
-			LinearFit q = Series.Items()[0].FitLinear(Data);
+			LinearFit q = Series.Items[0].BuildLinearFunction(Data);
 			
 			params2sol[0] = AcousticMath.RoundSignificant(0);
 			params2sol[1] = AcousticMath.RoundSignificant(q.Intercept());

@@ -35,10 +35,10 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            SvgElement panel_table = Document.GetElement(StringTable.GetString1287());
-            SvgElement panel_bench = Document.GetElement(StringTable.GetString1265());
-            SvgElement panel_Image = Document.GetElement(StringTable.GetString1288());
-            SvgElement panel_scale = Document.GetElement(StringTable.GetString1289());
+            SvgElement panel_table = Document.GetElementById(StringTable.GetString1287());
+            SvgElement panel_bench = Document.GetElementById(StringTable.GetString1265());
+            SvgElement panel_Image = Document.GetElementById(StringTable.GetString1288());
+            SvgElement panel_scale = Document.GetElementById(StringTable.GetString1289());
 
             panel_bench.SetAttribute(StringTable.GetString146(), 0.6f, true);
 
@@ -52,7 +52,7 @@ namespace Experiments
             this.scale = 100 * image_bench.Height / s;
             this.line_segment = this.prism_corner_angle_ratio_lb_i * image_bench.Height;
 
-            SvgElement g = Document.GetElement();
+            SvgElement g = Document.GetRootElement();
             PointF p0 = image_bench.Location;
             PointF p1 = new PointF(image_bench.Right, image_bench.Y);
             PointF p2 = new PointF(image_bench.Right, image_bench.Bottom);
@@ -136,10 +136,10 @@ namespace Experiments
         }
         public override void UpdateView()
         {
-            Document.GetElement().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             this.calculate_positions();
-            Document.GetElement(StringTable.GetString1287());
-            SvgElement panel_scale = Document.GetElement(StringTable.GetString1289());
+            Document.GetElementById(StringTable.GetString1287());
+            SvgElement panel_scale = Document.GetElementById(StringTable.GetString1289());
             SetLineEndpoints(this.image_prism_shadow, this.point_of_i, this.AB_para_p_lb_point);
             SetLineEndpoints(this.image_prism_shadow_refractionlight, this.AB_para_p_lb_point, this.point_of_t);
             SetLineEndpoints(this.image_prism_shadow_i_r_queue_light, this.point_of_t, this.point_of_t2);
@@ -248,7 +248,7 @@ namespace Experiments
             return calc_datatable;
         }
 
-        protected override SweepTable CreateDataColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable drawable_data = new SweepTable();
             drawable_data.AddVariable(new ReadingItem(StringTable.GetString1079(), StringTable.GetString1300(), StringTable.GetString1117(), 0, ConstantGroup.None, false));
@@ -259,21 +259,21 @@ namespace Experiments
             drawable_data.SetStepValue(10);
             return drawable_data;
         }
-        protected override ExperimentSession CreateParameterSet()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession drawable_data = new ExperimentSession();
             ReadingItem item = new ReadingItem(StringTable.GetString1079(), StringTable.GetString1300(), StringTable.GetString1117(), 25f, ConstantGroup.None, false);
-            item.Max(70);
-            item.Min(20);
-            item.Step(0.1f);
+            item.Max = 70;
+            item.Min = 20;
+            item.Step = 0.1f;
             drawable_data.AddVariable(item);
-            drawable_data.VariableNames().Add(item.Key());
+            drawable_data.VariableNames.Add(item.Key);
             item = new ReadingItem(StringTable.GetString1289(), StringTable.GetString1303(), StringTable.GetString1117(), 20, ConstantGroup.None, false);
-            item.Max(50);
-            item.Min(5);
-            item.Step(0.1f);
+            item.Max = 50;
+            item.Min = 5;
+            item.Step = 0.1f;
             drawable_data.AddVariable(item);
-            drawable_data.VariableNames().Add(item.Key());
+            drawable_data.VariableNames.Add(item.Key);
             ReadingItem item1 = new ReadingItem(StringTable.GetString1067(), StringTable.GetString1345(), StringTable.GetString1108(), 6, ConstantGroup.None, true);
             ReadingItem item2 = new ReadingItem(StringTable.GetString1104(), StringTable.GetString1305(), StringTable.GetString0(), 1.6f, ConstantGroup.RefractiveIndex, false);
             drawable_data.AddVariable(item1);
@@ -286,14 +286,14 @@ namespace Experiments
         {
             this.image_tape1_o.SetVisibility(IsChanged);
             this.image_tape2_o.SetVisibility(IsChanged);
-            Document.GetElement(StringTable.GetString1265()).SetVisibility(!IsChanged);
+            Document.GetElementById(StringTable.GetString1265()).SetVisibility(!IsChanged);
         }
 
-        public override Dictionary<int, float> CreateConstants()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> constant = new Dictionary<int, float>();
             SweepTable data = this.CloneTable();
-            LinearFit fit = Series.Items()[0].GetLinearFit(data);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(data);
             constant[0] = AcousticMath.RoundSignificant((double)fit.Slope());
             return constant;
         }
