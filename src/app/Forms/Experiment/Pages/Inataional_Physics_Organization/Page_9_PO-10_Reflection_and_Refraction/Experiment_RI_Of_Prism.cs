@@ -224,7 +224,7 @@ namespace Experiments
                 float theta1 = calc_datatable.GetResults()[StringTable.GetString1079()][i];
                 float cos = (float)Math.Cos(theta1 * Math.PI / 180);
                 float sin_theta3 = (float)Math.Sin((90 - theta1) * Math.PI / 180) / ri;
-                float theta2 = (float)Math.Tan((float)Math.Asin(sin_theta3) * Math.PI / 180) * bench_width;
+                float theta2 = (float)Math.Tan((float)Math.Asin(sin_theta3)) * bench_width;
                 float x = theta2 / sin_theta3;
                 calc_datatable.GetResults()[StringTable.GetString247()][i] = AcousticMath.RoundSignificant((double)theta2);
                 calc_datatable.GetResults()[StringTable.GetString304()][i] = AcousticMath.RoundSignificant((double)x);
