@@ -42,15 +42,15 @@ namespace Experiments {
         }
 
         public override void BuildLayout() {
-            SvgElement pulley=this.Document.GetElement(StringTable.GetString1252());
-            SvgElement weight=this.Document.GetElement(StringTable.GetString1154());
-            SvgElement block=this.Document.GetElement(StringTable.GetString1155());
-            this.leftWheel=this.Document.GetElement(StringTable.GetString1253());
-            this.rightWheel=this.Document.GetElement(StringTable.GetString1254());
-            SvgElement incline=this.Document.GetElement(StringTable.GetString1255());
-            SvgElement trackStart=this.Document.GetElement(StringTable.GetString1256());
-            SvgElement trackEnd=this.Document.GetElement(StringTable.GetString1257());
-            SvgElement baseElement=this.Document.GetElement(StringTable.GetString1258());
+            SvgElement pulley=this.Document.GetElementById(StringTable.GetString1252());
+            SvgElement weight=this.Document.GetElementById(StringTable.GetString1154());
+            SvgElement block=this.Document.GetElementById(StringTable.GetString1155());
+            this.leftWheel=this.Document.GetElementById(StringTable.GetString1253());
+            this.rightWheel=this.Document.GetElementById(StringTable.GetString1254());
+            SvgElement incline=this.Document.GetElementById(StringTable.GetString1255());
+            SvgElement trackStart=this.Document.GetElementById(StringTable.GetString1256());
+            SvgElement trackEnd=this.Document.GetElementById(StringTable.GetString1257());
+            SvgElement baseElement=this.Document.GetElementById(StringTable.GetString1258());
             this.trackStartBounds=trackStart.GetTransformedPath().GetBounds();
             this.trackEndBounds=trackEnd.GetTransformedPath().GetBounds();
             this.baseBounds=baseElement.GetTransformedPath().GetBounds();
@@ -65,8 +65,8 @@ namespace Experiments {
             this.inclineBounds=incline.GetTransformedPath().GetBounds();
             this.travelLength=this.trackEndBounds.X - this.trackStartBounds.Right - this.blockBounds.Width;
             this.inclineHeight=this.inclineBounds.Height;
-            this.weightString=ExperimentBase.AddOptionalBold(this.Document.GetRoot(), false, StringTable.GetString823());
-            this.blockString=ExperimentBase.AddOptionalBold(this.Document.GetRoot(), false, StringTable.GetString823());
+            this.weightString=ExperimentBase.AddOptionalBold(this.Document.GetRootElement(), false, StringTable.GetString823());
+            this.blockString=ExperimentBase.AddOptionalBold(this.Document.GetRootElement(), false, StringTable.GetString823());
             this.weightString.SetAttribute(StringTable.GetString154(), 4, false);
             this.blockString.SetAttribute(StringTable.GetString154(), 4, false);
             this.pivot=new PointF(this.baseBounds.Right, this.baseBounds.Bottom);
@@ -79,16 +79,16 @@ namespace Experiments {
         }
 
         public override void UpdateView() {
-            this.Document.GetRoot().ResetComputedStyles();
+            this.Document.GetRootElement().ResetComputedStyles();
             ComputeLayout();
-            SvgElement incline=this.Document.GetElement(StringTable.GetString1255());
-            SvgElement weight=this.Document.GetElement(StringTable.GetString1154());
-            SvgElement block=this.Document.GetElement(StringTable.GetString1155());
+            SvgElement incline=this.Document.GetElementById(StringTable.GetString1255());
+            SvgElement weight=this.Document.GetElementById(StringTable.GetString1154());
+            SvgElement block=this.Document.GetElementById(StringTable.GetString1155());
             float angle=this.Graph.GetValueByName(StringTable.GetString1079());
             incline.Attributes.Transform = null;
             incline.Rotate(angle, this.pivot, true);
 
-            float weightScale = this.Graph.GetVariableByName(StringTable.GetString1126()).NormalizedValue * 1.2f + 0.4f;
+            float weightScale = this.Graph.GetVariableByName(StringTable.GetString1126()).NormalizedValue() * 1.2f + 0.4f;
             weight.Attributes.Transform = null;
             weight.ScaleBy(1, weightScale, false);
             weight.AlignTo(this.weightPosition, ContentAlignment.TopCenter, true);
@@ -195,7 +195,7 @@ namespace Experiments {
             return table;
         }
 
-        protected override SweepTable CreateTableSchema() {
+        protected override SweepTable CreateTable() {
             SweepTable table=new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString1079(), StringTable.GetString1260(), StringTable.GetString1117(), 0, ConstantGroup.None, false));
             table.AddVariable(new ReadingItem(StringTable.GetString1259(), StringTable.GetString1261(), StringTable.GetString0(), 0, ConstantGroup.None, false));
@@ -207,7 +207,7 @@ namespace Experiments {
             return table;
         }
 
-        protected override ExperimentSession CreateControlSet() {
+        protected override ExperimentSession CreateGraph() {
             ExperimentSession session=new ExperimentSession();
 
             ReadingItem angle=new ReadingItem(StringTable.GetString1079(), StringTable.GetString1260(), StringTable.GetString1117(), 30, ConstantGroup.None, false);
@@ -272,11 +272,11 @@ namespace Experiments {
             }
         }
 
-        public override Dictionary<int, float> ComputeResults() {
+        public override Dictionary<int, float> GetExtraValues() {
             Dictionary<int, float> results=new Dictionary<int, float>();
             SweepTable table=this.CloneTable();
-            LinearFit fit=this.Series.Items[0].FitLine(table);
-            results[0]=AcousticMath.RoundSignificant(fit.Slope);
+            LinearFit fit=this.Series.Items[0].BuildLinearFunction(table);
+            results[0]=AcousticMath.RoundSignificant(fit.Slope());
             return results;
         }
     }

@@ -9,7 +9,7 @@ using App.Controls;
 
 namespace Experiments {
     class SlidingBlockExperiment : ExperimentBase {
-        private ApparatusDefinition timer;
+        private ScaleBase timer;
         private RectangleF ballBounds;
         private RectangleF rampBounds;
         private RectangleF tableBounds;
@@ -25,12 +25,12 @@ namespace Experiments {
         }
 
         public override void BuildLayout() {
-            SvgElement ball=this.Document.GetElement(StringTable.GetString1264());
-            SvgElement ramp=this.Document.GetElement(StringTable.GetString1255());
-            SvgElement table=this.Document.GetElement(StringTable.GetString1265());
-            SvgElement stop=this.Document.GetElement(StringTable.GetString1266());
-            SvgElement pivotElement=this.Document.GetElement(StringTable.GetString1267());
-            SvgElement timerSlot=this.Document.GetElement(StringTable.GetString918());
+            SvgElement ball=this.Document.GetElementById(StringTable.GetString1264());
+            SvgElement ramp=this.Document.GetElementById(StringTable.GetString1255());
+            SvgElement table=this.Document.GetElementById(StringTable.GetString1265());
+            SvgElement stop=this.Document.GetElementById(StringTable.GetString1266());
+            SvgElement pivotElement=this.Document.GetElementById(StringTable.GetString1267());
+            SvgElement timerSlot=this.Document.GetElementById(StringTable.GetString918());
             this.pivot=pivotElement.GetCenter();
             this.ballBounds=ball.GetBounds2();
             this.rampBounds=ramp.GetBounds2();
@@ -51,16 +51,16 @@ namespace Experiments {
             this.timerBounds = timerSlot.GetBounds2();
             timerSlot.SetVisibility(false);
             this.timer = ApparatusDefinition.CreateInstrument(StringTable.GetString918());
-            SvgElement timerRoot=this.timer.GetDocument().GetRoot();
-            this.timer.FitTo(this.timerBounds, ContentAlignment.MiddleCenter);
+            SvgElement timerRoot=this.timer.Canvas.GetRootElement();
+            this.timer.RenderInBounds(this.timerBounds, ContentAlignment.MiddleCenter);
             this.Annotations = new List<SvgElement>();
             this.Annotations.Add(timerRoot);
         }
 
         public override void UpdateView() {
             ComputeBallPosition();
-            this.Document.GetElement(StringTable.GetString1264()).AlignTo(this.ballPosition, ContentAlignment.MiddleCenter, true);
-            this.timer.Refresh();
+            this.Document.GetElementById(StringTable.GetString1264()).AlignTo(this.ballPosition, ContentAlignment.MiddleCenter, true);
+            this.timer.RefreshDefault();
         }
 
         private void ComputeBallPosition() {
@@ -93,8 +93,8 @@ namespace Experiments {
             axes.Add(new KeyValuePair<string, string>(StringTable.GetString724(), StringTable.GetString125()));
 
             Chart2 chart= new Chart2(axes, shapes);
-            chart.Items[0].SetIncludeOrigin(false);
-            chart.Items[0].SetAutoScale(false);
+            chart.Items[0].DrawLine = false;
+            chart.Items[0].ShowIntercepts = false;
             return chart;
         }
 
@@ -119,7 +119,7 @@ namespace Experiments {
             return table;
         }
 
-        protected override SweepTable CreateTableSchema() {
+        protected override SweepTable CreateTable() {
             SweepTable table=new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString745(), StringTable.GetString1269(), StringTable.GetString1108(), 0, ConstantGroup.None, false));
 
@@ -133,7 +133,7 @@ namespace Experiments {
             return table;
         }
 
-        protected override ExperimentSession CreateControlSet() {
+        protected override ExperimentSession CreateGraph() {
             ExperimentSession session=new ExperimentSession();
 
             ReadingItem length=new ReadingItem(StringTable.GetString745(), StringTable.GetString1269(), StringTable.GetString1108(), 60, ConstantGroup.None, false);
@@ -169,17 +169,17 @@ namespace Experiments {
         }
 
         private void Advance() {
-            this.timer.SetTime(this.Count / 1000f);
+            this.timer.CurrentValue = this.Count / 1000f;
             double acceleration=ComputeAcceleration();
             float seconds=this.Count / 1000f;
             this.distance=Convert.ToSingle(0.5 * acceleration * seconds * seconds * 100);
         }
 
-        public override Dictionary<int, float> ComputeResults() {
+        public override Dictionary<int, float> GetExtraValues() {
             Dictionary<int, float> results=new Dictionary<int, float>();
             SweepTable table=this.CloneTable();
-            LinearFit fit=this.Series.Items[0].FitLine(table);
-            results[0]=AcousticMath.RoundSignificant(fit.Slope);
+            LinearFit fit=this.Series.Items[0].BuildLinearFunction(table);
+            results[0]=AcousticMath.RoundSignificant(fit.Slope());
             return results;
         }
     }

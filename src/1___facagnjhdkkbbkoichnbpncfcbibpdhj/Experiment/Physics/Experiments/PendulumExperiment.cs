@@ -34,12 +34,12 @@ namespace Experiments {
     }
 
     public override void BuildLayout() {
-      SvgElement bob = Document.FindElement(StringTable.GetString1154());
-      SvgElement hanger = Document.FindElement(StringTable.GetString1155());
-      SvgElement leftPivot = Document.FindElement(StringTable.GetString1156());
-      SvgElement rightPivot = Document.FindElement(StringTable.GetString1157());
-      SvgElement frame = Document.FindElement(StringTable.GetString1158());
-      SvgElement overlay = Document.GetRootGroup();
+      SvgElement bob = Document.GetElementById(StringTable.GetString1154());
+      SvgElement hanger = Document.GetElementById(StringTable.GetString1155());
+      SvgElement leftPivot = Document.GetElementById(StringTable.GetString1156());
+      SvgElement rightPivot = Document.GetElementById(StringTable.GetString1157());
+      SvgElement frame = Document.GetElementById(StringTable.GetString1158());
+      SvgElement overlay = Document.GetRootElement();
       LeftMount = bob.GetBounds2();
       RightMount = hanger.GetBounds2();
       RectangleF leftBounds = leftPivot.GetBounds2();
@@ -82,7 +82,7 @@ namespace Experiments {
     }
 
     private static SvgElement AddLabel(SvgElement parent, string text, PointF anchor) {
-      Font font = new Font(FontDefaults.FontName, (float)FontDefaults.FontSize, FontStyle.Bold);
+      Font font = new Font(Theme.FontFamilyName, (float)Theme.FontSizeBody, FontStyle.Bold);
       Text2 label = (Text2)parent.AddChildFromXml(string.Format(StringTable.GetString1165(), text), -1);
       label.ApplyFont(font);
       label.AlignTo(anchor, ContentAlignment.BottomCenter, false);
@@ -107,11 +107,11 @@ namespace Experiments {
 
     public override void UpdateView() {
       UpdatePositions();
-      SvgElement bob = Document.FindElement(StringTable.GetString1154());
-      SvgElement hanger = Document.FindElement(StringTable.GetString1155());
-      SvgElement leftLine = Document.FindElement(StringTable.GetString1159());
-      SvgElement rightLine = Document.FindElement(StringTable.GetString1160());
-      SvgElement bobLine = Document.FindElement(StringTable.GetString1161());
+      SvgElement bob = Document.GetElementById(StringTable.GetString1154());
+      SvgElement hanger = Document.GetElementById(StringTable.GetString1155());
+      SvgElement leftLine = Document.GetElementById(StringTable.GetString1159());
+      SvgElement rightLine = Document.GetElementById(StringTable.GetString1160());
+      SvgElement bobLine = Document.GetElementById(StringTable.GetString1161());
       SetLineEndpoints(leftLine, LeftPivot, SwingCentre);
       SetLineEndpoints(rightLine, RightPivot, SwingCentre);
       SetLineEndpoints(bobLine, BobAnchor, BobPosition);
@@ -170,8 +170,8 @@ namespace Experiments {
       shapes.Add(LineShape.LINEAR);
       axes.Add(new KeyValuePair<string, string>(StringTable.GetString52(), StringTable.GetString1128()));
       Chart2 chart = new Chart2(axes, shapes);
-      chart.Items()[0].SetSupportAdjust(false);
-      chart.Items()[0].SetShowPoint(false);
+      chart.Items[0].DrawLine = false;
+      chart.Items[0].ShowIntercepts = false;
       return chart;
     }
 
@@ -194,7 +194,7 @@ namespace Experiments {
       return table;
     }
 
-    protected override SweepTable CreateColumns() {
+    protected override SweepTable CreateTable() {
       SweepTable table = new SweepTable();
       table.AddVariable(new ReadingItem(StringTable.GetString52(), StringTable.GetString1131(), StringTable.GetString194(), 0f, ConstantGroup.None, false));
       table.AddVariable(new ReadingItem(StringTable.GetString1167(), StringTable.GetString1169(), StringTable.GetString1108(), 0f, ConstantGroup.None, false));
@@ -206,14 +206,14 @@ namespace Experiments {
       return table;
     }
 
-    protected override ExperimentSession CreateParameters() {
+    protected override ExperimentSession CreateGraph() {
       ExperimentSession session = new ExperimentSession();
       ReadingItem reading = new ReadingItem(StringTable.GetString52(), StringTable.GetString1136(), StringTable.GetString194(), 50f, ConstantGroup.None, false);
-      reading.Max(150f);
-      reading.Min(50f);
-      reading.Step(1f);
+      reading.Max = 150f;
+      reading.Min = 50f;
+      reading.Step = 1f;
       session.AddVariable(reading);
-      session.VariableNames().Add(reading.Key());
+      session.VariableNames.Add(reading.Key);
       ReadingItem gravity = new ReadingItem(StringTable.GetString194(), StringTable.GetString1118(), StringTable.GetString1119(), 10f, ConstantGroup.Gravity, false);
       ReadingItem arm = new ReadingItem(StringTable.GetString1129(), StringTable.GetString1172(), StringTable.GetString194(), 95f, ConstantGroup.None, false);
       ReadingItem span = new ReadingItem(StringTable.GetString54(), StringTable.GetString1173(), StringTable.GetString1108(), 50f, ConstantGroup.None, true);
@@ -228,10 +228,10 @@ namespace Experiments {
       LeftRope.SetVisibility(IsChanged);
     }
 
-    public override Dictionary<int, float> ComputeResults() {
+    public override Dictionary<int, float> GetExtraValues() {
       Dictionary<int, float> results = new Dictionary<int, float>();
       SweepTable table = CloneTable();
-      LinearFit fit = Series.Items()[0].Fit(table);
+      LinearFit fit = Series.Items[0].BuildLinearFunction(table);
       results[0] = AcousticMath.RoundSignificant((double)(1f / fit.Slope()));
       return results;
     }

@@ -16,7 +16,7 @@ namespace Experiments
         {
             IsReady = true;
         }
-        ApparatusDefinition apparatus;
+        ScaleBase apparatus;
         RectangleF wheelBounds;
         RectangleF weightBounds;
         RectangleF ropeBounds;
@@ -28,10 +28,10 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            SvgElement weight = Document.GetElement(StringTable.GetString1125());
-            SvgElement wheel = Document.GetElement(StringTable.GetString1142());
-            SvgElement rope = Document.GetElement(StringTable.GetString1101());
-            SvgElement holder = Document.GetElement(StringTable.GetString918());
+            SvgElement weight = Document.GetElementById(StringTable.GetString1125());
+            SvgElement wheel = Document.GetElementById(StringTable.GetString1142());
+            SvgElement rope = Document.GetElementById(StringTable.GetString1101());
+            SvgElement holder = Document.GetElementById(StringTable.GetString918());
             wheelBounds = wheel.GetBounds2();
             wheelCenter = wheel.GetCenter();
             weightBounds = weight.GetBounds2();
@@ -45,29 +45,29 @@ namespace Experiments
             RectangleF holderBounds = holder.GetBounds2();
             holder.SetVisibility(false);
             apparatus = ApparatusDefinition.CreateInstrument(StringTable.GetString918());
-            SvgElement apparatusRoot = apparatus.GetDocument().GetRoot();
-            apparatus.PlaceIn(holderBounds, ContentAlignment.MiddleCenter);
+            SvgElement apparatusRoot = apparatus.Canvas.GetRootElement();
+            apparatus.RenderInBounds(holderBounds, ContentAlignment.MiddleCenter);
             Annotations = new List<SvgElement>();
             Annotations.Add(apparatusRoot);
         }
         private void ResetMotion()
         {
-            float height = Graph.GetVariable(StringTable.GetString122()).Value();
+            float height = Graph.GetVariable(StringTable.GetString122()).Value;
             heightLeft = height;
             wheelAngle = 0f;
         }
         private float ToPixelOffset(float distance)
         {
-            float height = Graph.GetVariable(StringTable.GetString122()).Value();
+            float height = Graph.GetVariable(StringTable.GetString122()).Value;
             return distance / height * travel;
         }
         public override void UpdateView()
         {
-            Document.GetRoot().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             Document.Invalidate();
-            SvgElement weight = Document.GetElement(StringTable.GetString1125());
-            SvgElement wheel = Document.GetElement(StringTable.GetString1142());
-            SvgElement rope = Document.GetElement(StringTable.GetString1101());
+            SvgElement weight = Document.GetElementById(StringTable.GetString1125());
+            SvgElement wheel = Document.GetElementById(StringTable.GetString1142());
+            SvgElement rope = Document.GetElementById(StringTable.GetString1101());
             float drop = ToPixelOffset(heightLeft);
             Graph.GetValueByName(StringTable.GetString52());
             float weightScale = Graph.GetVariableByName(StringTable.GetString52()).NormalizedValue() * 0.2f + 1f;
@@ -81,7 +81,7 @@ namespace Experiments
             rope.AlignTo(ropePosition, ContentAlignment.TopLeft, true);
             wheel.Attributes.Transform = null;
             wheel.Rotate(wheelAngle, wheelCenter, true);
-            apparatus.Refresh();
+            apparatus.RefreshDefault();
         }
         protected override Chart2 CreateSeries()
         {
@@ -90,8 +90,8 @@ namespace Experiments
             shapes.Add(LineShape.LINEAR);
             pairs.Add(new KeyValuePair<string, string>(StringTable.GetString1057(), StringTable.GetString1143()));
             Chart2 chart = new Chart2(pairs, shapes);
-            chart.Items()[0].SetShowGrid(false);
-            chart.Items()[0].SetShowOrigin(false);
+            chart.Items[0].DrawLine = false;
+            chart.Items[0].ShowIntercepts = false;
             return chart;
         }
         public override SweepTable CloneTable()
@@ -119,7 +119,7 @@ namespace Experiments
             }
             return table;
         }
-        protected override SweepTable CreateDataColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString52(), StringTable.GetString1131(), StringTable.GetString194(), 0f, ConstantGroup.None, false));
@@ -133,15 +133,15 @@ namespace Experiments
             table.SetStepValue(50f);
             return table;
         }
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem mass = new ReadingItem(StringTable.GetString52(), StringTable.GetString1136(), StringTable.GetString194(), 50f, ConstantGroup.None, false);
-            mass.Max(500f);
-            mass.Min(50f);
-            mass.Step(1f);
+            mass.Max = 500f;
+            mass.Min = 50f;
+            mass.Step = 1f;
             session.AddVariable(mass);
-            session.VariableNames().Add(mass.Key());
+            session.VariableNames.Add(mass.Key);
             ReadingItem gravity = new ReadingItem(StringTable.GetString194(), StringTable.GetString1118(), StringTable.GetString1119(), 10f, ConstantGroup.Gravity, true);
             ReadingItem height = new ReadingItem(StringTable.GetString122(), StringTable.GetString1151(), StringTable.GetString1108(), 280f, ConstantGroup.None, true);
             ReadingItem radius = new ReadingItem(StringTable.GetString1128(), StringTable.GetString1152(), StringTable.GetString52(), 0.1f, ConstantGroup.None, true);
@@ -154,14 +154,14 @@ namespace Experiments
         }
         private float Acceleration()
         {
-            float wheelMass = Graph.GetVariable(StringTable.GetString127()).Value() / 1000f;
+            float wheelMass = Graph.GetVariable(StringTable.GetString127()).Value / 1000f;
             float mass = Graph.GetValueByName(StringTable.GetString52()) / 1000f;
-            return Graph.GetVariable(StringTable.GetString194()).Value() * (2f * mass / (wheelMass + 2f * mass));
+            return Graph.GetVariable(StringTable.GetString194()).Value * (2f * mass / (wheelMass + 2f * mass));
         }
         public float ComputeDecayRatio()
         {
             float acceleration = Acceleration();
-            float radius = Graph.GetVariable(StringTable.GetString1128()).Value();
+            float radius = Graph.GetVariable(StringTable.GetString1128()).Value;
             return acceleration / radius;
         }
         public override void OnBeforeRender()
@@ -182,22 +182,22 @@ namespace Experiments
         }
         private void UpdateMotion()
         {
-            float radius = Graph.GetVariable(StringTable.GetString1128()).Value();
+            float radius = Graph.GetVariable(StringTable.GetString1128()).Value;
             float acceleration = Acceleration();
             float seconds = Count / 1000f;
             float fallen = 0.5f * acceleration * seconds * seconds * 100f;
-            float height = Graph.GetVariable(StringTable.GetString122()).Value();
+            float height = Graph.GetVariable(StringTable.GetString122()).Value;
             heightLeft = Math.Max(0f, height - fallen);
             float angularAcceleration = ComputeDecayRatio();
             float maxAngle = Convert.ToSingle(height * 180f / 3.141592653589793 / (radius * 100f));
             wheelAngle = Convert.ToSingle(Math.Min((double)maxAngle, 0.5f * angularAcceleration * seconds * seconds * 180f / 3.141592653589793));
-            apparatus.SetReading(Count / 1000f);
+            apparatus.CurrentValue = Count / 1000f;
         }
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = CloneTable();
-            LinearFit fit = Series.Items()[0].FitLine(table);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(table);
             float radius = Graph.GetValue(StringTable.GetString1128());
             results[0] = AcousticMath.RoundSignificant((double)(radius / fit.Slope()));
             return results;

@@ -16,7 +16,7 @@ namespace Experiments
         {
             IsBusy = true;
         }
-        ApparatusDefinition apparatus;
+        ScaleBase apparatus;
         RectangleF anchorBounds;
         float maxOffset;
         float displacement;
@@ -24,18 +24,18 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            SvgElement anchor = Document.GetElement(StringTable.GetString924());
-            SvgElement track = Document.GetElement(StringTable.GetString1122());
-            SvgElement stop = Document.GetElement(StringTable.GetString1123());
+            SvgElement anchor = Document.GetElementById(StringTable.GetString924());
+            SvgElement track = Document.GetElementById(StringTable.GetString1122());
+            SvgElement stop = Document.GetElementById(StringTable.GetString1123());
             anchorBounds = anchor.GetBounds2();
             apparatus = ApparatusDefinition.CreateInstrument(StringTable.GetString924());
             Dictionary<string, object> settings = new Dictionary<string, object>();
             settings[StringTable.GetString217()] = 10f;
             settings[StringTable.GetString1124()] = Graph.GetValue(StringTable.GetString194());
-            apparatus.SetParameters(settings);
-            SvgElement apparatusRoot = apparatus.GetDocument().GetRoot();
+            apparatus.ApplyOptions(settings);
+            SvgElement apparatusRoot = apparatus.Canvas.GetRootElement();
             Annotations.Add(apparatusRoot);
-            apparatus.GetDocument().FitInto(0f, anchorBounds.Width, ContentAlignment.TopLeft);
+            apparatus.Canvas.RenderFitted(0f, anchorBounds.Width, ContentAlignment.TopLeft);
             RectangleF rootBounds = apparatusRoot.GetTransformedPath().GetBounds();
             PointF center = new PointF(rootBounds.X + rootBounds.Width / 2f, rootBounds.Y + rootBounds.Height / 2f);
             PointF target = new PointF(anchorBounds.X + anchorBounds.Width / 2f - 8f, anchorBounds.Y + anchorBounds.Height / 2f + 5f);
@@ -47,10 +47,10 @@ namespace Experiments
         }
         public override void UpdateView()
         {
-            Document.GetRoot().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             Document.Invalidate();
-            SvgElement weights = Document.GetElement(StringTable.GetString1125());
-            SvgElement track = Document.GetElement(StringTable.GetString1122());
+            SvgElement weights = Document.GetElementById(StringTable.GetString1125());
+            SvgElement track = Document.GetElementById(StringTable.GetString1122());
             float addedMass = Graph.GetValueByName(StringTable.GetString1126());
             float weightScale = Graph.GetVariableByName(StringTable.GetString1126()).NormalizedValue() * 1.3f + 0.2f;
             if (addedMass == 0f)
@@ -63,23 +63,23 @@ namespace Experiments
                 weights.Attributes.Transform = null;
                 weights.ScaleBy(1f, weightScale, true);
             }
-            float gravity = Graph.GetVariable(StringTable.GetString194()).Value();
+            float gravity = Graph.GetVariable(StringTable.GetString194()).Value;
             float reading = Graph.GetValueByName(StringTable.GetString1127()) / gravity;
-            apparatus.SetReading(reading * 1000f);
-            apparatus.Refresh();
+            apparatus.CurrentValue = reading * 1000f;
+            apparatus.RefreshDefault();
             float offset = Math.Min(ToPixelOffset(displacement), maxOffset);
             track.Attributes.Transform = null;
             Matrix shift = new Matrix();
             shift.Translate(offset, 0f);
-            track.Attributes.MultiplyTransform(shift);
+            track.Attributes.PrependTransform(shift);
             Matrix apparatusMatrix = apparatusTransform.Clone();
             apparatusMatrix.Multiply(shift, MatrixOrder.Append);
-            apparatus.GetDocument().GetRoot().Attributes.Transform = apparatusMatrix;
+            apparatus.Canvas.GetRootElement().Attributes.Transform = apparatusMatrix;
             shift.Dispose();
         }
         private float ToPixelOffset(float distance)
         {
-            float trackLength = Graph.GetVariable(StringTable.GetString54()).Value();
+            float trackLength = Graph.GetVariable(StringTable.GetString54()).Value;
             return distance / trackLength * maxOffset;
         }
         protected override Chart2 CreateSeries()
@@ -89,8 +89,8 @@ namespace Experiments
             shapes.Add(LineShape.LINEAR);
             pairs.Add(new KeyValuePair<string, string>(StringTable.GetString1128(), StringTable.GetString1127()));
             Chart2 chart = new Chart2(pairs, shapes);
-            chart.Items()[0].SetShowGrid(false);
-            chart.Items()[0].SetShowOrigin(false);
+            chart.Items[0].DrawLine = false;
+            chart.Items[0].ShowIntercepts = false;
             return chart;
         }
         public override SweepTable CloneTable()
@@ -113,7 +113,7 @@ namespace Experiments
             }
             return table;
         }
-        protected override SweepTable CreateDataColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString1126(), StringTable.GetString1131(), StringTable.GetString194(), 0f, ConstantGroup.None, false));
@@ -125,21 +125,21 @@ namespace Experiments
             table.SetStepValue(200f);
             return table;
         }
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem addedMass = new ReadingItem(StringTable.GetString1126(), StringTable.GetString1136(), StringTable.GetString194(), 0f, ConstantGroup.None, false);
-            addedMass.Max(1000f);
-            addedMass.Min(0f);
-            addedMass.Step(1f);
+            addedMass.Max = 1000f;
+            addedMass.Min = 0f;
+            addedMass.Step = 1f;
             session.AddVariable(addedMass);
-            session.VariableNames().Add(addedMass.Key());
+            session.VariableNames.Add(addedMass.Key);
             ReadingItem pullForce = new ReadingItem(StringTable.GetString1127(), StringTable.GetString1135(), StringTable.GetString1134(), 0f, ConstantGroup.None, false);
-            pullForce.Max(5f);
-            pullForce.Min(0f);
-            pullForce.Step(0.05f);
+            pullForce.Max = 5f;
+            pullForce.Min = 0f;
+            pullForce.Step = 0.05f;
             session.AddVariable(pullForce);
-            session.VariableNames().Add(pullForce.Key());
+            session.VariableNames.Add(pullForce.Key);
             ReadingItem gravity = new ReadingItem(StringTable.GetString194(), StringTable.GetString1118(), StringTable.GetString1119(), 10f, ConstantGroup.Gravity, false);
             ReadingItem staticFriction = new ReadingItem(StringTable.GetString1130(), StringTable.GetString1137(), StringTable.GetString0(), 0.35f, ConstantGroup.None, false);
             ReadingItem kineticFriction = new ReadingItem(StringTable.GetString1138(), StringTable.GetString1139(), StringTable.GetString0(), 0.2f, ConstantGroup.None, false);
@@ -154,10 +154,10 @@ namespace Experiments
         }
         private float FrictionForce(bool useStatic = true)
         {
-            float blockMass = Graph.GetVariable(StringTable.GetString1129()).Value();
+            float blockMass = Graph.GetVariable(StringTable.GetString1129()).Value;
             float addedMass = Graph.GetValueByName(StringTable.GetString1126());
-            float gravity = Graph.GetVariable(StringTable.GetString194()).Value();
-            return (useStatic ? Graph.GetVariable(StringTable.GetString1130()).Value() : Graph.GetVariable(StringTable.GetString1138()).Value()) * (blockMass + addedMass) * gravity / 1000f;
+            float gravity = Graph.GetVariable(StringTable.GetString194()).Value;
+            return (useStatic ? Graph.GetVariable(StringTable.GetString1130()).Value : Graph.GetVariable(StringTable.GetString1138()).Value) * (blockMass + addedMass) * gravity / 1000f;
         }
         private float Acceleration()
         {
@@ -167,7 +167,7 @@ namespace Experiments
             {
                 return 0f;
             }
-            float blockMass = Graph.GetVariable(StringTable.GetString1129()).Value();
+            float blockMass = Graph.GetVariable(StringTable.GetString1129()).Value;
             float addedMass = Graph.GetValueByName(StringTable.GetString1126());
             float mass = blockMass + addedMass;
             float kineticFriction = FrictionForce(false);
@@ -195,11 +195,11 @@ namespace Experiments
             float seconds = Count / 1000f;
             displacement = 0.5f * acceleration * seconds * seconds * 100f;
         }
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = CloneTable();
-            LinearFit fit = Series.Items()[0].FitLine(table);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(table);
             results[0] = AcousticMath.RoundSignificant((double)fit.Slope());
             return results;
         }

@@ -24,42 +24,42 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            var labbase = Document.Elements.Find(StringTable.GetString1175());
-            var circpipeline = Document.Elements.Find(StringTable.GetString924());
-            var gauge = Document.Elements.Find(StringTable.GetString932());
+            var labbase = Document.registry.GetElement(StringTable.GetString1175());
+            var circpipeline = Document.registry.GetElement(StringTable.GetString924());
+            var gauge = Document.registry.GetElement(StringTable.GetString932());
             m_labbasePascRec = labbase.GetBounds2();
             gauge.SetVisibility(false);
             circpipeline.SetVisibility(false);
 
             Annotations = new List<SvgElement>();
             m_balance = (StepAxis)ApparatusDefinition.CreateInstrument(StringTable.GetString932());
-            Annotations.Add(m_balance.Canvas().Elements.Root);
+            Annotations.Add(m_balance.Canvas.GetRootElement());
             m_balancePascRec = gauge.GetBounds2();
-            m_balance.Canvas().FitTo(m_balancePascRec.Width, m_balancePascRec.Height, ContentAlignment.BottomCenter);
+            m_balance.Canvas.RenderFitted(m_balancePascRec.Width, m_balancePascRec.Height, ContentAlignment.BottomCenter);
             Matrix balanceTran = new Matrix();
             balanceTran.Translate(m_balancePascRec.X, m_balancePascRec.Y);
-            m_balance.Canvas().Elements.Root.Attributes.AppendTransform(balanceTran);
+            m_balance.Canvas.GetRootElement().Attributes.PrependTransform(balanceTran);
 
             m_foustangle = (ValueAxis)ApparatusDefinition.CreateInstrument(StringTable.GetString924());
             var options = new Dictionary<string, object>();
             options[StringTable.GetString217()] = 5f;
             options[StringTable.GetString1124()] = Graph.GetValue(StringTable.GetString194());
             m_foustangle.ApplyOptions(options);
-            Annotations.Add(m_foustangle.Canvas().Elements.Root);
+            Annotations.Add(m_foustangle.Canvas.GetRootElement());
             m_foustanglePascRec = circpipeline.GetBounds2();
-            m_foustangle.Canvas().FitTo(0f, m_foustanglePascRec.Height, ContentAlignment.TopLeft);
-            var scaleRoot = m_foustangle.Canvas().Elements.Root;
+            m_foustangle.Canvas.RenderFitted(0f, m_foustanglePascRec.Height, ContentAlignment.TopLeft);
+            var scaleRoot = m_foustangle.Canvas.GetRootElement();
             scaleRoot.GetTransformedPath().GetBounds();
             Matrix tran = new Matrix();
             tran.Translate(m_foustanglePascRec.X - 3f, m_foustanglePascRec.Y);
-            scaleRoot.Attributes.AppendTransform(tran);
+            scaleRoot.Attributes.PrependTransform(tran);
         }
 
         public override void UpdateView()
         {
-            m_foustangle.CurrentValue(GetApparentWeight());
+            m_foustangle.CurrentValue = GetApparentWeight();
             float heightRatio = Graph.GetVariableByName(StringTable.GetString52()).NormalizedValue() * 0.8f + 0.2f;
-            var labbase = Document.Elements.Find(StringTable.GetString1175());
+            var labbase = Document.registry.GetElement(StringTable.GetString1175());
             labbase.Attributes.Transform = null;
             labbase.ScaleBy(1f, heightRatio, false);
             float liquid = Graph.GetValueByName(StringTable.GetString1226());
@@ -72,8 +72,8 @@ namespace Experiments
             {
                 m_balance.SetTitle(StringTable.GetString1237());
             }
-            float level = Graph.GetVariable(StringTable.GetString125()).Value() + GetVolume();
-            m_balance.CurrentValue(level);
+            float level = Graph.GetVariable(StringTable.GetString125()).Value + GetVolume();
+            m_balance.CurrentValue = level;
             m_balance.RefreshDefault();
             m_foustangle.RefreshDefault();
         }
@@ -84,7 +84,7 @@ namespace Experiments
         private float GetVolume()
         {
             float mass = Graph.GetValueByName(StringTable.GetString52());
-            float solidDensity = Graph.GetVariable(StringTable.GetString1238()).Value();
+            float solidDensity = Graph.GetVariable(StringTable.GetString1238()).Value;
             return mass / 1000f / solidDensity * 1000000f;
         }
 
@@ -94,15 +94,15 @@ namespace Experiments
         private float GetBuoyancy()
         {
             float mass = Graph.GetValueByName(StringTable.GetString52());
-            float solidDensity = Graph.GetVariable(StringTable.GetString1238()).Value();
+            float solidDensity = Graph.GetVariable(StringTable.GetString1238()).Value;
             float liquidDensity = 0f;
             if (Graph.GetValueByName(StringTable.GetString1226()) == 0f)
             {
-                liquidDensity = Graph.GetVariable(StringTable.GetString1227()).Value();
+                liquidDensity = Graph.GetVariable(StringTable.GetString1227()).Value;
             }
             else
             {
-                liquidDensity = Graph.GetVariable(StringTable.GetString1239()).Value();
+                liquidDensity = Graph.GetVariable(StringTable.GetString1239()).Value;
             }
             return liquidDensity / solidDensity * mass;
         }
@@ -124,8 +124,8 @@ namespace Experiments
             lines.Add(Experiment.LineShape.LINEAR);
             map.Add(new KeyValuePair<string, string>(StringTable.GetString1240(), StringTable.GetString126()));
             var chart = new Chart2(map, lines);
-            chart.Items()[0].SetIsCalculate(false);
-            chart.Items()[0].SetIsValid(false);
+            chart.Items[0].DrawLine = false;
+            chart.Items[0].ShowIntercepts = false;
             return chart;
         }
 
@@ -153,7 +153,7 @@ namespace Experiments
             return structt;
         }
 
-        protected override SweepTable CreateDataTemplate()
+        protected override SweepTable CreateTable()
         {
             var structt = new SweepTable();
             structt.AddVariable(new ReadingItem(StringTable.GetString52(), StringTable.GetString1241(), StringTable.GetString194(), 0f, Experiment.ConstantGroup.None, false));
@@ -167,25 +167,25 @@ namespace Experiments
             return structt;
         }
 
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             var st = new ExperimentSession();
 
             var liquid = new ReadingItem(StringTable.GetString1226(), StringTable.GetString1226(), StringTable.GetString0(), 0f, Experiment.ConstantGroup.None, false);
-            liquid.Max(1f);
-            liquid.Min(0f);
-            liquid.Step(1f);
-            liquid.IsCategorical(true);
-            liquid.Categories(new List<string>() { StringTable.GetString677(), StringTable.GetString1246() });
+            liquid.Max = 1f;
+            liquid.Min = 0f;
+            liquid.Step = 1f;
+            liquid.IsCategorical = true;
+            liquid.Categories = new List<string>() { StringTable.GetString677(), StringTable.GetString1246() };
             st.AddVariable(liquid);
-            st.VariableNames().Add(liquid.Key());
+            st.VariableNames.Add(liquid.Key);
 
             var mass = new ReadingItem(StringTable.GetString52(), StringTable.GetString1241(), StringTable.GetString194(), 20f, Experiment.ConstantGroup.None, false);
-            mass.Max(150f);
-            mass.Min(10f);
-            mass.Step(1f);
+            mass.Max = 150f;
+            mass.Min = 10f;
+            mass.Step = 1f;
             st.AddVariable(mass);
-            st.VariableNames().Add(mass.Key());
+            st.VariableNames.Add(mass.Key);
 
             var gravity = new ReadingItem(StringTable.GetString194(), StringTable.GetString1118(), StringTable.GetString1119(), 10f, Experiment.ConstantGroup.Gravity, false);
             var waterDensity = new ReadingItem(StringTable.GetString1227(), StringTable.GetString1247(), StringTable.GetString1234(), 1000f, Experiment.ConstantGroup.LiquidDensity, false);
@@ -200,11 +200,11 @@ namespace Experiments
             return st;
         }
 
-        public override Dictionary<int, float> GetCurveData()
+        public override Dictionary<int, float> GetExtraValues()
         {
             var result = new Dictionary<int, float>();
             SweepTable structt = CloneTable();
-            LinearFit fit = Series.Items()[0].FitLine(structt);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(structt);
             result[0] = AcousticMath.RoundSignificant(fit.Slope());
             return result;
         }
