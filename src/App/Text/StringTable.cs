@@ -274,6 +274,8 @@ namespace App.Text
         public static string jzb() => "0.######";
 
         // ---- Local database ----
+        public static string GetEf6ProviderInvariantName() => "System.Data.SQLite.EF6";
+        public static string GetProviderInvariantName() => "System.Data.SQLite";
 
         // ---- Virtual instruments ----
 
