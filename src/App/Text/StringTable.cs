@@ -324,17 +324,14 @@ namespace App.Text
         public static string GetString1482() => "mL";
         public static string GetString1725() => "G";
         public static string GetString1726() => "µA";
-        public static string GetString247() => "x";
         public static string GetString300() => "plug";
         public static string GetString303() => "level";
-        public static string GetString304() => "y";
         public static string GetString307() => "Closed";
         public static string GetString308() => "Open";
         public static string GetString369() => "A";
         public static string GetString511() => "plab";
         public static string GetString512() => "apparatus";
         public static string GetString534() => "vernier";
-        public static string GetString691() => "kg";
         public static string GetString721() => "imgs";
         public static string GetString912() => "file";
         public static string GetString913() => "description";
@@ -423,6 +420,14 @@ namespace App.Text
         public static string jxc() => "needle";
 
         // ---- Experiment model (readings, tables, graphs, fits, questions) ----
+        public static string GetString135() => "x1";
+        public static string GetString136() => "x2";
+        public static string GetString137() => "y1";
+        public static string GetString138() => "y2";
+        public static string GetString139() => "dx";
+        public static string GetString140() => "dy";
+        public static string GetString148() => "name";
+        public static string GetString182() => "#";
         public static string CorrectAnswersKey() => "cans";
         public static string GetColumnHeaderFormat() => "{0}";
         public static string GetLinearFitFormat() => "y = {0}x {1} {2}";
