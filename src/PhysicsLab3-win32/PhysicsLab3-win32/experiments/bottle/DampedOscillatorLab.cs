@@ -64,7 +64,7 @@ namespace Experiments
         public override void UpdateView()
         {
             Document.GetRootElement().ResetComputedStyles();
-            Document.Invalidate();
+            Document.ResetTransform();
             SvgElement weight = Document.GetElementById(StringTable.GetString1125());
             SvgElement wheel = Document.GetElementById(StringTable.GetString1142());
             SvgElement rope = Document.GetElementById(StringTable.GetString1101());

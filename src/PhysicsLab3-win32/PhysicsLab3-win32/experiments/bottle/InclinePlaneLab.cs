@@ -48,7 +48,7 @@ namespace Experiments
         public override void UpdateView()
         {
             Document.GetRootElement().ResetComputedStyles();
-            Document.Invalidate();
+            Document.ResetTransform();
             SvgElement weights = Document.GetElementById(StringTable.GetString1125());
             SvgElement track = Document.GetElementById(StringTable.GetString1122());
             float addedMass = Graph.GetValueByName(StringTable.GetString1126());
