@@ -332,14 +332,17 @@ namespace App.Text
         public static string GetString1482() => "mL";
         public static string GetString1725() => "G";
         public static string GetString1726() => "µA";
+        public static string GetString247() => "x";
         public static string GetString300() => "plug";
         public static string GetString303() => "level";
+        public static string GetString304() => "y";
         public static string GetString307() => "Closed";
         public static string GetString308() => "Open";
         public static string GetString369() => "A";
         public static string GetString511() => "plab";
         public static string GetString512() => "apparatus";
         public static string GetString534() => "vernier";
+        public static string GetString691() => "kg";
         public static string GetString721() => "imgs";
         public static string GetString912() => "file";
         public static string GetString913() => "description";
@@ -428,14 +431,6 @@ namespace App.Text
         public static string jxc() => "needle";
 
         // ---- Experiment model (readings, tables, graphs, fits, questions) ----
-        public static string GetString135() => "x1";
-        public static string GetString136() => "x2";
-        public static string GetString137() => "y1";
-        public static string GetString138() => "y2";
-        public static string GetString139() => "dx";
-        public static string GetString140() => "dy";
-        public static string GetString148() => "name";
-        public static string GetString182() => "#";
         public static string CorrectAnswersKey() => "cans";
         public static string GetColumnHeaderFormat() => "{0}";
         public static string GetLinearFitFormat() => "y = {0}x {1} {2}";
@@ -444,8 +439,6 @@ namespace App.Text
         public static string GetQuadraticFitFormat() => "y = {0}x² {1} {2}x {3} {4}";
         public static string GetResultsKey() => "result";
         public static string GetStepKey() => "step_input";
-        public static string GetString247() => "x";
-        public static string GetString304() => "y";
         public static string GetString335() => "1";
         public static string GetString361() => "2";
         public static string GetString438() => "Lab";
@@ -614,14 +607,7 @@ namespace App.Text
         // ---- Experiments: mechanics 1-6 ----
 
         // ---- Experiments: mechanics 7-12 ----
-        public static string GetString1057() => "T";
         public static string GetString1079() => "θ";
-        public static string GetString1101() => "rope";
-        public static string GetString1108() => "cm";
-        public static string GetString1114() => "s²";
-        public static string GetString1117() => "°";
-        public static string GetString1118() => "Gravitational acceleration";
-        public static string GetString1119() => "m/s²";
         public static string GetString1122() => "track";
         public static string GetString1123() => "stop";
         public static string GetString1125() => "weights";
@@ -721,8 +707,6 @@ namespace App.Text
         public static string GetString281() => "O";
         public static string GetString370() => "B";
         public static string GetString550() => "C";
-        public static string GetString724() => "t";
-        public static string GetString728() => "a";
         public static string GetString823() => "#A6A6A6";
 
         // ---- Experiments: heat and waves ----
