@@ -82,7 +82,7 @@ namespace Experiments {
     }
 
     private static SvgElement AddLabel(SvgElement parent, string text, PointF anchor) {
-      Font font = new Font(Theme.FontFamilyName, (float)Theme.FontSizeBody, FontStyle.Bold);
+      Font font = new Font(Theme.FontFamilyName, (float)Theme.FontSizeNormal, FontStyle.Bold);
       Text2 label = (Text2)parent.AddChildFromXml(string.Format(StringTable.GetString1165(), text), -1);
       label.ApplyFont(font);
       label.AlignTo(anchor, ContentAlignment.BottomCenter, false);
@@ -170,8 +170,8 @@ namespace Experiments {
       shapes.Add(LineShape.LINEAR);
       axes.Add(new KeyValuePair<string, string>(StringTable.GetString52(), StringTable.GetString1128()));
       Chart2 chart = new Chart2(axes, shapes);
-      chart.Items[0].DrawLine = false;
-      chart.Items[0].ShowIntercepts = false;
+      chart.Items[0].HasSlope = false;
+      chart.Items[0].HasIntercept = false;
       return chart;
     }
 
