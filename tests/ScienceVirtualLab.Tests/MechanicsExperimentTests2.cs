@@ -54,7 +54,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void UpthrustInWaterAndOilGivesTheRelativeDensityOfOil()
         {
-            var e = Open(p => new SettlingDragPage(p), "RelativeDensity_7");
+            var e = Open(p => new SettlingDragPage(p), "OilDensity_7");
             Assert.True(Moves(e, StringTable.GetString52(), 120f));
             Assert.True(Moves(e, StringTable.GetString1226(), 1f));
             Assert.Equal(20f * 1000f / 8050f, Cell(e, StringTable.GetString1240(), 0), 2);
