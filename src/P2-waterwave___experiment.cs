@@ -93,8 +93,8 @@ namespace Experiments {
             axes.Add(new KeyValuePair<string, string>(StringTable.GetString724(), StringTable.GetString125()));
 
             Chart2 chart= new Chart2(axes, shapes);
-            chart.Items[0].HasSlope = false;
-            chart.Items[0].HasIntercept = false;
+            chart.Items[0].DrawLine = false;
+            chart.Items[0].ShowIntercepts = false;
             return chart;
         }
 

@@ -721,7 +721,6 @@ namespace App.Text
         public static string GetString1122() => "track";
         public static string GetString1123() => "stop";
         public static string GetString1125() => "weights";
-        public static string GetString1126() => "m1";
         public static string GetString1127() => "F";
         public static string GetString1128() => "R";
         public static string GetString1129() => "M";
@@ -740,7 +739,6 @@ namespace App.Text
         public static string GetString1142() => "wheel";
         public static string GetString1143() => "α";
         public static string GetString1144() => "t²";
-        public static string GetString1145() => "Time";
         public static string GetString1146() => "Time squared";
         public static string GetString1147() => "Acceleration";
         public static string GetString1148() => "Tension";
@@ -769,13 +767,6 @@ namespace App.Text
         public static string GetString1171() => "Ratio m/M";
         public static string GetString1172() => "Mass M";
         public static string GetString1173() => "Distance between pulleys";
-        public static string GetString1175() => "mass";
-        public static string GetString1209() => "m2";
-        public static string GetString1219() => "Mass m1";
-        public static string GetString1220() => "Mass m2";
-        public static string GetString1226() => "Liquid";
-        public static string GetString1227() => "ρ1";
-        public static string GetString1234() => "kg/m³";
         public static string GetString1236() => "Water";
         public static string GetString1237() => "Oil";
         public static string GetString1238() => "ρs";

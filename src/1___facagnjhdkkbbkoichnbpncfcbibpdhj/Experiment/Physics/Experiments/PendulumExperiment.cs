@@ -170,8 +170,8 @@ namespace Experiments {
       shapes.Add(LineShape.LINEAR);
       axes.Add(new KeyValuePair<string, string>(StringTable.GetString52(), StringTable.GetString1128()));
       Chart2 chart = new Chart2(axes, shapes);
-      chart.Items[0].HasSlope = false;
-      chart.Items[0].HasIntercept = false;
+      chart.Items[0].DrawLine = false;
+      chart.Items[0].ShowIntercepts = false;
       return chart;
     }
 

@@ -124,8 +124,8 @@ namespace Experiments
             lines.Add(Experiment.LineShape.LINEAR);
             map.Add(new KeyValuePair<string, string>(StringTable.GetString1240(), StringTable.GetString126()));
             var chart = new Chart2(map, lines);
-            chart.Items[0].HasSlope = false;
-            chart.Items[0].HasIntercept = false;
+            chart.Items[0].DrawLine = false;
+            chart.Items[0].ShowIntercepts = false;
             return chart;
         }
 
