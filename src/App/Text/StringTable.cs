@@ -845,15 +845,12 @@ namespace App.Text
         public static string GetString1284() => "Product uv";
         public static string GetString1285() => "Sum u + v";
         public static string GetString1286() => "Focal length";
-        public static string iif() => "B";
         public static string ipd() => "C";
         public static string jcb() => "1/x";
         public static string jir() => "i";
         public static string jjm() => "α";
         public static string jjx() => "r";
-        public static string jkp() => "cm";
         public static string jnc() => "Distance AC";
-        public static string joa() => "cm²";
         public static string jqz() => "object";
         public static string jra() => "lens";
         public static string jrb() => "screen";
