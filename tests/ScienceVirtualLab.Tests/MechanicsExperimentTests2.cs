@@ -118,5 +118,17 @@ namespace ScienceVirtualLab.Tests
             Assert.Equal(50f / 95f, Cell(e, StringTable.GetString1128(), 0), 3);
             Assert.Equal(95f, e.GetExtraValues()[0], 0);
         }
+
+        [Fact]
+        public void PlotFactoryMakesTheTwelveMechanicsExperimentsByNumber()
+        {
+            Type[] types = { typeof(SpringPendulumLab), typeof(MassSpringExperiment), typeof(ForcedOscillatorExperiment),
+                typeof(SpringMassExperiment), typeof(TippingBlockExperiment), typeof(TiltedSettlingPage), typeof(SettlingDragPage),
+                typeof(InclinePlaneExperiment), typeof(SlidingBlockExperiment), typeof(InclinePlaneLab), typeof(DampedOscillatorLab),
+                typeof(PendulumExperiment) };
+            for (int n = 1; n <= 12; n++)
+                Assert.IsType(types[n - 1], PlotFactory.Create(n, "x.svg"));
+            Assert.IsType<SpringPendulumLab>(PlotFactory.Create(13, "x.svg"));
+        }
     }
 }
