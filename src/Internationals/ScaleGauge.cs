@@ -122,7 +122,7 @@ namespace Experiments
             for (int i = 0; i < lx; i++)
             {
                 float sg = vk.GetResults()[StringTable.jre()][i];
-                float temp = sep_cm / sg;
+                float temp = sep_cm / sg * 100;
                 float min = temp / 4;
                 float max = 3f * temp / 4;
                 float t = max - min;
@@ -135,7 +135,7 @@ namespace Experiments
             return vk;
         }
 
-        protected override SweepTable CreateDataTemplate()
+        protected override SweepTable CreateTable()
         {
             SweepTable vk = new SweepTable();
             vk.AddVariable(new ReadingItem(StringTable.jre(), StringTable.juo(), StringTable.jup(), 0, ConstantGroup.None, false));
@@ -149,22 +149,22 @@ namespace Experiments
             return vk;
         }
 
-        protected override ExperimentSession BuildSettings()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession bl = new ExperimentSession();
             ReadingItem vl = new ReadingItem(StringTable.jre(), StringTable.juo(), StringTable.jup(), 512, ConstantGroup.None, false);
-            vl.Max(1000);
-            vl.Min(300);
-            vl.Step(1);
+            vl.Max = 1000;
+            vl.Min = 300;
+            vl.Step = 1;
             bl.AddVariable(vl);
-            bl.VariableNames().Add(vl.Key());
+            bl.VariableNames.Add(vl.Key);
 
             ReadingItem vj = new ReadingItem(StringTable.GetString54(), StringTable.jvh(), StringTable.jkp(), 20, ConstantGroup.None, false);
-            vj.Max(100);
-            vj.Min(5);
-            vj.Step(0.5f);
+            vj.Max = 100;
+            vj.Min = 5;
+            vj.Step = 0.5f;
             bl.AddVariable(vj);
-            bl.VariableNames().Add(vj.Key());
+            bl.VariableNames.Add(vj.Key);
 
             ReadingItem vo = new ReadingItem(StringTable.jjm(), StringTable.jvi(), StringTable.jiv(), 25, ConstantGroup.None, false);
             ReadingItem vp = new ReadingItem(StringTable.jcu(), StringTable.juv(), StringTable.GetString180(), 4, ConstantGroup.None, false);
@@ -174,12 +174,12 @@ namespace Experiments
             return bl;
         }
 
-        public override Dictionary<int, float> CalculateResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> fu = new Dictionary<int, float>();
             SweepTable value = CloneTable();
-            LinearFit ap = Series.Items()[0].fjg(value);
-            float fo = 2 * ap.Slope();
+            LinearFit ap = Series.Items[0].BuildLinearFunction(value);
+            float fo = 2 * ap.Slope() / 100;
             fu[0] = AcousticMath.RoundSignificant(fo);
             return fu;
         }

@@ -36,15 +36,15 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            SvgElement referenceElement = this.Document.GetElement(StringTable.GetString1041());
-            SvgElement waterElement = this.Document.GetElement(StringTable.GetString1042());
-            SvgElement solidThermometerElement = this.Document.GetElement(StringTable.GetString1043());
-            SvgElement waterThermometerElement = this.Document.GetElement(StringTable.GetString1044());
-            SvgElement travelElement = this.Document.GetElement(StringTable.GetString1045());
-            this.Document.GetElement(StringTable.GetString1046());
-            this.idleElement = this.Document.GetElement(StringTable.GetString1047());
-            this.immersedElement = this.Document.GetElement(StringTable.GetString1048());
-            SvgElement root = this.Document.GetElement();
+            SvgElement referenceElement = this.Document.GetElementById(StringTable.GetString1041());
+            SvgElement waterElement = this.Document.GetElementById(StringTable.GetString1042());
+            SvgElement solidThermometerElement = this.Document.GetElementById(StringTable.GetString1043());
+            SvgElement waterThermometerElement = this.Document.GetElementById(StringTable.GetString1044());
+            SvgElement travelElement = this.Document.GetElementById(StringTable.GetString1045());
+            this.Document.GetElementById(StringTable.GetString1046());
+            this.idleElement = this.Document.GetElementById(StringTable.GetString1047());
+            this.immersedElement = this.Document.GetElementById(StringTable.GetString1048());
+            SvgElement root = this.Document.GetRootElement();
             RectangleF referenceBounds = referenceElement.GetBounds2();
             RectangleF waterBounds = waterElement.GetBounds2();
             RectangleF solidThermometerBounds = solidThermometerElement.GetBounds2();
@@ -55,10 +55,10 @@ namespace Experiments
             this.waterCylinder = (StepAxis)ApparatusDefinition.CreateInstrument(StringTable.GetString932());
             this.solidThermometer = (RectangularPrismModel)ApparatusDefinition.CreateInstrument(StringTable.GetString931());
             this.waterThermometer = (RectangularPrismModel)ApparatusDefinition.CreateInstrument(StringTable.GetString931());
-            ExperimentBase.AddAnnotation(root, solidThermometerBounds, this.solidThermometer.Canvas().GetElement());
-            ExperimentBase.AddAnnotation(root, waterThermometerBounds, this.waterThermometer.Canvas().GetElement());
-            ExperimentBase.AddAnnotation(root, referenceBounds, this.referenceCylinder.Canvas().GetElement());
-            ExperimentBase.AddAnnotation(root, waterBounds, this.waterCylinder.Canvas().GetElement());
+            ExperimentBase.AddAnnotation(root, solidThermometerBounds, this.solidThermometer.Canvas.GetRootElement());
+            ExperimentBase.AddAnnotation(root, waterThermometerBounds, this.waterThermometer.Canvas.GetRootElement());
+            ExperimentBase.AddAnnotation(root, referenceBounds, this.referenceCylinder.Canvas.GetRootElement());
+            ExperimentBase.AddAnnotation(root, waterBounds, this.waterCylinder.Canvas.GetRootElement());
             this.waterTemperature = this.Graph.GetValue(StringTable.GetString1049());
             this.moveStep = this.travelBounds.Width / 20;
             this.immersedElement.SetVisibility(false);
@@ -66,27 +66,27 @@ namespace Experiments
             options[StringTable.GetString1050()] = 200;
             options[StringTable.GetString1051()] = 20;
             this.solidThermometer.ApplyOptions(options);
-            this.solidThermometer.CurrentValue(100f);
+            this.solidThermometer.CurrentValue = 100f;
             this.solidThermometer.RefreshDefault();
             this.referenceCylinder.SetValue(0.25f);
             this.waterCylinder.SetValue(0.25f);
-            this.referenceCylinder.CurrentValue(500f);
+            this.referenceCylinder.CurrentValue = 500f;
             this.referenceCylinder.RefreshDefault();
         }
 
         public override void UpdateView()
         {
             this.UpdateWaterTemperature();
-            this.Document.GetElement().ResetComputedStyles();
-            this.Document.GetElement(StringTable.GetString1041());
-            this.Document.GetElement(StringTable.GetString1042());
-            this.Document.GetElement(StringTable.GetString1043());
-            this.Document.GetElement(StringTable.GetString1044());
-            SvgElement solidElement = this.Document.GetElement(StringTable.GetString1045());
-            SvgElement sourceElement = this.Document.GetElement(StringTable.GetString1046());
+            this.Document.GetRootElement().ResetComputedStyles();
+            this.Document.GetElementById(StringTable.GetString1041());
+            this.Document.GetElementById(StringTable.GetString1042());
+            this.Document.GetElementById(StringTable.GetString1043());
+            this.Document.GetElementById(StringTable.GetString1044());
+            SvgElement solidElement = this.Document.GetElementById(StringTable.GetString1045());
+            SvgElement sourceElement = this.Document.GetElementById(StringTable.GetString1046());
             float volume = this.Graph.GetValue(StringTable.GetString126());
-            this.waterCylinder.CurrentValue(volume);
-            this.waterThermometer.CurrentValue(this.waterTemperature);
+            this.waterCylinder.CurrentValue = volume;
+            this.waterThermometer.CurrentValue = this.waterTemperature;
             solidElement.AlignTo(this.solidPosition, ContentAlignment.TopLeft, true);
             solidElement.SetVisibility(this.isMoving);
             sourceElement.SetVisibility(!this.isImmersed);
@@ -126,8 +126,8 @@ namespace Experiments
             shapes.Add(LineShape.LINEAR);
             axes.Add(new KeyValuePair<string, string>(StringTable.GetString126(), StringTable.GetString1057()));
             Chart2 chart = new Chart2(axes, shapes);
-            chart.Items()[0].SetEquationVisible(true);
-            chart.Items()[0].SetTrendVisible(true);
+            chart.Items[0].HasSlope = true;
+            chart.Items[0].HasIntercept = true;
             return chart;
         }
 
@@ -157,7 +157,7 @@ namespace Experiments
             return table;
         }
 
-        protected override SweepTable BuildColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString126(), StringTable.GetString1059(), StringTable.GetString1060(), 0, Experiment.ConstantGroup.None, false));
@@ -171,16 +171,16 @@ namespace Experiments
             return table;
         }
 
-        protected override ExperimentSession BuildParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             var volume = new ReadingItem(StringTable.GetString126(), StringTable.GetString1059(), StringTable.GetString1060(), 150f,
                     Experiment.ConstantGroup.None, false);
-            volume.Max(400f);
-            volume.Min(100f);
-            volume.Step(1f);
+            volume.Max = 400f;
+            volume.Min = 100f;
+            volume.Step = 1f;
             session.AddVariable(volume);
-            session.VariableNames().Add(volume.Key());
+            session.VariableNames.Add(volume.Key);
             var waterStart = new ReadingItem(StringTable.GetString1049(), StringTable.GetString1061(), StringTable.GetString1062(), 28f,
                     Experiment.ConstantGroup.None, true);
             var solidStart = new ReadingItem(StringTable.GetString1055(), StringTable.GetString1063(), StringTable.GetString1062(), 100f,
@@ -238,11 +238,11 @@ namespace Experiments
             }
         }
 
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = this.CloneTable();
-            LinearFit fit = this.Series.Items()[0].ComputeFit(table);
+            LinearFit fit = this.Series.Items[0].BuildLinearFunction(table);
             float density = this.Graph.GetValue(StringTable.GetString1052());
             float waterHeatCapacity = this.Graph.GetValue(StringTable.GetString1053());
             float solidMass = this.Graph.GetValue(StringTable.GetString52());

@@ -29,32 +29,32 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            SvgElement cylinderElement = this.Document.GetElement(StringTable.GetString932());
-            SvgElement thermometerElement = this.Document.GetElement(StringTable.GetString931());
-            this.Document.GetElement(StringTable.GetString1046());
-            SvgElement clockElement = this.Document.GetElement(StringTable.GetString918());
-            SvgElement root = this.Document.GetElement();
+            SvgElement cylinderElement = this.Document.GetElementById(StringTable.GetString932());
+            SvgElement thermometerElement = this.Document.GetElementById(StringTable.GetString931());
+            this.Document.GetElementById(StringTable.GetString1046());
+            SvgElement clockElement = this.Document.GetElementById(StringTable.GetString918());
+            SvgElement root = this.Document.GetRootElement();
             RectangleF cylinderBounds = cylinderElement.GetBounds2();
             RectangleF thermometerBounds = thermometerElement.GetBounds2();
             RectangleF clockBounds = clockElement.GetBounds2();
             this.cylinder = (StepAxis)ApparatusDefinition.CreateInstrument(StringTable.GetString932());
             this.thermometer = (RectangularPrismModel)ApparatusDefinition.CreateInstrument(StringTable.GetString931());
             this.clock = (ClockDial)ApparatusDefinition.CreateInstrument(StringTable.GetString918());
-            ExperimentBase.AddAnnotation(root, thermometerBounds, this.thermometer.Canvas().GetElement());
-            ExperimentBase.AddAnnotation(root, cylinderBounds, this.cylinder.Canvas().GetElement());
+            ExperimentBase.AddAnnotation(root, thermometerBounds, this.thermometer.Canvas.GetRootElement());
+            ExperimentBase.AddAnnotation(root, cylinderBounds, this.cylinder.Canvas.GetRootElement());
             this.clock.RenderInBounds(clockBounds, ContentAlignment.MiddleCenter);
-            this.Annotations.Add(this.clock.Canvas().GetElement());
+            this.Annotations.Add(this.clock.Canvas.GetRootElement());
             float volume = this.Graph.GetValue(StringTable.GetString126());
-            this.cylinder.CurrentValue(volume);
+            this.cylinder.CurrentValue = volume;
         }
 
         public override void UpdateView()
         {
             this.UpdateTemperature();
-            this.Document.GetElement().ResetComputedStyles();
-            this.Document.GetElement(StringTable.GetString1046()).SetVisibility(this.isIdle);
-            this.thermometer.CurrentValue(this.temperature);
-            this.clock.CurrentValue(this.elapsedSeconds);
+            this.Document.GetRootElement().ResetComputedStyles();
+            this.Document.GetElementById(StringTable.GetString1046()).SetVisibility(this.isIdle);
+            this.thermometer.CurrentValue = this.temperature;
+            this.clock.CurrentValue = this.elapsedSeconds;
             this.cylinder.RefreshDefault();
             this.thermometer.RefreshDefault();
             this.clock.RefreshDefault();
@@ -86,8 +86,8 @@ namespace Experiments
             axes.Add(new KeyValuePair<string, string>(
                     StringTable.GetString724(), StringTable.GetString1090()));
             Chart2 chart = new Chart2(axes, shapes);
-            chart.Items()[0].SetTrendVisible(true);
-            chart.Items()[1].SetTrendVisible(true);
+            chart.Items[0].HasIntercept = true;
+            chart.Items[1].HasIntercept = true;
             return chart;
         }
 
@@ -117,7 +117,7 @@ namespace Experiments
             return table;
         }
 
-        protected override SweepTable BuildColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString724(), StringTable.GetString1091(), StringTable.GetString111(), 0,
@@ -132,22 +132,22 @@ namespace Experiments
             return table;
         }
 
-        protected override ExperimentSession BuildParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             var powerIndex = new ReadingItem(
                     StringTable.GetString1089(), StringTable.GetString1094(), StringTable.GetString0(), 0f,
                     Experiment.ConstantGroup.None, false);
-            powerIndex.Max(1f);
-            powerIndex.Min(0f);
-            powerIndex.Step(1f);
+            powerIndex.Max = 1f;
+            powerIndex.Min = 0f;
+            powerIndex.Step = 1f;
             List<string> categories = new List<string>();
             categories.Add(StringTable.GetString369());
             categories.Add(StringTable.GetString370());
-            powerIndex.Categories(categories);
-            powerIndex.IsCategorical(true);
+            powerIndex.Categories = categories;
+            powerIndex.IsCategorical = true;
             session.AddVariable(powerIndex);
-            session.VariableNames().Add(powerIndex.Key());
+            session.VariableNames.Add(powerIndex.Key);
             var initialTemperature = new ReadingItem(StringTable.GetString1049(), StringTable.GetString1061(), StringTable.GetString1062(), 95f,
                     Experiment.ConstantGroup.None, true);
             var finalTemperature = new ReadingItem(StringTable.GetString1079(), StringTable.GetString1095(), StringTable.GetString1062(), 28f,
@@ -192,12 +192,12 @@ namespace Experiments
             this.elapsedSeconds += this.Scale / 1000f;
         }
 
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = this.CloneTable();
-            LinearFit firstFit = this.Series.Items()[0].ComputeFit(table);
-            LinearFit secondFit = this.Series.Items()[1].ComputeFit(table);
+            LinearFit firstFit = this.Series.Items[0].BuildLinearFunction(table);
+            LinearFit secondFit = this.Series.Items[1].BuildLinearFunction(table);
             float firstPower = this.Graph.GetValue(string.Concat(StringTable.GetString727(), 1.ToString()));
             float secondPower = this.Graph.GetValue(string.Concat(StringTable.GetString727(), 2.ToString()));
             float volume = this.Graph.GetValue(StringTable.GetString126());

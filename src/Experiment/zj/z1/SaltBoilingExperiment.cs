@@ -37,17 +37,17 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            SvgElement cylinderElement = this.Document.GetElement(StringTable.GetString932());
-            SvgElement thermometerElement = this.Document.GetElement(StringTable.GetString931());
-            SvgElement root = this.Document.GetElement();
+            SvgElement cylinderElement = this.Document.GetElementById(StringTable.GetString932());
+            SvgElement thermometerElement = this.Document.GetElementById(StringTable.GetString931());
+            SvgElement root = this.Document.GetRootElement();
             this.cylinderBounds = cylinderElement.GetBounds2();
             RectangleF thermometerBounds = thermometerElement.GetBounds2();
             this.cylinder = (StepAxis)ApparatusDefinition.CreateInstrument(StringTable.GetString932());
             this.thermometer = (RectangularPrismModel)ApparatusDefinition.CreateInstrument(StringTable.GetString931());
-            ExperimentBase.AddAnnotation(root, thermometerBounds, this.thermometer.Canvas().GetElement());
-            ContentAlignedShape cylinderShape = ExperimentBase.AddAnnotation(root, this.cylinderBounds, this.cylinder.Canvas().GetElement());
+            ExperimentBase.AddAnnotation(root, thermometerBounds, this.thermometer.Canvas.GetRootElement());
+            ContentAlignedShape cylinderShape = ExperimentBase.AddAnnotation(root, this.cylinderBounds, this.cylinder.Canvas.GetRootElement());
             float volume = this.Graph.GetValue(StringTable.GetString126());
-            this.cylinder.CurrentValue(volume);
+            this.cylinder.CurrentValue = volume;
             Dictionary<string, object> options = new Dictionary<string, object>();
             options[StringTable.GetString1050()] = 130;
             options[StringTable.GetString1051()] = 10;
@@ -67,9 +67,9 @@ namespace Experiments
         public override void UpdateView()
         {
             this.UpdateBoilingPoint();
-            this.Document.GetElement().ResetComputedStyles();
-            SvgElement cylinderElement = this.Document.GetElement(StringTable.GetString932());
-            this.thermometer.CurrentValue(this.boilingPoint);
+            this.Document.GetRootElement().ResetComputedStyles();
+            SvgElement cylinderElement = this.Document.GetElementById(StringTable.GetString932());
+            this.thermometer.CurrentValue = this.boilingPoint;
             List<SvgElement> remaining;
             for (int i = 0; i < this.bubblesPerUpdate; i++)
             {
@@ -88,7 +88,7 @@ namespace Experiments
                         ExperimentBase.Generator.NextDouble() * this.drift);
                 bubble.SetAttribute(StringTable.GetString131(), x, false);
                 bubble.SetAttribute(StringTable.GetString132(), y, false);
-                bubble.SetAttribute(StringTable.GetString146(), radius, false);
+                bubble.Attributes.Radius = radius;
                 if (radius > 0)
                 {
                     remaining.Add(bubble);
@@ -127,8 +127,8 @@ namespace Experiments
             axes.Add(new KeyValuePair<string, string>(
                     StringTable.GetString52(), StringTable.GetString1079()));
             Chart2 chart = new Chart2(axes, shapes);
-            chart.Items()[0].SetEquationVisible(true);
-            chart.Items()[0].SetTrendVisible(true);
+            chart.Items[0].HasSlope = true;
+            chart.Items[0].HasIntercept = true;
             return chart;
         }
 
@@ -154,7 +154,7 @@ namespace Experiments
             return table;
         }
 
-        protected override SweepTable BuildColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString52(), StringTable.GetString1080(), StringTable.GetString194(), 0,
@@ -167,17 +167,17 @@ namespace Experiments
             return table;
         }
 
-        protected override ExperimentSession BuildParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             var saltMass = new ReadingItem(
                     StringTable.GetString52(), StringTable.GetString1080(), StringTable.GetString194(), 10f,
                     Experiment.ConstantGroup.None, false);
-            saltMass.Max(100f);
-            saltMass.Min(0f);
-            saltMass.Step(1f);
+            saltMass.Max = 100f;
+            saltMass.Min = 0f;
+            saltMass.Step = 1f;
             session.AddVariable(saltMass);
-            session.VariableNames().Add(saltMass.Key());
+            session.VariableNames.Add(saltMass.Key);
             var volume = new ReadingItem(StringTable.GetString126(), StringTable.GetString1059(), StringTable.GetString1060(), 200f,
                     Experiment.ConstantGroup.None, true);
             var density = new ReadingItem(StringTable.GetString1052(), StringTable.GetString1073(), StringTable.GetString1074(), 1f,
@@ -199,11 +199,11 @@ namespace Experiments
             return session;
         }
 
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = this.CloneTable();
-            LinearFit fit = this.Series.Items()[0].ComputeFit(table);
+            LinearFit fit = this.Series.Items[0].BuildLinearFunction(table);
             float volume = this.Graph.GetValue(StringTable.GetString126());
             float density = this.Graph.GetValue(StringTable.GetString1052());
             float vanHoffFactor = this.Graph.GetValue(StringTable.GetString1078());

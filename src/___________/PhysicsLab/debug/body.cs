@@ -54,16 +54,16 @@ namespace Experiments
 
         public override void BuildLayout()
         {
-            var stretch = Document.alc(StringTable.jlg());
-            var leftPost = Document.alc(StringTable.juf());
-            var rightPost = Document.alc(StringTable.jug());
-            var plate = Document.alc(StringTable.juh());
-            var panel = Document.alc(StringTable.jui());
-            var weight = Document.alc(StringTable.jrm());
-            var root = Document.alc();
-            startCenter = Document.alc(StringTable.juj()).GetCenter();
-            cornerCenter1 = Document.alc(StringTable.juk()).GetCenter();
-            cornerCenter2 = Document.alc(StringTable.jul()).GetCenter();
+            var stretch = Document.GetElementById(StringTable.jlg());
+            var leftPost = Document.GetElementById(StringTable.juf());
+            var rightPost = Document.GetElementById(StringTable.jug());
+            var plate = Document.GetElementById(StringTable.juh());
+            var panel = Document.GetElementById(StringTable.jui());
+            var weight = Document.GetElementById(StringTable.jrm());
+            var root = Document.GetRootElement();
+            startCenter = Document.GetElementById(StringTable.juj()).GetCenter();
+            cornerCenter1 = Document.GetElementById(StringTable.juk()).GetCenter();
+            cornerCenter2 = Document.GetElementById(StringTable.jul()).GetCenter();
 
             stretchBounds = stretch.GetBounds2();
             stretchTop = new PointF(stretchBounds.X + stretchBounds.Width / 2, stretchBounds.Y + 2);
@@ -97,16 +97,16 @@ namespace Experiments
         public override void UpdateView()
         {
             ComputeAmplitude();
-            Document.alc().ResetComputedStyles();
-            var stretch = Document.alc(StringTable.jlg());
-            var plate = Document.alc(StringTable.juh());
-            var panel = Document.alc(StringTable.jui());
-            var weight = Document.alc(StringTable.jrm());
+            Document.GetRootElement().ResetComputedStyles();
+            var stretch = Document.GetElementById(StringTable.jlg());
+            var plate = Document.GetElementById(StringTable.juh());
+            var panel = Document.GetElementById(StringTable.jui());
+            var weight = Document.GetElementById(StringTable.jrm());
             float stretchScale = Graph.GetVariable(StringTable.GetString52()).NormalizedValue() * 0.8f + 0.4f;
-            stretch.Attributes.aiz = null;
+            stretch.Attributes.Transform = null;
             stretch.ScaleBy(1f, stretchScale, false);
-            panel.Attributes.aiz = null;
-            plate.Attributes.aiz = null;
+            panel.Attributes.Transform = null;
+            plate.Attributes.Transform = null;
             panel.AlignTo(panelLocation, ContentAlignment.TopLeft, true);
             plate.AlignTo(plateLocation, ContentAlignment.TopLeft, true);
             plate.Rotate(-openAngle, pivot, true);
@@ -159,7 +159,7 @@ namespace Experiments
             return table;
         }
 
-        protected override SweepTable CreateDefaultTable()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.jre(), StringTable.juo(), StringTable.jup(), 0, Experiment.ConstantGroup.None, false));
@@ -172,21 +172,21 @@ namespace Experiments
             return table;
         }
 
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem frequency = new ReadingItem(StringTable.jre(), StringTable.juo(), StringTable.jup(), 512, Experiment.ConstantGroup.None, false);
-            frequency.Max(1000);
-            frequency.Min(100);
-            frequency.Step(1f);
+            frequency.Max = 1000;
+            frequency.Min = 100;
+            frequency.Step = 1f;
             session.AddVariable(frequency);
-            session.VariableNames().Add(frequency.Key());
+            session.VariableNames.Add(frequency.Key);
             ReadingItem mass = new ReadingItem(StringTable.GetString52(), StringTable.jnh(), StringTable.GetString194(), 50, Experiment.ConstantGroup.None, false);
-            mass.Max(4000);
-            mass.Min(1);
-            mass.Step(1f);
+            mass.Max = 4000;
+            mass.Min = 1;
+            mass.Step = 1f;
             session.AddVariable(mass);
-            session.VariableNames().Add(mass.Key());
+            session.VariableNames.Add(mass.Key);
             ReadingItem length = new ReadingItem(StringTable.GetString54(), StringTable.jus(), StringTable.GetString52(), 0.3f, Experiment.ConstantGroup.None, true);
             ReadingItem density = new ReadingItem(StringTable.GetString127(), StringTable.jut(), StringTable.juu(), 0.0004f, Experiment.ConstantGroup.None, false);
             ReadingItem gravity = new ReadingItem(StringTable.GetString194(), StringTable.jkz(), StringTable.jla(), 10, Experiment.ConstantGroup.Gravity, false);
@@ -248,11 +248,11 @@ namespace Experiments
             }
         }
 
-        public override Dictionary<int, float> __n537257adfe56263f50e0da3d()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             var table = CloneTable();
-            LinearFit fit = Series.Items()[0].fjg(table);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(table);
             float length = Graph.GetValue(StringTable.GetString54());
             float result = Graph.GetValue(StringTable.GetString194()) / (4 * length * length * fit.Slope());
             results[0] = AcousticMath.RoundSignificant(result);
