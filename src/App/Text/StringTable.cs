@@ -811,8 +811,6 @@ namespace App.Text
         public static string GetString823() => "#A6A6A6";
 
         // ---- Experiments: heat and waves ----
-        public static string GetString370() => "B";
-        public static string GetString550() => "C";
         public static string GetString727() => "q";
         public static string GetString1041() => "boiler";
         public static string GetString1042() => "calorimeter";
@@ -825,7 +823,6 @@ namespace App.Text
         public static string GetString1049() => "T0";
         public static string GetString1050() => "max_reading";
         public static string GetString1051() => "division";
-        public static string GetString1052() => "rho";
         public static string GetString1053() => "cw";
         public static string GetString1054() => "cs";
         public static string GetString1055() => "Ts";
@@ -845,13 +842,11 @@ namespace App.Text
         public static string GetString1070() => "Specific heat capacity of solid";
         public static string GetString1071() => "Heat capacity of calorimeter";
         public static string GetString1072() => "J/°C";
-        public static string GetString1073() => "Density of liquid";
         public static string GetString1074() => "g/cm³";
         public static string GetString1075() => "Mass of solid";
         public static string GetString1076() => "start_value";
         public static string GetString1077() => "Kb";
         public static string GetString1078() => "i";
-        public static string GetString1079() => "theta";
         public static string GetString1080() => "Mass of salt";
         public static string GetString1081() => "Boiling point";
         public static string GetString1082() => "Boiling point of pure water";
@@ -874,15 +869,10 @@ namespace App.Text
         public static string GetString1099() => "Rate of heat loss B";
         public static string jcu() => "e";
         public static string jiv() => "°C";
-        public static string jjm() => "A";
-        public static string jkp() => "cm";
-        public static string jkz() => "Acceleration due to gravity";
-        public static string jla() => "m/s²";
         public static string jlg() => "masses";
         public static string jnh() => "Mass of load";
         public static string jre() => "f";
         public static string jrm() => "paper";
-        public static string jtf() => "cm⁻¹";
         public static string juf() => "bridge_left";
         public static string jug() => "bridge_right";
         public static string juh() => "hammer";
@@ -953,11 +943,9 @@ namespace App.Text
         public static string jrb() => "screen";
         public static string jrc() => "image_clip";
         public static string jrd() => "u";
-        public static string jre() => "f";
         public static string jrh() => "Object distance";
         public static string jri() => "Image distance";
         public static string jrl() => "Focal length";
-        public static string jrm() => "paper";
         public static string jro() => "marker";
         public static string jrp() => "source";
         public static string jrr() => "P1";
