@@ -37,9 +37,22 @@ namespace ScienceVirtualLab.Tests
         static double Sin(double degrees) => Math.Sin(degrees * Math.PI / 180);
 
         [Fact]
+        public void QuizItemFactoryMakesTheElevenOpticsExperimentsByNumber()
+        {
+            Type[] types = { typeof(ThinLensExperiment), typeof(ThinLensExperiment2), typeof(QuadraticLensExperiment),
+                typeof(MirrorReflectionExperiment), typeof(ThinLensExperiment3), typeof(ReflectionExperiment),
+                typeof(RefractionExperiment), typeof(RefractionDiagram), typeof(PrismRefraction), typeof(PrismDiagram), typeof(PrismExperiment) };
+            for (int n = 1; n <= 11; n++)
+            {
+                Assert.IsType(types[n - 1], QuizItemFactory.CreateQuizItem(n, "x.svg"));
+            }
+            Assert.IsType<ThinLensExperiment>(QuizItemFactory.CreateQuizItem(12, "x.svg"));
+        }
+
+        [Fact]
         public void GlassBlockSinIAgainstSinRGivesIndex()
         {
-            var lab = new ReflectionExperiment(Scene("GlassBlockIndex_6"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(6, Scene("GlassBlockIndex_6"));
             SweepTable table = Run(lab);
             double sinR = Math.Cos(35 * Math.PI / 180) / 1.6;
             Assert.Equal(sinR, Cell(table, StringTable.GetString1339(), 0), 2);
@@ -51,7 +64,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void GlassBlockCircleConstructionGivesIndex()
         {
-            var lab = new RefractionExperiment(Scene("GlassBlockCircle_7"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(7, Scene("GlassBlockCircle_7"));
             SweepTable table = Run(lab);
             Assert.Equal(2.4 * Sin(25), Cell(table, StringTable.GetString304(), 0), 2);
             Assert.Equal(2.4 * Sin(25) / 1.6, Cell(table, StringTable.GetString247(), 0), 2);
@@ -61,7 +74,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void BlockRayDiagramGivesIndex()
         {
-            var lab = new RefractionDiagram(Scene("BlockRayDiagram_8"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(8, Scene("BlockRayDiagram_8"));
             SweepTable table = Run(lab);
             double r = Math.Asin(Sin(10) / 1.6);
             Assert.Equal(2 * 6 * Math.Tan(r), Cell(table, StringTable.iwq(), 0), 2);
@@ -72,7 +85,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void PrismMinimumDeviationGivesIndex()
         {
-            var lab = new PrismRefraction(Scene("PrismMinimumDeviation_9"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(9, Scene("PrismMinimumDeviation_9"));
             SweepTable table = Run(lab);
             // surface angle 15: i = 75, r = asin(sin 75 / 1.5), e = asin(1.5 sin(60 - r)), D = i + e - 60
             double r = Math.Asin(Sin(75) / 1.5) * 180 / Math.PI;
@@ -85,7 +98,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void PrismRayDiagramGivesApexAngle()
         {
-            var lab = new PrismDiagram(Scene("PrismRayDiagram_10"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(10, Scene("PrismRayDiagram_10"));
             SweepTable table = Run(lab);
             Assert.Equal(110f, Cell(table, StringTable.DeviationKey(), 0));
             Assert.Equal(10f, Cell(table, StringTable.AngleSumKey(), 0));
@@ -95,7 +108,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void PrismByPinsGivesInterceptOfSixty()
         {
-            var lab = new PrismExperiment(Scene("PrismPins_11"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(11, Scene("PrismPins_11"));
             SweepTable table = Run(lab);
             Assert.Equal(70f, Cell(table, StringTable.GetDeviationColumnKey(), 0));
             Assert.Equal(25f, Cell(table, StringTable.GetAngleColumnKey(), 0));
