@@ -586,7 +586,7 @@ namespace App.Text
         public static string GetInterceptKey() => "intercept";
         public static string GetInterceptKeyPrefix() => "intercept";
         public static string GetOptionalBoldFormat() => @"<line x1=""0"" y1=""0"" x2=""0"" y2=""0"" stroke=""{0}"" stroke-width=""1""/>";
-        public static string GetPointMarkerFormat() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""black""/>";
+        public static string GetPointMarkerFormat() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""none"" stroke=""black""/>";
         public static string GetPositionedTextFormat() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""{3}"" stroke=""black"" stroke-width=""0.5""/>";
         public static string GetRandomPointFormat() => @"<circle cx=""{0}"" cy=""{1}"" r=""{2}"" fill=""#FFD700""/>";
         public static string GetRectangleBoxFormat() => @"<rect x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}"" fill=""#CCE8F4"" fill-opacity=""0.6"" stroke=""black"" stroke-width=""1""/>";

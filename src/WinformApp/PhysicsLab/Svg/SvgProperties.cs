@@ -869,7 +869,7 @@ namespace Controls
             {
                 _fs = FontStyle.Bold;
             }
-            return new Font(FontFamily, FontSize, _fs, _uit);
+            return new Font(FontFamily ?? System.Drawing.FontFamily.GenericSansSerif.Name, FontSize, _fs, _uit);
         }
 
         public SizeF MeasureText(string _str)
