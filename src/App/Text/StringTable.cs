@@ -1101,9 +1101,6 @@ namespace App.Text
         public static string jud() => "2t sin r";
 
         // ---- Experiments: electricity 1-6 ----
-        public static string GetString1050() => "division";
-        public static string GetString1128() => "R";
-        public static string GetString1346() => "E";
         public static string GetString1395() => "Ω";
         public static string GetString1428() => "subdivision";
         public static string GetString1618() => "resistor";
@@ -1151,7 +1148,6 @@ namespace App.Text
         public static string jdo() => "resistance_box";
         public static string jdq() => "voltmeter";
         public static string jdx() => "standard_resistor";
-        public static string jlj() => "R";
         public static string jtt() => "E";
         public static string kef() => "resistor";
         public static string keg() => "cell";
