@@ -17,7 +17,7 @@ namespace App.Controls
 
         }
 
-        public RectangleF GetRect()
+        public virtual RectangleF GetRect()
         {
             return new RectangleF(Attributes.CenterX - Attributes.RadiusX, Attributes.CenterY - Attributes.RadiusY, Attributes.RadiusX * 2, Attributes.RadiusY * 2);
         }
