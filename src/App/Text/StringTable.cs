@@ -373,7 +373,7 @@ namespace App.Text
         public static string izq() => "#FFFFFF";
         public static string jaq() => "unit";
         public static string jdf() => "protractor";
-        public static string jij() => "division";
+        public static string jij() => "max_reading";
         public static string jjj() => "start_value";
         public static string jky() => "°";
         public static string jqq() => "prism";
