@@ -286,14 +286,6 @@ namespace App.Text
         public static string GetQuadraticFitFormat() => "y = {0}x² {1} {2}x {3} {4}";
         public static string GetResultsKey() => "result";
         public static string GetStepKey() => "step_input";
-        public static string GetString135() => "x1";
-        public static string GetString136() => "x2";
-        public static string GetString137() => "y1";
-        public static string GetString138() => "y2";
-        public static string GetString139() => "dx";
-        public static string GetString140() => "dy";
-        public static string GetString148() => "name";
-        public static string GetString182() => "#";
         public static string GetString247() => "x";
         public static string GetString304() => "y";
         public static string GetString335() => "1";
