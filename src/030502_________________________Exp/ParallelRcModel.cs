@@ -18,15 +18,15 @@ namespace App.Experiments
 
         public override void BuildLayout()
         {
-            SvgElement meterFrame = Document.GetElement(StringTable.GetString921());
-            SvgElement dialFrame = Document.GetElement(StringTable.GetString1618());
-            SvgElement panel = Document.GetElement(StringTable.GetString1682());
-            SvgElement wire = Document.GetElement(StringTable.GetString1174());
-            SvgElement terminal = Document.GetElement(StringTable.GetString1712());
-            slider = Document.GetElement(StringTable.GetString1636());
-            SvgElement battery = Document.GetElement(StringTable.GetString1619());
-            lockOverlay = Document.GetElement(StringTable.GetString300());
-            SvgElement root = Document.GetElement();
+            SvgElement meterFrame = Document.GetElementById(StringTable.GetString921());
+            SvgElement dialFrame = Document.GetElementById(StringTable.GetString1618());
+            SvgElement panel = Document.GetElementById(StringTable.GetString1682());
+            SvgElement wire = Document.GetElementById(StringTable.GetString1174());
+            SvgElement terminal = Document.GetElementById(StringTable.GetString1712());
+            slider = Document.GetElementById(StringTable.GetString1636());
+            SvgElement battery = Document.GetElementById(StringTable.GetString1619());
+            lockOverlay = Document.GetElementById(StringTable.GetString300());
+            SvgElement root = Document.GetRootElement();
             contactLine = ExperimentBase.AddOptionalBold(root, false, StringTable.GetString1642());
             contactLine.SetAttribute(StringTable.GetString154(), 5, false);
             meterFrame.SetVisibility(false);
@@ -40,7 +40,7 @@ namespace App.Experiments
             batteryBounds = battery.GetTransformedPath().GetBounds();
             batteryCenter = new PointF(batteryBounds.X + batteryBounds.Width / 2f, batteryBounds.Y + batteryBounds.Height / 2f);
             terminalCenter = terminal.GetCenter();
-            valueLabel = ChartSeries.CreateCenterLabel(Document.GetElement());
+            valueLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
             float emf = Graph.GetVariable(StringTable.GetString1346()).RoundedValue();
             valueLabel.Text = string.Concat(emf.ToString(), StringTable.GetString126());
             valueLabel.AlignTo(batteryCenter, ContentAlignment.MiddleCenter, true);
@@ -53,9 +53,9 @@ namespace App.Experiments
             meter.ApplyOptions(options);
             meter.RenderInBounds(meterBounds, ContentAlignment.MiddleCenter);
             dial.RenderInBounds(dialBounds, ContentAlignment.MiddleCenter);
-            Annotations.Add(meter.Canvas().GetElement());
-            Annotations.Add(dial.Canvas().GetElement());
-            dial.CurrentValue(Graph.GetValue(StringTable.GetString1643()));
+            Annotations.Add(meter.Canvas.GetRootElement());
+            Annotations.Add(dial.Canvas.GetRootElement());
+            dial.CurrentValue = Graph.GetValue(StringTable.GetString1643());
             dial.RefreshDefault();
             wireWidth = wireBounds.Width;
         }
@@ -68,9 +68,9 @@ namespace App.Experiments
         public override void UpdateView()
         {
             Render();
-            Document.GetElement().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             lockOverlay.SetVisibility(IsLocked);
-            meter.CurrentValue(reading);
+            meter.CurrentValue = reading;
             float percent = Graph.GetValue(StringTable.GetString247());
             float offset = PercentToOffset(percent);
             sliderPosition = new PointF(wireBounds.X + offset, sliderBounds.Y);
@@ -88,7 +88,7 @@ namespace App.Experiments
             seriesLineCap.Add(Experiment.LineShape.LINEAR);
             seriesNameUnit.Add(new KeyValuePair<string, string>(StringTable.GetString886(), StringTable.GetString1624()));
             Chart2 validation = new Chart2(seriesNameUnit, seriesLineCap);
-            validation.Items()[0].ShowTrendLine(true);
+            validation.Items[0].HasIntercept = true;
             return validation;
         }
 
@@ -114,7 +114,7 @@ namespace App.Experiments
             return validationToDatabase;
         }
 
-        protected override SweepTable CreateParameterTable()
+        protected override SweepTable CreateTable()
         {
             SweepTable exp1ToDatabase = new SweepTable();
             exp1ToDatabase.AddVariable(
@@ -129,15 +129,15 @@ namespace App.Experiments
             return exp1ToDatabase;
         }
 
-        protected override ExperimentSession CreateVariables()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession addedToAuxiliaryExp1 = new ExperimentSession();
             ReadingItem percent = new ReadingItem(StringTable.GetString247(), StringTable.GetString1650(), StringTable.GetString1108(), 40f, Experiment.ConstantGroup.None, false);
-            percent.Max(100f);
-            percent.Min(1f);
-            percent.Step(1f);
+            percent.Max = 100f;
+            percent.Min = 1f;
+            percent.Step = 1f;
             addedToAuxiliaryExp1.AddVariable(percent);
-            addedToAuxiliaryExp1.VariableNames().Add(percent.Key());
+            addedToAuxiliaryExp1.VariableNames.Add(percent.Key);
             ReadingItem internalResistance = new ReadingItem(StringTable.GetString1623(), StringTable.GetString1632(), StringTable.GetString1395(), 0.1f, Experiment.ConstantGroup.None, false);
             ReadingItem boxResistance = new ReadingItem(StringTable.GetString1643(), StringTable.GetString1633(), StringTable.GetString1395(), 2f, Experiment.ConstantGroup.None, false);
             ReadingItem emf = new ReadingItem(StringTable.GetString1346(), StringTable.GetString1631(), StringTable.GetString126(), 3f, Experiment.ConstantGroup.None, true);
@@ -156,7 +156,7 @@ namespace App.Experiments
             reading = 0f;
         }
 
-        protected override void ComputeReading()
+        protected override void RenderLocked()
         {
             float area = AcousticMath.CrossSectionArea(Graph.GetValue(StringTable.GetString745()));
             float resistivity = Graph.GetValue(StringTable.GetString1052());
@@ -169,11 +169,11 @@ namespace App.Experiments
             reading = emf / (internalResistance + parallel);
         }
 
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable db = CloneTable();
-            LinearFit fit = Series.Items()[0].FitLine(db);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(db);
             float boxResistance = Graph.GetValue(StringTable.GetString1643());
             results[0] = AcousticMath.RoundSignificant(fit.Intercept() * boxResistance);
             return results;

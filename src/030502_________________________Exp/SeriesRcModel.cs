@@ -18,16 +18,16 @@ namespace App.Experiments
 
         public override void BuildLayout()
         {
-            SvgElement meterFrame = Document.GetElement(StringTable.GetString927());
-            SvgElement firstDialFrame = Document.GetElement(StringTable.GetString1667());
-            SvgElement secondDialFrame = Document.GetElement(StringTable.GetString1668());
-            SvgElement panel = Document.GetElement(StringTable.GetString1682());
-            SvgElement wire = Document.GetElement(StringTable.GetString1174());
-            slider = Document.GetElement(StringTable.GetString1636());
-            SvgElement battery = Document.GetElement(StringTable.GetString1619());
-            SvgElement terminal = Document.GetElement(StringTable.GetString1638());
-            lockOverlay = Document.GetElement(StringTable.GetString300());
-            SvgElement root = Document.GetElement();
+            SvgElement meterFrame = Document.GetElementById(StringTable.GetString927());
+            SvgElement firstDialFrame = Document.GetElementById(StringTable.GetString1667());
+            SvgElement secondDialFrame = Document.GetElementById(StringTable.GetString1668());
+            SvgElement panel = Document.GetElementById(StringTable.GetString1682());
+            SvgElement wire = Document.GetElementById(StringTable.GetString1174());
+            slider = Document.GetElementById(StringTable.GetString1636());
+            SvgElement battery = Document.GetElementById(StringTable.GetString1619());
+            SvgElement terminal = Document.GetElementById(StringTable.GetString1638());
+            lockOverlay = Document.GetElementById(StringTable.GetString300());
+            SvgElement root = Document.GetRootElement();
             contactLine = ExperimentBase.AddOptionalBold(root, false, StringTable.GetString1669());
             contactLine.SetAttribute(StringTable.GetString154(), 5, false);
             meterFrame.SetVisibility(false);
@@ -43,7 +43,7 @@ namespace App.Experiments
             batteryBounds = battery.GetTransformedPath().GetBounds();
             batteryCenter = new PointF(batteryBounds.X + batteryBounds.Width / 2f, batteryBounds.Y + batteryBounds.Height / 2f);
             terminalCenter = terminal.GetCenter();
-            valueLabel = ChartSeries.CreateCenterLabel(Document.GetElement());
+            valueLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
             float emf = Graph.GetVariable(StringTable.GetString1346()).RoundedValue();
             valueLabel.Text = string.Concat(emf.ToString(), StringTable.GetString126());
             valueLabel.AlignTo(batteryCenter, ContentAlignment.MiddleCenter, true);
@@ -58,12 +58,12 @@ namespace App.Experiments
             meter.RenderInBounds(meterBounds, ContentAlignment.MiddleCenter);
             firstDial.RenderInBounds(firstDialBounds, ContentAlignment.MiddleCenter);
             secondDial.RenderInBounds(secondDialBounds, ContentAlignment.MiddleCenter);
-            Annotations.Add(meter.Canvas().GetElement());
-            Annotations.Add(firstDial.Canvas().GetElement());
-            Annotations.Add(secondDial.Canvas().GetElement());
-            firstDial.CurrentValue(Graph.GetValue(StringTable.GetString1670()));
+            Annotations.Add(meter.Canvas.GetRootElement());
+            Annotations.Add(firstDial.Canvas.GetRootElement());
+            Annotations.Add(secondDial.Canvas.GetRootElement());
+            firstDial.CurrentValue = Graph.GetValue(StringTable.GetString1670());
             firstDial.RefreshDefault();
-            secondDial.CurrentValue(Graph.GetValue(StringTable.GetString1714()));
+            secondDial.CurrentValue = Graph.GetValue(StringTable.GetString1714());
             secondDial.RefreshDefault();
             wireWidth = wireBounds.Width;
         }
@@ -76,7 +76,7 @@ namespace App.Experiments
         public override void UpdateView()
         {
             Render();
-            Document.GetElement().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             lockOverlay.SetVisibility(IsLocked);
             float percent = Graph.GetValue(StringTable.GetString247());
             float offset = PercentToOffset(percent);
@@ -84,7 +84,7 @@ namespace App.Experiments
             slider.Attributes.Transform = null;
             slider.AlignTo(sliderPosition, ContentAlignment.TopCenter, true);
             ExperimentBase.SetLineEndpoints(contactLine, terminalCenter, new PointF(sliderPosition.X, sliderPosition.Y + sliderBounds.Height));
-            meter.CurrentValue(reading);
+            meter.CurrentValue = reading;
             meter.RenderInBounds(meterBounds, ContentAlignment.MiddleCenter);
             meter.RefreshDefault();
         }
@@ -96,7 +96,7 @@ namespace App.Experiments
             seriesLineCap.Add(Experiment.LineShape.LINEAR);
             seriesNameUnit.Add(new KeyValuePair<string, string>(StringTable.GetString886(), StringTable.GetString1622()));
             Chart2 validation = new Chart2(seriesNameUnit, seriesLineCap);
-            validation.Items()[0].ShowTrendLine(true);
+            validation.Items[0].HasIntercept = true;
             return validation;
         }
 
@@ -127,7 +127,7 @@ namespace App.Experiments
             return validationToDatabase;
         }
 
-        protected override SweepTable CreateParameterTable()
+        protected override SweepTable CreateTable()
         {
             SweepTable exp1ToDatabase = new SweepTable();
             exp1ToDatabase.AddVariable(
@@ -144,15 +144,15 @@ namespace App.Experiments
             return exp1ToDatabase;
         }
 
-        protected override ExperimentSession CreateVariables()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession addedToAuxiliaryExp1 = new ExperimentSession();
             ReadingItem percent = new ReadingItem(StringTable.GetString247(), StringTable.GetString1650(), StringTable.GetString1108(), 25f, Experiment.ConstantGroup.None, false);
-            percent.Max(100f);
-            percent.Min(1f);
-            percent.Step(1f);
+            percent.Max = 100f;
+            percent.Min = 1f;
+            percent.Step = 1f;
             addedToAuxiliaryExp1.AddVariable(percent);
-            addedToAuxiliaryExp1.VariableNames().Add(percent.Key());
+            addedToAuxiliaryExp1.VariableNames.Add(percent.Key);
             ReadingItem internalResistance = new ReadingItem(StringTable.GetString1623(), StringTable.GetString1632(), StringTable.GetString1395(), 0.5f, Experiment.ConstantGroup.None, false);
             ReadingItem firstResistance = new ReadingItem(StringTable.GetString1670(), StringTable.GetString1678(), StringTable.GetString1395(), 2f, Experiment.ConstantGroup.None, true);
             ReadingItem secondResistance = new ReadingItem(StringTable.GetString1714(), StringTable.GetString1716(), StringTable.GetString1395(), 5f, Experiment.ConstantGroup.None, true);
@@ -175,7 +175,7 @@ namespace App.Experiments
             reading = 0f;
         }
 
-        protected override void ComputeReading()
+        protected override void RenderLocked()
         {
             float area = AcousticMath.CrossSectionArea(Graph.GetValue(StringTable.GetString745()));
             float resistivity = Graph.GetValue(StringTable.GetString1052());
@@ -192,11 +192,11 @@ namespace App.Experiments
             reading = current * partResistance;
         }
 
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable db = CloneTable();
-            LinearFit fit = Series.Items()[0].FitLine(db);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(db);
             float diameter = Graph.GetValue(StringTable.GetString745());
             float internalResistance = Graph.GetValue(StringTable.GetString1623());
             float firstResistance = Graph.GetValue(StringTable.GetString1670());

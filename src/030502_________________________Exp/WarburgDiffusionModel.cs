@@ -18,17 +18,17 @@ namespace App.Experiments
 
         public override void BuildLayout()
         {
-            SvgElement meterFrame = Document.GetElement(StringTable.GetString923());
-            SvgElement firstDialFrame = Document.GetElement(StringTable.GetString1667());
-            SvgElement secondDialFrame = Document.GetElement(StringTable.GetString1668());
-            SvgElement thirdDialFrame = Document.GetElement(StringTable.GetString925());
-            SvgElement panel = Document.GetElement(StringTable.GetString1682());
-            SvgElement wire = Document.GetElement(StringTable.GetString1174());
-            slider = Document.GetElement(StringTable.GetString1636());
-            SvgElement battery = Document.GetElement(StringTable.GetString1619());
-            SvgElement terminal = Document.GetElement(StringTable.GetString1638());
-            lockOverlay = Document.GetElement(StringTable.GetString300());
-            SvgElement root = Document.GetElement();
+            SvgElement meterFrame = Document.GetElementById(StringTable.GetString923());
+            SvgElement firstDialFrame = Document.GetElementById(StringTable.GetString1667());
+            SvgElement secondDialFrame = Document.GetElementById(StringTable.GetString1668());
+            SvgElement thirdDialFrame = Document.GetElementById(StringTable.GetString925());
+            SvgElement panel = Document.GetElementById(StringTable.GetString1682());
+            SvgElement wire = Document.GetElementById(StringTable.GetString1174());
+            slider = Document.GetElementById(StringTable.GetString1636());
+            SvgElement battery = Document.GetElementById(StringTable.GetString1619());
+            SvgElement terminal = Document.GetElementById(StringTable.GetString1638());
+            lockOverlay = Document.GetElementById(StringTable.GetString300());
+            SvgElement root = Document.GetRootElement();
             contactLine = ExperimentBase.AddOptionalBold(root, false, StringTable.GetString1642());
             contactLine.SetAttribute(StringTable.GetString154(), 5, false);
             meterFrame.SetVisibility(false);
@@ -46,7 +46,7 @@ namespace App.Experiments
             batteryBounds = battery.GetTransformedPath().GetBounds();
             batteryCenter = new PointF(batteryBounds.X + batteryBounds.Width / 2f, batteryBounds.Y + batteryBounds.Height / 2f);
             terminalCenter = terminal.GetCenter();
-            valueLabel = ChartSeries.CreateCenterLabel(Document.GetElement());
+            valueLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
             float emf = Graph.GetVariable(StringTable.GetString1346()).RoundedValue();
             valueLabel.Text = string.Concat(emf.ToString(), StringTable.GetString126());
             valueLabel.AlignTo(batteryCenter, ContentAlignment.MiddleCenter, true);
@@ -59,13 +59,13 @@ namespace App.Experiments
             firstDial.RenderInBounds(firstDialBounds, ContentAlignment.MiddleCenter);
             secondDial.RenderInBounds(secondDialBounds, ContentAlignment.MiddleCenter);
             thirdDial.RenderInBounds(thirdDialBounds, ContentAlignment.MiddleCenter);
-            Annotations.Add(meter.Canvas().GetElement());
-            Annotations.Add(firstDial.Canvas().GetElement());
-            Annotations.Add(secondDial.Canvas().GetElement());
-            Annotations.Add(thirdDial.Canvas().GetElement());
-            firstDial.CurrentValue(Graph.GetValue(StringTable.GetString1670()));
+            Annotations.Add(meter.Canvas.GetRootElement());
+            Annotations.Add(firstDial.Canvas.GetRootElement());
+            Annotations.Add(secondDial.Canvas.GetRootElement());
+            Annotations.Add(thirdDial.Canvas.GetRootElement());
+            firstDial.CurrentValue = Graph.GetValue(StringTable.GetString1670());
             firstDial.RefreshDefault();
-            secondDial.CurrentValue(Graph.GetValue(StringTable.GetString1643()));
+            secondDial.CurrentValue = Graph.GetValue(StringTable.GetString1643());
             secondDial.RefreshDefault();
             wireWidth = wireBounds.Width;
         }
@@ -78,17 +78,17 @@ namespace App.Experiments
         public override void UpdateView()
         {
             Render();
-            Document.GetElement().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             lockOverlay.SetVisibility(IsLocked);
             float boxResistance = Graph.GetValue(StringTable.GetString1128());
-            thirdDial.CurrentValue(boxResistance);
+            thirdDial.CurrentValue = boxResistance;
             float percent = Graph.GetValue(StringTable.GetString247());
             float offset = PercentToOffset(percent);
             sliderPosition = new PointF(wireBounds.X + offset, sliderBounds.Y);
             slider.Attributes.Transform = null;
             slider.AlignTo(sliderPosition, ContentAlignment.TopCenter, true);
             ExperimentBase.SetLineEndpoints(contactLine, terminalCenter, sliderPosition);
-            meter.CurrentValue(reading);
+            meter.CurrentValue = reading;
             meter.RenderInBounds(meterBounds, ContentAlignment.MiddleCenter);
             meter.RefreshDefault();
             thirdDial.RefreshDefault();
@@ -101,8 +101,8 @@ namespace App.Experiments
             seriesLineCap.Add(Experiment.LineShape.LINEAR);
             seriesNameUnit.Add(new KeyValuePair<string, string>(StringTable.GetString1717(), StringTable.GetString1718()));
             Chart2 validation = new Chart2(seriesNameUnit, seriesLineCap);
-            validation.Items()[0].ShowMarkers(true);
-            validation.Items()[0].ShowTrendLine(true);
+            validation.Items[0].HasSlope = true;
+            validation.Items[0].HasIntercept = true;
             return validation;
         }
 
@@ -129,7 +129,7 @@ namespace App.Experiments
             return validationToDatabase;
         }
 
-        protected override SweepTable CreateParameterTable()
+        protected override SweepTable CreateTable()
         {
             SweepTable exp1ToDatabase = new SweepTable();
             exp1ToDatabase.AddVariable(
@@ -148,21 +148,21 @@ namespace App.Experiments
             return exp1ToDatabase;
         }
 
-        protected override ExperimentSession CreateVariables()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession addedToAuxiliaryExp1 = new ExperimentSession();
             ReadingItem boxResistance = new ReadingItem(StringTable.GetString1128(), StringTable.GetString1693(), StringTable.GetString1395(), 3f, Experiment.ConstantGroup.None, false);
-            boxResistance.Max(50f);
-            boxResistance.Min(1f);
-            boxResistance.Step(1f);
+            boxResistance.Max = 50f;
+            boxResistance.Min = 1f;
+            boxResistance.Step = 1f;
             addedToAuxiliaryExp1.AddVariable(boxResistance);
-            addedToAuxiliaryExp1.VariableNames().Add(boxResistance.Key());
+            addedToAuxiliaryExp1.VariableNames.Add(boxResistance.Key);
             ReadingItem percent = new ReadingItem(StringTable.GetString247(), StringTable.GetString1650(), StringTable.GetString1108(), 25f, Experiment.ConstantGroup.None, false);
-            percent.Max(99f);
-            percent.Min(1f);
-            percent.Step(0.1f);
+            percent.Max = 99f;
+            percent.Min = 1f;
+            percent.Step = 0.1f;
             addedToAuxiliaryExp1.AddVariable(percent);
-            addedToAuxiliaryExp1.VariableNames().Add(percent.Key());
+            addedToAuxiliaryExp1.VariableNames.Add(percent.Key);
             ReadingItem internalResistance = new ReadingItem(StringTable.GetString1623(), StringTable.GetString1632(), StringTable.GetString1395(), 0.5f, Experiment.ConstantGroup.None, false);
             ReadingItem firstResistance = new ReadingItem(StringTable.GetString1670(), StringTable.GetString1678(), StringTable.GetString1395(), 2f, Experiment.ConstantGroup.None, true);
             ReadingItem fixedResistance = new ReadingItem(StringTable.GetString1643(), StringTable.GetString1679(), StringTable.GetString1395(), 3f, Experiment.ConstantGroup.None, false);
@@ -187,7 +187,7 @@ namespace App.Experiments
             reading = 0f;
         }
 
-        protected override void ComputeReading()
+        protected override void RenderLocked()
         {
             float area = AcousticMath.CrossSectionArea(Graph.GetValue(StringTable.GetString745()));
             float resistivity = Graph.GetValue(StringTable.GetString1052());
@@ -214,11 +214,11 @@ namespace App.Experiments
             reading = difference * 1000f / meterResistance;
         }
 
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable db = CloneTable();
-            LinearFit fit = Series.Items()[0].FitLine(db);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(db);
             float resistance = Graph.GetValue(StringTable.GetString54()) / fit.Slope();
             float correction = -resistance / (1f + fit.Intercept() * resistance);
             results[0] = AcousticMath.RoundSignificant(resistance);

@@ -177,7 +177,7 @@ namespace App.Experiments
         private RectangleF slider2Bounds;
         private RectangleF wire2Bounds;
         private SvgElement lockedIndicator;
-        private SvgElement sourceLabel;
+        private Text2 sourceLabel;
         private SvgElement lead1;
         private SvgElement slider1;
         private SvgElement grid1;
@@ -210,7 +210,7 @@ namespace App.Experiments
             slider2 = Document.GetElementById(StringTable.GetString1640());
             SvgElement lead2Element = Document.GetElementById(StringTable.GetString1641());
             lockedIndicator = Document.GetElementById(StringTable.GetString300());
-            SvgElement root = Document.GetRoot();
+            SvgElement root = Document.GetRootElement();
 
             lead1 = ExperimentBase.AddOptionalBold(root, false, StringTable.GetString1642());
             lead1.SetAttribute(StringTable.GetString154(), 5, false);
@@ -235,8 +235,8 @@ namespace App.Experiments
             lead1Anchor = lead1Element.GetCenter();
             lead2Anchor = lead2Element.GetCenter();
 
-            sourceLabel = ChartSeries.CreateCenterLabel(Document.GetRoot());
-            float sourceValue = Graph.GetVariable(StringTable.GetString1346()).RoundedValue;
+            sourceLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
+            float sourceValue = Graph.GetVariable(StringTable.GetString1346()).RoundedValue();
             sourceLabel.Text = sourceValue.ToString() + StringTable.GetString126();
             sourceLabel.AlignTo(labelCenter, ContentAlignment.MiddleCenter, true);
 
@@ -248,8 +248,8 @@ namespace App.Experiments
 
             galvanometer.RenderInBounds(galvanometerBounds, ContentAlignment.MiddleCenter);
             resistanceDial.RenderInBounds(dialBounds, ContentAlignment.MiddleCenter);
-            Annotations.Add(galvanometer.Canvas.GetRoot());
-            Annotations.Add(resistanceDial.Canvas.GetRoot());
+            Annotations.Add(galvanometer.Canvas.GetRootElement());
+            Annotations.Add(resistanceDial.Canvas.GetRootElement());
 
             resistanceDial.CurrentValue = Graph.GetValue(StringTable.GetString1643());
             resistanceDial.RefreshDefault();
@@ -265,7 +265,7 @@ namespace App.Experiments
         public override void UpdateView()
         {
             Render();
-            Document.GetRoot().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             lockedIndicator.SetVisibility(IsLocked);
 
             float percent2 = Graph.GetValue(StringTable.GetString1339());
@@ -329,7 +329,7 @@ namespace App.Experiments
             return table;
         }
 
-        protected override SweepTable BuildColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString1339(), StringTable.GetString1650(), StringTable.GetString1108(), 0f, Experiment.ConstantGroup.None, false));
@@ -345,7 +345,7 @@ namespace App.Experiments
             return table;
         }
 
-        protected override ExperimentSession BuildParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem wireSelection = new ReadingItem(StringTable.GetString1657(), StringTable.GetString1658(), StringTable.GetString0(), 0f, Experiment.ConstantGroup.None, false);
@@ -401,7 +401,7 @@ namespace App.Experiments
             galvanometerCurrent = 0f;
         }
 
-        protected override void ComputeReadings()
+        protected override void RenderLocked()
         {
             float area = AcousticMath.CrossSectionArea(Graph.GetValue(StringTable.GetString745()));
             float resistivity = Graph.GetValue(StringTable.GetString1052());
@@ -435,12 +435,12 @@ namespace App.Experiments
             return resistivity * length * 0.01f / area;
         }
 
-        public override Dictionary<int, float> ComputeResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = CloneTable();
-            LinearFit fit = Series.Items[0].FitLine(table);
-            results[0] = AcousticMath.RoundSignificant(Math.Sqrt(fit.Slope));
+            LinearFit fit = Series.Items[0].BuildLinearFunction(table);
+            results[0] = AcousticMath.RoundSignificant(Math.Sqrt(fit.Slope()));
             return results;
         }
     }

@@ -24,7 +24,7 @@ namespace App.Experiments
         private RectangleF sourceBounds;
         private PointF sourceCenter;
         private PointF sliderPivot;
-        private SvgElement sourceLabel;
+        private Text2 sourceLabel;
         private SvgElement wireGrid;
         private MeterScaleStandard currentMeter;
         private MeterScaleCompact voltageMeter;
@@ -40,18 +40,18 @@ namespace App.Experiments
 
         public override void BuildLayout()
         {
-            SvgElement currentMeterArea = Document.alc(StringTable.jdk());
-            SvgElement voltageMeterArea = Document.alc(StringTable.jdq());
-            SvgElement panel = Document.alc(StringTable.kgr());
-            SvgElement wire = Document.alc(StringTable.jnd());
-            sliderMarker = Document.alc(StringTable.kex());
-            SvgElement source = Document.alc(StringTable.keg());
-            indicator = Document.alc(StringTable.kgs());
-            lockOverlay = Document.alc(StringTable.GetString300());
-            SvgElement root = Document.alc();
+            SvgElement currentMeterArea = Document.GetElementById(StringTable.jdk());
+            SvgElement voltageMeterArea = Document.GetElementById(StringTable.jdq());
+            SvgElement panel = Document.GetElementById(StringTable.kgr());
+            SvgElement wire = Document.GetElementById(StringTable.jnd());
+            sliderMarker = Document.GetElementById(StringTable.kex());
+            SvgElement source = Document.GetElementById(StringTable.keg());
+            indicator = Document.GetElementById(StringTable.kgs());
+            lockOverlay = Document.GetElementById(StringTable.GetString300());
+            SvgElement root = Document.GetRootElement();
             sliderLine = ExperimentBase.AddOptionalBold(root, false, StringTable.kfd());
             sliderLine.SetAttribute(StringTable.GetString154(), 5, false);
-            SvgElement pivot = Document.alc(StringTable.kfc());
+            SvgElement pivot = Document.GetElementById(StringTable.kfc());
             currentMeterArea.SetVisibility(false);
             voltageMeterArea.SetVisibility(false);
             wire.SetVisibility(false);
@@ -63,9 +63,9 @@ namespace App.Experiments
             sourceBounds = source.GetTransformedPath().GetBounds();
             sourceCenter = new PointF(sourceBounds.X + sourceBounds.Width / 2f, sourceBounds.Y + sourceBounds.Height / 2f);
             sliderPivot = pivot.GetCenter();
-            sourceLabel = ChartSeries.CreateCenterLabel(Document.alc());
+            sourceLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
             float emf = Graph.GetVariable(StringTable.jtt()).RoundedValue();
-            sourceLabel.aoq = emf.ToString() + StringTable.GetString126();
+            sourceLabel.Text = emf.ToString() + StringTable.GetString126();
             sourceLabel.AlignTo(sourceCenter, ContentAlignment.MiddleCenter, true);
             wireGrid = root.AddChildFromXml(GridAxis.BuildGridPath(wireBounds, StringTable.GetString0(), false, 5, 100), -1);
             currentMeter = (MeterScaleStandard)ApparatusDefinition.CreateInstrument(StringTable.jdk());
@@ -77,8 +77,8 @@ namespace App.Experiments
             voltageMeter.ApplyOptions(options);
             currentMeter.RenderInBounds(currentMeterBounds, ContentAlignment.MiddleCenter);
             voltageMeter.RenderInBounds(voltageMeterBounds, ContentAlignment.MiddleCenter);
-            Annotations.Add(currentMeter.Canvas().alc());
-            Annotations.Add(voltageMeter.Canvas().alc());
+            Annotations.Add(currentMeter.Canvas.GetRootElement());
+            Annotations.Add(voltageMeter.Canvas.GetRootElement());
             wireWidth = wireBounds.Width;
             float loadResistance = Graph.GetValue(StringTable.kfe());
             float sourceEmf = Graph.GetValue(StringTable.jtt());
@@ -93,10 +93,10 @@ namespace App.Experiments
         public override void UpdateView()
         {
             Render();
-            Document.alc().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             lockOverlay.SetVisibility(IsLocked);
-            currentMeter.CurrentValue(current);
-            voltageMeter.CurrentValue(voltage);
+            currentMeter.CurrentValue = current;
+            voltageMeter.CurrentValue = voltage;
             float sliderLength = Graph.GetValue(StringTable.GetString247());
             float offset = ToWireOffset(sliderLength);
             sliderPosition = new PointF(wireBounds.X + offset, sliderBounds.Y);
@@ -122,8 +122,8 @@ namespace App.Experiments
             shapes.Add(LineShape.LINEAR);
             axes.Add(new KeyValuePair<string, string>(StringTable.kgt(), StringTable.kgu()));
             Chart2 chart = new Chart2(axes, shapes);
-            chart.Items()[0].fjj(true);
-            chart.Items()[0].fji(true);
+            chart.Items[0].HasSlope = true;
+            chart.Items[0].HasIntercept = true;
             return chart;
         }
 
@@ -154,7 +154,7 @@ namespace App.Experiments
             return table;
         }
 
-        protected override SweepTable CreateColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.GetString247(), StringTable.kgv(), StringTable.jkp(), 0f, ConstantGroup.None, false));
@@ -168,15 +168,15 @@ namespace App.Experiments
             return table;
         }
 
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem sliderLength = new ReadingItem(StringTable.GetString247(), StringTable.kgv(), StringTable.jkp(), 20f, ConstantGroup.None, false);
-            sliderLength.Max(100f);
-            sliderLength.Min(1f);
-            sliderLength.Step(1f);
+            sliderLength.Max = 100f;
+            sliderLength.Min = 1f;
+            sliderLength.Step = 1f;
             session.AddVariable(sliderLength);
-            session.VariableNames().Add(sliderLength.Key());
+            session.VariableNames.Add(sliderLength.Key);
             ReadingItem internalResistance = new ReadingItem(StringTable.kek(), StringTable.ket(), StringTable.jvq(), 0.5f, ConstantGroup.None, false);
             ReadingItem loadResistance = new ReadingItem(StringTable.kfe(), StringTable.kgy(), StringTable.jvq(), 4f, ConstantGroup.None, false);
             ReadingItem emf = new ReadingItem(StringTable.jtt(), StringTable.kgz(), StringTable.GetString126(), 6f, ConstantGroup.None, true);
@@ -198,7 +198,7 @@ namespace App.Experiments
             current = 0f;
         }
 
-        protected override void CalculateReading()
+        protected override void RenderLocked()
         {
             float loadResistance = Graph.GetValue(StringTable.kfe());
             float area = AcousticMath.CrossSectionArea(Graph.GetValue(StringTable.iwq()));
@@ -216,11 +216,11 @@ namespace App.Experiments
             maxCurrent = emf / loadResistance;
         }
 
-        public override Dictionary<int, float> CalculateResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = CloneTable();
-            LinearFit fit = Series.Items()[0].fjg(table);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(table);
             results[0] = AcousticMath.RoundSignificant(Math.Pow(10d, fit.Intercept()));
             return results;
         }

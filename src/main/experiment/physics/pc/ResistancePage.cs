@@ -28,7 +28,7 @@ namespace App.Experiments
         private PointF sourceCenter;
         private PointF sliderPivot;
         private PointF probePivot;
-        private SvgElement sourceLabel;
+        private Text2 sourceLabel;
         private SvgElement lowerGrid;
         private SvgElement upperGrid;
         private RandomScale meter;
@@ -45,19 +45,19 @@ namespace App.Experiments
 
         public override void BuildLayout()
         {
-            SvgElement meterArea = Document.alc(StringTable.jdm());
-            SvgElement leftScaleArea = Document.alc(StringTable.kgc());
-            SvgElement rightScaleArea = Document.alc(StringTable.kgd());
-            SvgElement firstWire = Document.alc(StringTable.kev());
-            SvgElement lowerWire = Document.alc(StringTable.kew());
-            sliderMarker = Document.alc(StringTable.kex());
-            SvgElement source = Document.alc(StringTable.keg());
-            SvgElement sliderPivotElement = Document.alc(StringTable.kez());
-            SvgElement upperWire = Document.alc(StringTable.kfa());
-            probeMarker = Document.alc(StringTable.kfb());
-            SvgElement probePivotElement = Document.alc(StringTable.kfc());
-            lockOverlay = Document.alc(StringTable.GetString300());
-            SvgElement root = Document.alc();
+            SvgElement meterArea = Document.GetElementById(StringTable.jdm());
+            SvgElement leftScaleArea = Document.GetElementById(StringTable.kgc());
+            SvgElement rightScaleArea = Document.GetElementById(StringTable.kgd());
+            SvgElement firstWire = Document.GetElementById(StringTable.kev());
+            SvgElement lowerWire = Document.GetElementById(StringTable.kew());
+            sliderMarker = Document.GetElementById(StringTable.kex());
+            SvgElement source = Document.GetElementById(StringTable.keg());
+            SvgElement sliderPivotElement = Document.GetElementById(StringTable.kez());
+            SvgElement upperWire = Document.GetElementById(StringTable.kfa());
+            probeMarker = Document.GetElementById(StringTable.kfb());
+            SvgElement probePivotElement = Document.GetElementById(StringTable.kfc());
+            lockOverlay = Document.GetElementById(StringTable.GetString300());
+            SvgElement root = Document.GetRootElement();
             sliderLine = ExperimentBase.AddOptionalBold(root, false, StringTable.kfd());
             sliderLine.SetAttribute(StringTable.GetString154(), 5, false);
             probeLine = ExperimentBase.AddOptionalBold(root, false, StringTable.kge());
@@ -79,9 +79,9 @@ namespace App.Experiments
             sourceCenter = new PointF(sourceBounds.X + sourceBounds.Width / 2f, sourceBounds.Y + sourceBounds.Height / 2f);
             sliderPivot = sliderPivotElement.GetCenter();
             probePivot = probePivotElement.GetCenter();
-            sourceLabel = ChartSeries.CreateCenterLabel(Document.alc());
+            sourceLabel = ChartSeries.CreateCenterLabel(Document.GetRootElement());
             float emf = Graph.GetVariable(StringTable.jtt()).RoundedValue();
-            sourceLabel.aoq = emf.ToString() + StringTable.GetString126();
+            sourceLabel.Text = emf.ToString() + StringTable.GetString126();
             sourceLabel.AlignTo(sourceCenter, ContentAlignment.MiddleCenter, true);
             lowerGrid = root.AddChildFromXml(GridAxis.BuildGridPath(lowerWireBounds, StringTable.GetString0(), false, 5, 100), -1);
             upperGrid = root.AddChildFromXml(GridAxis.BuildGridPath(upperWireBounds, StringTable.GetString0(), false, 5, 100), -1);
@@ -91,12 +91,12 @@ namespace App.Experiments
             meter.RenderInBounds(meterBounds, ContentAlignment.MiddleCenter);
             leftScale.RenderInBounds(leftScaleBounds, ContentAlignment.MiddleCenter);
             rightScale.RenderInBounds(rightScaleBounds, ContentAlignment.MiddleCenter);
-            Annotations.Add(meter.Canvas().alc());
-            Annotations.Add(leftScale.Canvas().alc());
-            Annotations.Add(rightScale.Canvas().alc());
-            leftScale.CurrentValue(Graph.GetValue(StringTable.kgf()));
+            Annotations.Add(meter.Canvas.GetRootElement());
+            Annotations.Add(leftScale.Canvas.GetRootElement());
+            Annotations.Add(rightScale.Canvas.GetRootElement());
+            leftScale.CurrentValue = Graph.GetValue(StringTable.kgf());
             leftScale.RefreshDefault();
-            rightScale.CurrentValue(Graph.GetValue(StringTable.kfe()));
+            rightScale.CurrentValue = Graph.GetValue(StringTable.kfe());
             rightScale.RefreshDefault();
             wireWidth = lowerWireBounds.Width;
         }
@@ -109,21 +109,21 @@ namespace App.Experiments
         public override void UpdateView()
         {
             Render();
-            Document.alc().ResetComputedStyles();
+            Document.GetRootElement().ResetComputedStyles();
             lockOverlay.SetVisibility(IsLocked);
             float probeLength = Graph.GetValue(StringTable.jtm());
             float probeOffset = ToWireOffset(probeLength);
             probePosition = new PointF(upperWireBounds.X + probeOffset, probeBounds.Y);
-            probeMarker.Attributes.aiz = null;
+            probeMarker.Attributes.Transform = null;
             probeMarker.AlignTo(probePosition, ContentAlignment.TopCenter, true);
             ExperimentBase.SetLineEndpoints(probeLine, probePivot, new PointF(probePosition.X, probePosition.Y + probeBounds.Height));
             float sliderLength = Graph.GetValue(StringTable.GetString247());
             float sliderOffset = ToWireOffset(sliderLength);
             sliderPosition = new PointF(lowerWireBounds.X + sliderOffset, sliderBounds.Y);
-            sliderMarker.Attributes.aiz = null;
+            sliderMarker.Attributes.Transform = null;
             sliderMarker.AlignTo(sliderPosition, ContentAlignment.TopCenter, true);
             ExperimentBase.SetLineEndpoints(sliderLine, sliderPivot, sliderPosition);
-            meter.CurrentValue(reading);
+            meter.CurrentValue = reading;
             meter.RenderInBounds(meterBounds, ContentAlignment.MiddleCenter);
             meter.RefreshDefault();
         }
@@ -135,7 +135,7 @@ namespace App.Experiments
             shapes.Add(LineShape.LINEAR);
             axes.Add(new KeyValuePair<string, string>(StringTable.kgg(), StringTable.GetString52()));
             Chart2 chart = new Chart2(axes, shapes);
-            chart.Items()[0].fji(true);
+            chart.Items[0].HasIntercept = true;
             return chart;
         }
 
@@ -166,7 +166,7 @@ namespace App.Experiments
             return table;
         }
 
-        protected override SweepTable CreateColumns()
+        protected override SweepTable CreateTable()
         {
             SweepTable table = new SweepTable();
             table.AddVariable(new ReadingItem(StringTable.jtm(), StringTable.kgh(), StringTable.jkp(), 0f, ConstantGroup.None, false));
@@ -180,21 +180,21 @@ namespace App.Experiments
             return table;
         }
 
-        protected override ExperimentSession CreateParameters()
+        protected override ExperimentSession CreateGraph()
         {
             ExperimentSession session = new ExperimentSession();
             ReadingItem probeLength = new ReadingItem(StringTable.jtm(), StringTable.kgh(), StringTable.jkp(), 25f, ConstantGroup.None, false);
-            probeLength.Max(99f);
-            probeLength.Min(1f);
-            probeLength.Step(1f);
+            probeLength.Max = 99f;
+            probeLength.Min = 1f;
+            probeLength.Step = 1f;
             session.AddVariable(probeLength);
-            session.VariableNames().Add(probeLength.Key());
+            session.VariableNames.Add(probeLength.Key);
             ReadingItem sliderLength = new ReadingItem(StringTable.GetString247(), StringTable.kgm(), StringTable.jkp(), 10f, ConstantGroup.None, false);
-            sliderLength.Max(99f);
-            sliderLength.Min(1f);
-            sliderLength.Step(0.1f);
+            sliderLength.Max = 99f;
+            sliderLength.Min = 1f;
+            sliderLength.Step = 0.1f;
             session.AddVariable(sliderLength);
-            session.VariableNames().Add(sliderLength.Key());
+            session.VariableNames.Add(sliderLength.Key);
             ReadingItem internalResistance = new ReadingItem(StringTable.kek(), StringTable.ket(), StringTable.jvq(), 0.5f, ConstantGroup.None, false);
             ReadingItem knownResistance = new ReadingItem(StringTable.kgf(), StringTable.kgn(), StringTable.jvq(), 2f, ConstantGroup.None, true);
             ReadingItem shuntResistance = new ReadingItem(StringTable.kfe(), StringTable.kgo(), StringTable.jvq(), 3f, ConstantGroup.None, false);
@@ -219,7 +219,7 @@ namespace App.Experiments
             reading = 0f;
         }
 
-        protected override void CalculateReading()
+        protected override void RenderLocked()
         {
             float area = AcousticMath.CrossSectionArea(Graph.GetValue(StringTable.iwq()));
             float resistivity = Graph.GetValue(StringTable.jil());
@@ -247,11 +247,11 @@ namespace App.Experiments
             reading = difference * 1000f / meterResistance;
         }
 
-        public override Dictionary<int, float> CalculateResults()
+        public override Dictionary<int, float> GetExtraValues()
         {
             Dictionary<int, float> results = new Dictionary<int, float>();
             SweepTable table = CloneTable();
-            LinearFit fit = Series.Items()[0].fjg(table);
+            LinearFit fit = Series.Items[0].BuildLinearFunction(table);
             float knownResistance = Graph.GetValue(StringTable.kgf());
             float fromSlope = knownResistance / fit.Slope();
             float fromIntercept = knownResistance / fit.Intercept();
