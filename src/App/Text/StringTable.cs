@@ -324,6 +324,14 @@ namespace App.Text
         public static string GetString1482() => "mL";
         public static string GetString1725() => "G";
         public static string GetString1726() => "µA";
+        public static string GetString135() => "x1";
+        public static string GetString136() => "x2";
+        public static string GetString137() => "y1";
+        public static string GetString138() => "y2";
+        public static string GetString139() => "dx";
+        public static string GetString140() => "dy";
+        public static string GetString148() => "name";
+        public static string GetString182() => "#";
         public static string GetString247() => "x";
         public static string GetString300() => "plug";
         public static string GetString303() => "level";
@@ -543,6 +551,31 @@ namespace App.Text
         public static string WhiteSpaceBetweenMultiCharOpts() => @"^\s+|\s+$|\s(?=\s)";
 
         // ---- Experiment core (ExperimentBase, ChartSeries, the free sample experiment) ----
+        public static string GetString724() => "t";
+        public static string GetString728() => "a";
+        public static string GetString1057() => "T";
+        public static string GetString1100() => "pivot";
+        public static string GetString1101() => "rope";
+        public static string GetString1102() => "bob";
+        public static string GetString1103() => "T2";
+        public static string GetString1104() => "n";
+        public static string GetString1105() => "t1";
+        public static string GetString1106() => "t2";
+        public static string GetString1107() => "Length of pendulum";
+        public static string GetString1108() => "cm";
+        public static string GetString1109() => "Time for oscillations (1st)";
+        public static string GetString1110() => "Time for oscillations (2nd)";
+        public static string GetString1111() => "Mean time";
+        public static string GetString1112() => "Period";
+        public static string GetString1113() => "Period squared";
+        public static string GetString1114() => "s²";
+        public static string GetString1115() => "Length of pendulum";
+        public static string GetString1116() => "Amplitude";
+        public static string GetString1117() => "°";
+        public static string GetString1118() => "Acceleration due to gravity";
+        public static string GetString1119() => "m/s²";
+        public static string GetString1120() => "Number of oscillations";
+        public static string GetString1121() => "pendulum";
         public static string GetAnnotationFormat() => @"<frame x=""{0}"" y=""{1}"" width=""{2}"" height=""{3}""/>";
         public static string GetBackgroundFillValue() => "#888888";
         public static string GetBaseColor() => "#FF0000";
