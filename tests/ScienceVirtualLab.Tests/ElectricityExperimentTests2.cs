@@ -27,11 +27,14 @@ namespace ScienceVirtualLab.Tests
             return ((ScaleBase)meter).CurrentValue;
         }
 
-        // Opens the scene, moves the first slider, and checks the meter: zero with the switch open, the circuit's value closed.
-        static void Run(ExperimentBase lab, string title, string meter, float slider, float closedReading, float tolerance)
+        // Opens the scene, moves the sliders, and checks the meter: zero with the switch open, the circuit's value closed.
+        static void Run(ExperimentBase lab, string title, string meter, float closedReading, float tolerance, params float[] sliders)
         {
             lab.LoadFile();
-            lab.GetGraph().GetVariableAt(0).Value = slider;
+            for (int i = 0; i < sliders.Length; i++)
+            {
+                lab.GetGraph().GetVariableAt(i).Value = sliders[i];
+            }
             lab.UpdateView();
             Assert.Equal(0f, Meter(lab, meter));
             lab.SetIsLocked(true);
@@ -45,15 +48,48 @@ namespace ScienceVirtualLab.Tests
 
         static float Area(float diameterMm) => (float)(Math.PI * diameterMm * diameterMm / 4 / 1e6);
 
+        // Galvanometer of a bridge (mA through its resistance): gaps g1, g2 against the wire parts w1, w2.
+        static float Bridge(float emf, float r, float g1, float g2, float w1, float w2, float rg)
+        {
+            float both = (g1 + g2) * (w1 + w2) / (g1 + g2 + w1 + w2);
+            float v = emf * both / (r + both);
+            return (v * w1 / (w1 + w2) - v * g1 / (g1 + g2)) * 1000f / rg;
+        }
+
         [Fact]
         public void ShuntedWireCurrentGivesTheEmf()
         {
             var lab = new ParallelRcModel(Scene("ShuntedWireCurrent_7"));
             float wire = 4.9e-7f * 40 * 0.01f / Area(0.4f);
-            Run(lab, "ShuntedWireCurrent_7", "meter", 40f, 3f / (0.1f + 2f * wire / (2f + wire)), 0.1f);
+            Run(lab, "ShuntedWireCurrent_7", "meter", 3f / (0.1f + 2f * wire / (2f + wire)), 0.1f, 40f);
             SweepTable table = lab.CloneTable();
             Assert.Equal(1f / 25, table.GetResults()[StringTable.GetString886()][0], 3);
             Assert.Equal(3f, lab.GetExtraValues()[0], 0);
+        }
+        [Fact]
+        public void PotentialDropGivesParallelResistanceAndResistivity()
+        {
+            var lab = new SeriesRcModel(Scene("PotentialDropWire_8"));
+            float perCm = 4.9e-7f * 0.01f / Area(0.4f);
+            float current = 6f / (0.5f + 100 * perCm + 10f / 7);
+            Run(lab, "PotentialDropWire_8", "meter", current * perCm * 50, 0.05f, 50f);
+            SweepTable table = lab.CloneTable();
+            Assert.Equal(current * perCm * 20, table.GetResults()[StringTable.GetString126()][0], 3);
+            Dictionary<int, float> results = lab.GetExtraValues();
+            Assert.Equal(10f / 7, results[0], 2);
+            Assert.Equal(0.49f, results[1], 2);
+        }
+        [Fact]
+        public void MetreBridgeGivesBothResistors()
+        {
+            var lab = new WarburgDiffusionModel(Scene("MetreBridgeParallel_9"));
+            float perCm = 4.9e-7f * 0.01f / Area(0.4f);
+            Run(lab, "MetreBridgeParallel_9", "meter", Bridge(3f, 0.5f, 2f, 1.5f, 30 * perCm, 70 * perCm, 2.5f), 1f, 3f, 30f);
+            SweepTable table = lab.CloneTable();
+            Assert.Equal(100f * 2f / (2f + 0.75f), table.GetResults()[StringTable.GetString247()][0], 1);
+            Dictionary<int, float> results = lab.GetExtraValues();
+            Assert.Equal(2f, results[0], 1);
+            Assert.Equal(3f, results[1], 1);
         }
     }
 }
