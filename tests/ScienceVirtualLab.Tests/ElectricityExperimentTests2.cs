@@ -91,5 +91,16 @@ namespace ScienceVirtualLab.Tests
             Assert.Equal(2f, results[0], 1);
             Assert.Equal(3f, results[1], 1);
         }
+        [Fact]
+        public void ShuntedWireBridgeGivesOhmsPerCmAndShunt()
+        {
+            var lab = new ResistancePage(Scene("ShuntedWireBridge_10"));
+            float perCm = 4.9e-7f * 0.01f / Area(0.4f);
+            float shunted = 25 * perCm * 3f / (25 * perCm + 3f);
+            Run(lab, "ShuntedWireBridge_10", "meter", Bridge(3f, 0.5f, 2f, shunted, 40 * perCm, 60 * perCm, 2.5f), 1f, 25f, 40f);
+            Dictionary<int, float> results = lab.GetExtraValues();
+            Assert.Equal(perCm, results[0], 3);
+            Assert.Equal(3f, results[1], 1);
+        }
     }
 }
