@@ -102,5 +102,15 @@ namespace ScienceVirtualLab.Tests
             Assert.Equal(perCm, results[0], 3);
             Assert.Equal(3f, results[1], 1);
         }
+        [Fact]
+        public void PotentialDividerGivesTheLoad()
+        {
+            var lab = new LogScalePage(Scene("PotentialDivider_12"));
+            float perCm = 4.9e-7f * 0.01f / Area(0.4f);
+            float divided = 4f * 40 * perCm / (4f + 40 * perCm);
+            Run(lab, "PotentialDivider_12", "voltageMeter", 6f * divided / (0.5f + 60 * perCm + divided), 0.1f, 40f);
+            Assert.Equal(0f, Meter(lab, "currentMeter") - Meter(lab, "voltageMeter") / 4f, 1);
+            Assert.Equal(4f, lab.GetExtraValues()[0], 2);
+        }
     }
 }
