@@ -332,14 +332,6 @@ namespace App.Text
         public static string GetString1482() => "mL";
         public static string GetString1725() => "G";
         public static string GetString1726() => "µA";
-        public static string GetString135() => "x1";
-        public static string GetString136() => "x2";
-        public static string GetString137() => "y1";
-        public static string GetString138() => "y2";
-        public static string GetString139() => "dx";
-        public static string GetString140() => "dy";
-        public static string GetString148() => "name";
-        public static string GetString182() => "#";
         public static string GetString247() => "x";
         public static string GetString300() => "plug";
         public static string GetString303() => "level";
