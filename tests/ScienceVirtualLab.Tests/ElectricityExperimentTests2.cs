@@ -64,7 +64,7 @@ namespace ScienceVirtualLab.Tests
             Run(lab, "ShuntedWireCurrent_7", "meter", 3f / (0.1f + 2f * wire / (2f + wire)), 0.1f, 40f);
             SweepTable table = lab.CloneTable();
             Assert.Equal(1f / 25, table.GetResults()[StringTable.GetString886()][0], 3);
-            Assert.Equal(3f, lab.GetExtraValues()[0], 0);
+            Assert.Equal(3f, lab.GetExtraValues()[0], 1);
         }
         [Fact]
         public void PotentialDropGivesParallelResistanceAndResistivity()
