@@ -1103,20 +1103,8 @@ namespace App.Text
         // ---- Experiments: electricity 1-6 ----
 
         // ---- Experiments: electricity 7-12 ----
-        public static string GetString370() => "B";
         public static string GetString886() => "1/x";
-        public static string GetString1050() => "division";
-        public static string GetString1052() => "ρ";
-        public static string GetString1128() => "R";
-        public static string GetString1174() => "ruler";
-        public static string GetString1207() => "G";
-        public static string GetString1210() => "d2";
-        public static string GetString1211() => "d1";
-        public static string GetString1227() => "ρ1";
-        public static string GetString1239() => "ρ2";
         public static string GetString1332() => "1/cm";
-        public static string GetString1339() => "l";
-        public static string GetString1346() => "E";
         public static string GetString1395() => "Ω";
         public static string GetString1428() => "subdivision";
         public static string GetString1618() => "resistor";
@@ -1193,10 +1181,6 @@ namespace App.Text
         public static string jdq() => "voltmeter";
         public static string jdx() => "standard_resistor";
         public static string jil() => "ρ";
-        public static string jkp() => "cm";
-        public static string jnd() => "ruler";
-        public static string jok() => "G";
-        public static string jtf() => "1/cm";
         public static string jtm() => "l";
         public static string jtt() => "E";
         public static string jxo() => "mm";
