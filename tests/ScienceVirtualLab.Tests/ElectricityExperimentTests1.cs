@@ -43,6 +43,16 @@ namespace ScienceVirtualLab.Tests
         }
 
         [Fact]
+        public void OhmsLawGivesTheResistance()
+        {
+            var lab = new ResistanceExperiment(Scene("OhmsLaw_1"));
+            Run(lab, StringTable.GetString1346(), 3f, ("ammeter", 3f / 2.5f), ("voltmeter", 3f / 2.5f * 2f));
+            SweepTable table = lab.CloneTable();
+            Near(1.5 / 2.5, table.GetResults()[StringTable.GetString1624()][0], 0.001);
+            Near(2.0, lab.GetExtraValues()[0]);
+        }
+
+        [Fact]
         public void CellWithBoxAndFixedResistorGivesEmfAndInternalResistance()
         {
             var lab = new LinearScalePage(Scene("EmfInternalResistance_2"));
