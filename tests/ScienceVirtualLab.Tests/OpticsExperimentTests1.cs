@@ -20,8 +20,7 @@ namespace ScienceVirtualLab.Tests
             foreach (var slider in sliders)
                 lab.GetGraph().GetVariable(slider.key).Value = slider.value;
             lab.SetIsChanged(true);
-            using (Bitmap bitmap = lab.CreateBitmap(800, 720))
-                bitmap.Save(Path.Combine(Path.GetTempPath(), title + ".png"));
+            lab.CreateBitmap(800, 720).Dispose();
             return lab;
         }
 
