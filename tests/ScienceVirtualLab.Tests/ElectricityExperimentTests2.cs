@@ -40,10 +40,7 @@ namespace ScienceVirtualLab.Tests
             lab.SetIsLocked(true);
             lab.UpdateView();
             Assert.Equal(closedReading, Meter(lab, meter), tolerance);
-            using (Bitmap bitmap = lab.CreateBitmap(700, 420))
-            {
-                bitmap.Save(Path.Combine(Path.GetTempPath(), title + ".png"));
-            }
+            lab.CreateBitmap(700, 420).Dispose();
         }
 
         // Made as the catalog makes it: SeriesFactory by the number after the title's last '_'.
