@@ -13,13 +13,13 @@ namespace ScienceVirtualLab.Tests
     // Electricity 1-6: each made as SeriesFactory makes it, its switch open then closed, its table and results at the defaults.
     public class ElectricityExperimentTests1
     {
-        static string Scene(string title)
+        internal static string Scene(string title)
         {
             string folder = Path.GetDirectoryName(typeof(ElectricityExperimentTests1).Assembly.Location);
             return Path.Combine(folder, "plab", "experiment", "svgs", "electricity", title + ".svg");
         }
 
-        static float Meter(ExperimentBase lab, string field)
+        internal static float Meter(ExperimentBase lab, string field)
         {
             return ((ScaleBase)lab.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lab)).CurrentValue;
         }

@@ -14,18 +14,9 @@ namespace ScienceVirtualLab.Tests
     // Electricity experiments 7-12: made as SeriesFactory makes them, scene loaded, switch closed, physics checked.
     public class ElectricityExperimentTests2
     {
-        static string Scene(string title)
-        {
-            string folder = Path.GetDirectoryName(typeof(ElectricityExperimentTests2).Assembly.Location);
-            return Path.Combine(folder, "plab", "experiment", "svgs", "electricity", title + ".svg");
-        }
+        static string Scene(string title) => ElectricityExperimentTests1.Scene(title);
 
-        // The meter the experiment draws (a private field), read as the student sees it.
-        static float Meter(ExperimentBase lab, string field)
-        {
-            object meter = lab.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lab);
-            return ((ScaleBase)meter).CurrentValue;
-        }
+        static float Meter(ExperimentBase lab, string field) => ElectricityExperimentTests1.Meter(lab, field);
 
         // Opens the scene, moves the sliders, and checks the meter: zero with the switch open, the circuit's value closed.
         static void Run(ExperimentBase lab, string title, string meter, float closedReading, float tolerance, params float[] sliders)
