@@ -261,7 +261,7 @@ namespace Acoustics.Charting
             principle = element.Elements(StringTable.GetString720()).Count() > 0 ? element.Element(StringTable.GetString720()).Value.Trim() : StringTable.GetString0();
             imagePath = Path.Combine(folder, StringTable.GetString721(), element.Attribute(StringTable.GetString722()).Value);
 
-            XElement apparatusElement = element.Element(StringTable.GetString723());
+            XElement apparatusElement = element.Element(StringTable.GetString512());
             apparatus = new List<string>();
             foreach (XElement item in apparatusElement.Elements(StringTable.GetString724()))
             {
@@ -269,7 +269,7 @@ namespace Acoustics.Charting
             }
 
             precautions = new List<string>();
-            foreach (XElement item in element.Element(StringTable.GetString512()).Elements())
+            foreach (XElement item in element.Element(StringTable.GetString723()).Elements())
             {
                 precautions.Add(item.Value.Trim());
             }

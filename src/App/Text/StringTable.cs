@@ -4,7 +4,7 @@ namespace App.Text
     /// The program's strings: file names, SVG ids and tags, JSON keys, formats, colours and UI texts.
     /// Every value is worked out from its uses; members are grouped by the area that uses them.
     /// </summary>
-    public static class StringTable
+    public static partial class StringTable
     {
         // ---- Helpers and controls (text, time, colours, theme, input fields) ----
         public static string GetString0() => "";
@@ -1261,5 +1261,29 @@ namespace App.Text
         public static string kgy() => "Load resistance";
         public static string kgz() => "E.m.f. of the cell";
         public static string kha() => "Length of the wire";
+
+        // ---- Experiment catalog (plab/experiment/mfest.svl and plab/apparatus/mfest.svl) ----
+        public static string GetString533() => "mechanics";
+        public static string GetString718() => "aim";
+        public static string GetString719() => "theory";
+        public static string GetString720() => "principle";
+        public static string GetString722() => "diagram";
+        public static string GetString723() => "precautions";
+        public static string GetString725() => "qset";
+        public static string GetString726() => "item";
+        public static string GetString729() => "assessment";
+        public static string GetString730() => "procedure";
+        public static string GetString731() => "svgs";
+        public static string GetString732() => ".svg";
+        public static string GetString733() => "heat";
+        public static string GetString734() => "optics";
+        public static string GetString735() => "electricity";
+        public static string GetString736() => "waves";
+        public static string GetString737() => "[ans]";
+        public static string GetString738() => "[{0}]";
+        public static string GetString739() => "ans";
+        public static string GetString965() => "mfest.svl";
+        public static string CatalogFileName() => "mfest.svl";
+        public static string CatalogName() => "mfest.svl";
     }
 }
