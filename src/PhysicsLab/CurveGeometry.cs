@@ -39,6 +39,13 @@ namespace Controls
             return score / count;
         }
 
+        // The parabola through 3 points, as count points from the smallest to the largest x
+        public static List<PointF> QuadraticCurve(List<PointF> points, int count)
+        {
+            float[][] xy = ToCoordinateArrays(points);
+            return new App.Controls.QuadraticFit(xy[0], xy[1]).GeneratePoints(xy[0].Min(), xy[0].Max(), count);
+        }
+
         // Least-squares polynomial, coefficients from the highest power down
         public static float[] PolynomialFit(float[] xs, float[] ys, int order)
         {

@@ -39,7 +39,7 @@ namespace Acoustics.Charting
         {
             basePath = folder;
             topics = new Dictionary<string, List<ExperimentDefinition>>();
-            foreach (XElement topicElement in XDocument.Parse(FileContentReader.ox(Path.Combine(folder, fileName), StringTable.GetString0(), null)).Root.Elements())
+            foreach (XElement topicElement in XDocument.Parse(FileContentReader.ReadText(Path.Combine(folder, fileName), StringTable.GetString0(), null)).Root.Elements())
             {
                 string topic = topicElement.Attribute(StringTable.GetString148()).Value.ToString();
                 List<ExperimentDefinition> experiments = new List<ExperimentDefinition>();
@@ -337,7 +337,7 @@ namespace Acoustics.Charting
 
             TextTemplate result = new TextTemplate();
             QuestionSet questions = new QuestionSet();
-            Dictionary<int, float> presets = LoadExperiment().GetPresetAnswers();
+            Dictionary<int, float> presets = LoadExperiment().GetExtraValues();
 
             int index = 0;
             foreach (Dictionary<string, string> entry in questionSet)
@@ -367,7 +367,7 @@ namespace Acoustics.Charting
                     question.Explanation = question.Explanation.Replace(string.Format(StringTable.GetString738(), StringTable.GetString739() + (previous + 1)), earlier.CorrectAnswer);
                 }
 
-                question.Type = float.TryParse(question.CorrectAnswer, out parsed) ? QuestionType.Numerical : QuestionType.Text;
+                question.Type = float.TryParse(question.CorrectAnswer, out parsed) ? QuestionType.SubObjNum : QuestionType.SubObjText;
                 index++;
             }
 
@@ -381,7 +381,7 @@ namespace Acoustics.Charting
         {
             if (report != null) return report;
             ExperimentBase loaded = LoadExperiment();
-            report = new ExperimentReport(loaded.GetTable(), loaded.CloneTable(), loaded.GetSeries(), BuildTable().CreateReporter(), loaded.GetGraph().GetChart(), loaded.GetGraph().HasSlope() ? loaded.GetGraph().GetSlope() : -1);
+            report = new ExperimentReport(loaded.GetTable(), loaded.CloneTable(), loaded.GetSeries(), BuildTable().CreateReporter(), loaded.GetGraph().NotCounts, loaded.GetGraph().IsTimed ? loaded.GetGraph().TimeLimit : -1);
             return report;
         }
 

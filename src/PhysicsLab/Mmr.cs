@@ -199,7 +199,7 @@ namespace Experiments
             }
             return values;
         }
-        protected override void Draw2(Graphics graphics, ViewState view)
+        protected override void DrawElement(Graphics graphics, ViewState view)
         {
             SolidBrush fillBrush = new SolidBrush(fillColor);
             SolidBrush borderBrush = new SolidBrush(lineColor);

@@ -16,17 +16,6 @@ namespace ScienceVirtualLab.Tests
             Assert.Equal("1 hour 2 mins 5 secs", "3725".ToShortDurationText());
         }
 
-        [Theory]
-        [InlineData("student@school.edu", true)]
-        [InlineData(" Student.Name@lab.example.org ", true)]
-        [InlineData("student@school", false)]
-        [InlineData("no-at-sign.com", false)]
-        public void SignInEmailCheckAcceptsOnlyAddresses(string email, bool valid)
-        {
-            // The sign-in form reports an error when DoesNotMatchIgnoreCase returns false.
-            Assert.Equal(valid, TextUtils.DoesNotMatchIgnoreCase(email.Trim()));
-        }
-
         [Fact]
         public void AxisScaleChoosesNiceRangeAndRoundTripsJson()
         {

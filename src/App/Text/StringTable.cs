@@ -36,12 +36,12 @@ namespace App.Text
         public static string GetString30() => "/";
         public static string GetString31() => "\\";
         public static string GetString32() => "\\.[A-Za-z0-9]+$";
-        public static string GetString33() => "^(?![A-Z0-9._%+-]+@[A-Z0-9.-]+\\.[A-Z]{2,}$)";
+        public static string GetString33() => "[^\\w .@'+-]";
         public static string GetString34() => "^[\\w ]+$";
         public static string GetString35() => "{0}: {1}";
         public static string GetString36() => "{0} ({1})";
         public static string GetString37() => "[0-9]+";
-        public static string GetString38() => "\\S{6,}";
+        public static string GetString38() => "[A-Za-z0-9._%+-]+@[A-Za-z0-9.-]+\\.[A-Za-z]{2,}";
         public static string GetString39() => "Mechanics,Heat,Waves,Optics,Electricity";
         public static string GetString40() => ",";
         public static string GetString41() => "\\b[a-z]";
@@ -1285,5 +1285,353 @@ namespace App.Text
         public static string GetString965() => "mfest.svl";
         public static string CatalogFileName() => "mfest.svl";
         public static string CatalogName() => "mfest.svl";
+
+        // ---- Menu bar (item keys as HomeMenu's consts, texts, tooltips) ----
+        public static string GetString263() => "product_name";
+        public static string GetString463() => "Activate";
+        public static string GetString490() => "Notifications";
+        public static string GetString491() => "User";
+        public static string GetString492() => "Account";
+        public static string GetString493() => "Help";
+        public static string GetString494() => "home";
+        public static string GetString495() => "menu_title";
+        public static string GetString496() => "activate";
+        public static string GetString497() => "notify";
+        public static string GetString498() => "user";
+        public static string GetString499() => "help";
+
+        // ---- Sign-in window and profile fields (labels, buttons, links, field errors) ----
+        public static string GetString466() => "E-mail";
+        public static string GetString478() => "First name";
+        public static string GetString479() => "Last name";
+        public static string GetString480() => "Country";
+        public static string GetString481() => "Register";
+        public static string GetString482() => "Already registered? Sign in";
+        public static string GetString483() => "Sign in";
+        public static string GetString484() => "New user? Register";
+        public static string GetString485() => "Enter a valid e-mail address";
+        public static string GetString486() => "The name has characters that are not allowed";
+        public static string GetString487() => "This field is required";
+        public static string GetString488() => "No account with this e-mail";
+        public static string GetString489() => "This e-mail is already registered";
+
+        // ---- Modal dialog (default accent, transparency key, names, button text colours) ----
+        public static string GetString285() => "#0478B2";
+        public static string GetString286() => "#010101";
+        public static string GetString289() => "A control with this name is already in the dialog.";
+        public static string GetString291() => "#FFFFFF";
+        public static string GetString293() => "#FFFFFF";
+        public static string GetString294() => "ModalDialog";
+        public static string GetString456() => "Close";
+
+        // ---- Control factory: experiment report, summary and apparatus pages (HTML) ----
+        public static string GetString561() => @"<!DOCTYPE html><html><head><meta charset=""utf-8""><meta http-equiv=""X-UA-Compatible"" content=""IE=edge""><style>body{{background-color:{1};color:{2};font-size:{3}px;font-family:{4};margin:12px;}}{5}</style></head><body>{0}</body></html>";
+        public static string GetString562() => "h3{margin:16px 0 6px 0;}img{max-width:100%;}table{border-collapse:collapse;}td{border:1px solid #CCCCCC;padding:4px 8px;}li{margin-bottom:4px;}";
+        public static string GetString563() => "<div>{1}<div>{0}</div></div>";
+        public static string GetString564() => "Aim";
+        public static string GetString565() => "Diagram";
+        public static string GetString566() => "Apparatus";
+        public static string GetString443() => "Principle";
+        public static string GetString567() => "This part is available in the full version.";
+        public static string GetString568() => "Key points";
+        public static string GetString569() => "Procedure";
+        public static string GetString570() => "Readings";
+        public static string GetString571() => "Marking scheme";
+        public static string GetString572() => "<tr><td>{0}</td><td>{1}</td><td>{2}</td><td>{3}</td></tr>";
+        public static string GetString573() => "<table>";
+        public static string GetString574() => "</table>";
+        public static string GetString575() => @"([^\s][^\r\n]*)";
+        public static string GetString576() => "<li>{0}</li>";
+        public static string GetString577() => "<ol>{0}</ol>";
+        public static string GetString578() => "<div>{0}</div>";
+        public static string GetString579() => "<ul>{0}</ul>";
+        public static string GetString580() => @"<h3 style=""color:{1};"">{0}</h3>";
+        public static string GetString581() => @"<img src=""{0}"" alt="""">";
+        public static string GetString582() => "<p>{0}</p>";
+        public static string GetString583() => "{1}<ul>{0}</ul>";
+        public static string GetString584() => "\r\n";
+        public static string GetString585() => "<br>";
+
+        // ---- Control factory: classes of the icon parts a badge (SvgButton) colours ----
+        public static string GetString586() => "outline";
+        public static string GetString587() => "icon";
+
+        // ---- Graph toolbar (draw/clear hints, class of the icon parts its SvgButtons fill) ----
+        public static string GetString429() => "Locate data points on graph.";
+        public static string GetString430() => "Remove all points on graph.";
+        public static string GetString431() => "Draw line of best fit on graph points.\nClick 2 points on the graph to plot a line.";
+        public static string GetString432() => "Remove line from graph.";
+        public static string GetString433() => "Draw quadratic curve on graph points.\nClick 3 points on the graph to plot a curve.";
+        public static string GetString434() => "Remove curve from graph.";
+        public static string GetString435() => "Draw slope on graph.\nClick 2 points on the line of best fit to draw a slope.";
+        public static string GetString436() => "Remove slope from graph.";
+        public static string GetString437() => "icon";
+
+        // ---- Zoom/pan chart (button tips, download icon, cursor coordinates) ----
+        public static string GetDownloadIconPath() => "M19 12v7H5v-7H3v7c0 1.1.9 2 2 2h14c1.1 0 2-.9 2-2v-7h-2zm-6 .67l2.59-2.58L17 11.5l-5 5-5-5 1.41-1.41L11 12.67V3h2v9.67z";
+        public static string GetZoomInTip() => "Zoom in";
+        public static string GetZoomOutTip() => "Zoom out";
+        public static string GetDownloadTip() => "Save chart as image";
+        public static string GetCoordinateFormat() => "({0}, {1})";
+        public static string GetNumberFormat() => "0.###";
+
+        // ---- Experiment report: score breakdown labels (real meaning of ExperimentReport's shifted fields) ----
+        public static string GetString797() => "Graph Axis";
+        public static string GetString798() => "Graph Points";
+        public static string GetString799() => "Graph Line";
+        public static string GetString800() => "Graph Slope";
+        public static string GetString801() => "Graph Intercept";
+        public static string GetString802() => "Graph Turning Point";
+        public static string GetString803() => "Question";
+
+        // ---- Experiment report: HTML rows (readings, graph, questions; also the progress report rows) ----
+        public static string GetString804() => "<th>#</th>";
+        public static string GetString805() => "<th>{0}</th>";
+        public static string GetString806() => "<tr>{0}</tr>";
+        public static string GetString807() => "<td>{0}</td>";
+        public static string GetString808() => "N/A";
+        public static string GetString809() => " (";
+        public static string GetString810() => "wrong_color";
+        public static string GetString811() => "<td class=\"{2}\">{0}{1}</td>";
+        public static string GetString812() => "<tr><th></th><th>Your graph</th><th>Correct graph</th></tr>";
+        public static string GetString813() => "<tr><td>{0}</td><td>{1}</td><td>{2}</td></tr>";
+        public static string GetString814() => "X-axis minimum";
+        public static string GetString815() => "X-axis maximum";
+        public static string GetString816() => "X-axis step";
+        public static string GetString817() => "Y-axis minimum";
+        public static string GetString818() => "Y-axis maximum";
+        public static string GetString819() => "Y-axis step";
+        public static string GetString820() => "<tr><th colspan=\"3\">{0} against {1}</th></tr>";
+        public static string GetString821() => "<tr><th>#</th><th>Your answer</th><th>Correct answer</th><th>Time</th><th></th></tr>";
+        public static string GetString822() => "<tr><td>{0}</td><td>{1}</td><td>{2}</td><td>{3}</td><td><img src=\"{4}\" width=\"20\" height=\"20\"></td></tr>";
+
+        // ---- Experiment report: template placeholders and classes (ExperimentReport consts) ----
+        public static string GetString824() => "{user_readings_table}";
+        public static string GetString825() => "{summary_src}";
+        public static string GetString826() => "{time_src}";
+        public static string GetString827() => "{correct_graph_src}";
+        public static string GetString828() => "{user_graph_src}";
+        public static string GetString829() => "{graph_table}";
+        public static string GetString830() => "{question_table}";
+        public static string GetString831() => "{show_correction}";
+        public static string GetString832() => "hide_class";
+        public static string GetString833() => "show_class";
+
+        // ---- Experiment report: JSON keys ----
+        public static string GetString834() => "user_readings";
+        public static string GetString835() => "correct_readings";
+        public static string GetString836() => "graph";
+        public static string GetString837() => "question";
+        public static string GetString839() => "page_time";
+        public static string GetString840() => "time_per_page";
+        public static string GetString841() => "readings_weight";
+        public static string GetString842() => "graph_weight";
+        public static string GetString843() => "question_weight";
+
+        // ---- Configuration: paths under plab/, settings JSON keys (plab/settings.xml), placeholders, reset dialog ----
+        public static string GetString254() => "phone";
+        public static string GetString256() => "email";
+        public static string GetString513() => "experiment";
+        public static string GetString515() => "splash.svg";
+        public static string GetString516() => "home_page.svg";
+        public static string GetString517() => "settings.xml";
+        public static string GetString518() => "local_price";
+        public static string GetString519() => "foreign_price";
+        public static string GetString520() => "about";
+        public static string GetString521() => "website";
+        public static string GetString522() => "bank_details";
+        public static string GetString523() => "svldb.db";
+        public static string GetString524() => "account_info";
+        public static string GetString525() => "MachineId";
+        public static string GetString526() => "AppId";
+        public static string GetString527() => "LocalPrice";
+        public static string GetString528() => "ForeignPrice";
+        public static string GetString529() => "Phone";
+        public static string GetString530() => "Email";
+        public static string GetString531() => "Website";
+        public static string GetString532() => "user_id";
+        public static string GetString535() => "loading.gif";
+        public static string GetString536() => "<div style=\"text-align:center\"><img src=\"file:///";
+        public static string GetString537() => "\" alt=\"Loading...\" /></div>";
+        public static string GetString538() => "congrats.gif";
+        public static string GetString539() => "\" alt=\"Well done!\" style=\"max-width:100%\" /></div>";
+        public static string GetString540() => "Nigeria";
+        public static string GetString541() => "NGN ";
+        public static string GetString542() => "{0:N2}";
+        public static string GetString543() => "USD ";
+        public static string GetString544() => "Reset data";
+        public static string GetString545() => "Delete all the local data of {0} (users, results and licence) on this computer?";
+        public static string GetString546() => "Reset";
+        public static string GetString547() => "Cancel";
+        public static string GetString548() => "The data folder could not be deleted. Close the program and try again.";
+        public static string GetString549() => "ScienceVirtualLab";
+        public static string GetString551() => "Science Virtual Lab";
+        public static string GetString552() => "SVL";
+        public static string GetString553() => "1.0";
+
+        // ---- Product config (plab/config/product.json, AppSettings) ----
+        public static string GetString410() => "plab";
+        public static string GetString411() => "config";
+        public static string GetString412() => "product.json";
+        public static string GetString413() => "";
+        public static string GetString414() => "ProductName";
+        public static string GetString415() => "ProductShortName";
+        public static string GetString416() => "ProductVersion";
+        public static string GetString417() => "AuthorID";
+        public static string GetString418() => "SupportEmailAddress";
+        public static string GetString419() => "SMSParserNumber";
+        public static string GetString420() => "SupportPhoneNumber";
+        public static string GetString421() => "UnitPrice";
+        public static string GetString422() => "BankAccount";
+        public static string GetString423() => "AllowPin";
+        public static string GetString424() => "AllowBuy";
+        public static string GetString425() => "AllowSalesPointPay";
+        public static string GetString426() => "AllowCardPay";
+        public static string GetString427() => "PCAppID";
+        public static string GetString428() => "Revision";
+
+        // ---- Licence: preference names, activation messages, server reply keys, device fields ----
+        public static string GetString262() => "device_id";
+        public static string GetString264() => "app";
+        public static string GetString309() => "Enter a valid code.";
+        public static string GetString310() => "license";
+        public static string GetString311() => "The licence is activated. Restart the program to open everything.";
+        public static string GetString312() => "This is not a valid key: {0}.";
+        public static string GetString313() => "enter the {0}-character licence key {1} the {2}-character sales point code";
+        public static string GetString314() => "or";
+        public static string GetString315() => "product_key";
+        public static string GetString316() => "transaction_id";
+        public static string GetString317() => "Payment reference: ";
+        public static string GetString318() => "pin";
+        public static string GetString319() => "cpu";
+        public static string GetString320() => "device_hash";
+        public static string GetString321() => "info";
+        public static string GetString322() => "bios";
+        public static string GetString323() => "hd";
+        public static string GetString324() => "machine";
+        public static string GetString325() => "mb";
+        public static string GetString326() => "volume";
+        public static string GetString327() => "vc";
+        public static string GetString328() => "user";
+        public static string GetString329() => "root";
+        public static string GetString330() => "reserved";
+        public static string GetString331() => "To be filled by O.E.M.";
+        public static string GetString332() => "Default string";
+        public static string GetString333() => "None";
+        public static string GetString334() => "0";
+        public static string GetString336() => "Not Specified";
+        public static string GetString337() => "Not Applicable";
+        public static string GetString338() => "Not Available";
+        public static string GetString339() => "System Serial Number";
+        public static string GetString340() => "Base Board Serial Number";
+        public static string GetString341() => "Chassis Serial Number";
+        public static string GetString342() => "OEM";
+        public static string GetString343() => "Unknown";
+        public static string GetString344() => "N/A";
+        public static string GetString345() => "00000000";
+        public static string GetString346() => "0000000000";
+        public static string GetString347() => "123456789";
+        public static string GetString348() => "1234567890";
+        public static string GetString349() => "00000000";
+        public static string GetString350() => "0000-0000";
+        public static string GetString351() => "FFFFFFFF";
+        public static string GetString352() => "12345678";
+        public static string GetString353() => "Microsoft Basic Display Adapter";
+        public static string GetString354() => "Standard VGA Graphics Adapter";
+        public static string GetString355() => "VirtualBox Graphics Adapter";
+        public static string GetString356() => "VMware SVGA 3D";
+        public static string GetString357() => "Microsoft Remote Display Adapter";
+        public static string GetString358() => "Microsoft Hyper-V Video";
+        public static string GetString359() => "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
+        public static string GetString360() => "23456789ABCDEFGHJKLMNPQRSTUVWXYZ";
+        public static string GetString362() => "3";
+        public static string GetString364() => "5";
+        public static string GetString365() => "6";
+        public static string GetString366() => "7";
+        public static string GetString367() => "8";
+        public static string GetString368() => "9";
+
+        // ---- Lab service: request and reply keys (the JsonResponse keys) ----
+        public static string GetString230() => "group_id";
+        public static string GetString232() => "mode";
+        public static string GetString235() => "username";
+        public static string GetString236() => "can_share";
+        public static string GetString239() => "blocked";
+        public static string GetString243() => "deadline";
+        public static string GetString244() => "data";
+        public static string GetString246() => "aggregate_score";
+        public static string GetString250() => "country";
+        public static string GetString251() => "first_name";
+        public static string GetString252() => "last_name";
+        public static string GetString371() => "user_hash";
+        public static string GetString372() => "platform";
+        public static string GetString373() => "desktop";
+        public static string GetString376() => "code";
+        public static string GetString379() => "group_name";
+        public static string GetString384() => "data_token";
+        public static string GetString385() => "result_codes";
+        public static string GetString387() => "settings";
+        public static string GetString388() => "min_input";
+        public static string GetString389() => "max_input";
+        public static string GetString390() => "step_input";
+        public static string GetString391() => "show_result";
+        public static string GetString392() => "show_correction";
+        public static string GetString394() => "task_code";
+        public static string GetString400() => "buyer_email";
+        public static string GetString402() => "product_key";
+        public static string GetString404() => "transaction_id";
+
+        // ---- Lab service: HTTP method and paths (joined to AppConfig.LabServiceUrl) ----
+        public static string GetString268() => "POST";
+        public static string GetString374() => "/v1/devices";
+        public static string GetString375() => "/v1/registration";
+        public static string GetString377() => "/v1/registration/verify";
+        public static string GetString378() => "/v1/app-users/update";
+        public static string GetString380() => "/v1/groups";
+        public static string GetString381() => "/v1/groups/join";
+        public static string GetString382() => "/v1/groups/edit";
+        public static string GetString383() => "/v1/groups/exit";
+        public static string GetString386() => "/v1/groups/fetch";
+        public static string GetString393() => "/v1/groups/tasks";
+        public static string GetString395() => "/v1/groups/tasks/results";
+        public static string GetString396() => "/v1/groups/tasks/edit";
+        public static string GetString397() => "/v1/groups/block";
+        public static string GetString398() => "/v1/groups/approve";
+        public static string GetString399() => "/v1/groups/contributor";
+        public static string GetString401() => "/v1/activate";
+        public static string GetString403() => "/v1/payments/initialize";
+        public static string GetString405() => "/v1/payments/verify";
+        public static string GetString406() => "/v1/feedbacks";
+
+        // ---- Splash (plab/splash.svg and the form's designer names) ----
+        public static string GetString500() => "{font_family}";
+        public static string GetString501() => "_sceneBox";
+        public static string GetString502() => "$this.Icon";
+
+        // ---- Home screen bubbles (plab/home_page.svg) ----
+        public static string GetString507() => "#FFFFFF";
+        public static string GetString508() => "<circle cx=\"{0}\" cy=\"{1}\" r=\"{2}\" fill=\"{3}\" fill-opacity=\"0.7\" />";
+        public static string GetString509() => "bubbles_container";
+        public static string GetString1014() => "progress_menu";
+
+        // ---- Progress report (Resources.progress_level / progress_template) ----
+        public static string GetString1016() => "<tr><th>Apparatus</th><th>Score</th><th>Completed</th></tr>";
+        public static string GetString1017() => "<tr><td class=\"group\" colspan=\"3\">";
+        public static string GetString1018() => "</td></tr>";
+        public static string GetString1019() => "{progress_width}";
+        public static string GetString1020() => "{progress_percent}";
+        public static string GetString1021() => "{progress_src}";
+        public static string GetString1022() => "{progress_rows}";
+        public static string GetString1023() => "<tr><th>Experiment</th><th>Score</th><th>Completed</th></tr>";
+
+        // ---- Group task results export (Resources.datatable_html_template) ----
+        public static string TaskTitlePlaceholder() => "{task_title}";
+        public static string TaskSharedPlaceholder() => "{task_shared}";
+        public static string TaskTablePlaceholder() => "{task_table}";
+        public static string HeaderCellOpen() => "<th>";
+        public static string HeaderCellClose() => "</th>";
+        public static string RowOpen() => "<tr>";
+        public static string RowClose() => "</tr>";
+        public static string CellFormat() => "<td>{0}</td>";
     }
 }

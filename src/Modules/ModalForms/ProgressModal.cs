@@ -279,7 +279,7 @@ namespace Controls {
         /// </summary>
         public void BeginClose() {
             // is closing already?
-            if (fadeTimer.Enabled) {
+            if (fadeTimer.Enabled && fadeDirection < 0) {
                 return;
             }// Skip
             // play animation
@@ -518,14 +518,14 @@ namespace Controls {
         }
 
         public TextField AddTextField(string label, float widthRatio = 1.00F, string text = "", bool fullRow = false, string name = "") {
-            TextField field = ControlFactory.CreateTextField(label, 260, 80, 4);
+            TextField field = Acoustics.Charting.ControlFactory.CreateTextBox(label, 260, 80, 4);
             field.InnerControl().Text = text;
             AddControl(field, widthRatio, fullRow, name);
             return field;
         }
 
         public ComboBoxField AddComboField(string label, System.Collections.Generic.List<string> items, float widthRatio = 1.00f, string text = "", bool fullRow = false, string name = "") {
-            ComboBoxField field = ControlFactory.CreateComboBoxField(label, 260, 80, 4);
+            ComboBoxField field = Acoustics.Charting.ControlFactory.CreateDropdown(label, new string[0], 260, 80, 4);
             ComboBox comboBox = field.InnerControl() as ComboBox;
             if (items != null) {
                 System.Windows.Forms.ComboBox.ObjectCollection comboItems = comboBox.Items;

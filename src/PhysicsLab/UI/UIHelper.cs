@@ -48,12 +48,12 @@ namespace Acoustics.Charting
                 Height = height,
                 ImageAlign = ContentAlignment.MiddleLeft,
             };
-            item.ButtonColor(Theme.PrimaryColor);
+            item.FillColor(Theme.PrimaryColor);
             item.ForeColor = Color.White;
             item.Cursor = Cursors.Hand;
             item.Font = Theme.MediumFont(true);
 
-            item.IconRadius(height / 2);
+            item.CornerRadius(height / 2);
             item.IconPadding(8);
             return item;
         }
@@ -148,25 +148,25 @@ namespace Acoustics.Charting
         {
             var html = StringTable.GetString0();
             if (!isFeedback)
-                html += string.Format(StringTable.GetString563(), test.Aim2(), GetStyle(StringTable.GetString564()));
+                html += string.Format(StringTable.GetString563(), test.Aim2, GetStyle(StringTable.GetString564()));
 
 
-            html += string.Format(StringTable.GetString563(), GetImage(test.ImagePath()), GetStyle(StringTable.GetString565()));
+            html += string.Format(StringTable.GetString563(), GetImage(test.ImagePath), GetStyle(StringTable.GetString565()));
             if (!isFeedback)
             {
-                html += string.Format(StringTable.GetString563(), HandleMarkingPre(test.Precautions2()), GetStyle(StringTable.GetString566()));
+                html += string.Format(StringTable.GetString563(), BuildList(test.Apparatus2), GetStyle(StringTable.GetString566()));
             }
-            html += string.Format(StringTable.GetString563(), test.Principle2(), GetStyle(StringTable.GetString443()));
+            html += string.Format(StringTable.GetString563(), test.Principle2, GetStyle(StringTable.GetString443()));
             if (!isFeedback)
             {
                 html += string.Format(StringTable.GetString563(),
-                    AppConfig.CanAccess(test) ? HandleMarkingPre(test.Assessment2()) : StringTable.GetString567(),
+                    AppConfig.CanAccess(test) ? BuildList(test.Assessment2) : StringTable.GetString567(),
                     GetStyle(StringTable.GetString568()));
             }
             if (!isFeedback)
             {
                 html += string.Format(StringTable.GetString563(),
-                    AppConfig.CanAccess(test) ? test.Procedure2() : StringTable.GetString567(),
+                    AppConfig.CanAccess(test) ? test.Procedure2 : StringTable.GetString567(),
                     GetStyle(StringTable.GetString569()));
             }
             if (isFeedback)
@@ -187,12 +187,12 @@ namespace Acoustics.Charting
         static string GetFeedback(ExperimentDefinition test, bool showAll = false)
         {
             string body = StringTable.GetString0();
-            foreach (ReadingItem item in test.LoadExperiment().GetSession().GetReadings())
+            foreach (ReadingItem item in test.LoadExperiment().GetGraph().Variables.Values)
             {
-                if (item.IsNegated() || showAll)
+                if (item.IsNegated || showAll)
                 {
-                    body += string.Format(StringTable.GetString572(), item.Name(), item.Key(), item.Value(),
-                        item.Unit());
+                    body += string.Format(StringTable.GetString572(), item.Name, item.Key, item.Value,
+                        item.Unit);
                 }
             }
 
@@ -218,7 +218,7 @@ namespace Acoustics.Charting
             string body = StringTable.GetString0();
             if (AppConfig.CanAccess(test))
             {
-                body = test.Theory2();
+                body = test.Theory2;
             }
             else
             {
@@ -342,8 +342,8 @@ namespace Acoustics.Charting
             slider.Diagram(diagram);
             slider.Width = width;
             slider.Height = height;
-            slider.Maximum(100f);
-            slider.Minimum(0f);
+            slider.Maximum = 100f;
+            slider.Minimum = 0f;
             slider.TrackColor(Theme.Accent2Color);
             slider.ThumbColor(Theme.HighlightColor);
             slider.Font = Theme.MediumFont(true);
@@ -368,13 +368,13 @@ namespace Acoustics.Charting
         {
             var size = 32;
             var button = new SvgButton();
-            button.SvgSource(svg);
-            button.HoverColor(Color.White);
-            button.BaseColor(ControlPaint.Dark(Color.White, 0.1f));
-            button.CheckedColor(Theme.HighlightColor);
-            button.StrokeSelector(StringTable.GetString586());
-            button.FillSelector(StringTable.GetString587());
-            button.IsCheckable(isCheckable);
+            button.SvgSource = svg;
+            button.HoverColor = Color.White;
+            button.BaseColor = ControlPaint.Dark(Color.White, 0.1f);
+            button.CheckedColor = Theme.HighlightColor;
+            button.StrokeSelector = StringTable.GetString586();
+            button.FillSelector = StringTable.GetString587();
+            button.IsCheckable = isCheckable;
             button.Top = top;
             button.Left = left;
             button.Width = size;
@@ -487,7 +487,7 @@ namespace Acoustics.Charting
                 Width = width,
                 Height = height
             };
-            la.LineColor(Theme.SecondaryColor);
+            la.LineColor = Theme.SecondaryColor;
             la.ForeColor = Theme.SecondaryColor;
             la.Font = Theme.MediumFont();
             return la;
@@ -510,7 +510,7 @@ namespace Acoustics.Charting
             tile.ActiveBorderColor(Theme.RoseColor);
             tile.InactiveBorderColor(Theme.CoralColor);
             tile.Font = Theme.NormalFont(false);
-            tile.Index(index);
+            tile.Index = index;
             tile.Text = text;
             tile.Width = 64;
             tile.Height = 40;
@@ -533,7 +533,7 @@ namespace Acoustics.Charting
                 Font = Theme.NormalFont(false)
             };
             chart.SetTitleFont(Theme.MediumFont(true));
-            chart.GetView().SetViewport(new RectangleF(0f, 0f, width, height));
+            chart.GetView().SetBounds(new RectangleF(0f, 0f, width, height));
             return chart;
         }
         #endregion
@@ -579,7 +579,7 @@ namespace Acoustics.Charting
             rect.SegmentColors().AddRange(new Color[] { Theme.AmberColor, Theme.RoseColor, Theme.WarmColor });
             for (int i = 0; i < rect.SegmentsPerItem() * 3; i++)
             {
-                rect.SegmentStates().Add(false);
+                rect.SegmentStates.Add(false);
             }
 
             return rect;
@@ -591,12 +591,12 @@ namespace Acoustics.Charting
         public static SegmentedBar CreateTrackBar(int width = 300, int height = 32)
         {
             var rect = new SegmentedBar();
-            rect.ButtonColor(Theme.HighlightColor);
-            rect.ButtonBorderColor(Theme.BorderColor);
+            rect.SelectedColor = Theme.HighlightColor;
+            rect.ItemColor = Theme.BorderColor;
             rect.Cursor = Cursors.Hand;
             rect.Width = width;
             rect.Height = height;
-            rect.IconRadius(rect.Height / 2);
+            rect.CornerRadius = rect.Height / 2;
             rect.Font = Theme.MediumFont(true);
             return rect;
         }

@@ -38,6 +38,8 @@ namespace Acoustics.Charting
         private GraphicsPath exportIconPath;
         private ToolTip toolTip;
         private EventHandler viewChanged;
+        private HorizontalAxis horizontalAxis;
+        private VerticalAxis verticalAxis;
         public List<DiagramItem> GetElements()
         {
             return this.elements;
@@ -393,8 +395,8 @@ namespace Acoustics.Charting
         {
             this.zoomLevel++;
             float scale = this.zoomLevel % 2 == 0 ? 2 : 2.5f;
-            this.horizontalAxis.StepSize(this.horizontalAxis.StepSize() / scale);
-            this.verticalAxis.StepSize(this.verticalAxis.StepSize() / scale);
+            this.horizontalAxis.StepSize = this.horizontalAxis.StepSize / scale;
+            this.verticalAxis.StepSize = this.verticalAxis.StepSize / scale;
             float x = this.ClientSize.Width / 2 + (this.view.GetOffset().X - this.ClientSize.Width / 2) * scale;
             float y = this.ClientSize.Height / 2 + (this.view.GetOffset().Y - this.ClientSize.Height / 2) * scale;
             this.view.SetOffset(new PointF(x, y));
@@ -409,8 +411,8 @@ namespace Acoustics.Charting
         {
             this.zoomLevel--;
             float scale = this.zoomLevel % 2 == 0 ? 2.5f : 2f;
-            this.horizontalAxis.StepSize(this.horizontalAxis.StepSize() * scale);
-            this.verticalAxis.StepSize(this.verticalAxis.StepSize() * scale);
+            this.horizontalAxis.StepSize = this.horizontalAxis.StepSize * scale;
+            this.verticalAxis.StepSize = this.verticalAxis.StepSize * scale;
             float x = this.ClientSize.Width / 2 + (this.view.GetOffset().X - this.ClientSize.Width / 2) / scale;
             float y = this.ClientSize.Height / 2 + (this.view.GetOffset().Y - this.ClientSize.Height / 2) / scale;
             this.view.SetOffset(new PointF(x, y));

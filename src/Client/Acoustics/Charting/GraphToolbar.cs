@@ -57,6 +57,7 @@ namespace Acoustics.Charting
         private EventHandler drawToggled;
         private EventHandler cleared;
         private ToolTip toolTip;
+        private PointSeries style;
         public PointSeries Style => style;
         private List<PointF> points = new List<PointF>();
         /// <summary>

@@ -276,17 +276,17 @@ namespace Acoustics.Charting
             breakdown[StringTable.GetString797()] = turningPointScore;
             breakdown[StringTable.GetString798()] = graphScore;
             breakdown[StringTable.GetString799()] = questionScore;
-            if (graph.HasLinearItemFlag)
+            if (graph.HasLinearItemFlag())
             {
                 breakdown[StringTable.GetString800()] = lineScore;
             }
 
-            if (graph.HasCustomMarkers)
+            if (graph.HasCustomMarkers())
             {
                 breakdown[StringTable.GetString801()] = slopeScore;
             }
 
-            if (graph.HasQuadraticItemFlag)
+            if (graph.HasQuadraticItemFlag())
             {
                 breakdown[StringTable.GetString802()] = interceptScore;
             }
@@ -309,27 +309,27 @@ namespace Acoustics.Charting
             readingsScore = ToPercent((double)userReadings.ComputeAgreement(correctReadings, false));
             graphScore = ToPercent((double)graph.AverageLowerBound(userReadings));
             questionScore = ToPercent((double)graph.AverageUpperBound(userReadings));
-            lineScore = graph.HasLinearItemFlag ? ToPercent((double)graph.AverageMidpoint(correctReadings)) : -1;
-            slopeScore = graph.HasCustomMarkers ? ToPercent((double)graph.AverageSpread(correctReadings)) : -1;
-            interceptScore = graph.HasQuadraticItemFlag ? ToPercent((double)graph.AverageWeight(correctReadings)) : -1;
+            lineScore = graph.HasLinearItemFlag() ? ToPercent((double)graph.AverageMidpoint(correctReadings)) : -1;
+            slopeScore = graph.HasCustomMarkers() ? ToPercent((double)graph.AverageSpread(correctReadings)) : -1;
+            interceptScore = graph.HasQuadraticItemFlag() ? ToPercent((double)graph.AverageWeight(correctReadings)) : -1;
             turningPointScore = ToPercent((double)graph.ComputeAxisMismatch(correctReadings));
-            questionRatio = ToPercent((double)(question.ScoreEarned / question.TotalMarks));
+            questionRatio = ToPercent((double)(question.ScoreEarned() / question.TotalMarks()));
             float readingsPart = readingsScore * readingsWeight;
             float graphValue = turningPointScore + graphScore + questionScore;
             int graphCount = 3;
-            if (graph.HasLinearItemFlag)
+            if (graph.HasLinearItemFlag())
             {
                 graphValue += lineScore;
                 graphCount++;
             }
 
-            if (graph.HasCustomMarkers)
+            if (graph.HasCustomMarkers())
             {
                 graphValue += slopeScore;
                 graphCount++;
             }
 
-            if (graph.HasQuadraticItemFlag)
+            if (graph.HasQuadraticItemFlag())
             {
                 graphValue += interceptScore;
                 graphCount++;
@@ -520,8 +520,8 @@ namespace Acoustics.Charting
                 index++;
             }
 
-            chart.GetHorizontalAxis().SetScale(xAxis);
-            chart.GetVerticalAxis().SetScale(yAxis);
+            chart.GetHorizontalAxis().ApplyScale(xAxis);
+            chart.GetVerticalAxis().ApplyScale(yAxis);
             chart.SetTitle(Graph.FormatRangeLabel(CorrectReadings));
             Image chartImage = chart.CaptureImage();
             string encoded = ImageExtensions.ToBase64Png(chartImage);
@@ -547,7 +547,7 @@ namespace Acoustics.Charting
                 float[] yValues = new float[0];
                 if (line.SecondaryPoints.Count > 1)
                 {
-                    float[][] coordinates = Controls.CurveGeometry.SplitCoordinates(line.SecondaryPoints);
+                    float[][] coordinates = Controls.CurveGeometry.ToCoordinateArrays(line.SecondaryPoints);
                     xValues = coordinates[0];
                     yValues = coordinates[1];
                 }
@@ -575,8 +575,8 @@ namespace Acoustics.Charting
                 index++;
             }
 
-            chart.GetHorizontalAxis().SetScale(Graph.XAxis);
-            chart.GetVerticalAxis().SetScale(Graph.YAxis);
+            chart.GetHorizontalAxis().ApplyScale(Graph.XAxis);
+            chart.GetVerticalAxis().ApplyScale(Graph.YAxis);
             chart.SetTitle(Graph.Title);
             Image chartImage = chart.CaptureImage();
             string encoded = ImageExtensions.ToBase64Png(chartImage);

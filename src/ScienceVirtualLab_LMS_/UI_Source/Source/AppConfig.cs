@@ -23,6 +23,8 @@ namespace Acoustics.Charting
 		public const string DatabaseFileName = "svldb.db";
 		public const string LoadingImageFileName = "loading.gif";
 		public const string CongratsImageFileName = "congrats.gif";
+		public const string LicenseServerUrlKey = "license_server_url";
+		public const string LabServiceUrlKey = "lab_service_url";
 
 		public static string SettingsFilePath
 		{
@@ -144,6 +146,8 @@ namespace Acoustics.Charting
 			}
 			AppDbContext.dataSource = databasePath;
 			ApiEndpoint = settings[StringTable.GetString524()];
+			LicenseServerUrl = settings[LicenseServerUrlKey];
+			LabServiceUrl = settings[LabServiceUrlKey];
 			LicenseKeys.KeyAlphabet = StringTable.GetString360();
 			LicenseKeys.Initialize(AppId);
 			MachineId = HardwareQueries.BuildLicenseKey();
@@ -311,6 +315,8 @@ namespace Acoustics.Charting
 		public static string Locale = StringTable.GetString0();
 		public static string Region = StringTable.GetString0();
 		public static string ApiEndpoint = StringTable.GetString0();
+		public static string LicenseServerUrl = StringTable.GetString0();
+		public static string LabServiceUrl = StringTable.GetString0();
 		public static Dictionary<string, string> Placeholders = new Dictionary<string, string>();
 		public static string MachineId = StringTable.GetString0();
 		public static string LicenseMode = StringTable.GetString0();

@@ -119,7 +119,7 @@ namespace Acoustics.Charting
 			this.helpItem = ControlFactory.CreateItem(StringTable.GetString0(), ScienceVirtualLab.Properties.Resources.help, ItemAlignment.Right, StringTable.GetString493());
 
 			BuildMenu();
-			episode.ContentPanel.Controls.Add(menu.GetPanel());
+			episode.ContentPanel.Controls.Add(menu.GetControl());
 			
 			items = new Dictionary<string, IMenuEntry>();
 			items.Add(StringTable.GetString494(), homeItem);
@@ -135,17 +135,17 @@ namespace Acoustics.Charting
 		private void BuildMenu()
 		{
 			menu.Clear();
-			menu.AddItem(this.homeItem);
-			menu.AddItem(this.blankItem);
-			menu.AddItem(this.logoItem);
+			menu.AddEntry(this.homeItem);
+			menu.AddEntry(this.blankItem);
+			menu.AddEntry(this.logoItem);
 
 			if (!AppConfig.IsGuestSession())
 			{
-				menu.AddItem(this.activateItem);
+				menu.AddEntry(this.activateItem);
 			}
 
-			menu.AddItem(this.userItem);
-			menu.AddItem(this.helpItem);
+			menu.AddEntry(this.userItem);
+			menu.AddEntry(this.helpItem);
 			menu.LayoutItems();
 			
 		}

@@ -39,7 +39,7 @@ namespace Acoustics.Charting
                 MaximizeBox = false,
                 FormBorderStyle = FormBorderStyle.FixedSingle,
                 StartPosition = FormStartPosition.CenterScreen,
-                Text = AppConfig.ApplicationTitle()
+                Text = AppConfig.ApplicationTitle
             };
             form.FormClosed += OnFormClosed;
 
@@ -80,12 +80,14 @@ namespace Acoustics.Charting
             //学生班级
             var classBox = ControlFactory.CreateDropdown(StringTable.GetString480(), AppConfig.GetCountryNames(), pWidth / 2, 80, 4);
             classBox.ErrorColor(Theme.PeachColor);
-            nameBox.TextChanged += ValidateEmailInput;
-            emailBox.TextChanged += ValidateEmailInput;
+            nameBox.InnerTextBox().TextChanged += ValidateEmailInput;
+            nameBox.InnerTextBox().Tag = nameBox;
+            emailBox.InnerTextBox().TextChanged += ValidateEmailInput;
+            emailBox.InnerTextBox().Tag = emailBox;
             var y2 = ImageExtensions.ApplyColorTint(Resources.register, Color.White);
             //注册按钮
             var registerButton = ControlFactory.CreateButton(StringTable.GetString481(), y2, 160, 40);
-            registerButton.SetRadius(6);
+            registerButton.CornerRadius(6);
             //跳转登录界面
             var linkLabel = new LinkLabel
             {
@@ -128,7 +130,7 @@ namespace Acoustics.Charting
             var y2 = ImageExtensions.ApplyColorTint(Resources.login, Color.White);
             //登陆按钮
             var loginButton = ControlFactory.CreateButton(StringTable.GetString483(), y2, 160, 40);
-            loginButton.SetRadius(6);
+            loginButton.CornerRadius(6);
             //跳转注册界面
             var linkLabel = new LinkLabel
             {

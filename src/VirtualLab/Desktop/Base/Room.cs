@@ -42,8 +42,8 @@ namespace Acoustics.Charting
         /// </summary>
         public virtual void LayoutRootControl()
         {
-            rootControl.Width = host2.MenuPanel().Width;
-            rootControl.Height = host2.MenuPanel().Height;
+            rootControl.Width = host2.MenuPanel.Width;
+            rootControl.Height = host2.MenuPanel.Height;
             rootControl.Top = 0;
             rootControl.Left = 0;
         }
@@ -72,15 +72,15 @@ namespace Acoustics.Charting
                 OnActivated();
                 return;
             }
-            if (host2.MenuPanel().Controls.Count == 0)
+            if (host2.MenuPanel.Controls.Count == 0)
             {
-                host2.MenuPanel().Controls.Add(rootControl);
+                host2.MenuPanel.Controls.Add(rootControl);
                 OnActivated();
                 host2.SetCurrentView(this);
             }
             else
             {
-                new ControlTransition(host2.MenuPanel(), rootControl, transition, OnTransitionCompleted).Start();
+                new ControlTransition(host2.MenuPanel, rootControl, transition, OnTransitionCompleted).Start();
             }
         }
 

@@ -160,11 +160,11 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString230()] = groupCode;
             payload[StringTable.GetString243()] = time.ToString();
             payload[StringTable.GetString22()] = description;
-            details[StringTable.GetString130()] = definition.Title();
-            details[StringTable.GetString387()] = definition.LoadExperiment().flr().frn();
-            details[StringTable.GetString388()] = definition.LoadExperiment().fls().fmt().ToString();
-            details[StringTable.GetString389()] = definition.LoadExperiment().fls().fmu().ToString();
-            details[StringTable.GetString390()] = definition.LoadExperiment().fls().fmv().ToString();
+            details[StringTable.GetString130()] = definition.Title;
+            details[StringTable.GetString387()] = definition.LoadExperiment().GetGraph().ToJson();
+            details[StringTable.GetString388()] = definition.LoadExperiment().GetTable().GetMinValue().ToString();
+            details[StringTable.GetString389()] = definition.LoadExperiment().GetTable().GetMaxValue().ToString();
+            details[StringTable.GetString390()] = definition.LoadExperiment().GetTable().GetStepValue().ToString();
             details[StringTable.GetString391()] = firstOption;
             details[StringTable.GetString392()] = secondOption;
             payload[StringTable.GetString244()] = Newtonsoft.Json.JsonConvert.SerializeObject(details);
@@ -180,7 +180,7 @@ namespace Acoustics.Charting {
             var payload = CreateAuthPayload(user);
             payload[StringTable.GetString230()] = groupCode;
             payload[StringTable.GetString394()] = taskCode;
-            payload[StringTable.GetString246()] = report.Score().ToString();
+            payload[StringTable.GetString246()] = report.Score.ToString();
             payload[StringTable.GetString244()] = report.ToJson();
             ie.duu(StringTable.GetString395(), payload, StringTable.GetString268(), page, state);
         }

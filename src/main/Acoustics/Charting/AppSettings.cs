@@ -64,7 +64,7 @@ namespace Acoustics.Charting
             {
                 return false;
             }
-            string bar = FileContentReader.ReadContent(path, StringTable.GetString413(), null);
+            string bar = FileContentReader.ReadText(path, StringTable.GetString413(), null);
             if (bar == null)
             {
                 return false;

@@ -279,7 +279,7 @@ namespace Controls
         private string deviceKey = StringTable.GetString0();
 
         public SystemInfo() {
-            jd drive = jd.eab(System.IO.Path.GetPathRoot(Application.StartupPath).Substring(0, 2));
+            jd drive = jd.eab(System.IO.Path.GetPathRoot(Application.StartupPath).TrimEnd('\\'));
 
             cpuId = ja.dxm().Trim();
             biosSerial = ja.dxj().Trim();

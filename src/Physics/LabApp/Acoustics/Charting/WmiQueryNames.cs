@@ -15,6 +15,7 @@ namespace Acoustics.Charting
         public const string OperatingSystemClass = "Win32_OperatingSystem";
         public const string PhysicalMediaClass = "Win32_PhysicalMedia";
         public const string ComputerSystemProductClass = "Win32_ComputerSystemProduct";
+        public const string LogicalDiskClass = "Win32_LogicalDisk";
 
         public const string ProcessorIdKey = "ProcessorId";
         public const string NameKey = "Name";
@@ -35,6 +36,7 @@ namespace Acoustics.Charting
         public const string CaptionKey = "Caption";
         public const string OsArchitectureKey = "OSArchitecture";
         public const string UuidKey = "UUID";
+        public const string VolumeSerialNumberKey = "VolumeSerialNumber";
         public const string BiosTag = "bios";
         public const string CpuTag = "cpu";
         public const string HardDiskTag = "hd";

@@ -33,6 +33,16 @@ namespace App.Controls
         bool t下箭ccp;
         Color t上标题z文格式ccp, t下标题细节z文格式ccp, t选中颜色ccp, t常规颜色ccp, t鼠标移动颜色ccp, t当前背景颜色ccp;
 
+        public string Key
+        {
+            get { return t上标题ccp; }
+        }
+
+        public string CodeText
+        {
+            get { return t下标题ccp; }
+        }
+
         public bool GetChecked()
         {
             return t下箭ccp;
@@ -43,7 +53,7 @@ namespace App.Controls
             t下箭ccp = value;
         }
 
-        public override Control CreateControl2()
+        public override Control CreateControl()
         {
             var control控件ccp = new Control
             {
@@ -108,7 +118,7 @@ namespace App.Controls
             g.DrawImage(image, new PointF(t边距左ccp, y));
 
             int x2 = y + image.Width + t边距中ccp;
-            TextRenderer.DrawText(g, this.t下标题ccp, Theme.NormalFont(false), new Rectangle(x2, 0, this.width - x2, this.height), this.t上标题z文格式ccp, Color.Transparent, TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(g, this.t上标题ccp, Theme.NormalFont(false), new Rectangle(x2, 0, this.width - x2, this.height), this.t上标题z文格式ccp, Color.Transparent, TextFormatFlags.VerticalCenter);
             if (!string.IsNullOrEmpty(this.t下标题细节ccp))
             {
                 var rect = new Rectangle(x2,2* this.height/3-2,this.width-x2-2,this.height/3);
@@ -118,7 +128,7 @@ namespace App.Controls
 
         }
 
-        public override void Redraw()
+        public override void Refresh()
         {
             if (this.view == null) { return; }
             this.view.Invalidate();
@@ -126,7 +136,7 @@ namespace App.Controls
             fl自绘ccp(g);
         }
 
-        public override void SetSelected(bool sele)
+        public override void ApplyState(bool sele)
         {
             this.isOn = sele;
             if (sele)

@@ -29,7 +29,7 @@ namespace Experiments
         private Color t当前颜色ar, t文字颜色ar, t鼠标移入颜色ar, t常规颜色ar;
 
 
-        public override Control CreateControl3()
+        public override Control CreateControl()
         {
             this.t文字颜色ar = Theme.TextAltColor;
             Control control = new Control
@@ -69,7 +69,7 @@ namespace Experiments
 
         void f单击null(object obj, EventArgs e)
         {
-            this.Section.Activate();
+            this.OnToggle();
         }
 
         void f绘制null(object obj, PaintEventArgs e)
@@ -94,13 +94,13 @@ namespace Experiments
             g.Dispose();
         }
 
-        public override void SetSelected(bool sele)
+        public override void ApplyState(bool sele)
         {
             this.tImage = sele ? this.t鼠标移入Iamge : this.t正常Image;
             this.isOpen = sele;
             this.Refresh();
         }
-        public override void Redraw()
+        public override void Refresh()
         {
             if (this.view == null) { return; }
             this.view.Invalidate();

@@ -13,7 +13,7 @@ namespace Experiments
         {
         }
 
-        protected override void DrawGridLines(Graphics g)
+        protected override void PaintGrid(Graphics g)
         {
             ViewState d界面 = this.target;
             PointF f起始 = d界面.GetOffset();
@@ -73,7 +73,7 @@ namespace Experiments
             p.Dispose(); p虚.Dispose(); p实.Dispose();
         }
 
-        protected override void DrawTickLabels(Graphics g)
+        protected override void PaintTicks(Graphics g)
         {
             ViewState d界面 = this.target;
             PointF f起始 = d界面.GetOffset();
@@ -140,14 +140,14 @@ namespace Experiments
             brush.Dispose();
         }
 
-        public override float PixelToValue(float fx)
+        public override float GetPosition(float fx)
         {
             ViewState d界面 = this.target;
             PointF f起始 = d界面.GetOffset();
             float f底 = f起始.Y - fx, f每单位累计 = this.GetStepCount();
             return f底 / f每单位累计;
         }
-        public override void SetRange(AxisScale 数列)
+        public override void ApplyScale(AxisScale 数列)
         {
             this.title = 数列.Label;
             this.extent = this.target.GetBounds().Height / 数列.CountTicksExact();
@@ -157,7 +157,7 @@ namespace Experiments
 
             this.target.SetOffset(new PointF(this.target.GetOffset().X, f新Y移));
         }
-        public override AxisScale GetRange()
+        public override AxisScale GetScale()
         {
             AxisScale cpThis = new AxisScale(StringTable.GetString0(), -2, 8, 1)
             {

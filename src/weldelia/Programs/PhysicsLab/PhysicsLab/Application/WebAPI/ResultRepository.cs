@@ -20,27 +20,27 @@ namespace Acoustics.Charting
             header.ExperimentId = ExperimentId;
             header.Category = Category;
 
-            header.AggregateScore = er.Score();
+            header.AggregateScore = er.Score;
 
-            header.TotalTime = er.TotalTime();
-            header.ElapsedTime = er.TotalPageTime();
+            header.TotalTime = er.TotalTime;
+            header.ElapsedTime = er.TotalPageTime;
 
-            header.ReadingsWeight = er.ReadingsWeight();
-            header.GraphWeight = er.GraphWeight();
-            header.QuestionWeight = er.QuestionWeight();
+            header.ReadingsWeight = er.ReadingsWeight;
+            header.GraphWeight = er.GraphWeight;
+            header.QuestionWeight = er.QuestionWeight;
 
-            header.IsTimed = (er.TotalTime() >= 0 ? 1 : 0);
+            header.IsTimed = (er.TotalTime >= 0 ? 1 : 0);
 
-            header.ReadingsScore = er.ReadingsScore();
-            header.GraphPointScore = er.GraphScore();
-            header.GraphLineScore = er.QuestionScore();
-            header.GraphSlopeScore = er.LineScore();
-            header.GraphInterceptScore = er.SlopeScore();
-            header.GraphTurningPointScore = er.InterceptScore();
-            header.GraphAxisScore = er.TurningPointScore();
-            header.QuestionScore = er.QuestionRatio();
+            header.ReadingsScore = er.ReadingsScore;
+            header.GraphPointScore = er.GraphScore;
+            header.GraphLineScore = er.QuestionScore;
+            header.GraphSlopeScore = er.LineScore;
+            header.GraphInterceptScore = er.SlopeScore;
+            header.GraphTurningPointScore = er.InterceptScore;
+            header.GraphAxisScore = er.TurningPointScore;
+            header.QuestionScore = er.QuestionRatio;
 
-            header.TimePerPageData = JsonConvert.SerializeObject(er.TimePerPage());
+            header.TimePerPageData = JsonConvert.SerializeObject(er.TimePerPage);
             long timeStamp = TextUtils.FileTimeToUnixSeconds(DateTime.Now.ToFileTime());
             header.EntryTimeStamp = timeStamp;
 
@@ -52,10 +52,10 @@ namespace Acoustics.Charting
 
             ResultDetail detail = new ResultDetail();
             detail.ResultId = header.Id;
-            detail.UserReadingsData = er.UserReadings().ToJson();
-            detail.CorrectReadingsData = er.CorrectReadings().ToJson();
-            detail.GraphData = er.Graph().ToJson();
-            detail.QuestionData = er.Question().ToJson();
+            detail.UserReadingsData = er.UserReadings.ToJson();
+            detail.CorrectReadingsData = er.CorrectReadings.ToJson();
+            detail.GraphData = er.Graph.ToJson();
+            detail.QuestionData = er.Question.ToJson();
             detail.EntryTimeStamp = timeStamp;
             using (var context = new AppDbContext())
             {

@@ -1,0 +1,199 @@
+// The accordion of the lesson and experiment lists, the modal dialog and the message box, and the controls
+// ControlFactory returns, driven through their own controls (clicks run the controls' own handlers).
+// For the lead at integration: needs the Layer 1 files, Controls.ControlFactory (BgColorDynControl.cs) out of the
+// build, and the StringTable members of helper B (dialog texts and colours).
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Acoustics.Charting;
+using App.Controls;
+using App.Text;
+using Controls;
+using Experiments;
+using Xunit;
+
+namespace ScienceVirtualLab.Tests
+{
+    public class ControlsTests
+    {
+        private static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+            Application.DoEvents();
+        }
+
+        private static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child)) yield return grandChild;
+            }
+        }
+
+        // Two categories of two rows each, built as LessonListPage.CreateSection builds them.
+        private static Accordion Build(List<object> clicked)
+        {
+            Image icon = new Bitmap(16, 16);
+            List<Section> sections = new List<Section>();
+            foreach (string category in new[] { "Length", "Mass" })
+            {
+                List<SectionItem> items = new List<SectionItem>
+                {
+                    new ImageTextButton(category + " 1", category, icon, false, (s, e) => clicked.Add(s)),
+                    new ImageTextButton(category + " 2", category, icon, false, (s, e) => clicked.Add(s))
+                };
+                sections.Add(new Section(new SelectableButton(category, new Bitmap(16, 16), new Bitmap(16, 16)), items));
+            }
+            return new Accordion(sections);
+        }
+
+        // A section's view holds its divider, its header and the panel of its rows.
+        private static Control Header(Control accordionView, int section) => accordionView.Controls[section].Controls[1];
+        private static Control Row(Control accordionView, int section, int row) => accordionView.Controls[section].Controls[2].Controls[row];
+
+        [Fact]
+        public void HeaderClickOpensItsSectionAndClosesTheOthers()
+        {
+            Accordion accordion = Build(new List<object>());
+            Control view = accordion.RenderView();
+
+            Click(Header(view, 0));
+            Assert.True(accordion.Sections[0].IsExpanded && accordion.Sections[0].Header.IsOpen);
+            Assert.Equal(2, view.Controls[0].Controls[2].Controls.Count);
+
+            Click(Header(view, 1));
+            Assert.True(accordion.Sections[1].IsExpanded);
+            Assert.False(accordion.Sections[0].IsExpanded || accordion.Sections[0].Header.IsOpen);
+            Assert.Empty(view.Controls[0].Controls[2].Controls);
+            Assert.Same(accordion.Sections[1], accordion.SelectedSection);
+
+            Click(Header(view, 1));
+            Assert.False(accordion.Sections[1].IsExpanded);
+            Assert.Null(accordion.SelectedSection);
+        }
+
+        [Fact]
+        public void RowClickSelectsOneRowAndDeselectsThePrevious()
+        {
+            List<object> clicked = new List<object>();
+            Accordion accordion = Build(clicked);
+            Control view = accordion.RenderView();
+            Click(Header(view, 0));
+
+            Click(Row(view, 0, 0));
+            SectionItem first = accordion.Sections[0].Items[0];
+            Assert.Same(first, accordion.SelectedItem);
+            Assert.True(first.IsOn);
+            Assert.Equal("Length 1", ((ImageTextButton)clicked.Single()).Key);
+
+            Click(Row(view, 0, 1));
+            Assert.Same(accordion.Sections[0].Items[1], accordion.SelectedItem);
+            Assert.False(first.IsOn);
+            Assert.True(accordion.Sections[0].Items[1].IsOn);
+            Assert.Equal(1, accordion.GetSelectedItemIndex());
+        }
+
+        // Shows the dialog modally and, from a timer in its modal loop, clicks the footer button with that text.
+        private static bool ShowAndPress(Action show, string buttonText)
+        {
+            bool pressed = false, forced = false;
+            int ticks = 0;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                ModalDialog dialog = Application.OpenForms.OfType<ModalDialog>().LastOrDefault();
+                if (dialog == null || ++ticks < 3) return;
+                ActionButton button = All(dialog).OfType<ActionButton>().FirstOrDefault(b => b.Text == buttonText);
+                if (button != null && !pressed)
+                {
+                    pressed = true;
+                    Click(button);
+                }
+                else if (ticks > 100)
+                {
+                    forced = true;
+                    dialog.Close();
+                }
+            };
+            timer.Start();
+            show();
+            timer.Stop();
+            return pressed && !forced;
+        }
+
+        [Fact]
+        public void DialogRunsTheHandlerOfThePressedButtonAndCloses()
+        {
+            string chosen = null;
+            ModalDialog dialog = ControlFactory.CreateDialog();
+            dialog.SetWidthMode(NiceViews.ModalSize.SMALL);
+            dialog.SetHeightMode(NiceViews.ModalSize.MEDIUM);
+            dialog.SetTitle("Reset");
+            dialog.AddLabel("Start again?", false, ContentAlignment.MiddleCenter, 1f, 1f, true, "");
+            dialog.InsertButton("Reset", null, (s, e) => { chosen = "Reset"; dialog.BeginClose(); }, "", "");
+            dialog.AddCancelButton("Cancel");
+
+            Assert.True(ShowAndPress(() => dialog.ShowDialog(), "Reset"));
+            Assert.Equal("Reset", chosen);
+            Assert.False(dialog.Visible);
+
+            ModalDialog second = ControlFactory.CreateDialog();
+            second.InsertButton("Reset", null, (s, e) => chosen = "again", "", "");
+            second.AddCancelButton("Cancel");
+            Assert.True(ShowAndPress(() => second.ShowDialog(), "Cancel"));
+            Assert.Equal("Reset", chosen);
+        }
+
+        [Fact]
+        public void MessageBoxReturnsWhenItsButtonIsPressed()
+        {
+            Assert.True(ShowAndPress(() => ControlFactory.ShowMessage("Saved.", "Results"), StringTable.GetString456()));
+            Assert.Empty(Application.OpenForms.OfType<ModalDialog>());
+        }
+
+        [Fact]
+        public void DialogRefusesTwoControlsUnderOneName()
+        {
+            ModalDialog dialog = ControlFactory.CreateDialog();
+            dialog.AddControl(new Label(), 1f, false, "answer");
+            Assert.Throws<Exception>(() => dialog.AddControl(new Label(), 1f, false, "answer"));
+            Assert.Equal(300, ModalDialog.ScaleBySize(NiceViews.ModalSize.SMALL, 1000));
+        }
+
+        [Fact]
+        public void SegmentedBarSelectsTheClickedSegmentBeforeItsClickHandlers()
+        {
+            SegmentedBar bar = ControlFactory.CreateTrackBar(300, 32);
+            bar.Items.AddRange(new[] { "Theory", "Exploration", "Quiz" });
+            string seen = null;
+            bar.MouseClick += (s, e) => seen = bar.SelectedItem;
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 250, 10, 0) });
+            Assert.Equal("Quiz", seen);
+            Assert.Equal(2, bar.SelectedIndex);
+        }
+
+        [Fact]
+        public void SliderTakesTheValueUnderTheMouseInSteps()
+        {
+            SvgDocument diagram = new SvgDocument(ScienceVirtualLab.Properties.Resources.hor_slider_view);
+            Slider slider = ControlFactory.CreateProgress(diagram, 500, 60);
+            slider.Maximum = 10f;
+            slider.SmallChange = 2f;
+            int changes = 0;
+            slider.ValueChanged += (s, e) => changes++;
+            slider.DrawToBitmap(new Bitmap(500, 60), new Rectangle(0, 0, 500, 60));
+
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(slider, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 260, 40, 0) });
+            Assert.Equal(6f, slider.Value);
+            Assert.Equal(1, changes);
+            slider.Value = 50f;
+            Assert.Equal(10f, slider.Value);
+        }
+    }
+}
