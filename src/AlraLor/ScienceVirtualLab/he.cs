@@ -35,7 +35,7 @@ namespace App.Experiments
             Image exitImg = ImageExtensions.ApplyColorTint(Resources.remove_user, Color.White);
 
             removeBtn = ControlFactory.CreateButton(StringTable.GetString1592(), exitImg, 150, 36);
-            removeBtn.SetTheme(Theme.CanvasColor);
+            removeBtn.FillColor(Theme.CanvasColor);
             removeBtn.Left = 20;
             removeBtn.Top = 10;
             sideBar.Controls.Add(removeBtn);

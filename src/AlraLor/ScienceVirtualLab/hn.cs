@@ -38,7 +38,7 @@ namespace App.Experiments
             Image editImg = ImageExtensions.ApplyColorTint(Resources.edit, Color.White);
 
             editBtn = ControlFactory.CreateButton(StringTable.GetString947(), editImg, 90, 36);
-            editBtn.SetTheme(Theme.CanvasColor);
+            editBtn.FillColor(Theme.CanvasColor);
             editBtn.Top = 10;
             editBtn.Left = leftMargin;
             editBtn.Click += editBtn_Click;
@@ -65,14 +65,14 @@ namespace App.Experiments
             TextField editInput = editForm.AddTextField(StringTable.GetString1032(), 1f, Group.Name, true, StringTable.GetString0());
             List<string> groupsMods = new List<string> { StringTable.GetString1033(), StringTable.GetString1034() };
             ComboBoxField groupsModeCmb = editForm.AddComboField(StringTable.GetString1035(), groupsMods, 1f, TextUtils.ToTitleCase(Group.Mode), true, StringTable.GetString0());
-            groupsModeCmb.InnerComboBox.SelectedIndexChanged += delegate
+            groupsModeCmb.InnerComboBox().SelectedIndexChanged += delegate
             {
                 string itemStr = groupsModeCmb.GetInnerText();
-                groupsModeCmb.HelperText = itemStr.Equals(StringTable.GetString1033()) ? StringTable.GetString1591() : StringTable.GetString1590();
+                groupsModeCmb.HelperText(itemStr.Equals(StringTable.GetString1033()) ? StringTable.GetString1591() : StringTable.GetString1590());
             };
             // forcing it to refresh
-            groupsModeCmb.InnerComboBox.SelectedIndex = 1 - groupsModeCmb.InnerComboBox.SelectedIndex;
-            groupsModeCmb.InnerComboBox.SelectedIndex = 1 - groupsModeCmb.InnerComboBox.SelectedIndex;
+            groupsModeCmb.InnerComboBox().SelectedIndex = 1 - groupsModeCmb.InnerComboBox().SelectedIndex;
+            groupsModeCmb.InnerComboBox().SelectedIndex = 1 - groupsModeCmb.InnerComboBox().SelectedIndex;
             editForm.AddCancelButton(StringTable.GetString470());
 
             editForm.InsertButton(StringTable.GetString985(), null, delegate
@@ -87,12 +87,12 @@ namespace App.Experiments
 
         public override void RefreshView()
         {
-            groupNameTextInput.InnerTextBox.Text = Group.GroupId;
-            groupKeyTextInput.InnerTextBox.Text = Group.Name;
-            groupModeTextInput.InnerTextBox.Text = TextUtils.ToTitleCase(Group.Mode);
-            groupAdminTextInput.InnerTextBox.Text = Group.Admin;
+            groupNameTextInput.InnerTextBox().Text = Group.GroupId;
+            groupKeyTextInput.InnerTextBox().Text = Group.Name;
+            groupModeTextInput.InnerTextBox().Text = TextUtils.ToTitleCase(Group.Mode);
+            groupAdminTextInput.InnerTextBox().Text = Group.Admin;
             DateTime formattedTime = DateTime.FromFileTime(TextUtils.UnixSecondsToFileTime(Group.EntryTimeStamp, true));
-            sharingEndTimeTextInput.InnerTextBox.Text = formattedTime.ToLongDateString();
+            sharingEndTimeTextInput.InnerTextBox().Text = formattedTime.ToLongDateString();
             editBtn.Visible = IsAdmin;
         }
 
@@ -131,11 +131,11 @@ namespace App.Experiments
         private TextField getTextBox(string header)
         {
             TextField textInput = ControlFactory.CreateTextBox(header, labelWidth, 80, 4);
-            textInput.InnerTextBox.ReadOnly = true;
-            textInput.InnerTextBox.BackColor = Theme.CanvasColor;
-            textInput.InnerTextBox.ForeColor = Theme.GlareColor;
-            textInput.InnerTextBox.TextAlign = HorizontalAlignment.Left;
-            textInput.ShowLabel = false;
+            textInput.InnerTextBox().ReadOnly = true;
+            textInput.InnerTextBox().BackColor = Theme.CanvasColor;
+            textInput.InnerTextBox().ForeColor = Theme.GlareColor;
+            textInput.InnerTextBox().TextAlign = HorizontalAlignment.Left;
+            textInput.ShowLabel(false);
             return textInput;
         }
 

@@ -1633,5 +1633,259 @@ namespace App.Text
         public static string RowOpen() => "<tr>";
         public static string RowClose() => "</tr>";
         public static string CellFormat() => "<td>{0}</td>";
+
+        // ---- Licence window (AccountDialog): tabs, key entry, online purchase, bank transfer ----
+        public static string ilp() => "Licence key";
+        public static string ilq() => "Buy online";
+        public static string ilr() => "Bank transfer";
+        public static string ilt() => "Licence key or sales point code";
+        public static string ilu() => "Activate";
+        public static string ilv() => "Price";
+        public static string ilw() => "Account name";
+        public static string ilx() => "E-mail address";
+        public static string ily() => "Buy now";
+        public static string ilz() => "Licence activated";
+        public static string ima() => "Restart";
+        public static string imb() => "Cancel";
+        public static string imc() => "Pay {0} by bank transfer or deposit into the account below, then send the text message shown on the right to get your licence key.\r\n\r\n";
+        public static string imd() => "Payment";
+        public static string ime() => "Bank transfer,Bank deposit,Mobile transfer";
+        public static string imf() => "Depositor's name or teller number";
+        public static string img() => "PAYMENT";
+        public static string imh() => "YOUR NAME";
+        public static string imi() => "Send this text message to {3}:\r\n\r\n{0} {1} {2}";
+        public static string imq() => "Enter a valid e-mail address";
+        public static string imr() => "Enter your account name: letters, digits, spaces and . @ ' + - only";
+
+        // ---- Lessons on the measuring instruments: list and tabs (LessonListPage) ----
+        public static string LessonsTitle() => "Measuring instruments";
+        public static string TheoryTabLabel() => "Theory";
+        public static string ExplorationTabLabel() => "Exploration";
+        public static string QuizTabLabel() => "Quiz";
+
+        // ---- Exploration and quiz (ImageSliderPanel, QuizPanel; StartButtonText also GroupTaskPanel) ----
+        public static string MagnifierToolTip() => "Magnifier";
+        public static string QuizIntroFormat() => "Best score: {1} / {0}";
+        public static string QuizIntroCount() => "15";
+        public static string StartButtonText() => "Start";
+        public static string AnswerPlaceholder() => "Your reading";
+        public static string RestartButtonText() => "Restart";
+        public static string CheckButtonText() => "Check";
+        public static string CheckPrefix() => "check";
+        public static string ContinueButtonText() => "Continue";
+        public static string ResultFormat() => "{0} {1}{2}";
+        public static string ResultPrefix() => "Reading:";
+        public static string CorrectSuffix() => " - right";
+        public static string IncorrectSuffix() => " - wrong";
+        public static string CompletionTitle() => "Well done!";
+        public static string CloseButtonText() => "Close";
+
+        // ---- Graph editor page (GraphEditorPanel): captions, field labels, toolbar titles, checks ----
+        public static string ikx() => "Graph";
+        public static string iwp() => "slope";
+        public static string iwx() => "Slope of the line";
+        public static string iyr() => "Points";
+        public static string iys() => "Line of best fit";
+        public static string iyt() => "Slope";
+        public static string jfq() => "Graph title";
+        public static string kao() => "X axis";
+        public static string kap() => "Label";
+        public static string kaq() => "Y axis";
+        public static string kaa() => "Min";
+        public static string jzz() => "Max";
+        public static string kab() => "Step";
+        public static string kar() => "{0} against {1}";
+        public static string kas() => "Curve of best fit";
+        public static string kat() => "Slope";
+        public static string kau() => "Turning point";
+        public static string kav() => "Intercepts";
+        public static string kaw() => "Δ{0}";
+        public static string kax() => "Enter a number";
+        public static string kay() => "Must be more than 0";
+        public static string kaz() => "Must not be less than ";
+        public static string kba() => "Must not be more than ";
+
+        // ---- User menu: profile, edit profile, account verification (UserMenuControl) ----
+        public static string GetString467() => "Confirm";
+        public static string GetString470() => "Cancel";
+        public static string GetString946() => "Profile";
+        public static string GetString947() => "Edit";
+        public static string GetString948() => "Sign out";
+        public static string GetString949() => "Edit profile";
+        public static string GetString950() => "First name: ";
+        public static string GetString951() => "Last name: ";
+        public static string GetString952() => "E-mail: ";
+        public static string GetString953() => "Country: ";
+        public static string GetString954() => "Verify account";
+        public static string GetString955() => "verify_1";
+        public static string GetString956() => "Update profile";
+        public static string GetString957() => "edit";
+        public static string GetString958() => "Enter the verification code sent to your e-mail.";
+        public static string GetString959() => "Verification code";
+        public static string GetString960() => "verify_2";
+        public static string GetString961() => "hash";
+        public static string GetString962() => "Your account is verified.";
+        public static string GetString963() => "Your profile was updated.";
+        public static string GetString964() => "The lab service could not be reached. Check your connection and try again.";
+
+        // ---- Help window: about, account, contact (SupportForm) ----
+        public static string ilo() => "Machine ID: ";
+        public static string ils() => "Activation";
+        public static string imy() => "Help";
+        public static string jfb() => "The message could not be sent. Check your connection and try again.";
+        public static string jfw() => "Send";
+        public static string jga() => "About";
+        public static string jgb() => "Account";
+        public static string jgc() => "Contact";
+        public static string jgd() => "Not activated";
+        public static string jge() => "Licence key: ";
+        public static string jgf() => "Send us a message";
+        public static string jgg() => "Message";
+        public static string jgh() => "Support";
+
+        // ---- Lab window (LabWindow): menu, confirm dialogs, result step, calculator file ----
+        public static string GetString442() => "Calculator";
+        public static string GetString444() => "Submit";
+        public static string GetString445() => "00:00:00";
+        public static string GetString446() => "Leave this experiment? Your work will not be kept.";
+        public static string GetString447() => "Leave";
+        public static string GetString448() => "Leave experiment";
+        public static string GetString449() => "Stay";
+        public static string GetString450() => "Submit your work? You cannot change it afterwards.";
+        public static string GetString451() => "Yes";
+        public static string GetString452() => "No";
+        public static string GetString453() => "Result";
+        public static string GetString454() => "calculator.svg";
+        public static string GetString455() => "Instructions";
+
+        // ---- Lab window: scene page (ParameterView) ----
+        public static string GetZoomTooltip() => "Magnifier";
+        public static string GetMeasureTooltip() => "Show measurements";
+        public static string GetStartText() => "Start";
+        public static string GetStopText() => "Stop";
+        public static string GetToggleLabel() => "Switch";
+        public static string GetRunCountKey() => "Lab";
+
+        // ---- Lab window: questions page (QuizView) ----
+        public static string GetQuestionsTitle() => "Questions";
+        public static string GetPageTitle() => "Question";
+        public static string GetPageFormat() => "Question {0} of {1}";
+        public static string GetPreviousText() => "Previous";
+        public static string GetNextText() => "Next";
+        public static string GetAnswerCaption() => "Your answer";
+        public static string GetExplanationFormat() => "<p style=\"color:{2}\"><b>Answer:</b> {1}</p><p>{0}</p>";
+        public static string GetTestCountKey() => "Questions";
+
+        // ---- Lab window: result page (ResultView) ----
+        public static string GetString1545() => "Save report";
+        public static string GetString1546() => "HTML files (*.html)|*.html";
+        public static string GetString1547() => ".html";
+
+        // ---- Calculator (CalculatorForm; ids of plab/apparatus/calculator.svg) ----
+        public static string GetString865() => "btn_";
+        public static string GetString866() => "close_bound";
+        public static string GetString867() => "<path d=\"{0}\" fill=\"none\" />";
+        public static string GetString868() => "#ff7540";
+        public static string GetString869() => "#F44336";
+        public static string GetString870() => "#FC8F65";
+        public static string GetString871() => "#222322";
+        public static string GetString872() => "#414141";
+        public static string GetString873() => "#F5F5F5";
+        public static string GetString874() => "#CCC5BF";
+        public static string GetString875() => "#9ae848";
+        public static string GetString876() => "#79AD42";
+        public static string GetString877() => "SHIFT";
+        public static string GetString878() => "DEG";
+        public static string GetString879() => "RAD";
+        public static string GetString880() => "DEL";
+        public static string GetString881() => "x²";
+        public static string GetString882() => "sin";
+        public static string GetString883() => "cos";
+        public static string GetString884() => "tan";
+        public static string GetString885() => "÷";
+        public static string GetString887() => "√";
+        public static string GetString888() => "xʸ";
+        public static string GetString889() => "x!";
+        public static string GetString890() => "×";
+        public static string GetString891() => "ln";
+        public static string GetString892() => "π";
+        public static string GetString893() => "Ans";
+        public static string GetString894() => "log";
+        public static string GetString895() => "MR";
+        public static string GetString896() => "M+";
+        public static string GetString897() => "MC";
+        public static string GetString898() => "sin⁻¹";
+        public static string GetString899() => "cos⁻¹";
+        public static string GetString900() => "tan⁻¹";
+        public static string GetString901() => "∛";
+        public static string GetString902() => "ʸ√x";
+        public static string GetString903() => "nCr";
+        public static string GetString904() => "eˣ";
+        public static string GetString906() => "10ˣ";
+        public static string GetString907() => "M−";
+        public static string GetString908() => "btn_{0}{1}";
+        public static string GetString909() => "_main";
+        public static string GetString910() => "_shift";
+        public static string GetString911() => "<text id=\"{0}\" fill=\"{1}\" font-size=\"{2}\" font-family=\"{3}\" x=\"{4}\" y=\"{5}\">{6}</text>";
+
+        // ---- Experiments screen (ExperimentView): title, page tabs, start ----
+        public static string GetString969() => "Experiments";
+        public static string GetString970() => "Guide";
+        public static string GetString971() => "Setup";
+        public static string GetString972() => "Theory";
+        public static string GetString973() => "Results";
+        public static string GetString974() => "Start";
+
+        // ---- Experiments screen: share the experiment with a study group as a task ----
+        public static string GetString975() => "Sharing a task with a study group is part of the full version. Activate the program first.";
+        public static string GetString976() => "Share as a task";
+        public static string GetString977() => "Verify your account online before you share a task.";
+        public static string GetString978() => "You are in no study group where you may share tasks.";
+        public static string GetString979() => "Title";
+        public static string GetString980() => "Study group";
+        public static string GetString981() => "Deadline date";
+        public static string GetString982() => "Deadline time";
+        public static string GetString983() => "Members see each other's results";
+        public static string GetString984() => "Members see the corrections";
+        public static string GetString985() => "Submit";
+
+        // ---- Experiments screen: start behind the licence, saved result ----
+        public static string GetString986() => "Full version";
+        public static string GetString987() => "This experiment is part of the full version. Activate the program to open it.";
+        public static string GetString988() => "practice";
+
+        // ---- Progress screen (ProgressScreen) ----
+        public static string GetString1015() => "Progress";
+
+        // ---- Experiment results page (ExperimentResultsPage); 1488 is also ReadingItem.FormatLabel's separator ----
+        public static string GetString1485() => "Past runs";
+        public static string GetString1486() => "No results yet for this experiment";
+        public static string GetString1487() => "dd MMM yyyy";
+        public static string GetString1488() => ", ";
+        public static string GetString1489() => "dd MMM HH:mm";
+        public static string GetString1490() => "Score history";
+        public static string GetString1491() => "Score (%)";
+        public static string GetString1492() => "Total";
+        public static string GetString1493() => "Readings";
+        public static string GetString1494() => "Graph";
+        public static string GetString1495() => "Questions";
+
+        // ---- Parameters page (ParameterPage); 1035 is also the group mode field (hn.cs) ----
+        public static string GetString1035() => "Mode";
+        public static string GetString1508() => "Maximum";
+        public static string GetString1509() => "Minimum";
+        public static string GetString1510() => "Step";
+        public static string GetString1511() => "Timed";
+        public static string GetString1512() => "Untimed";
+        public static string GetString1513() => "Time limit";
+        public static string GetString1514() => "Minimum of ";
+        public static string GetString1515() => "Maximum of ";
+        public static string GetString1516() => "Step of ";
+        public static string GetString1517() => "Enter a number";
+        public static string GetString1518() => "The value cannot be negative";
+        public static string GetString1519() => "The value must not be less than ";
+        public static string GetString1520() => "The value must not be more than ";
+        public static string GetString1521() => "Value";
+        public static string GetString1522() => " = ";
     }
 }

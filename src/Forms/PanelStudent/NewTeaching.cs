@@ -47,7 +47,7 @@ namespace App.Controls
         {
             var anz = new Panel() { BackColor = System.Drawing.Color.Green, Top=0,Left=0, Margin=new Padding(0), Padding=new Padding(0) };
 
-            catalog = new ExperimentCatalog(AppConfig.DataFilePath(), StringTable.GetString965());
+            catalog = new ExperimentCatalog(AppConfig.DataFilePath, StringTable.GetString965());
             anz.Controls.Add(BuildNavigationPanel());
             anz.Controls.Add(BuildContentPanel());
             LayoutHelpers.LayoutChildrenHorizontally(anz);
@@ -58,13 +58,13 @@ namespace App.Controls
         public override void OnActivated()
         {
             base.OnActivated();
-            host2.Menu().TitleBar().SetTitle(StringTable.GetString969());
-            host2.Menu().TitleBar().UpdateView();
-            host2.Menu().SetBreadcrumbs(new string[] { StringTable.GetString263() });
+            host2.Menu.BlankItem.SetText(StringTable.GetString969());
+            host2.Menu.BlankItem.Refresh();
+            host2.Menu.ApplyVisibility(new string[] { StringTable.GetString263() });
             if (currentPage == null)
             {
-                experimentAccordion.Sections()[0].Toggle();
-                experimentAccordion.Sections()[0].Items()[0].OnActivate();
+                experimentAccordion.Sections[0].Toggle();
+                experimentAccordion.Sections[0].Items[0].OnActivate();
             }
         }
         Control BuildNavigationPanel()
@@ -112,9 +112,9 @@ namespace App.Controls
         Accordion BuildAccordion()
         {
             var sections = new List<Section>();
-            foreach (string ctu in catalog.TopicGroups().Keys)
+            foreach (string ctu in catalog.TopicGroups.Keys)
             {
-                var section = BuildSection(ctu, catalog.TopicGroups()[ctu]);
+                var section = BuildSection(ctu, catalog.TopicGroups[ctu]);
                 sections.Add(section);
             }
             return new Accordion(sections);
@@ -127,13 +127,13 @@ namespace App.Controls
             //list of experiments of that topic
             foreach (ExperimentDefinition fgf in fgd)
             {
-                string key = (fgf.Apparatus2().Count > 0 ? fgf.Apparatus2()[0] : StringTable.GetString0());
-                fgg.Add(new ImageTextButton(fgf.Title(), fgf.Code(), AppConfig.CheckMarkImage(), fge.HasExperiment(AppConfig.GetUserId(),fgf.Title()), OnExperimentSelected, key));
+                string key = (fgf.Apparatus2.Count > 0 ? fgf.Apparatus2[0] : StringTable.GetString0());
+                fgg.Add(new ImageTextButton(fgf.Title, fgf.Code, AppConfig.CheckMarkImage(), fge.HasExperiment(AppConfig.GetUserId(),fgf.Title), OnExperimentSelected, key));
             }
 
             var section = new Section(new SelectableButton(chb, AppConfig.ArrowUpImage(), AppConfig.ArrowDownImage()), fgg);
-            section.AccentColor(Theme.DarkCanvasColor);
-            section.Level(1);
+            section.AccentColor = Theme.DarkCanvasColor;
+            section.Level = 1;
             return section;
         }
 
@@ -154,10 +154,10 @@ namespace App.Controls
             int pagn=400;
             int fbbt = 32;
             pageSelector = ControlFactory.CreateTrackBar(pagn, fbbt);
-            pageSelector.Segments().Add(StringTable.GetString970());
-            pageSelector.Segments().Add(StringTable.GetString971());
-            pageSelector.Segments().Add(StringTable.GetString972());
-            pageSelector.Segments().Add(StringTable.GetString973());
+            pageSelector.Items.Add(StringTable.GetString970());
+            pageSelector.Items.Add(StringTable.GetString971());
+            pageSelector.Items.Add(StringTable.GetString972());
+            pageSelector.Items.Add(StringTable.GetString973());
             pageSelector.MouseClick += OnPageSelected;
             var hhdn = ControlFactory.CreatePanel(100, fbbt+8, null);
             hhdn.BackColor = Theme.CanvasColor;
@@ -175,6 +175,12 @@ namespace App.Controls
             //居中处理
             startPanel.Resize += CenterStartButton;
             startPanel.Resize += LayoutHelpers.CenterFirstVertically;
+            //share the experiment with a study group as a task
+            var scheduleButton = ControlFactory.CreateButton(StringTable.GetString976(), ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.send, Color.White), 220, hff);
+            scheduleButton.Top = 5;
+            startPanel.Controls.Add(scheduleButton);
+            startPanel.Resize += LayoutHelpers.AlignLastToRight;
+            scheduleButton.Click += OnScheduleClick;
 
             
             boo.Controls.Add(phhbt);
@@ -309,7 +315,7 @@ namespace App.Controls
                 return;
             }
 
-            LabWindow lemma = new LabWindow(selectedExperiment, selectedExperiment.ResolvedPath(), OnLabClosed, SaveResult,true);
+            LabWindow lemma = new LabWindow(selectedExperiment, selectedExperiment.ResolvedPath, OnLabClosed, SaveResult,true);
             this.rootControl.FindForm().Visible = false;
             lemma.Show();
             return;
@@ -319,8 +325,8 @@ namespace App.Controls
         private void OnLabClosed(object sender,EventArgs e)
         {
             ExperimentCache pattern = ExperimentCache.GetInstance();
-            ImageTextButton nextCourse =  experimentAccordion.SelectedItem() as ImageTextButton;
-            nextCourse.SetChecked(pattern.HasExperiment(AppConfig.GetUserId(), selectedExperiment.Title()));
+            ImageTextButton nextCourse =  experimentAccordion.SelectedItem as ImageTextButton;
+            nextCourse.SetChecked(pattern.HasExperiment(AppConfig.GetUserId(), selectedExperiment.Title));
             nextCourse.Refresh();
             //change UI
             this.rootControl.FindForm().Visible = true;
@@ -341,17 +347,17 @@ namespace App.Controls
         {
 
             var diala = (ImageTextButton)sender;
-            if (diala.ItemKey.Equals(selectedKey))
+            if (diala.Key.Equals(selectedKey))
             {
                 return;
             }
-            selectedKey = diala.ItemKey;
+            selectedKey = diala.Key;
             selectedExperiment = catalog.FindExperiment(selectedKey);
             //change panel
-            titleLabel.Text = selectedExperiment.Subject()+StringTable.GetString42()+ diala.TitleText+ StringTable.GetString42() + diala.CodeText;
+            titleLabel.Text = selectedExperiment.Subject+StringTable.GetString42()+ diala.Key+ StringTable.GetString42() + diala.CodeText;
             if (currentPage == null)
             {
-                pageSelector.SelectSegment(0);
+                pageSelector.SelectedIndex = 0;
                 OnPageSelected(pageSelector, null);
                 return;
             }
@@ -363,7 +369,7 @@ namespace App.Controls
         private void OnPageSelected(object sender,EventArgs e)
         {
             var pagn = currentPage;
-            currentPage = pages[pageSelector.SelectedSegment()];
+            currentPage = pages[pageSelector.SelectedIndex];
             if (pagn == currentPage)
             {
                 return;
@@ -372,17 +378,17 @@ namespace App.Controls
             currentPage.Open();
         }
 
-        public void HandleLinkRequest(string v, object fhu)
+        public void HandleResponse(string v, object fhu)
         {
 
             JsonResponse phkbb = new JsonResponse(v);
-            if (phkbb.Failed())
+            if (phkbb.Failed)
             {
                 ControlFactory.ShowMessage(StringTable.GetString408(), StringTable.GetString976());
                 return;
             }
             
-            if (phkbb.Success())
+            if (phkbb.Success)
             {
                 SyncRequestHandler kkk;
                 kkk = new SyncRequestHandler(AppConfig.GetCurrentUser(),null,null, StringTable.GetString0());
@@ -390,7 +396,7 @@ namespace App.Controls
             ControlFactory.ShowMessage(phkbb.BuildDisplayText(), StringTable.GetString976());
         }
 
-        public void ShowNotice(string erma, object fhu)
+        public void HandleError(string erma, object fhu)
         {
             ControlFactory.ShowMessage(StringTable.GetString964(), StringTable.GetString976());
         }

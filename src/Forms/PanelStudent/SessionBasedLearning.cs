@@ -102,7 +102,7 @@ namespace App.Experiments
             timeFlow.Controls.Add(modeCombo);
             timeFlow.Controls.Add(timeLimitPicker);
             modeCombo.InnerComboBox().SelectedIndex=0;
-            timeLimitPicker.GetPicker().TextChanged += OnTimeLimitChanged;
+            timeLimitPicker.GetPicker().ValueChanged += OnTimeLimitChanged;
             modeCombo.InnerComboBox().SelectedIndexChanged += OnModeChanged;
             mainFlow.Resize += OnFlowResize;
             mainFlow.Resize += LayoutHelpers.StretchChildWidths;
@@ -120,7 +120,7 @@ namespace App.Experiments
         {
             var com = sender as ComboBox;
             timeLimitPicker.Visible = com.SelectedIndex == 0;
-            currentExperiment.LoadExperiment().GetSession().IsTimed(timeLimitPicker.Visible);
+            currentExperiment.LoadExperiment().GetGraph().IsTimed = timeLimitPicker.Visible;
 
         }
 
@@ -130,10 +130,10 @@ namespace App.Experiments
             int value = Convert.ToInt32( TimeExtensions.ParseDurationSeconds(com.Text)) ;
             if (value<10)
             {
-                com.Text = TimeExtensions.ToClockText( currentExperiment.LoadExperiment().GetSession().TimeLimit().ToString());
+                com.Text = TimeExtensions.ToClockText( currentExperiment.LoadExperiment().GetGraph().TimeLimit.ToString());
                 return;
             }
-            currentExperiment.LoadExperiment().GetSession().TimeLimit(value);
+            currentExperiment.LoadExperiment().GetGraph().TimeLimit = value;
         }
 
         private void OnFlowResize(object sender, EventArgs e)
@@ -146,24 +146,24 @@ namespace App.Experiments
             {
                 return;
             }
-            SweepTable kja = currentExperiment.LoadExperiment().GetSweep();
+            SweepTable kja = currentExperiment.LoadExperiment().GetTable();
             ReadingItem temp = kja.GetFirstVariable();
-            variableBadge.Text=temp.DisplayName(StringTable.GetString1488()) ;
+            variableBadge.Text=temp.FormatLabel(StringTable.GetString1488()) ;
             variableBadge.Invalidate();
 
-            minValueInput.Text = StringTable.GetString1514() + temp.Key();
-            maxValueInput.Text = StringTable.GetString1515() + temp.Key();
-            stepValueInput.Text = StringTable.GetString1516() + temp.Key();
+            minValueInput.Text = StringTable.GetString1514() + temp.Key;
+            maxValueInput.Text = StringTable.GetString1515() + temp.Key;
+            stepValueInput.Text = StringTable.GetString1516() + temp.Key;
 
-            minValueInput.SuffixText(temp.Unit());
-            maxValueInput.SuffixText(temp.Unit());
-            stepValueInput.SuffixText(temp.Unit());
+            minValueInput.SuffixText(temp.Unit);
+            maxValueInput.SuffixText(temp.Unit);
+            stepValueInput.SuffixText(temp.Unit);
 
             minValueInput.InnerControl().Text= kja.GetMinValue().ToString() ;
             maxValueInput.InnerControl().Text= kja.GetMaxValue().ToString() ;
             stepValueInput.InnerControl().Text= kja.GetStepValue().ToString() ;
 
-            timeLimitPicker.GetPicker().Text = TimeExtensions.ToClockText(currentExperiment.LoadExperiment().GetSession().TimeLimit().ToString());
+            timeLimitPicker.GetPicker().Text = TimeExtensions.ToClockText(currentExperiment.LoadExperiment().GetGraph().TimeLimit.ToString());
 
             RefreshExtraInputs();
         }
@@ -172,16 +172,16 @@ namespace App.Experiments
         {
             var sa = sender as Control;
 
-            SweepTable sweep = currentExperiment.LoadExperiment().GetSweep();
+            SweepTable sweep = currentExperiment.LoadExperiment().GetTable();
             ReadingItem firstVariable=sweep.GetFirstVariable();
-            ExperimentSession session = currentExperiment.LoadExperiment().GetSession();
+            ExperimentSession session = currentExperiment.LoadExperiment().GetGraph();
             float lower = 0;
             float upper =float.MaxValue;
-            if (session.VariableNames().Contains(firstVariable.Key()))
+            if (session.VariableNames.Contains(firstVariable.Key))
             {
-                var chy =session.GetVariable(firstVariable.Key());
-                lower = chy.Min();
-                upper= chy.Max();
+                var chy =session.GetVariable(firstVariable.Key);
+                lower = chy.Min;
+                upper= chy.Max;
             }
 
             if (sa.Equals(minValueInput.InnerControl()))
@@ -243,11 +243,11 @@ namespace App.Experiments
         }
         void RefreshExtraInputs()
         {
-            ExperimentSession jfp = currentExperiment.LoadExperiment().GetSession();
+            ExperimentSession jfp = currentExperiment.LoadExperiment().GetGraph();
             int fle = -1;
-            foreach (ReadingItem fff in jfp.Variables().Values)
+            foreach (ReadingItem fff in jfp.Variables.Values)
             {
-                if (!jfp.VariableNames().Contains( fff.Key()))
+                if (!jfp.VariableNames.Contains( fff.Key))
                 {
                     fle++;
                     if (extraReadings.Count - 1 < fle)
@@ -260,9 +260,9 @@ namespace App.Experiments
                         extraReadings.Add(fff);
                     }
                     extraReadings[fle]= fff;
-                    extraInputs[fle].Text = fff.Name();
-                    extraInputs[fle].SuffixText(fff.Unit());
-                    extraInputs[fle].InnerControl().Text=fff.Value().ToString();
+                    extraInputs[fle].Text = fff.Name;
+                    extraInputs[fle].SuffixText(fff.Unit);
+                    extraInputs[fle].InnerControl().Text=fff.Value.ToString();
                     extraInputs[fle].Visible=true;
                     extraInputs[fle].InnerTextBox().Click += OnExtraInputClick;
 
@@ -285,9 +285,9 @@ namespace App.Experiments
 
             var cr= sender as TextBox;
             int index = (int)cr.Tag;
-            ExperimentSession heok = currentExperiment.LoadExperiment().GetSession();
+            ExperimentSession heok = currentExperiment.LoadExperiment().GetGraph();
             ReadingItem temp = extraReadings[index];
-            var mp = ExperimentConstants.GetConstants(temp.Group(),temp.Unit());
+            var mp = ExperimentConstants.GetConstants(temp.Group,temp.Unit);
             if (mp.Count == 0)
             {
                 return;
@@ -325,7 +325,7 @@ namespace App.Experiments
         {
             var wo = sender as Control;
             int fle = (int)wo.Tag;
-            ExperimentSession er = currentExperiment.LoadExperiment().GetSession();
+            ExperimentSession er = currentExperiment.LoadExperiment().GetGraph();
             var el = extraReadings[fle];
             var jyen = extraInputs[fle];
             var inputText = wo.Text;
@@ -336,7 +336,7 @@ namespace App.Experiments
             jyen.HelperText(back);
             if (!gob)
             {
-                el.Value(Convert.ToSingle(inputText));
+                el.Value = Convert.ToSingle(inputText);
             }
 
         }

@@ -21,6 +21,9 @@ namespace Acoustics.Charting
         private Panel contentPanel;
         private Timer timer;
         private List<App.Controls.BasePage> pages;
+        private IMenuEntry submitItem;
+        private IMenuEntry timerItem;
+        private ExpressionWrapper calculator;
         public LabWindow(ExperimentDefinition definition, string windowTitle, EventHandler onClosed,
             Action<string, ExperimentReport> onResult, bool withDetails)
         {
@@ -56,7 +59,7 @@ namespace Acoustics.Charting
             };
             menuPanel = new Panel()
             {
-                Width = 10, Height = SideMenu.GetHeight(),
+                Width = 10, Height = SideMenu.GetMenuHeight(),
                 Top = 0, Left = 0,
                 Margin = new Padding(0),
                 Padding = new Padding(0),
@@ -144,6 +147,7 @@ namespace Acoustics.Charting
             }
             foreach (var page in pages)
                 page.OnDeactivated();
+            if (calculator != null) calculator.Inner.DisposeWindow();
             closedHandler(sender, e);
             var control = sender as Control;
             control.Dispose();
@@ -157,7 +161,7 @@ namespace Acoustics.Charting
             pages[stepBar.SelectedIndex].InitializeContent();
             if (experiment.LoadExperiment().GetGraph().IsTimed)
             {
-                var remaining = experiment.LoadExperiment().GetGraph().RemainingTime;
+                var remaining = experiment.LoadExperiment().GetGraph().RemainingTime();
                 timerItem.SetText(TimeExtensions.ToClockText(remaining.ToString() ?? StringTable.GetString0()));
                 timerItem.Redraw();
                 if (remaining == 0) Finish();
@@ -285,7 +289,8 @@ namespace Acoustics.Charting
 
         private void OnCalculatorClicked(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start(StringTable.GetString454());
+            if (calculator == null) calculator = new ExpressionWrapper(System.IO.File.ReadAllText(System.IO.Path.Combine(App.Controls.ResourcePaths.GetVirtualDeviceDirectory(), StringTable.GetString454())));
+            calculator.Parse();
         }
 
         private void OnInstructionsClicked(object sender, EventArgs e)

@@ -41,7 +41,7 @@ namespace App.Experiments
             panel.Resize += LayoutHelpers.FitHeightToRemaining;
             var icon = ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.download, Color.White);
             var button = ControlFactory.CreateButton(StringTable.GetString1545(), icon, 200, 36);
-            button.SetParentColor(Theme.CanvasColor);
+            button.FillColor(Theme.CanvasColor);
             button.Top = (toolbarPanel.Height - button.Height) / 2;
             toolbarPanel.Controls.Add(button);
             toolbarPanel.Resize += LayoutHelpers.CenterFirstHorizontally;

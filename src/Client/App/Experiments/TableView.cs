@@ -14,7 +14,7 @@ namespace App.Experiments
         {
             experiment = definition;
             lab = definition.LoadExperiment();
-            grid.DataSource = lab.GetTable().GetDataSource();
+            grid.DataSource = lab.GetTable().ToDataTable();
 
         }
 
@@ -40,10 +40,10 @@ namespace App.Experiments
             if (string.IsNullOrEmpty(text)) return;
             if (!float.TryParse(text, out var value))
             {
-                grid.Rows[row].Cells[column].Value = lab.GetTable().GetCell(column - 1, row);
+                grid.Rows[row].Cells[column].Value = lab.GetTable().GetValueText(column - 1, row);
                 return;
             }
-            lab.GetTable().SetCell(column - 1, row, value);
+            lab.GetTable().SetValue(column - 1, row, value);
         }
 
         public override void ReloadContent() 

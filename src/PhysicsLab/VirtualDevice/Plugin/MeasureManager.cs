@@ -14,7 +14,7 @@ namespace Acoustics.Charting {
         public ExperimentCatalog2(string pluginPathRoot, string itemXmlName) {
             root = pluginPathRoot;
             pluginList = new Dictionary<string, List<ApparatusDefinition>>();
-            XDocument xml = XDocument.Parse(FileContentReader.ReadFile(
+            XDocument xml = XDocument.Parse(FileContentReader.ReadText(
                 Path.Combine(pluginPathRoot, itemXmlName), StringTable.GetString0(), null));
             XElement plugList = xml.Root;
 

@@ -59,12 +59,12 @@ namespace Acoustics.Charting {
         }
 
         private void HideButtonGroups() {
-            foreach (SvgElement item in calc.registry.GetItems().Values) {
+            foreach (SvgElement item in calc.registry.Index().Values) {
                 if (item.ElementId.StartsWith(StringTable.GetString865())) {
-                    item.SkipRendering(true);
+                    item.SkipRendering = true;
                 }
                 else if (item.ElementId.Equals(StringTable.GetString866())) {
-                    item.SkipRendering(true);
+                    item.SkipRendering = true;
                 }
             }
         }
@@ -373,19 +373,19 @@ namespace Acoustics.Charting {
         }
 
         public void ConnectButtonLinks() {
-            foreach (SvgElement item in calc.registry.GetItems().Values.ToArray()) {
+            foreach (SvgElement item in calc.registry.Index().Values.ToArray()) {
                 if (item.ElementId.StartsWith(StringTable.GetString865())) {
                     string id1 = item.ElementId;
                     string spId = id1 + StringTable.GetString909();
                     string spId1 = id1 + StringTable.GetString910();
                     string content = contents[spId];
                     string content1 = contents[spId1];
-                    if (calc.registry.GetItems().ContainsKey(spId)) {
-                        SvgElement csp = calc.registry.GetItem(spId);
+                    if (calc.registry.Index().ContainsKey(spId)) {
+                        SvgElement csp = calc.registry.GetElement(spId);
                         item.RemoveChild(csp);
                     }
-                    if (calc.registry.GetItems().ContainsKey(spId1)) {
-                        SvgElement csp1 = calc.registry.GetItem(spId1);
+                    if (calc.registry.Index().ContainsKey(spId1)) {
+                        SvgElement csp1 = calc.registry.GetElement(spId1);
                         item.RemoveChild(csp1);
                     }
                     item.AddChildFromXml(content, -1);

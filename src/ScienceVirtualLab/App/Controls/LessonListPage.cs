@@ -84,9 +84,9 @@ namespace App.Controls
         public override void OnActivated()
         {
             base.OnActivated();
-            this.host2.Menu.Header.SetTitle(StringTable.LessonsTitle());
-            this.host2.Menu.Header.Refresh();
-            this.host2.Menu.Select(new string[] { StringTable.GetString263() });
+            this.host2.Menu.BlankItem.SetText(StringTable.LessonsTitle());
+            this.host2.Menu.BlankItem.Refresh();
+            this.host2.Menu.ApplyVisibility(new string[] { StringTable.GetString263() });
             if (this._activeScn == null)
             {
                 this._contentView.Sections[0].Toggle();
@@ -190,10 +190,10 @@ namespace App.Controls
             foreach (ApparatusDefinition _experiment in _experiments)
             {
                 bool _done = ScoreCache.GetInstance().GetScore(AppConfig.GetUserId(), _experiment.Name) == ReadingSession.MaxDigits;
-                _items.Add(new ImageTextButton(_experiment.Name, _experiment.Category, AppConfig.CheckMarkImage,
+                _items.Add(new ImageTextButton(_experiment.Name, _experiment.Category, AppConfig.CheckMarkImage(),
                     _done, this.UpdatePanelString, StringTable.GetString0()));
             }
-            Section _section = new Section(new SelectableButton(_category, AppConfig.ArrowUpImage, AppConfig.ArrowDownImage), _items);
+            Section _section = new Section(new SelectableButton(_category, AppConfig.ArrowUpImage(), AppConfig.ArrowDownImage()), _items);
             _section.AccentColor = Theme.DarkCanvasColor;
             _section.Level = 1;
             return _section;
@@ -221,9 +221,9 @@ namespace App.Controls
 
             /* create the switch type header. */
             this._contentTypePanel = ControlFactory.CreateTrackBar(460, 32);
-            this._contentTypePanel.GetSegments().Add(StringTable.TheoryTabLabel());
-            this._contentTypePanel.GetSegments().Add(StringTable.ExplorationTabLabel());
-            this._contentTypePanel.GetSegments().Add(StringTable.QuizTabLabel());
+            this._contentTypePanel.Items.Add(StringTable.TheoryTabLabel());
+            this._contentTypePanel.Items.Add(StringTable.ExplorationTabLabel());
+            this._contentTypePanel.Items.Add(StringTable.QuizTabLabel());
             _contentTypePanel.Top = (40 - _contentTypePanel.Height) / 2;
             Panel _switchPanel = new Panel() {
                 Height = 40,
@@ -267,7 +267,7 @@ namespace App.Controls
         private void UpdatePanelString(Object sender, EventArgs args)
         {
             ImageTextButton _caller = sender as ImageTextButton;
-            this._nameLabel.Text = _caller.Caption;
+            this._nameLabel.Text = _caller.CodeText;
             if (_caller.Key.Equals(this.currentKey))
             {
                 return;
@@ -278,7 +278,7 @@ namespace App.Controls
             this._currentApparatus = this._catalog.FindApparatus(this.currentKey);
             if (this._activeScn == null)
             {
-                this._contentTypePanel.SetSelectedIndex(0);
+                this._contentTypePanel.SelectedIndex = 0;
                 this.ChangeVisualization(this._contentTypePanel, null);
                 return;
             }
@@ -292,11 +292,11 @@ namespace App.Controls
         private void ChangeVisualization(Object sender, EventArgs args)
         {
             SimulationView _previous = this._activeScn;
-            if (this._contentTypePanel.GetSelectedSegment().Equals(StringTable.TheoryTabLabel()))
+            if (this._contentTypePanel.SelectedItem.Equals(StringTable.TheoryTabLabel()))
             {
                 this._activeScn = this._scn0;
             }
-            else if (this._contentTypePanel.GetSelectedSegment().Equals(StringTable.ExplorationTabLabel()))
+            else if (this._contentTypePanel.SelectedItem.Equals(StringTable.ExplorationTabLabel()))
             {
                 this._activeScn = this._scn1;
             }

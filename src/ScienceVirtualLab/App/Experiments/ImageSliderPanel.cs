@@ -171,7 +171,7 @@ namespace App.Experiments
          */
         private void PictureBoxMouseMoved(Object sender, MouseEventArgs args)
         {
-            if(!_magnifierBox.IsChecked() || (args.Location.X < 4 || args.Location.Y<4))
+            if(!_magnifierBox.IsChecked || (args.Location.X < 4 || args.Location.Y<4))
             {
                 return;
             }
@@ -271,7 +271,7 @@ namespace App.Experiments
             RepositionControlPane(null, null);
 
             /* adjust the slider. */
-            this._sceneSlider.Maximum = (float) _visualization.TickCount;
+            this._sceneSlider.Maximum = (float) _visualization.TickCount();
             this._sceneSlider.Value = 0;
             this._sceneSlider.Enabled = AppConfig.HasFullAccess(this.currentItem);
 
@@ -287,7 +287,7 @@ namespace App.Experiments
             /* send a screnshot request to the visualization. */
             ScaleBase _visualization = this.currentItem.GetInstrument();
             _visualization.CurrentStep = Convert.ToInt32(_sceneSlider.Value);
-            _sceneSlider.Text = _visualization.DisplayText;
+            _sceneSlider.Text = _visualization.DisplayText();
 
             /* start the background process. */
             if (!this._backWork.IsBusy)
@@ -303,7 +303,7 @@ namespace App.Experiments
         private void MagnifierClick(Object sender, EventArgs args)
         {
             /* update the cursor. */
-            if(!_magnifierBox.IsChecked())
+            if(!_magnifierBox.IsChecked)
             {
                 _picureBox.Cursor = System.Windows.Forms.Cursors.Arrow;
             }

@@ -111,7 +111,7 @@ namespace App.Experiments
                 this._startButn = ControlFactory.CreateButton(StringTable.StartButtonText(),
                     _startImg, 150, 44);
                 this._startButn.Font = Theme.LargeFont(false);
-                this._startButn.ColorizeComponent(Theme.CanvasColor);
+                this._startButn.FillColor(Theme.CanvasColor);
                 this._startButn.Click += this.HandleStart;
             }
             _panel.Controls.Add(this._actionLbl);
@@ -129,7 +129,7 @@ namespace App.Experiments
             this.rootControl.Controls.Add(this.CreateBeedsPanel());
             this.rootControl.Width -= 1; this.rootControl.Width += 1;
             this.UpdateImage();
-            this._smallBeedsScn.SuffixText = this.currentItem.GetInstrument().Unit;
+            this._smallBeedsScn.SuffixText(this.currentItem.GetInstrument().Unit);
             this._smallBeedsScn.Invalidate();
         }
 
@@ -164,14 +164,14 @@ namespace App.Experiments
                 Image _startImg = ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.restart, Color.White);
                 this._restartButn = ControlFactory.CreateButton(StringTable.RestartButtonText(),
                     _startImg, 120, 36);
-                this._restartButn.ColorizeComponent(Theme.WarmColor);
+                this._restartButn.FillColor(Theme.WarmColor);
                 this._nextButn = ControlFactory.CreateButton(StringTable.CheckButtonText(),
                     (Image) null, 120, 36);
-                this._nextButn.ColorizeComponent(Theme.RoseColor);
+                this._nextButn.FillColor(Theme.RoseColor);
                 this._smallBeedsScn2 = ControlFactory.CreateGradientBar(300, 20);
                 this._restartButn.Click += this.HandleRestart;
                 this._nextButn.Click += this.HandleCheck;
-                this._smallBeedsScn.InnerTextBox.KeyPress += this.TextBoxEnterKeyPressed;
+                this._smallBeedsScn.InnerTextBox().KeyPress += this.TextBoxEnterKeyPressed;
                 this._picureBox.MouseMove += this.PictureBoxMouseMoved;
 
                 /* Put the magnifier box together. */
@@ -259,7 +259,7 @@ namespace App.Experiments
          */
         private void PictureBoxMouseMoved(Object sender, MouseEventArgs args)
         {
-            if (!_magnifierBox.IsChecked() || (args.Location.X < 4 || args.Location.Y < 4))
+            if (!_magnifierBox.IsChecked || (args.Location.X < 4 || args.Location.Y < 4))
             {
                 return;
             }
@@ -285,7 +285,7 @@ namespace App.Experiments
         private void MagnifierClick(Object sender, EventArgs args)
         {
             /* update the cursor. */
-            if (!_magnifierBox.IsChecked())
+            if (!_magnifierBox.IsChecked)
             {
                 _picureBox.Cursor = System.Windows.Forms.Cursors.Arrow;
             }
@@ -313,24 +313,24 @@ namespace App.Experiments
             {
                 this._smallBeedsScn.Enabled = false;
                 bool _success = this._smallBeeds.IsWithinTolerance(this._smallBeedsScn.GetInnerText());
-                this._smallBeedsScn.HasError = !_success;
+                this._smallBeedsScn.HasError(!_success);
                 PlayCheckResult(_success);
                 if (_success)
                 {
                     this._nextButn.Text = StringTable.ContinueButtonText();
                     this._smallBeedsScn2.SegmentStates[this._smallBeeds.StepIndex] = true;
-                    this._smallBeedsScn.FocusColor = Theme.RoseColor;
-                    this._smallBeedsScn.IdleColor = Theme.RoseColor;
-                    this._smallBeedsScn.HelperText = string.Format(StringTable.ResultFormat(),
+                    this._smallBeedsScn.FocusColor(Theme.RoseColor);
+                    this._smallBeedsScn.IdleColor(Theme.RoseColor);
+                    this._smallBeedsScn.HelperText(string.Format(StringTable.ResultFormat(),
                         StringTable.ResultPrefix(), this._smallBeeds.CurrentReading,
-                            StringTable.CorrectSuffix());
+                            StringTable.CorrectSuffix()));
                     this._smallBeedsScn2.Invalidate();
                 }
                 else
                 {
-                    this._smallBeedsScn.HelperText = string.Format(StringTable.ResultFormat(),
+                    this._smallBeedsScn.HelperText(string.Format(StringTable.ResultFormat(),
                         StringTable.ResultPrefix(), this._smallBeeds.CurrentReading,
-                            StringTable.IncorrectSuffix());
+                            StringTable.IncorrectSuffix()));
                 }
 
                 /* answer entered. */
@@ -374,11 +374,11 @@ namespace App.Experiments
          */
         private void ResetAnswerField()
         {
-            this._smallBeedsScn.InnerControl.Text = StringTable.GetString0();
-            this._smallBeedsScn.HasError = false;
-            this._smallBeedsScn.FocusColor = Theme.SecondaryColor;
-            this._smallBeedsScn.IdleColor = Theme.TextColor;
-            this._smallBeedsScn.HelperText = StringTable.GetString0();
+            this._smallBeedsScn.InnerControl().Text = StringTable.GetString0();
+            this._smallBeedsScn.HasError(false);
+            this._smallBeedsScn.FocusColor(Theme.SecondaryColor);
+            this._smallBeedsScn.IdleColor(Theme.TextColor);
+            this._smallBeedsScn.HelperText(StringTable.GetString0());
             this._smallBeedsScn.Enabled = true;
             this._smallBeedsScn.Invalidate();
         }

@@ -27,6 +27,8 @@ namespace Acoustics.Charting
 		
 		private SvgElement indicator;
 		
+		private Text2 caption;
+		
 		private EventHandler clickHandler;
 		
 		public bool IsHit

@@ -132,7 +132,7 @@ namespace Acoustics.Charting
 
 		private void ShowTitle(object sender, EventArgs e)
 		{
-			if (_nUnitLogin.IsActive)
+			if (_nUnitLogin.IsActive())
 			{
 				_nUnitLogin.SetAnimating(true);
 			}
@@ -171,7 +171,7 @@ namespace Acoustics.Charting
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.ClientSize = new System.Drawing.Size(884, 661);
-			this.Icon = ((System.Drawing.Icon)(resources.GetObject(StringTable.GetString502())));
+			this.Icon = AppConfig.GetIcon();
 			this.MinimumSize = new System.Drawing.Size(880, 600);
 			this.Name = StringTable.GetString504();
 			this.Text = StringTable.GetString505();

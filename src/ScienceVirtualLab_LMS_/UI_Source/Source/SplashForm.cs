@@ -44,7 +44,7 @@ namespace Acoustics.Charting
 
 			svgText = svgText.Replace(StringTable.GetString500(), Theme.FontFamilyName);
 			this.Source = new SvgDocument(svgText);
-			ModalDialog.DefaultIcon = AppConfig.GetIcon();
+			ModalDialog.DialogIcon = AppConfig.GetIcon();
 
 			this.Height = Convert.ToInt32(Source.GetHeight() / Source.GetWidth() * this.Width);
 			
@@ -174,7 +174,7 @@ namespace Acoustics.Charting
 			this.ClientSize = new System.Drawing.Size(683, 393);
 			this.Controls.Add(this._sceneBox);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
-			this.Icon = ((System.Drawing.Icon)(resources.GetObject(StringTable.GetString502())));
+			this.Icon = AppConfig.GetIcon();
 			this.Name = StringTable.GetString503();
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = StringTable.GetString503();

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing;
 using System.Windows.Forms;
 using TELNOTIA;
 using ScienceVirtualLab.Properties;
@@ -45,9 +46,9 @@ namespace Experiments
         public override void OnActivated()
         {
             base.OnActivated();
-            host2.Menu().Header().SetTitle(StringTable.GetString1015());
-            host2.Menu().Header().UpdateTitle();
-            host2.Menu().SetPath(new[] { StringTable.GetString263() });
+            host2.Menu.BlankItem.SetText(StringTable.GetString1015());
+            host2.Menu.BlankItem.Refresh();
+            host2.Menu.ApplyVisibility(new[] { StringTable.GetString263() });
             tabBar.SelectTab(0);
         }
 
@@ -137,7 +138,7 @@ namespace Experiments
         {
             if (apparatusCatalog == null)
             {
-                apparatusCatalog = new ExperimentCatalog2(AppConfig.SettingsFilePath(), StringTable.GetString965());
+                apparatusCatalog = new ExperimentCatalog2(AppConfig.SettingsFilePath, StringTable.GetString965());
             }
             return apparatusCatalog;
         }
@@ -146,7 +147,7 @@ namespace Experiments
         {
             if (experimentCatalog == null)
             {
-                experimentCatalog = new ExperimentCatalog(AppConfig.DataFilePath(), StringTable.GetString965());
+                experimentCatalog = new ExperimentCatalog(AppConfig.DataFilePath, StringTable.GetString965());
             }
             return experimentCatalog;
         }
@@ -158,9 +159,9 @@ namespace Experiments
             var num = 0;
             var num2 = 0;
             var str = StringTable.GetString1016();
-            foreach (var key in catalog.ExperimentsByCategory().Keys)
+            foreach (var key in catalog.ExperimentsByCategory.Keys)
             {
-                var list = catalog.ExperimentsByCategory()[key];
+                var list = catalog.ExperimentsByCategory[key];
                 str = str + StringTable.GetString1017() + key + StringTable.GetString1018();
                 foreach (var apparatus in list)
                 {
@@ -197,23 +198,23 @@ namespace Experiments
             var num = 0;
             var num2 = 0;
             var str = StringTable.GetString1023();
-            foreach (var key in catalog.TopicGroups().Keys)
+            foreach (var key in catalog.TopicGroups.Keys)
             {
-                var list = catalog.TopicGroups()[key];
+                var list = catalog.TopicGroups[key];
                 str = str + StringTable.GetString1017() + key + StringTable.GetString1018();
                 foreach (var experiment in list)
                 {
                     num2++;
                     var str2 = StringTable.GetString452();
                     var num3 = 0f;
-                    if (dictionary.ContainsKey(experiment.Title()))
+                    if (dictionary.ContainsKey(experiment.Title))
                     {
-                        var experimentResultTable = dictionary[experiment.Title()];
+                        var experimentResultTable = dictionary[experiment.Title];
                         str2 = StringTable.GetString451();
                         num++;
                         num3 = experimentResultTable.AggregateScore;
                     }
-                    str += string.Format(StringTable.GetString813(), experiment.Code(), Math.Round(num3, 1), str2);
+                    str += string.Format(StringTable.GetString813(), experiment.Code, Math.Round(num3, 1), str2);
                 }
             }
             var template = Resources.progress_level;

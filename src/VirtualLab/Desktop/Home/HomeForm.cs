@@ -77,7 +77,7 @@ namespace App.Controls
                 Margin = new Padding(0)
             };
             // SVG图形
-            svg = new SvgDocument(System.IO.File.ReadAllText(AppConfig.HomePagePath()));
+            svg = new SvgDocument(System.IO.File.ReadAllText(AppConfig.HomePagePath));
             menus = new Dictionary<string, Bubble>();
             menus.Add(ApparatusMenu,
                 new Bubble(ApparatusMenu, ApparatusOverlay, ApparatusIcon, ApparatusText, svg.registry, OnMenuClick));
@@ -85,13 +85,14 @@ namespace App.Controls
                 new Bubble(ExperimentMenu, ExperimentOverlay, ExperimentIcon, ExperimentText, svg.registry, OnMenuClick));
             menus.Add(AssessmentMenu,
                 new Bubble(AssessmentMenu, AssessmentOverlay, AssessmentIcon, AssessmentText, svg.registry, OnMenuClick));
-            cloudTemplate = svg.registry.FindElement(Cloud);
+            menus.Add(ProgressMenu, new Bubble(ProgressMenu, ProgressOverlay, ProgressIcon, ProgressText, svg.registry, OnMenuClick));
+            cloudTemplate = svg.registry.GetElement(Cloud);
 
             cloudShapes = new List<SvgElement>();
-            cloudShapes.Add(svg.registry.FindElement("culound1"));
-            cloudShapes.Add(svg.registry.FindElement("culound2"));
-            cloudShapes.Add(svg.registry.FindElement("culound3"));
-            cloudShapes.Add(svg.registry.FindElement("culound4"));
+            cloudShapes.Add(svg.registry.GetElement("culound1"));
+            cloudShapes.Add(svg.registry.GetElement("culound2"));
+            cloudShapes.Add(svg.registry.GetElement("culound3"));
+            cloudShapes.Add(svg.registry.GetElement("culound4"));
             clouds = new List<SvgElement>();
 
             mousePosition = new Point(-1);
@@ -133,7 +134,7 @@ namespace App.Controls
             SetAnimating(true);
 
 
-            host2.Menu().SetPath(new[] { StringTable.GetString494(), StringTable.GetString495() });
+            host2.Menu.ApplyVisibility(new[] { StringTable.GetString494(), StringTable.GetString495() });
         }
 
         public override void OnDeactivated()
@@ -192,7 +193,7 @@ namespace App.Controls
                         SvgElement shape = cloudShapes[i];
                         var key = random.NextDouble();
                         shape.SetVisibility(key < 0.3f && cloudCount > 2);
-                        if (shape.IsVisible2())
+                        if (shape.IsVisible2)
                         {
                             var rect = shape.GetBounds2();
                             float cx = rect.X + rect.Width / 2;
@@ -224,8 +225,8 @@ namespace App.Controls
             for (var i = 0; i < cloudCount; i++)
             {
                 SvgElement cloud = snapshot[i];
-                var changeX = cloud.Attributes.X + random.Next(-4, 4); //水平扰动
-                var changeY = cloud.Attributes.Y - random.Next(10, 15); //垂直风速
+                var changeX = cloud.Attributes.CenterX + random.Next(-4, 4); //水平扰动
+                var changeY = cloud.Attributes.CenterY - random.Next(10, 15); //垂直风速
                 if (changeX <= 0 || changeY <= 0)
                 {
                     cloud.Detach();
@@ -345,7 +346,7 @@ namespace App.Controls
         {
             foreach (Bubble bubble in menus.Values)
             {
-                if (bubble.IsHit())
+                if (bubble.IsHit)
                 {
                     return bubble;
                 }

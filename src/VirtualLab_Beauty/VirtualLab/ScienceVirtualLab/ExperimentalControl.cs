@@ -15,6 +15,16 @@ namespace App.Experiments
 {
     internal partial class GraphEditorPanel : BasePage
     {
+        private ExperimentDefinition _definition;
+        private SweepTable _table;
+        private Chart2 _series;
+        private ZoomPanControl _chart;
+        private FlowLayoutPanel _flowPanel;
+        private Panel _scrollPanel;
+        private List<DataGridView> _grids;
+        private Dictionary<AxisType, TextField[]> _axisFields;
+        private bool _loaded;
+        private GraphToolbar _activeToolbar;
 
         public GraphEditorPanel(PanelHost host, TransitionBase transition, ExperimentDefinition definition) : base(host, transition, definition)
         {
@@ -53,7 +63,7 @@ namespace App.Experiments
             _chart.Click += OnChartClick;
             _chart.MouseMove += OnChartMouseMove;
             _chart.MouseLeave += OnChartMouseLeave;
-            _chart.eil(OnChartAxisChanged);
+            _chart.AddViewChanged(OnChartAxisChanged);
             _chart.Resize += OnChartResize;
             p.Controls.Add(_chart);
             p.Resize += LayoutHelpers.FitWidthToRemaining;
@@ -70,26 +80,26 @@ namespace App.Experiments
             {
                 return;
             }
-            _chart.eim().egw(_series.fgx());
-            _chart.ein().egw(_series.fgy());
+            _chart.GetHorizontalAxis().ApplyScale(_series.XAxis);
+            _chart.GetVerticalAxis().ApplyScale(_series.YAxis);
         }
 
         private void OnChartAxisChanged(object sender, EventArgs e)
         {
-            _series.fgx().CopyFrom(_chart.eim().egw());
-            _series.fgy().CopyFrom(_chart.ein().egw());
+            _series.XAxis.CopyFrom(_chart.GetHorizontalAxis().GetScale());
+            _series.YAxis.CopyFrom(_chart.GetVerticalAxis().GetScale());
             RefreshAxisFields();
         }
 
         private void OnChartMouseMove(object sender, MouseEventArgs e)
         {
-            if (!_chart.eiv())
+            if (!_chart.GetIsDragging())
             {
                 PreviewDrawing();
                 return;
             }
-            _series.fgx().CopyFrom(_chart.eim().egw());
-            _series.fgy().CopyFrom(_chart.ein().egw());
+            _series.XAxis.CopyFrom(_chart.GetHorizontalAxis().GetScale());
+            _series.YAxis.CopyFrom(_chart.GetVerticalAxis().GetScale());
             RefreshAxisFields();
         }
 
@@ -104,20 +114,20 @@ namespace App.Experiments
             int cw = 320 - paddingLeft - 24;
             
             var maxValue = ControlFactory.CreateTextBox(StringTable.jfq(), cw, 60, 0);
-            maxValue.ShowHelperText = false;
-            maxValue.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            maxValue.ShowHelperText(false);
+            maxValue.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                _series.fgx(maxValue.InnerTextBox.Text);
+                _series.Title = maxValue.InnerTextBox().Text;
                 RefreshChart();
             };
 
             var l4 = ControlFactory.CreateCaption(StringTable.kao(), 4, 4, cw, 30);
             
             var minValue = ControlFactory.CreateTextBox(StringTable.kap(), cw, 60, 0);
-            minValue.ShowHelperText = false;
-            minValue.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            minValue.ShowHelperText(false);
+            minValue.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                _series.fgx().Label = minValue.InnerTextBox.Text;
+                _series.XAxis.Label = minValue.InnerTextBox().Text;
                 RefreshChart();
             };
 
@@ -126,10 +136,10 @@ namespace App.Experiments
             var l5 = ControlFactory.CreateCaption(StringTable.kaq(), 4, 4, cw, 30);
             
             var maxYValue = ControlFactory.CreateTextBox(StringTable.kap(), cw, 60, 0);
-            maxYValue.ShowHelperText = false;
-            maxYValue.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            maxYValue.ShowHelperText(false);
+            maxYValue.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                _series.fgy().Label = maxYValue.InnerTextBox.Text;
+                _series.YAxis.Label = maxYValue.InnerTextBox().Text;
                 RefreshChart();
             };
 
@@ -147,13 +157,13 @@ namespace App.Experiments
             _grids = new List<DataGridView>();
 
 
-            for (int i = 0, len = _series.fhb(); i < len; i++)
+            for (int i = 0, len = _series.ItemCount(); i < len; i++)
             {
                 var index = i;
 
-                var name = _series.fha()[i].fjg();
-                var xName = _series.fha()[i].fjh();
-                var yName = _series.fha()[i].fji();
+                var name = _series.Items[i].Shape;
+                var xName = _series.Items[i].XVariable;
+                var yName = _series.Items[i].YVariable;
 
                 var l3 = ControlFactory.CreateCaption(string.Format(StringTable.kar(), yName, xName), 4, 4, cw, 30);
                 _flowPanel.Controls.Add(l3);
@@ -172,8 +182,8 @@ namespace App.Experiments
                 var dp = new GraphToolbar(cw, 40, StringTable.iyr(), i, GraphPlotType.POINT, OnToolbarSelected, OnToolbarCleared);
                 var sp = new GraphToolbar(cw, 40, lineTitle, i, type, OnToolbarSelected, OnToolbarCleared);
 
-                _chart.eil().Add(dp.Style);
-                _chart.eil().Add(sp.Style);
+                _chart.GetElements().Add(dp.Style);
+                _chart.GetElements().Add(sp.Style);
 
                 _flowPanel.Controls.Add(dp.Surface);
                 _flowPanel.Controls.Add(sp.Surface);
@@ -190,18 +200,18 @@ namespace App.Experiments
                 _grids.Add(dj);
 
 
-                if (_series.fha()[i].fjl() && name.Equals(LineShape.LINEAR))
+                if (_series.Items[i].DrawLine && name.Equals(LineShape.LINEAR))
                 {
                     var ns = new GraphToolbar(cw, 40, StringTable.iyt(), i, GraphPlotType.SLOPE, OnToolbarSelected, OnToolbarCleared);
-                    _chart.eil().Add(ns.Style);
+                    _chart.GetElements().Add(ns.Style);
 
                     var l7 = ControlFactory.CreateCaption(StringTable.iwx(), 4, 4, cw, 30);
 
                     var fn = ControlFactory.CreateTextBox(StringTable.kat(), cw, 80, 0);
 
-                    fn.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+                    fn.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
                     {
-                        this.UpdateParameter(fn, _series.fha()[index].fjm(), StringTable.iwp());
+                        this.UpdateParameter(fn, _series.Items[index].Coefficients, StringTable.iwp());
                     };
 
                     var l9 = CreateLabelRow(cw, StringTable.GetString304(), i);
@@ -214,7 +224,7 @@ namespace App.Experiments
                     _flowPanel.Controls.Add(fn);
 
                 }
-                else if (_series.fha()[i].fjo() && name.Equals(LineShape.QUADRATIC))
+                else if (_series.Items[i].ShowIntercepts && name.Equals(LineShape.QUADRATIC))
                 {
 
                     var l11 = ControlFactory.CreateCaption(StringTable.kau(), 4, 4, cw, 30);
@@ -231,16 +241,16 @@ namespace App.Experiments
                 // ********************************************
                 //                  动态计算线
                 // ********************************************
-                if (!_series.fha()[i].fjs() && !_series.fha()[i].fjr())
+                if (!_series.Items[i].HasSlope && !_series.Items[i].HasIntercept)
                 {
                     continue;
                 }
 
                 var l13 = ControlFactory.CreateCaption(StringTable.kav(), 4, 4, cw, 30);
 
-                int controlCount = _series.fha()[i].fki();
+                int controlCount = _series.Items[i].CountSlopeTerms();
 
-                var l14 = CreateDynamicRow(cw, i, _series.fha()[i].fjr(), controlCount);
+                var l14 = CreateDynamicRow(cw, i, _series.Items[i].HasIntercept, controlCount);
 
                 _flowPanel.Controls.Add(l13);
                 _flowPanel.Controls.Add(l14);
@@ -263,15 +273,15 @@ namespace App.Experiments
             g.Height = h;
         }
 
-        public override void Reload()
+        public override void LayoutRootControl()
         {
             base.LayoutRootControl();
 
-            for (int len = _series.fhb(), i = 0; i < len; i++)
+            for (int len = _series.ItemCount(), i = 0; i < len; i++)
             {
-                string xName = _series.fha()[i].fjh(), yName = _series.fha()[i].fji();
+                string xName = _series.Items[i].XVariable, yName = _series.Items[i].YVariable;
 
-                _grids[i].DataSource = _table.fmt(xName, yName);
+                _grids[i].DataSource = _table.ToComparisonTable(xName, yName);
             }
 
             // 初始化坐标系区域
@@ -286,17 +296,17 @@ namespace App.Experiments
         {
             // 设置空间值
 
-            var posX = _series.fgx();
+            var posX = _series.XAxis;
 
-            var posY = _series.fgy();
+            var posY = _series.YAxis;
 
-            _axisFields[AxisType.X_AXIS][0].InnerTextBox.Text = posX.Min.ToString();
-            _axisFields[AxisType.X_AXIS][1].InnerTextBox.Text = posX.Max.ToString();
-            _axisFields[AxisType.X_AXIS][2].InnerTextBox.Text = posX.Step.ToString();
+            _axisFields[AxisType.X_AXIS][0].InnerTextBox().Text = posX.Min.ToString();
+            _axisFields[AxisType.X_AXIS][1].InnerTextBox().Text = posX.Max.ToString();
+            _axisFields[AxisType.X_AXIS][2].InnerTextBox().Text = posX.Step.ToString();
 
-            _axisFields[AxisType.Y_AXIS][0].InnerTextBox.Text = posY.Min.ToString();
-            _axisFields[AxisType.Y_AXIS][1].InnerTextBox.Text = posY.Max.ToString();
-            _axisFields[AxisType.Y_AXIS][2].InnerTextBox.Text = posY.Step.ToString();
+            _axisFields[AxisType.Y_AXIS][0].InnerTextBox().Text = posY.Min.ToString();
+            _axisFields[AxisType.Y_AXIS][1].InnerTextBox().Text = posY.Max.ToString();
+            _axisFields[AxisType.Y_AXIS][2].InnerTextBox().Text = posY.Step.ToString();
 
         }
 
@@ -308,17 +318,17 @@ namespace App.Experiments
             var l2 = ControlFactory.CreateTextBox(StringTable.jzz(), itemWidth, 80, 0);
             var l3 = ControlFactory.CreateTextBox(StringTable.kab(), itemWidth, 80, 0);
 
-            l1.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            l1.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                this.OnAxisFieldChanged(l1.InnerTextBox, l1, axis, 0);
+                this.OnAxisFieldChanged(l1.InnerTextBox(), l1, axis, 0);
             };
-            l2.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            l2.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                this.OnAxisFieldChanged(l2.InnerTextBox, l2, axis, 1);
+                this.OnAxisFieldChanged(l2.InnerTextBox(), l2, axis, 1);
             };
-            l3.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            l3.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                this.OnAxisFieldChanged(l3.InnerTextBox, l3, axis, 2);
+                this.OnAxisFieldChanged(l3.InnerTextBox(), l3, axis, 2);
             };
 
             TextField l = l1;
@@ -353,17 +363,17 @@ namespace App.Experiments
             var l2 = ControlFactory.CreateTextBox(name + StringTable.GetString361(), itemWidth, 80, 0);
             var l3 = ControlFactory.CreateTextBox(string.Format(StringTable.kaw(), name), itemWidth, 80, 0);
 
-            l1.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            l1.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                this.UpdateParameter(l1, _series.fha()[i].fjm(), name + StringTable.GetString335());
+                this.UpdateParameter(l1, _series.Items[i].Coefficients, name + StringTable.GetString335());
             };
-            l2.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            l2.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                this.UpdateParameter(l2, _series.fha()[i].fjm(), name + StringTable.GetString361());
+                this.UpdateParameter(l2, _series.Items[i].Coefficients, name + StringTable.GetString361());
             };
-            l3.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            l3.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                this.UpdateParameter(l3, _series.fha()[i].fjm(), StringTable.iwq() + name);
+                this.UpdateParameter(l3, _series.Items[i].Coefficients, StringTable.iwq() + name);
             };
 
 
@@ -410,9 +420,9 @@ namespace App.Experiments
             {
                 var l1 = ControlFactory.CreateTextBox(StringTable.GetString247(), itemWidth, 80, 0);
 
-                l1.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+                l1.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
                 {
-                    this.UpdateParameter(l1, _series.fha()[i].fjq(), StringTable.GetString247());
+                    this.UpdateParameter(l1, _series.Items[i].BoundValues, StringTable.GetString247());
                 };
 
                 p.Controls.Add(l1);
@@ -423,13 +433,13 @@ namespace App.Experiments
                 var l1 = ControlFactory.CreateTextBox(StringTable.GetString135(), itemWidth, 80, 0);
                 var l2 = ControlFactory.CreateTextBox(StringTable.GetString136(), itemWidth, 80, 0);
 
-                l1.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+                l1.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
                 {
-                    this.UpdateParameter(l1, _series.fha()[i].fjq(), StringTable.GetString135());
+                    this.UpdateParameter(l1, _series.Items[i].BoundValues, StringTable.GetString135());
                 };
-                l2.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+                l2.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
                 {
-                    this.UpdateParameter(l2, _series.fha()[i].fjq(), StringTable.GetString136());
+                    this.UpdateParameter(l2, _series.Items[i].BoundValues, StringTable.GetString136());
                 };
 
                 p.Controls.Add(l1);
@@ -440,9 +450,9 @@ namespace App.Experiments
             {
                 var l3 = ControlFactory.CreateTextBox(StringTable.GetString304(), itemWidth, 80, 0);
 
-                l3.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+                l3.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
                 {
-                    this.UpdateParameter(l3, _series.fha()[i].fjq(), StringTable.GetString304());
+                    this.UpdateParameter(l3, _series.Items[i].BoundValues, StringTable.GetString304());
                 };
 
                 p.Controls.Add(l3);
@@ -462,14 +472,14 @@ namespace App.Experiments
             var l3 = ControlFactory.CreateTextBox(StringTable.GetString304(), itemWidth, 80, 0);
 
 
-            l2.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            l2.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                this.UpdateParameter(l2, _series.fha()[i].fjp(), StringTable.GetString247());
+                this.UpdateParameter(l2, _series.Items[i].InterceptValues, StringTable.GetString247());
             };
 
-            l3.InnerTextBox.TextChanged += (object sender, EventArgs e) =>
+            l3.InnerTextBox().TextChanged += (object sender, EventArgs e) =>
             {
-                this.UpdateParameter(l3, _series.fha()[i].fjp(), StringTable.GetString304());
+                this.UpdateParameter(l3, _series.Items[i].InterceptValues, StringTable.GetString304());
             };
 
             var p = new FlowLayoutPanel()
@@ -500,11 +510,11 @@ namespace App.Experiments
 
             if (type.Equals(AxisType.X_AXIS))
             {
-                posItem = _series.fgx();
+                posItem = _series.XAxis;
             }
             else
             {
-                posItem = _series.fgy();
+                posItem = _series.YAxis;
             }
 
             message = this.ValidateValue(box.Text, index == 2, index == 1 ? posItem.Min : float.MinValue, index == 0 ? posItem.Max : float.MaxValue);
@@ -512,8 +522,8 @@ namespace App.Experiments
             var flag = !string.IsNullOrEmpty(message);
 
 
-            field.HasError = flag;
-            field.HelperText = message;
+            field.HasError(flag);
+            field.HelperText(message);
 
 
 
@@ -576,16 +586,16 @@ namespace App.Experiments
             }
 
 
-            var p = _chart.ejc();
+            var p = _chart.GetCursorDataPoint();
 
             if (_activeToolbar.PlotType.Equals(GraphPlotType.POINT))
             {
 
-                _activeToolbar.Style.ekf(p);
+                _activeToolbar.Style.AddPoint(p);
 
-                if (_activeToolbar.Style.ekf().Count == _table.fmy())
+                if (_activeToolbar.Style.Points.Count == _table.CountSteps())
                 {
-                    _series.fha()[_activeToolbar.ColorIndex].fjg(_activeToolbar.Style.ekf());
+                    _series.Items[_activeToolbar.ColorIndex].GraphPoints = _activeToolbar.Style.Points;
                     _activeToolbar.IsLocked = true;
                     _activeToolbar = null;
                 }
@@ -597,11 +607,11 @@ namespace App.Experiments
 
                 if (_activeToolbar.Points.Count == 2)
                 {
-                    _activeToolbar.Style.eku();
-                    _activeToolbar.Style.ekf(_activeToolbar.Points);
-                    _series.fha()[_activeToolbar.ColorIndex].fjh(_activeToolbar.Points);
+                    _activeToolbar.Style.ClearPoints();
+                    _activeToolbar.Style.AddPoints(_activeToolbar.Points);
+                    _series.Items[_activeToolbar.ColorIndex].SecondaryPoints = _activeToolbar.Points;
                     _activeToolbar.IsLocked = true;
-                    _activeToolbar.Style.ekf(DashStyle.Solid);
+                    _activeToolbar.Style.DashStyle = DashStyle.Solid;
                     _activeToolbar = null;
                 }
             }
@@ -611,16 +621,16 @@ namespace App.Experiments
                 if (_activeToolbar.Points.Count == 3)
                 {
 
-                    _activeToolbar.Style.eku();
+                    _activeToolbar.Style.ClearPoints();
 
                     var z = _activeToolbar.Points[1];
                     _activeToolbar.Points[1] = _activeToolbar.Points[2];
                     _activeToolbar.Points[2] = z;
 
-                    _activeToolbar.Style.ekf(CurveGeometry.arh(_activeToolbar.Points, 200));
-                    _series.fha()[_activeToolbar.ColorIndex].fjh(_activeToolbar.Points);
+                    _activeToolbar.Style.AddPoints(CurveGeometry.QuadraticCurve(_activeToolbar.Points, 200));
+                    _series.Items[_activeToolbar.ColorIndex].SecondaryPoints = _activeToolbar.Points;
                     _activeToolbar.IsLocked = true;
-                    _activeToolbar.Style.ekf(DashStyle.Solid);
+                    _activeToolbar.Style.DashStyle = DashStyle.Solid;
                     _activeToolbar = null;
                 }
             }
@@ -631,16 +641,16 @@ namespace App.Experiments
 
                 if (_activeToolbar.Points.Count == 2)
                 {
-                    _activeToolbar.Style.eku();
-                    _activeToolbar.Style.ekf(GraphToolbar.BuildElbowPoints(_activeToolbar.Points));
-                    _series.fha()[_activeToolbar.ColorIndex].fji(_activeToolbar.Points);
+                    _activeToolbar.Style.ClearPoints();
+                    _activeToolbar.Style.AddPoints(GraphToolbar.BuildElbowPoints(_activeToolbar.Points));
+                    _series.Items[_activeToolbar.ColorIndex].SlopePoints = _activeToolbar.Points;
                     _activeToolbar.IsLocked = true;
-                    _activeToolbar.Style.ekf(DashStyle.Dot);
+                    _activeToolbar.Style.DashStyle = DashStyle.Dot;
                     _activeToolbar = null;
                 }
                 else
                 {
-                    _activeToolbar.Style.ekf(p);
+                    _activeToolbar.Style.AddPoint(p);
                 }
 
 
@@ -652,9 +662,9 @@ namespace App.Experiments
         private void RefreshChart()
         {
 
-            _chart.eim().egw(_series.fgx());
-            _chart.ein().egw(_series.fgy());
-            _chart.eil(_series.fgz());
+            _chart.GetHorizontalAxis().ApplyScale(_series.XAxis);
+            _chart.GetVerticalAxis().ApplyScale(_series.YAxis);
+            _chart.SetTitle(_series.Title);
             _chart.Invalidate();
 
         }
@@ -690,15 +700,15 @@ namespace App.Experiments
 
                 if (_activeToolbar.PlotType.Equals(GraphPlotType.POINT))
                 {
-                    _series.fha()[i].fjj().Clear();
+                    _series.Items[i].GraphPoints.Clear();
                 }
                 else if (_activeToolbar.PlotType.Equals(GraphPlotType.LINE))
                 {
-                    _series.fha()[i].fjk().Clear();
+                    _series.Items[i].SecondaryPoints.Clear();
                 }
                 else if (_activeToolbar.PlotType.Equals(GraphPlotType.SLOPE))
                 {
-                    _series.fha()[i].fjn().Clear();
+                    _series.Items[i].SlopePoints.Clear();
                 }
             }
 
@@ -722,14 +732,14 @@ namespace App.Experiments
                 return;
             }
 
-            var cursor = _chart.ejc();
+            var cursor = _chart.GetCursorDataPoint();
 
             if (_activeToolbar.PlotType.Equals(GraphPlotType.LINE) && _activeToolbar.Points.Count == 1)
             {
-                _activeToolbar.Style.eku();
-                _activeToolbar.Style.ekf(_activeToolbar.Points[0]);
-                _activeToolbar.Style.ekf(cursor);
-                _activeToolbar.Style.ekf(DashStyle.Dash);
+                _activeToolbar.Style.ClearPoints();
+                _activeToolbar.Style.AddPoint(_activeToolbar.Points[0]);
+                _activeToolbar.Style.AddPoint(cursor);
+                _activeToolbar.Style.DashStyle = DashStyle.Dash;
 
                 _chart.Invalidate();
 
@@ -738,11 +748,11 @@ namespace App.Experiments
 
             if (_activeToolbar.PlotType.Equals(GraphPlotType.QUADRATIC) && _activeToolbar.Points.Count == 2)
             {
-                _activeToolbar.Style.eku();
+                _activeToolbar.Style.ClearPoints();
                 var preview = new List<PointF>(_activeToolbar.Points);
                 preview.Add(cursor);
-                _activeToolbar.Style.ekf(CurveGeometry.arh(preview, 200));
-                _activeToolbar.Style.ekf(DashStyle.Dash);
+                _activeToolbar.Style.AddPoints(CurveGeometry.QuadraticCurve(preview, 200));
+                _activeToolbar.Style.DashStyle = DashStyle.Dash;
                 _chart.Invalidate();
 
                 return;
@@ -753,11 +763,11 @@ namespace App.Experiments
                 var o = _activeToolbar.Points[0];
                 var corner = new PointF(cursor.X, o.Y);
 
-                _activeToolbar.Style.eku();
-                _activeToolbar.Style.ekf(o);
-                _activeToolbar.Style.ekf(corner);
-                _activeToolbar.Style.ekf(cursor);
-                _activeToolbar.Style.ekf(DashStyle.Dash);
+                _activeToolbar.Style.ClearPoints();
+                _activeToolbar.Style.AddPoint(o);
+                _activeToolbar.Style.AddPoint(corner);
+                _activeToolbar.Style.AddPoint(cursor);
+                _activeToolbar.Style.DashStyle = DashStyle.Dash;
 
                 _chart.Invalidate();
 
@@ -770,14 +780,14 @@ namespace App.Experiments
 
         private void UpdateParameter(TextField field, Dictionary<string, float> values, string n)
         {
-            var v = field.InnerControl.Text;
+            var v = field.InnerControl().Text;
 
             var message = this.ValidateValue(v, false);
 
             var flag = !string.IsNullOrEmpty(message);
 
-            field.HelperText = message;
-            field.HasError = flag;
+            field.HelperText(message);
+            field.HasError(flag);
 
             if (!flag)
             {
@@ -786,12 +796,12 @@ namespace App.Experiments
             }
 
         }
-        public override void RecordUsage()
+        public override void InitializeContent()
         {
-            Dictionary<string, int> login = _definition.LoadExperiment().GetGraph().frh();
+            Dictionary<string, int> login = _definition.LoadExperiment().GetGraph().NotCounts;
             login[StringTable.ikx()] = login[StringTable.ikx()] + 1;
         }
-        public override void Release()
+        public override void ReloadContent()
         {
         }
     }

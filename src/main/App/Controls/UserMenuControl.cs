@@ -56,28 +56,28 @@ namespace App.Controls
             state.Dialog.SetTitle(StringTable.GetString949());
 
             state.FirstNameBox = state.Dialog.AddTextField(StringTable.GetString478(), 0.5f, StringTable.GetString0(), false, StringTable.GetString0());
-            state.FirstNameBox.IdleColor = Theme.TextColor;
-            state.FirstNameBox.InnerTextBox.Text = state.User.FirstName;
-            state.FirstNameBox.InnerTextBox.Tag = state.FirstNameBox;
-            state.FirstNameBox.InnerTextBox.TextChanged += new EventHandler(LoginForm.ValidateEmailInput);
+            state.FirstNameBox.IdleColor(Theme.TextColor);
+            state.FirstNameBox.InnerTextBox().Text = state.User.FirstName;
+            state.FirstNameBox.InnerTextBox().Tag = state.FirstNameBox;
+            state.FirstNameBox.InnerTextBox().TextChanged += new EventHandler(LoginForm.ValidateEmailInput);
 
             state.LastNameBox = state.Dialog.AddTextField(StringTable.GetString479(), 0.5f, StringTable.GetString0(), false, StringTable.GetString0());
-            state.LastNameBox.IdleColor = Theme.TextColor;
-            state.LastNameBox.InnerTextBox.Text = state.User.LastName;
-            state.LastNameBox.InnerTextBox.Tag = state.LastNameBox;
-            state.LastNameBox.InnerTextBox.TextChanged += new EventHandler(LoginForm.ValidateEmailInput);
+            state.LastNameBox.IdleColor(Theme.TextColor);
+            state.LastNameBox.InnerTextBox().Text = state.User.LastName;
+            state.LastNameBox.InnerTextBox().Tag = state.LastNameBox;
+            state.LastNameBox.InnerTextBox().TextChanged += new EventHandler(LoginForm.ValidateEmailInput);
 
             state.CountryBox = state.Dialog.AddComboField(StringTable.GetString480(), AppConfig.GetCountryNames().ToList(), 0.5f, StringTable.GetString0(), false, StringTable.GetString0());
-            state.CountryBox.IdleColor = Theme.TextColor;
-            state.CountryBox.InnerComboBox.Text = state.User.Country;
-            state.CountryBox.InnerComboBox.Tag = state.CountryBox;
+            state.CountryBox.IdleColor(Theme.TextColor);
+            state.CountryBox.InnerComboBox().Text = state.User.Country;
+            state.CountryBox.InnerComboBox().Tag = state.CountryBox;
 
             state.EmailBox = state.Dialog.AddTextField(StringTable.GetString466(), 0.5f, StringTable.GetString0(), false, StringTable.GetString0());
-            state.EmailBox.IdleColor = Theme.TextColor;
-            state.EmailBox.InnerTextBox.Text = state.User.Email;
-            state.EmailBox.InnerTextBox.Tag = state.EmailBox;
-            state.EmailBox.InnerTextBox.TextChanged += new EventHandler(LoginForm.ValidateUsernameInput);
-            state.EmailBox.InnerTextBox.Enabled = !state.User.IsVerified();
+            state.EmailBox.IdleColor(Theme.TextColor);
+            state.EmailBox.InnerTextBox().Text = state.User.Email;
+            state.EmailBox.InnerTextBox().Tag = state.EmailBox;
+            state.EmailBox.InnerTextBox().TextChanged += new EventHandler(LoginForm.ValidateUsernameInput);
+            state.EmailBox.InnerTextBox().Enabled = !state.User.IsVerified();
 
             state.Dialog.InsertButton(StringTable.GetString947(), null, new EventHandler(state.SaveProfile), StringTable.GetString0(), StringTable.GetString0());
             state.Dialog.AddButton(StringTable.GetString470(), null, new EventHandler(state.CloseDialog), StringTable.GetString0(), StringTable.GetString0());
@@ -123,7 +123,7 @@ namespace App.Controls
             }
         }
 
-        public void ShowVerificationResult(string json, object state)
+        public void HandleResponse(string json, object state)
         {
             VerifyCodeState codeState = new VerifyCodeState();
             codeState.Owner = this;
@@ -175,7 +175,7 @@ namespace App.Controls
             this.NotifyVerified();
         }
 
-        public void ShowMessageDialog(string json, object state)
+        public void HandleError(string json, object state)
         {
             ModalDialog dialog = ControlFactory.CreateDialog();
             dialog.SetTitle(this.dialogTitle);
@@ -202,31 +202,31 @@ namespace App.Controls
 
             internal void SaveProfile(object sender, EventArgs e)
             {
-                string text = this.FirstNameBox.InnerTextBox.Text.Trim();
-                string text2 = this.LastNameBox.InnerTextBox.Text.Trim();
-                string text3 = this.CountryBox.InnerComboBox.Text;
-                string text4 = this.EmailBox.InnerTextBox.Text.Trim();
-                if (this.FirstNameBox.HasError || this.LastNameBox.HasError || this.EmailBox.HasError || this.CountryBox.HasError)
+                string text = this.FirstNameBox.InnerTextBox().Text.Trim();
+                string text2 = this.LastNameBox.InnerTextBox().Text.Trim();
+                string text3 = this.CountryBox.InnerComboBox().Text;
+                string text4 = this.EmailBox.InnerTextBox().Text.Trim();
+                if (this.FirstNameBox.HasError() || this.LastNameBox.HasError() || this.EmailBox.HasError() || this.CountryBox.HasError())
                 {
                     return;
                 }
                 bool flag = false;
                 if (string.IsNullOrEmpty(text))
                 {
-                    this.FirstNameBox.HasError = true;
-                    this.FirstNameBox.HelperText = StringTable.GetString487();
+                    this.FirstNameBox.HasError(true);
+                    this.FirstNameBox.HelperText(StringTable.GetString487());
                     flag = true;
                 }
                 if (string.IsNullOrEmpty(text2))
                 {
-                    this.LastNameBox.HasError = true;
-                    this.LastNameBox.HelperText = StringTable.GetString487();
+                    this.LastNameBox.HasError(true);
+                    this.LastNameBox.HelperText(StringTable.GetString487());
                     flag = true;
                 }
                 if (string.IsNullOrEmpty(text3))
                 {
-                    this.CountryBox.HasError = true;
-                    this.CountryBox.HelperText = StringTable.GetString487();
+                    this.CountryBox.HasError(true);
+                    this.CountryBox.HelperText(StringTable.GetString487());
                     flag = true;
                 }
                 if (flag)
@@ -236,8 +236,8 @@ namespace App.Controls
                 UserCache cache = UserCache.GetInstance();
                 if (cache.ContainsEmail(text4) && !text4.Equals(this.User.Email))
                 {
-                    this.EmailBox.HasError = true;
-                    this.EmailBox.HelperText = StringTable.GetString489();
+                    this.EmailBox.HasError(true);
+                    this.EmailBox.HelperText(StringTable.GetString489());
                     return;
                 }
                 this.User.FirstName = text;
@@ -246,6 +246,7 @@ namespace App.Controls
                 this.User.Country = text3;
                 cache.UpdateUser(this.User);
                 this.Owner.NotifyVerified();
+                this.Owner.RunVerification();
                 this.Dialog.BeginClose();
             }
 
@@ -270,8 +271,8 @@ namespace App.Controls
                 string code = this.CodeBox.GetInnerText().Trim();
                 if (string.IsNullOrEmpty(code))
                 {
-                    this.CodeBox.HelperText = StringTable.GetString309();
-                    this.CodeBox.HasError = true;
+                    this.CodeBox.HelperText(StringTable.GetString309());
+                    this.CodeBox.HasError(true);
                     return;
                 }
                 AlvoToApi.RegisterUserWithCode(AppConfig.GetCurrentUser(), code, this.Owner, StringTable.GetString960());

@@ -59,7 +59,7 @@ namespace App.Experiments
                );
             this.cmbTask.Left = 20;
             container.Controls.Add(this.cmbTask);
-            this.cmbTask.InnerComboBox.SelectedIndexChanged += new System.EventHandler(this.FillDetailWorker_DoWork);
+            this.cmbTask.InnerComboBox().SelectedIndexChanged += new System.EventHandler(this.FillDetailWorker_DoWork);
             ko.Controls.Add(container);
 
 
@@ -90,6 +90,7 @@ namespace App.Experiments
 
         private void UpdateWorker_DoWork(object sender, EventArgs e)
         {
+            if (this.sbswTable.Document == null) return;
             LayoutHelpers.FitWebBrowserHeight(this.sbswTable, null);
         }
 
@@ -102,7 +103,7 @@ namespace App.Experiments
 
         private void FillDetailWorker_DoWork(object sender, System.EventArgs e)
         {
-            int result_id = resultIds[this.cmbTask.InnerComboBox.SelectedIndex];
+            int result_id = resultIds[this.cmbTask.InnerComboBox().SelectedIndex];
             if (result_id < 0) return;
             ControlFactory.SetBrowserHtml(sbswTable, AppConfig.GetLocalUrl(), StringTable.GetString0(), StringTable.GetString0());
             this.FillDetailWorker.RunWorkerAsync(result_id);
@@ -120,7 +121,7 @@ namespace App.Experiments
         private void UpdateGraphs(List<TELNOTIA.ExperimentResultTable> a)
         {
             resultIds = new List<int>();
-            cmbTask.InnerComboBox.Items.Clear();
+            cmbTask.InnerComboBox().Items.Clear();
             cmbTask.Visible = true;
             StageContainer.Controls.Clear();
             List<double> aggegateScores = new List<double>();
@@ -135,7 +136,7 @@ namespace App.Experiments
                 TELNOTIA.ExperimentResultTable partResult = a[n - i - 1];
                 resultIds.Add(partResult.Id);
                 DateTime dt = System.DateTime.FromFileTime(TextUtils.UnixSecondsToFileTime(partResult.EntryTimeStamp, true));
-                cmbTask.InnerComboBox.Items.Add(dt.ToString(StringTable.GetString1487()) + StringTable.GetString1488() +
+                cmbTask.InnerComboBox().Items.Add(dt.ToString(StringTable.GetString1487()) + StringTable.GetString1488() +
                     dt.ToShortTimeString());
                 DateTime dt2 = System.DateTime.FromFileTime(TextUtils.UnixSecondsToFileTime(result.EntryTimeStamp, true));
                 labels.Add(dt2.ToString(StringTable.GetString1489()));
@@ -168,7 +169,7 @@ namespace App.Experiments
             chart.AddCategorySeries(labels, graphScores, SeriesChartType.Line, StringTable.GetString1494(), true, true, new Color?(), 127);
             chart.MarkerStyle = MarkerStyle.Square;
             chart.AddCategorySeries(labels, questionScores, SeriesChartType.Line, StringTable.GetString1495(), true, true, new Color?(), 127);
-            cmbTask.InnerComboBox.SelectedIndex = 0;
+            cmbTask.InnerComboBox().SelectedIndex = 0;
         }
 
         private void UpdateWorker_WorkCompleted(object sender, RunWorkerCompletedEventArgs e)

@@ -31,11 +31,11 @@ namespace Controls
             Post(CheckUrl, payload, callback);
         }
 
-        // online purchase with the buyer's account (e-mail) and its password
-        public void PostWithDetails(string code, string account, string property, string usage, Action<ApiResponse> callback) {
+        // online purchase with the buyer's e-mail and account name (the purchase tab checks the first as an e-mail)
+        public void PostWithDetails(string email, string account, string property, string usage, Action<ApiResponse> callback) {
             Dictionary<string, string> payload = CreatePayload();
-            payload[JsonResponse.TokenKey] = code;
-            payload[JsonResponse.BuyerEmailKey] = account;
+            payload[JsonResponse.TokenKey] = account;
+            payload[JsonResponse.BuyerEmailKey] = email;
             payload[JsonResponse.PropertyKey] = property;
             payload[JsonResponse.UsageKey] = usage;
             Post(PurchaseUrl, payload, callback);

@@ -47,7 +47,7 @@ namespace App.Experiments
 
         public GroupTaskPanel(PanelHost host, TransitionBase transition, System.Action<bool> busyChanged, System.Action closed) : base(host, transition, busyChanged, closed)
         {
-            experimentCatalog = new ExperimentCatalog(AppConfig.DataFilePath(), StringTable.CatalogName());
+            experimentCatalog = new ExperimentCatalog(AppConfig.DataFilePath, StringTable.CatalogName());
         }
 
         public override Control BuildControl()
@@ -178,8 +178,8 @@ namespace App.Experiments
             int iconPadding = 8;
 
             ActionButton btn = ControlFactory.CreateButton(text, ImageExtensions.ApplyColorTint(icon, Color.White), iconWidth, 36);
-            btn.SetBackgroundColor(Theme.CanvasColor);
-            btn.SetIconPadding(iconPadding);
+            btn.FillColor(Theme.CanvasColor);
+            btn.IconPadding(iconPadding);
             con.Controls.Add(btn);
 
             return btn;
@@ -436,10 +436,10 @@ namespace App.Experiments
             
             //Setting up run lab
             ExperimentDefinition experiment = experimentCatalog.FindExperiment(labCode);
-            experiment.LoadExperiment().Settings().Apply(config);
-            experiment.LoadExperiment().Values().SetFirst(Convert.ToSingle(groupTask.GetValueFromData(StringTable.FirstValueKey())));
-            experiment.LoadExperiment().Values().SetSecond(Convert.ToSingle(groupTask.GetValueFromData(StringTable.SecondValueKey())));
-            experiment.LoadExperiment().Values().SetThird(Convert.ToSingle(groupTask.GetValueFromData(StringTable.ThirdValueKey())));
+            experiment.LoadExperiment().GetGraph().FromJson(config);
+            experiment.LoadExperiment().GetTable().SetMinValue(Convert.ToSingle(groupTask.GetValueFromData(StringTable.FirstValueKey())));
+            experiment.LoadExperiment().GetTable().SetMaxValue(Convert.ToSingle(groupTask.GetValueFromData(StringTable.SecondValueKey())));
+            experiment.LoadExperiment().GetTable().SetStepValue(Convert.ToSingle(groupTask.GetValueFromData(StringTable.ThirdValueKey())));
             //end setting up
 
             LabWindow labWindow = new LabWindow(experiment, labTitle, OnLabClosed, OnLabFinished, groupTask.GetBoolValue(StringTable.ShowResultsKey(), true));
@@ -462,7 +462,7 @@ namespace App.Experiments
                 Data = runResult.ToJson(),
                 EntryTimeStamp = TextUtils.FileTimeToUnixSeconds(DateTime.Now.ToFileTimeUtc()),
                 TaskCode = gt.Code,
-                AggregateScore = runResult.Score(),
+                AggregateScore = runResult.Score,
                 Username = AppConfig.GetCurrentUser().Username,
             };
 
@@ -479,14 +479,14 @@ namespace App.Experiments
             AlvoToApi.SubmitFeedback(AppConfig.GetCurrentUser(), Group.GroupId, gt.Code, runResult, this, StringTable.SendResultState());
         }
 
-        public void HandleDialogResult(string ss, object uploadState)
+        public void HandleResponse(string ss, object uploadState)
         {
             JsonResponse transportObject = new JsonResponse(ss);
             string state = uploadState.ToString();
 
             if (state.Equals(StringTable.SendResultState()))
             {
-                if (transportObject.Failed() || !transportObject.Success())
+                if (transportObject.Failed || !transportObject.Success)
                 {
                     ShowUploadPrompt();
                     return;
@@ -498,13 +498,13 @@ namespace App.Experiments
 
             if (state.Equals(StringTable.UploadResultState()))
             {
-                if (transportObject.Failed())
+                if (transportObject.Failed)
                 {
                     ControlFactory.ShowMessage(StringTable.ConnectionErrorMessage(), StringTable.UploadResultTitle());
                     return;
                 }
 
-                if (transportObject.Success())
+                if (transportObject.Success)
                 {
                     this.OnBusyChanged(true);
                 }
@@ -515,7 +515,7 @@ namespace App.Experiments
 
             if (state.Equals(StringTable.EditTaskState()))
             {
-                if (transportObject.Failed())
+                if (transportObject.Failed)
                 {
                     ControlFactory.ShowMessage(StringTable.ConnectionErrorMessage(), StringTable.EditTaskTitle());
                     return;
@@ -526,7 +526,7 @@ namespace App.Experiments
             }
         }
 
-        public void HandleCommandMessage(string error, object uploadState)
+        public void HandleError(string error, object uploadState)
         {
             string state = uploadState.ToString();
 
@@ -632,7 +632,7 @@ namespace App.Experiments
 
             templateContent = templateContent.Replace(StringTable.TaskTablePlaceholder(), tableContent);
 
-            ReportExporter.Export(templateContent, path);
+            ReportExporter.SaveToFile(templateContent, path);
             ControlFactory.ShowMessage(StringTable.StatisticsSavedMessage(), StringTable.StatisticsSavedTitle());
         }
 

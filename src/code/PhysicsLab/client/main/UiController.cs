@@ -80,15 +80,15 @@ namespace App.Controls
             Image copyImage = ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.copy, Color.White);
             ActionButton machineId = ControlFactory.CreateButton(title, copyImage, 400, 36);
             machineId.ImageAlign = ContentAlignment.MiddleRight;
-            machineId.bdn(padding);
-            machineId.bdn(Theme.QuaternaryColor);
+            machineId.IconPadding(padding);
+            machineId.FillColor(Theme.QuaternaryColor);
             machineId.Click += (a, b) => TextUtils.CopyToClipboard(AppConfig.MachineId);
 
             string serialText = AppConfig.IsGuestSession() ? AppConfig.LicenseMode : StringTable.jgd();
             ActionButton serial = ControlFactory.CreateButton(StringTable.jge() + serialText, copyImage, 400, 36);
             serial.ImageAlign = ContentAlignment.MiddleRight;
-            serial.bdn(padding);
-            serial.bdn(Theme.QuaternaryColor);
+            serial.IconPadding(padding);
+            serial.FillColor(Theme.QuaternaryColor);
             serial.Click += (a, b) => TextUtils.CopyToClipboard(serialText);
             Divider lblAccount = ControlFactory.CreateCaption(StringTable.ils(), 10, 4, mainUi.Width - 40, 30);
 
@@ -140,7 +140,7 @@ namespace App.Controls
             userContactMessage = tboxMessage;
             Image sendImg = ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.send, Color.White);
             contactBtn = ControlFactory.CreateButton(StringTable.jfw(), sendImg, 150, 36);
-            contactBtn.bdn(Theme.QuaternaryColor);
+            contactBtn.FillColor(Theme.QuaternaryColor);
             tboxMessage.Margin = new Padding(40, 0, 0, 0);
             contactBtn.Margin = new Padding(40, 0, 0, 0);
             lblMessage.Margin = new Padding(20, 0, 0, 0);
@@ -254,18 +254,18 @@ namespace App.Controls
             }.ShowDialog();
         }
 
-        public void OnMessageSent(string response, object state)
+        public void HandleResponse(string response, object state)
         {
             JsonResponse result = new JsonResponse(response);
             contactBtn.Enabled = true;
-            if (result.Success())
+            if (result.Success)
             {
                 userContactMessage.InnerTextBox().Text = StringTable.GetString0();
             }
             ControlFactory.ShowMessage(result.BuildDisplayText(), StringTable.jgh());
         }
 
-        public void OnMessageFailed(string response, object state)
+        public void HandleError(string response, object state)
         {
             contactBtn.Enabled = true;
             ControlFactory.ShowMessage(StringTable.jfb(), StringTable.jgh());

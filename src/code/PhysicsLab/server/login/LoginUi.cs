@@ -47,8 +47,8 @@ namespace Acoustics.Charting
             var copyImage = ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.copy, Color.White);
             ActionButton titleLbl = ControlFactory.CreateButton(title, copyImage, 400, 36);
             titleLbl.ImageAlign = ContentAlignment.MiddleRight;
-            titleLbl.bdn(8);
-            titleLbl.bdn(Theme.DarkPrimaryColor);
+            titleLbl.IconPadding(8);
+            titleLbl.FillColor(Theme.DarkPrimaryColor);
             titleLbl.Click += (a, b) => TextUtils.CopyToClipboard(AppConfig.MachineId);
             titleLbl.Left = (AccountDialog.pnlWidth - titleLbl.Width) / 2;
             titleLbl.Top = 5;
@@ -99,7 +99,7 @@ namespace Acoustics.Charting
 
             TextField emailField = ControlFactory.CreateTextBox(StringTable.ilt(), 450, 80, 4);
             ActionButton loginBtn = ControlFactory.CreateButton(StringTable.ilu(), null, 120, 36);
-            loginBtn.bdn(Theme.QuaternaryColor);
+            loginBtn.FillColor(Theme.QuaternaryColor);
             loginBtn.Click += (a, b) => login(emailField, loginBtn);
             layout.Controls.Add(emailField);
             layout.Controls.Add(loginBtn);
@@ -168,7 +168,7 @@ namespace Acoustics.Charting
             }
             registerWorker = new LicenseMonitor(register);
             registerBtn = ControlFactory.CreateButton(StringTable.ily(), null, 120, 36);
-            registerBtn.bdn(Theme.QuaternaryColor);
+            registerBtn.FillColor(Theme.QuaternaryColor);
             registerBtn.Click += (a, b) => submitRegistration(emailField, passwordField);
             layout.Controls.Add(nameField);
             layout.Controls.Add(emailField);

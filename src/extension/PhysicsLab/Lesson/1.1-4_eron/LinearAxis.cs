@@ -49,6 +49,7 @@ namespace App.Experiments
             this.lowerSplitCount = minuteSplitCount;
             this.valuePerLowerTick = 0.1F / minuteSplitCount;
 
+            this.Precision = 0.01F;
             this.Drawing = __xamlTable;
 
             // 数值计算

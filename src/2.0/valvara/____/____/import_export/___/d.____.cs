@@ -118,7 +118,7 @@ namespace App.Controls
             g.DrawImage(image, new PointF(t边距左ccp, y));
 
             int x2 = y + image.Width + t边距中ccp;
-            TextRenderer.DrawText(g, this.t上标题ccp, Theme.NormalFont(false), new Rectangle(x2, 0, this.width - x2, this.height), this.t上标题z文格式ccp, Color.Transparent, TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(g, this.t下标题ccp, Theme.NormalFont(false), new Rectangle(x2, 0, this.width - x2, this.height), this.t上标题z文格式ccp, Color.Transparent, TextFormatFlags.VerticalCenter);
             if (!string.IsNullOrEmpty(this.t下标题细节ccp))
             {
                 var rect = new Rectangle(x2,2* this.height/3-2,this.width-x2-2,this.height/3);

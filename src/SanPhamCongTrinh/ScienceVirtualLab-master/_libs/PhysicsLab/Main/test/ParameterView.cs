@@ -19,14 +19,14 @@ namespace App.Experiments
         private PictureBox previewBox;
         private Panel stagePanel;
         private ExperimentDefinition owner;
-        private FlatButton playButton;
-        private SvgSlider valueSlider;
+        private ActionButton playButton;
+        private Slider valueSlider;
         private int sliderWidth;
         private ExperimentBase state;
         private string selectedKey;
         private ComboBox choiceBox;
-        private ToggleBadge zoomButton;
-        private ToggleBadge measureButton;
+        private SvgButton zoomButton;
+        private SvgButton measureButton;
         private CheckBox toggleBox;
         private bool isRendering;
         private BackgroundWorker renderWorker;
@@ -141,13 +141,13 @@ namespace App.Experiments
 
         private void MeasureButton_Click(object sender, EventArgs e)
         {
-            state.SetIsChanged(measureButton.IsToggled());
+            state.SetIsChanged(measureButton.IsChecked);
             QueueRender();
         }
 
         private void ZoomButton_Click(object sender, EventArgs e)
         {
-            SetCursorActive(zoomButton.IsToggled(), null);
+            SetCursorActive(zoomButton.IsChecked, null);
         }
 
         private void RefreshTimer_Tick(object sender, EventArgs e)
@@ -195,12 +195,12 @@ namespace App.Experiments
             pollTimer.Enabled = true;
         }
 
-        public override void OnActivate()
+        public override void LayoutRootControl()
         {
             base.LayoutRootControl();
         }
 
-        public override void OnResume()
+        public override void OnActivated()
         {
             base.OnActivated();
             if (state.GetIsBusy())
@@ -259,7 +259,7 @@ namespace App.Experiments
             valueSlider.Top = choiceBox.Top;
             stagePanel.Controls.Add(valueSlider);
 
-            valueSlider.AddValueChanged(ValueSlider_ValueChanged);
+            valueSlider.ValueChanged += ValueSlider_ValueChanged;
             choiceBox.SelectedIndexChanged += ChoiceBox_SelectedIndexChanged;
             UpdateValueControls();
             stagePanel.Resize += StagePanel_Resize;
@@ -293,7 +293,7 @@ namespace App.Experiments
 
         private void ChoiceBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            state.GetGraph().GetItem(selectedKey).Value = choiceBox.SelectedIndex;
+            state.GetGraph().GetVariable(selectedKey).Value = choiceBox.SelectedIndex;
             if (state.GetIsBusy())
             {
                 state.OnResetting();
@@ -303,19 +303,19 @@ namespace App.Experiments
 
         private Control BuildKeySelector(int top = 0)
         {
-            List<string> keys = state.GetGraph().GetKeys();
+            List<string> keys = state.GetGraph().VariableNames;
             int height = 28;
             selectedKey = keys[0];
 
             if (keys.Count == 1)
             {
-                return new Label() { Font = Theme.MediumFont(false), TextAlign = ContentAlignment.MiddleCenter, Width = 200, Height = height, Margin = new Padding(0), Padding = new Padding(0), ForeColor = Theme.TextColor, Text = state.GetGraph().GetItem(selectedKey).FormatKey(StringTable.GetString0()), Top = top };
+                return new Label() { Font = Theme.MediumFont(false), TextAlign = ContentAlignment.MiddleCenter, Width = 200, Height = height, Margin = new Padding(0), Padding = new Padding(0), ForeColor = Theme.TextColor, Text = state.GetGraph().GetVariable(selectedKey).FormatKey(StringTable.GetString0()), Top = top };
             }
 
             FlowLayoutPanel flow = new FlowLayoutPanel() { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, FlowDirection = FlowDirection.LeftToRight, MaximumSize = new Size(200, 0), BackColor = Theme.CanvasColor, Left = 4, Top = top };
             foreach (string key in keys)
             {
-                ReadingItem item = state.GetGraph().GetItem(key);
+                ReadingItem item = state.GetGraph().GetVariable(key);
                 RadioButton option = new RadioButton() { Text = item.FormatKey(StringTable.GetString0()), Margin = new Padding(0), BackColor = Theme.CanvasColor, ForeColor = Theme.GlareColor, Font = Theme.MediumFont(false), Tag = key, AutoSize = true, Cursor = Cursors.Hand };
                 option.CheckedChanged += KeyOption_CheckedChanged;
                 option.Checked = key.Equals(selectedKey);
@@ -344,7 +344,7 @@ namespace App.Experiments
 
         private void UpdateValueControls()
         {
-            ReadingItem item = state.GetGraph().GetItem(selectedKey);
+            ReadingItem item = state.GetGraph().GetVariable(selectedKey);
             if (item.IsCategorical)
             {
                 choiceBox.Items.Clear();
@@ -356,12 +356,12 @@ namespace App.Experiments
             }
 
             float value = item.Value;
-            valueSlider.SetMinimum(0f);
-            valueSlider.SetMaximum(item.Max);
-            valueSlider.SetMinimum(item.Min);
-            valueSlider.SetSmallChange(item.Step);
-            valueSlider.SetLargeChange(item.Step);
-            valueSlider.SetValue(value);
+            valueSlider.Minimum = 0f;
+            valueSlider.Maximum = item.Max;
+            valueSlider.Minimum = item.Min;
+            valueSlider.SmallChange = item.Step;
+            valueSlider.LargeChange = item.Step;
+            valueSlider.Value = value;
             valueSlider.Visible = true;
             choiceBox.Visible = false;
         }
@@ -401,9 +401,9 @@ namespace App.Experiments
 
         private void ValueSlider_ValueChanged(object sender, EventArgs e)
         {
-            ReadingItem item = state.GetGraph().GetItem(selectedKey);
-            item.Value = valueSlider.GetValue();
-            valueSlider.Text = item.RoundedValue + StringTable.GetString0();
+            ReadingItem item = state.GetGraph().GetVariable(selectedKey);
+            item.Value = valueSlider.Value;
+            valueSlider.Text = item.RoundedValue() + StringTable.GetString0();
             if (state.GetIsBusy())
             {
                 state.OnResetting();
@@ -440,7 +440,7 @@ namespace App.Experiments
             RunNextJob();
         }
 
-        public override void OnSuspend()
+        public override void OnDeactivated()
         {
             base.OnDeactivated();
             if (isCounting)
@@ -574,13 +574,13 @@ namespace App.Experiments
             }
         }
 
-        public override void RecordUsage()
+        public override void InitializeContent()
         {
-            Dictionary<string, int> counters = owner.LoadExperiment().GetGraph().GetCounters();
+            Dictionary<string, int> counters = owner.LoadExperiment().GetGraph().NotCounts;
             counters[StringTable.GetRunCountKey()] = counters[StringTable.GetRunCountKey()] + 1;
         }
 
-        public override void DisableSlider()
+        public override void ReloadContent()
         {
             valueSlider.Enabled = false;
         }

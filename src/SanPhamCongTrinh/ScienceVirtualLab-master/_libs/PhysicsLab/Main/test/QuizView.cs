@@ -15,14 +15,14 @@ namespace App.Experiments
     class QuizView : BasePage
     {
         private ExperimentDefinition host;
-        private ExperimentBase model;
+        private TextTemplate model;
         private Panel scrollPanel;
         private FlowLayoutPanel tagFlow;
         private Divider pageCounter;
-        private FlatButton previousButton;
-        private FlatButton nextButton;
+        private ActionButton previousButton;
+        private ActionButton nextButton;
         private WebBrowser browser;
-        private InputField noteBox;
+        private ImageTextField noteBox;
         private List<StatusTile> pageTiles;
         private Image correctIcon;
         private Image wrongIcon;
@@ -81,11 +81,11 @@ namespace App.Experiments
 
             int tmpTop = 10;
             previousButton = ControlFactory.CreateButton(StringTable.GetPreviousText(), null, 120, 40);
-            previousButton.SetBackgroundColor(Theme.AmberColor);
+            previousButton.FillColor(Theme.AmberColor);
             previousButton.Top = tmpTop;
 
             nextButton = ControlFactory.CreateButton(StringTable.GetNextText(), null, 120, 40);
-            nextButton.SetBackgroundColor(Theme.WarmColor);
+            nextButton.FillColor(Theme.WarmColor);
             nextButton.Top = tmpTop;
             
             panel5.Controls.Add(previousButton);
@@ -107,7 +107,7 @@ namespace App.Experiments
 
         private void Generate()
         {
-            int count = model.GetQuiz().GetTestCount();
+            int count = model.GetModel().QuestionCount();
 
             tagFlow.Controls.Clear();
             pageTiles.Clear();
@@ -121,8 +121,8 @@ namespace App.Experiments
 
                 if (isLocked)
                 {
-                    Question q = model.GetQuiz().GetTestQuestions()[i];
-                    tb.Engaged = q.IsCorrect;
+                    Question q = model.GetModel().Questions[i];
+                    tb.Engaged = q.IsCorrect();
                     tb.ShowBorder = true;
                 }
             }
@@ -136,22 +136,22 @@ namespace App.Experiments
 
         private void _nextBtn_Click(object sender, EventArgs e)
         {
-            UpdateQuestion(model.GetQuiz().GetCurrentIndex() + 1);
+            UpdateQuestion(model.GetModel().CurrentIndex + 1);
         }
 
         private void _prevBtn_Click(object sender, EventArgs e)
         {
-            UpdateQuestion(model.GetQuiz().GetCurrentIndex() - 1);
+            UpdateQuestion(model.GetModel().CurrentIndex - 1);
         }
 
         private void UpdateQuestion(int id)
         {
             // cap nhap noi dung lua chon chinh
-            int prevId = model.GetQuiz().GetCurrentIndex();
+            int prevId = model.GetModel().CurrentIndex;
             pageTiles[prevId].Selected = false;
             pageTiles[prevId].Invalidate();
 
-            model.GetQuiz().SetCurrentIndex(id);
+            model.GetModel().CurrentIndex = id;
 
             UpdateNavButtonsState();
 
@@ -165,7 +165,7 @@ namespace App.Experiments
         private void UpdateQuestionContent()
         {
             if (!isActive) return;
-            Question q = model.GetQuiz().GetCurrentQuestion();
+            Question q = model.GetModel().CurrentQuestion();
             string result = q.Options;
             string form = StringTable.GetString0();
             if (isLocked)
@@ -175,20 +175,20 @@ namespace App.Experiments
 
             ControlFactory.SetBrowserHtml(browser, result + form, StringTable.GetString0(), StringTable.GetString0());
 
-            int current = model.GetQuiz().GetCurrentIndex() + 1;
-            int count = model.GetQuiz().GetTestCount();
+            int current = model.GetModel().CurrentIndex + 1;
+            int count = model.GetModel().QuestionCount();
             pageCounter.Text = string.Format(StringTable.GetPageFormat(), current, count);
 
-            noteBox.GetInputBox().Text = q.UserAnswer;
+            noteBox.InnerControl().Text = q.UserAnswer;
             noteBox.Enabled = !isLocked;
-            noteBox.SetImage(isLocked ? (q.IsCorrect ? correctIcon : wrongIcon) : null);
+            noteBox.PreviewImage(isLocked ? (q.IsCorrect() ? correctIcon : wrongIcon) : null);
             noteBox.Invalidate();
         }
 
         private void UpdateNavButtonsState()
         {
-            previousButton.Enabled = model.GetQuiz().GetCurrentIndex() > 0;
-            nextButton.Enabled = model.GetQuiz().GetCurrentIndex() < model.GetQuiz().GetTestCount() - 1;
+            previousButton.Enabled = model.GetModel().CurrentIndex > 0;
+            nextButton.Enabled = model.GetModel().CurrentIndex < model.GetModel().QuestionCount() - 1;
         }
 
         /// <summary>
@@ -196,12 +196,12 @@ namespace App.Experiments
         /// </summary>
         private void UpdateOptions()
         {
-            int count = model.GetQuiz().GetTestCount();
+            int count = model.GetModel().QuestionCount();
             for (int i = 0; i < count; i++)
             {
-                Question q = model.GetQuiz().GetTestQuestions()[i];
+                Question q = model.GetModel().Questions[i];
                 StatusTile tb = pageTiles[i];
-                tb.Engaged = q.IsCorrect;
+                tb.Engaged = q.IsCorrect();
                 tb.ShowBorder = true;
             }
         }
@@ -270,7 +270,7 @@ namespace App.Experiments
         private void AddAnswer(Panel holder)
         {
             noteBox = ControlFactory.CreateMultilineField(StringTable.GetAnswerCaption(), 260, 100);
-            ((TextBox)noteBox.GetInputBox()).KeyUp += fs_KeyUp;
+            ((TextBox)noteBox.InnerControl()).KeyUp += fs_KeyUp;
             noteBox.Left = 40;
 
             holder.Controls.Add(noteBox);
@@ -278,7 +278,7 @@ namespace App.Experiments
 
         private void fs_KeyUp(object sender, KeyEventArgs e)
         {
-            model.GetQuiz().GetCurrentQuestion().UserAnswer = noteBox.GetInput();
+            model.GetModel().CurrentQuestion().UserAnswer = noteBox.GetInnerText();
         }
 
         private void ftest_Resize(object sender, EventArgs e)
@@ -295,27 +295,27 @@ namespace App.Experiments
         /// <summary>
         /// Cap nhat
         /// </summary>
-        public override void OnActivate()
+        public override void LayoutRootControl()
         {
             base.LayoutRootControl();
             isActive = true;
-            UpdateQuestion(model.GetQuiz().GetCurrentIndex());
+            UpdateQuestion(model.GetModel().CurrentIndex);
         }
 
         /// <summary>
         /// Thuc hien sau khi KT xong
         /// </summary>
-        public override void RecordAnswer()
+        public override void InitializeContent()
         {
-            Question q = model.GetQuiz().GetCurrentQuestion();
+            Question q = model.GetModel().CurrentQuestion();
             q.Attempts = q.Attempts + 1;
-            Dictionary<string, int> counters = host.LoadExperiment().GetGraph().GetCounters();
+            Dictionary<string, int> counters = host.LoadExperiment().GetGraph().NotCounts;
             counters[StringTable.GetTestCountKey()] = counters[StringTable.GetTestCountKey()] + 1;
         }
 
-        public override void LockAnswers()
+        public override void ReloadContent()
         {
-            noteBox.GetInputBox().Enabled = false;
+            noteBox.InnerControl().Enabled = false;
             isLocked = true;
             UpdateOptions();
             UpdateQuestionContent();
