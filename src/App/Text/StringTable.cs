@@ -1887,5 +1887,130 @@ namespace App.Text
         public static string GetString1520() => "The value must not be more than ";
         public static string GetString1521() => "Value";
         public static string GetString1522() => " = ";
+
+        // ---- Study groups: the lab service's participant keys (stubs/labservice.py, JsonResponse) ----
+        public static string GetString233() => "entry_date";
+        public static string GetString237() => "exit";
+        public static string GetString238() => "approved";
+        public static string GetString1610() => "participant";
+
+        // ---- Study groups: group details (hn.cs) ----
+        public static string GetString602() => "Name";
+        public static string GetString1032() => "Group name";
+        public static string GetString1033() => "Private";
+        public static string GetString1034() => "Public";
+        public static string GetString1037() => "Group ID";
+        public static string GetString1590() => "Anyone with the group ID joins at once.";
+        public static string GetString1591() => "The admin approves each member who asks to join.";
+        public static string GetString1615() => "Edit group";
+        public static string GetString1616() => "Admin";
+        public static string GetString1617() => "Created on";
+
+        // ---- Study groups: members (he.cs) ----
+        public static string GetString1558() => "Manage";
+        public static string GetString1562() => "Username";
+        public static string GetString1592() => "Leave group";
+        public static string GetString1593() => "Do you want to leave the group {0}?";
+        public static string GetString1594() => "Leave";
+        public static string GetString1595() => "Status";
+        public static string GetString1596() => "Member";
+        public static string GetString1597() => "Admin";
+        public static string GetString1598() => "Blocked";
+        public static string GetString1599() => "Awaiting approval";
+        public static string GetString1600() => "May share tasks";
+        public static string GetString1601() => "The group's admin cannot be changed.";
+        public static string GetString1602() => "Member";
+        public static string GetString1603() => "Unblock";
+        public static string GetString1604() => "Approve";
+        public static string GetString1605() => "Block";
+        public static string GetString1606() => "This member has left the group.";
+        public static string GetString1607() => "Remove share access";
+        public static string GetString1608() => "Give share access";
+        public static string GetString1609() => "Remove from group";
+        public static string GetString1611() => "Approve member";
+        public static string GetString1612() => "Approve {0} as a member of the group?";
+        public static string GetString1613() => "Remove member";
+        public static string GetString1614() => "Remove {0} from the group?";
+        public static string GetString1731() => "Unblock {0}?";
+        public static string GetString1732() => "Unblock member";
+        public static string GetString1733() => "Block {0}? A blocked member no longer sees the group's tasks.";
+        public static string GetString1734() => "Block member";
+        public static string GetString1735() => "Stop {0} from sharing tasks with the group?";
+        public static string GetString1736() => "Let {0} share tasks with the group?";
+
+        // ---- Study groups: tasks (GroupTaskPanel) ----
+        public static string ConfigurationKey() => "settings";
+        public static string FirstValueKey() => "min_input";
+        public static string SecondValueKey() => "max_input";
+        public static string ThirdValueKey() => "step_input";
+        public static string ShareRunsKey() => "show_result";
+        public static string ShowResultsKey() => "show_correction";
+        public static string SendResultState() => "send_result";
+        public static string UploadResultState() => "upload_result";
+        public static string EditTaskState() => "edit_task";
+        public static string TaskSelectorLabel() => "Task";
+        public static string EditButtonText() => "Edit";
+        public static string UploadButtonText() => "Upload";
+        public static string DownloadButtonText() => "Export";
+        public static string StartTooltip() => "Run the task in the lab";
+        public static string EditTooltip() => "Edit the task";
+        public static string UploadTooltip() => "Send your result to the group";
+        public static string DownloadTooltip() => "Save the results to a file";
+        public static string ExcelMenuText() => "Excel workbook";
+        public static string StatisticsMenuText() => "HTML page";
+        public static string EditTaskTitle() => "Edit task";
+        public static string TaskTitleLabel() => "Title";
+        public static string DeadlineDateLabel() => "Deadline date";
+        public static string DeadlineTimeLabel() => "Deadline time";
+        public static string TimeFormat() => "HH:mm:ss";
+        public static string ShareRunsText() => "Members see each other's results";
+        public static string ShowResultsText() => "Members see the corrections";
+        public static string SaveButtonText() => "Save";
+        public static string TitleRequiredMessage() => "Please give the task a title.";
+        public static string CancelButtonText() => "Close";
+        public static string SharedByPrefix() => "Shared by ";
+        public static string DeadlinePrefix() => "Deadline: ";
+        public static string ResultColumnName() => "result";
+        public static string ViewButtonText() => "View";
+        public static string ResultCountFormat() => "{0} {1}{2}";
+        public static string ResultWord() => "result";
+        public static string NoResultsText() => "No results yet";
+        public static string NameColumn() => "Name";
+        public static string UsernameColumn() => "Username";
+        public static string ScoreColumn() => "Score (%)";
+        public static string DateColumn() => "Date";
+        public static string HiddenScoreText() => "Hidden";
+        public static string TaskClosedMessage() => "You have already sent a result for this task, or its deadline has passed.";
+        public static string TaskClosedTitle() => "Task closed";
+        public static string UploadResultTitle() => "Upload result";
+        public static string ConnectionErrorMessage() => "The lab service's answer could not be read. Please try again.";
+        public static string RequestFailedMessage() => "The lab service could not be reached. Check your connection and try again.";
+        public static string UploadPromptMessage() => "Your result could not be sent to the group. Send it now?";
+        public static string LaterButtonText() => "Later";
+        public static string ExcelFileFilter() => "Excel workbook (*.xlsx)|*.xlsx";
+        public static string ExcelExtension() => ".xlsx";
+        public static string ExportDoneMessage() => "The results were saved.";
+        public static string ExportDoneTitle() => "Export results";
+        public static string HtmlFileFilter() => "HTML page (*.html)|*.html";
+        public static string HtmlExtension() => ".html";
+        public static string SharedOnSeparator() => ", shared on ";
+        public static string StatisticsSavedMessage() => "The results page was saved.";
+        public static string StatisticsSavedTitle() => "Export results";
+        public static string SubmitFirstMessage() => "Send your own result first to see the others' results.";
+        public static string ResultAccessTitle() => "Results";
+        public static string ResultHiddenMessage() => "The task's author keeps the members' results hidden.";
+        public static string YourScorePattern() => "Your graph";
+        public static string YourScoreLabel() => "Member's graph";
+        public static string SharedScorePattern() => "<h2>Score</h2>";
+        public static string SharedScoreLabel() => "<h2>Member's score</h2>";
+
+        // ---- Study groups screen and results export (new: ResultsScreen, ReportExporter) ----
+        public static string GroupsTitle() => "Study groups";
+        public static string CreateGroupText() => "Create group";
+        public static string JoinGroupText() => "Join group";
+        public static string GroupTabText() => "Group";
+        public static string MembersTabText() => "Members";
+        public static string TasksTabText() => "Tasks";
+        public static string ResultsSheetName() => "Results";
     }
 }

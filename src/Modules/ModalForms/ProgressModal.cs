@@ -256,7 +256,7 @@ namespace Controls {
         {
             Opacity = Math.Max(0, Math.Min(1, Opacity + fadeDirection / (double)fadeSteps));
             // animation finished?
-            if (Opacity == 1 || Opacity == 0)
+            if ((Opacity == 1 || Opacity == 0) && (fadeDirection > 0 || Enabled))
             {
                 fadeTimer.Enabled = false;// Stop the timer
                 if (fadeDirection < 0)

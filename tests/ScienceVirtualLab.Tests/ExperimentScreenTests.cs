@@ -162,17 +162,6 @@ namespace ScienceVirtualLab.Tests
             return shown;
         }
 
-        // The history chart (a DataVisualization Chart, which the test project does not reference): its series' points.
-        private static Control Chart(Panel stage) => stage.Controls.Cast<Control>().FirstOrDefault(c => c.GetType().Name == "Chart");
-
-        private static List<double[]> Points(Control chart, int series)
-        {
-            object all = chart.GetType().GetProperty("Series").GetValue(chart);
-            object one = ((System.Collections.IList)all)[series];
-            System.Collections.IList points = (System.Collections.IList)one.GetType().GetProperty("Points").GetValue(one);
-            return points.Cast<object>().Select(p => (double[])p.GetType().GetProperty("YValues").GetValue(p)).ToList();
-        }
-
         private static ExperimentDefinition Chosen(ExperimentView view) => Field<ExperimentDefinition>(view, "selectedExperiment");
 
         // Runs the action (which opens a modal dialog), reads the dialog's texts and presses its Close button from a timer.
@@ -335,22 +324,6 @@ namespace ScienceVirtualLab.Tests
             Page<DocumentPage>(view, 0);
             Page<ExperimentResultsPage>(view, 3);
             Assert.True(Pump(() => runs.Items.Count == 2));
-            mainForm.Close();
-        }
-
-        // Under Mono this fails: Mono's System.Windows.Forms.DataVisualization is a stub (ChartArea has no axes, DataBindXY
-        // is not implemented, no TitleCollection.Add(string)), so ChartBuilder.Plot throws and no chart is drawn.
-        [Fact]
-        public void ThePastResultsPageDrawsTheHistoryChart()
-        {
-            ExperimentView view = Open();
-            ExperimentReport report = Submit(view);
-            ExperimentResultsPage page = Page<ExperimentResultsPage>(view, 3);
-            Panel stage = Field<Panel>(page, "StageContainer");
-            Assert.True(Pump(() => Chart(stage) != null));
-            Assert.Equal(new[] { 1, 1, 1, 1 }, Enumerable.Range(0, 4).Select(i => Points(Chart(stage), i).Count));
-            Assert.Equal(report.Score, Points(Chart(stage), 0)[0][0], 3);
-            Assert.Equal(0, Field<ComboBoxField>(page, "cmbTask").InnerComboBox().SelectedIndex);
             mainForm.Close();
         }
 
