@@ -2012,5 +2012,11 @@ namespace App.Text
         public static string MembersTabText() => "Members";
         public static string TasksTabText() => "Tasks";
         public static string ResultsSheetName() => "Results";
+
+        // ---- Start: reset switch, splash and main window (designer names and title) ----
+        public static string GetString503() => "SplashForm";
+        public static string GetString504() => "MainForm";
+        public static string GetString505() => "Science Virtual Lab";
+        public static string GetString510() => "--reset";
     }
 }

@@ -106,6 +106,7 @@ namespace Acoustics.Charting
             Ulultraman.Controls.Add(passwordBox);
             Ulultraman.Controls.Add(registerButton);
             Ulultraman.Controls.Add(linkLabel);
+            Ulultraman.MinimumSize = Ulultraman.GetPreferredSize(new Size(PanelMaxWidth, 0));
             form.Controls.Clear();
             form.Controls.Add(Ulultraman);
             LayoutHelpers.CenterFirstVertically(form, null);

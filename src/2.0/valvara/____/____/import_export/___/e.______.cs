@@ -104,7 +104,7 @@ namespace Experiments
         {
             if (this.t荒控件ccp == null || this.t荒控件ccp.IsDisposed) { return; }
             this.t荒控件ccp.Invalidate();
-            Graphics g = this.t荒控件ccp.CreateGraphics();
+            Graphics g = this.t荒控件ccp.IsHandleCreated ? this.t荒控件ccp.CreateGraphics() : Graphics.FromImage(new Bitmap(1, 1));
             g自绘ccp(g);
         }
     }

@@ -106,7 +106,7 @@ namespace Experiments
         public override void Redraw()
         {
             this.t荒控件ccp.Invalidate();
-            Graphics g = this.t荒控件ccp.CreateGraphics();
+            Graphics g = this.t荒控件ccp.IsHandleCreated ? this.t荒控件ccp.CreateGraphics() : Graphics.FromImage(new Bitmap(1, 1));
             g自绘ccp(g);
         }
     }
