@@ -55,8 +55,9 @@ def load_state():
 def save_state():
     STATE["revision"] += 1
     if STATE_FILE:
-        with open(STATE_FILE, "w") as f:
+        with open(STATE_FILE + ".tmp", "w") as f:
             json.dump(STATE, f, indent=1)
+        os.replace(STATE_FILE + ".tmp", STATE_FILE)
 
 
 def find(table, **keys):

@@ -1,12 +1,5 @@
-using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
-using Acoustics.Charting;
-using App.Text;
 using TELNOTIA;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
@@ -34,7 +27,7 @@ namespace ScienceVirtualLab.Tests
 
         // As the experiments screen does: the catalog in plab/experiment beside the program.
         static ExperimentCatalog Catalog() =>
-            new ExperimentCatalog(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "plab", "experiment"), StringTable.GetString965());
+            new ExperimentCatalog(Path.Combine(Folder, "plab", "experiment"), StringTable.GetString965());
 
         static List<ExperimentDefinition> Entries() => Catalog().TopicGroups.Values.SelectMany(list => list).ToList();
 
@@ -66,14 +59,6 @@ namespace ScienceVirtualLab.Tests
             lab.GetGraph().NotCounts[StringTable.GetString440()] = 60;
             lab.GetGraph().NotCounts[StringTable.GetString441()] = 30;
             return definition;
-        }
-
-        static void UseFreshTemplate()
-        {
-            string folder = System.AppDomain.CurrentDomain.BaseDirectory;
-            string copy = Path.Combine(folder, "svldb.report.db");
-            File.Copy(Path.Combine(folder, "plab", "svldb.db"), copy, true);
-            AppDbContext.dataSource = copy;
         }
 
         [Fact]
@@ -139,7 +124,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void SavedResultIsReadBackAndTheBestQuizScoreIsKept()
         {
-            UseFreshTemplate();
+            FreshDatabase("report");
             ExperimentReport report = FinishedRun().BuildResult();
             ResultRepository.SaveExperimentResult(report, 7, "SimplePendulum_1", "mechanics");
 

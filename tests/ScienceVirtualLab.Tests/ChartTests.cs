@@ -1,8 +1,4 @@
-using System.Collections.Generic;
-using System.Drawing;
-using Acoustics.Charting;
 using Experiments;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {

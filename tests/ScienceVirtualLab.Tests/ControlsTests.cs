@@ -2,38 +2,12 @@
 // ControlFactory returns, driven through their own controls (clicks run the controls' own handlers).
 // For the lead at integration: needs the Layer 1 files, Controls.ControlFactory (BgColorDynControl.cs) out of the
 // build, and the StringTable members of helper B (dialog texts and colours).
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
-using Acoustics.Charting;
-using App.Controls;
-using App.Text;
-using Controls;
 using Experiments;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     public class ControlsTests
     {
-        private static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
-            Application.DoEvents();
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child)) yield return grandChild;
-            }
-        }
-
         // Two categories of two rows each, built as LessonListPage.CreateSection builds them.
         private static Accordion Build(List<object> clicked)
         {
@@ -97,34 +71,6 @@ namespace ScienceVirtualLab.Tests
             Assert.Equal(1, accordion.GetSelectedItemIndex());
         }
 
-        // Shows the dialog modally and, from a timer in its modal loop, clicks the footer button with that text.
-        private static bool ShowAndPress(Action show, string buttonText)
-        {
-            bool pressed = false, forced = false;
-            int ticks = 0;
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                ModalDialog dialog = Application.OpenForms.OfType<ModalDialog>().LastOrDefault();
-                if (dialog == null || ++ticks < 3) return;
-                ActionButton button = All(dialog).OfType<ActionButton>().FirstOrDefault(b => b.Text == buttonText);
-                if (button != null && !pressed)
-                {
-                    pressed = true;
-                    Click(button);
-                }
-                else if (ticks > 100)
-                {
-                    forced = true;
-                    dialog.Close();
-                }
-            };
-            timer.Start();
-            show();
-            timer.Stop();
-            return pressed && !forced;
-        }
-
         [Fact]
         public void DialogRunsTheHandlerOfThePressedButtonAndCloses()
         {
@@ -171,8 +117,7 @@ namespace ScienceVirtualLab.Tests
             bar.Items.AddRange(new[] { "Theory", "Exploration", "Quiz" });
             string seen = null;
             bar.MouseClick += (s, e) => seen = bar.SelectedItem;
-            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 250, 10, 0) });
+            Raise(bar, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 250, 10, 0), pump: false);
             Assert.Equal("Quiz", seen);
             Assert.Equal(2, bar.SelectedIndex);
         }
@@ -188,8 +133,7 @@ namespace ScienceVirtualLab.Tests
             slider.ValueChanged += (s, e) => changes++;
             slider.DrawToBitmap(new Bitmap(500, 60), new Rectangle(0, 0, 500, 60));
 
-            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(slider, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 260, 40, 0) });
+            Raise(slider, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 260, 40, 0), pump: false);
             Assert.Equal(6f, slider.Value);
             Assert.Equal(1, changes);
             slider.Value = 50f;

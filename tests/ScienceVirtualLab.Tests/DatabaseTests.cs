@@ -1,26 +1,13 @@
-using System.IO;
-using Acoustics.Charting;
 using TELNOTIA;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     public class DatabaseTests
     {
-        // As AppConfig.InitializeConfiguration does: copy plab/svldb.db from beside the program and point the context at the copy.
-        private static void UseFreshTemplate()
-        {
-            string folder = System.AppDomain.CurrentDomain.BaseDirectory;
-            string template = Path.Combine(folder, "plab", "svldb.db");
-            string copy = Path.Combine(folder, "svldb.test.db");
-            File.Copy(template, copy, true);
-            AppDbContext.dataSource = copy;
-        }
-
         [Fact]
         public void RegisteredUserIsFoundAfterRestartAndEditedProfileIsSaved()
         {
-            UseFreshTemplate();
+            FreshDatabase("test");
             UserCache.Initialize();
             User ada = UserCache.GetInstance().AddUser("Ada", "Lovelace", "ada@lab.example.org", "UK");
             User bob = UserCache.GetInstance().AddUser("Bob", "Stone", "bob@lab.example.org", "Ghana");
@@ -46,7 +33,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void ExperimentCacheListsTheExperimentsEachUserHasResultsFor()
         {
-            UseFreshTemplate();
+            FreshDatabase("test");
             using (AppDbContext db = new AppDbContext())
             {
                 db.ExperimentResultTable.Add(new ExperimentResultTable { UserId = 1, ExperimentId = "Simple pendulum_1" });

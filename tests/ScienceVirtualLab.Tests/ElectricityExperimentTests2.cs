@@ -1,23 +1,10 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
-using System.Reflection;
-using Acoustics.Charting;
-using App.Controls;
 using App.Experiments;
-using App.Text;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     // Electricity experiments 7-12: made as SeriesFactory makes them, scene loaded, switch closed, physics checked.
     public class ElectricityExperimentTests2
     {
-        static string Scene(string title) => ElectricityExperimentTests1.Scene(title);
-
-        static float Meter(ExperimentBase lab, string field) => ElectricityExperimentTests1.Meter(lab, field);
-
         // Opens the scene, moves the sliders, and checks the meter: zero with the switch open, the circuit's value closed.
         static void Run(ExperimentBase lab, string title, string meter, float closedReading, float tolerance, params float[] sliders)
         {
@@ -37,7 +24,7 @@ namespace ScienceVirtualLab.Tests
         // Made as the catalog makes it: SeriesFactory by the number after the title's last '_'.
         static ExperimentBase Make<T>(int number, string title)
         {
-            ExperimentBase lab = SeriesFactory.CreateSeries(number, Scene(title));
+            ExperimentBase lab = SeriesFactory.CreateSeries(number, Scene("electricity", title));
             Assert.IsType<T>(lab);
             return lab;
         }
@@ -45,8 +32,8 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void SeriesFactoryKnowsTwelveExperiments()
         {
-            Assert.IsType<ResistanceExperiment>(SeriesFactory.CreateSeries(1, Scene("ShuntedWireCurrent_7")));
-            Assert.Null(SeriesFactory.CreateSeries(13, Scene("ShuntedWireCurrent_7")));
+            Assert.IsType<ResistanceExperiment>(SeriesFactory.CreateSeries(1, Scene("electricity", "ShuntedWireCurrent_7")));
+            Assert.Null(SeriesFactory.CreateSeries(13, Scene("electricity", "ShuntedWireCurrent_7")));
         }
 
         static float Area(float diameterMm) => (float)(Math.PI * diameterMm * diameterMm / 4 / 1e6);

@@ -1,9 +1,4 @@
-using System.Collections.Generic;
-using System.Drawing;
-using Acoustics.Charting;
-using App.Controls;
 using Experiment;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {

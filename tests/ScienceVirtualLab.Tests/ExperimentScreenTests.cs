@@ -2,161 +2,50 @@
 // progress screen (ProgressScreen), driven as a user drives them: the accordion's rows, the page bar, the fields and
 // the buttons. No licence key: only the free sample SimplePendulum_1 (and MomentOfInertia_11) open fully.
 // Fresh database copy, a signed-in user. Modal dialogs are answered from a timer.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
-using System.Threading;
-using System.Windows.Forms;
-using Acoustics.Charting;
-using App.Controls;
 using App.Experiments;
-using App.Text;
-using Controls;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     public class ExperimentScreenTests
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         private readonly int userId;
         private Form mainForm;
-        private HtmlRecorder document, resources, details;
+        private BrowserStandIn document, resources, details;
 
         public ExperimentScreenTests()
         {
             AppConfig.InitializeConfiguration();
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            string copy = Path.Combine(folder, "svldb.experiments.db");
-            File.Copy(Path.Combine(folder, "plab", "svldb.db"), copy, true);
-            AppDbContext.dataSource = copy;
+            FreshDatabase("experiments");
             UserCache.Initialize();
-            userId = UserCache.GetInstance().AddUser("Ada", "Lovelace", "ada@lab.example.org", "Ghana").Id;
-            AppConfig.SetUserId(userId);
+            userId = SignIn("Ada", "Lovelace", "ada@lab.example.org").Id;
             Assert.False(AppConfig.IsGuestSession());
         }
 
-        private static T Field<T>(object owner, string name)
-        {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, Private);
-                if (field != null) return (T)field.GetValue(owner);
-            }
-            throw new MissingFieldException(name);
-        }
-
-        private static void Invoke(Control control, string method, EventArgs args)
-        {
-            typeof(Control).GetMethod(method, Private).Invoke(control, new object[] { args });
-            Application.DoEvents();
-        }
-
-        private static void Click(Control control) => Invoke(control, "OnClick", EventArgs.Empty);
-
-        private static bool Pump(Func<bool> done, int milliseconds = 10000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            return done();
-        }
-
-        private static IEnumerable<Control> All(Control root)
-        {
-            foreach (Control child in root.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child)) yield return grandChild;
-            }
-        }
-
-        // Mono's WebBrowser writes the HTML it is given into its engine's document (the null engine here has none, so
-        // the HTML is dropped): this stand-in in front of the engine gives it an empty document whose root element keeps
-        // the last HTML written, so the test reads what the page gave its browser.
-        private class HtmlRecorder : RealProxy
-        {
-            private readonly object engine; // null for the stand-in document and its nodes
-            private readonly HtmlRecorder owner;
-            public string Html = "";
-
-            private HtmlRecorder(Type type, object engine, HtmlRecorder owner) : base(type)
-            {
-                this.engine = engine;
-                this.owner = owner ?? this;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                IMethodCallMessage call = (IMethodCallMessage)message;
-                MethodInfo method = (MethodInfo)call.MethodBase;
-                object result = engine == null ? null : method.Invoke(engine, call.Args);
-                if (call.MethodName == "set_OuterHTML") owner.Html = (string)call.Args[0];
-                else if (result == null && method.ReturnType.IsInterface && (engine == null || call.MethodName == "get_Document"))
-                    result = new HtmlRecorder(method.ReturnType, null, owner).GetTransparentProxy();
-                else if (engine == null && method.ReturnType.IsValueType && method.ReturnType != typeof(void))
-                    result = Activator.CreateInstance(method.ReturnType);
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-
-            public static HtmlRecorder Attach(WebBrowser browser)
-            {
-                FieldInfo host = typeof(WebBrowserBase).GetField("webHost", Private);
-                HtmlRecorder recorder = new HtmlRecorder(host.FieldType, host.GetValue(browser), null);
-                host.SetValue(browser, recorder.GetTransparentProxy());
-                return recorder;
-            }
-        }
-
-        // The window as MainForm builds it: a menu panel and a content panel joined by a PanelHost.
-        private PanelHost Host()
+        // The window as MainForm builds it, with a WinForms synchronization context as in the program.
+        private PanelHost Window()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            mainForm = new Form { Width = 1280, Height = 800 };
-            Panel menuPanel = new Panel { Width = 1280, Height = SideMenu.GetMenuHeight() };
-            Panel contentPanel = new Panel { Width = 1280, Height = 700, Top = menuPanel.Height };
-            mainForm.Controls.Add(menuPanel);
-            mainForm.Controls.Add(contentPanel);
-            PanelHost host = new PanelHost(contentPanel, menuPanel);
-            mainForm.Show();
-            return host;
+            return Host(out mainForm);
         }
 
         private ExperimentView Open()
         {
-            ExperimentView view = new ExperimentView(Host(), ScreenBase.CreateSlideTransition(1));
-            document = HtmlRecorder.Attach((WebBrowser)Field<Control>(Field<PageBase>(view, "documentPage"), "rootControl"));
-            resources = HtmlRecorder.Attach((WebBrowser)Field<Control>(Field<PageBase>(view, "resourcePage"), "rootControl"));
-            details = HtmlRecorder.Attach(Field<WebBrowser>(Field<PageBase>(view, "resultsPage"), "sbswTable"));
+            ExperimentView view = new ExperimentView(Window(), ScreenBase.CreateSlideTransition(1));
+            document = BrowserStandIn.Attach((WebBrowser)Field<Control>(Field<PageBase>(view, "documentPage"), "rootControl"));
+            resources = BrowserStandIn.Attach((WebBrowser)Field<Control>(Field<PageBase>(view, "resourcePage"), "rootControl"));
+            details = BrowserStandIn.Attach(Field<WebBrowser>(Field<PageBase>(view, "resultsPage"), "sbswTable"));
             view.Open();
             Application.DoEvents();
             return view;
         }
 
-        // A section's view holds its divider, its header and the panel of its rows.
-        private static void Choose(ExperimentView view, int section, int row)
-        {
-            Accordion accordion = Field<Accordion>(view, "experimentAccordion");
-            Control panel = Field<Control>(accordion, "panel");
-            if (!accordion.Sections[section].IsExpanded)
-            {
-                Click(panel.Controls[section].Controls[1]);
-            }
-            Click(panel.Controls[section].Controls[2].Controls[row]);
-        }
+        private static void Choose(ExperimentView view, int section, int row) => ChooseRow(Field<Accordion>(view, "experimentAccordion"), section, row);
 
         // Pages: 0 document (aim, principle, procedure), 1 parameters, 2 resources (theory), 3 past results.
         private static T Page<T>(ExperimentView view, int page) where T : PageBase
         {
             SegmentedBar bar = Field<SegmentedBar>(view, "pageSelector");
-            Invoke(bar, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, bar.Width * (2 * page + 1) / 8, bar.Height / 2, 0));
+            Raise(bar, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, bar.Width * (2 * page + 1) / 8, bar.Height / 2, 0));
             T shown = (T)Field<List<PageBase>>(view, "pages")[page];
             Pump(() => shown.IsActive());
             return shown;
@@ -168,20 +57,13 @@ namespace ScienceVirtualLab.Tests
         private static string Dialog(Action show)
         {
             string texts = null;
-            int ticks = 0;
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
+            AnswerDialog(show, dialog =>
             {
-                ModalDialog dialog = Application.OpenForms.OfType<ModalDialog>().LastOrDefault();
-                if (dialog == null || ++ticks < 3 || texts != null) return;
                 texts = dialog.GetTitle() + "|" + string.Join("|", All(dialog).OfType<Label>().Select(l => l.Text));
-                timer.Stop();
                 Click(All(dialog).OfType<ActionButton>().First(b => b.Text == StringTable.GetString456()));
-            };
-            timer.Start();
-            show();
-            timer.Stop();
-            Pump(() => !Application.OpenForms.OfType<ModalDialog>().Any(), 3000);
+                return true;
+            });
+            Pump(() => !Application.OpenForms.OfType<ModalDialog>().Any(), 3);
             return texts;
         }
 
@@ -291,7 +173,7 @@ namespace ScienceVirtualLab.Tests
         {
             ExperimentDefinition sample = Chosen(view);
             ExperimentReport report = sample.BuildResult();
-            typeof(ExperimentView).GetMethod("SaveResult", Private).Invoke(view, new object[] { sample.Title, report });
+            Call(view, "SaveResult", sample.Title, report);
             return report;
         }
 
@@ -355,8 +237,8 @@ namespace ScienceVirtualLab.Tests
                 context.SaveChanges();
             }
 
-            Experiments.ProgressScreen screen = new Experiments.ProgressScreen(Host(), ScreenBase.CreateSlideTransition(1));
-            HtmlRecorder progress = HtmlRecorder.Attach(Field<WebBrowser>(screen, "browser"));
+            Experiments.ProgressScreen screen = new Experiments.ProgressScreen(Window(), ScreenBase.CreateSlideTransition(1));
+            BrowserStandIn progress = BrowserStandIn.Attach(Field<WebBrowser>(screen, "browser"));
             screen.Open();
             string vernier = string.Format(StringTable.GetString813(), "Vernier Caliper", 12, StringTable.GetString452());
             Assert.True(Pump(() => progress.Html.Contains(vernier)), progress.Html);

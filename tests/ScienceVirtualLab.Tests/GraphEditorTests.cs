@@ -1,20 +1,8 @@
 // The graph page of the lab window (GraphEditorPanel), made as LabWindow makes it and driven as a user drives it:
 // the axis fields are typed into, the toolbars' draw buttons clicked, and the chart clicked where the readings lie
 // (the mouse is moved there and pressed; the chart reads the cursor, as it does for a user).
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
-using Acoustics.Charting;
-using App.Controls;
 using App.Experiments;
-using App.Text;
-using Controls;
 using Experiments;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
@@ -25,13 +13,9 @@ namespace ScienceVirtualLab.Tests
         private FlowLayoutPanel options;
         private ExperimentBase lab;
 
-        // As DatabaseTests: a fresh copy of plab/svldb.db for the context.
         public GraphEditorTests()
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            string copy = Path.Combine(folder, "svldb.test.db");
-            File.Copy(Path.Combine(folder, "plab", "svldb.db"), copy, true);
-            AppDbContext.dataSource = copy;
+            FreshDatabase("test");
         }
 
         public void Dispose()
@@ -98,17 +82,11 @@ namespace ScienceVirtualLab.Tests
             }
         }
 
-        private static void Call(Control control, string method, EventArgs e)
-        {
-            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
-            Application.DoEvents();
-        }
-
         // The draw button of the n-th toolbar (points, line or curve, slope).
         private void Draw(int toolbar)
         {
             Control surface = options.Controls.Cast<Control>().Where(c => c.Controls.OfType<SvgButton>().Any()).ElementAt(toolbar);
-            Call(surface.Controls.OfType<SvgButton>().ElementAt(1), "OnClick", EventArgs.Empty);
+            Raise(surface.Controls.OfType<SvgButton>().ElementAt(1), "OnClick", EventArgs.Empty);
         }
 
         // A click on the chart at the pixel where a value lies; returns the value the chart reads there.
@@ -118,10 +96,10 @@ namespace ScienceVirtualLab.Tests
             var pixel = new Point((int)Math.Round((x - o.X) / (u.X - o.X)), (int)Math.Round((y - o.Y) / (u.Y - o.Y)));
             Cursor.Position = chart.PointToScreen(pixel);
             var e = new MouseEventArgs(MouseButtons.Left, 1, pixel.X, pixel.Y, 0);
-            Call(chart, "OnMouseMove", e);
-            Call(chart, "OnMouseDown", e);
-            Call(chart, "OnMouseUp", e);
-            Call(chart, "OnClick", EventArgs.Empty);
+            Raise(chart, "OnMouseMove", e);
+            Raise(chart, "OnMouseDown", e);
+            Raise(chart, "OnMouseUp", e);
+            Raise(chart, "OnClick", EventArgs.Empty);
             return chart.ToDataPoint(pixel);
         }
 

@@ -1,11 +1,4 @@
 using System.Collections;
-using System.Drawing;
-using System.IO;
-using System.Reflection;
-using Acoustics.Charting;
-using App.Text;
-using Experiments;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
@@ -19,17 +12,6 @@ namespace ScienceVirtualLab.Tests
                 Assert.Equal(300, System.Math.Max(bitmap.Width, bitmap.Height));
             }
             return lab;
-        }
-
-        static string Scene(string topic, string title)
-        {
-            string folder = Path.GetDirectoryName(typeof(HeatWavesExperimentTests).Assembly.Location);
-            return Path.Combine(folder, "plab", "experiment", "svgs", topic, title + ".svg");
-        }
-
-        static object Field(object lab, string name)
-        {
-            return lab.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lab);
         }
 
         static void Set(ExperimentBase lab, string key, float value)
@@ -50,7 +32,7 @@ namespace ScienceVirtualLab.Tests
             }
             lab.UpdateView();
             // 200 g at 100 °C (c 420) into 150 g of water at 28 °C (c 4184) in a 188 J/°C calorimeter
-            Assert.Equal(34.72f, (float)Field(lab, "waterTemperature"), 2);
+            Assert.Equal(34.72f, Field<float>(lab, "waterTemperature"), 2);
             Assert.Equal(34.72f, lab.CloneTable().GetResults()[StringTable.GetString1058()][0]);
             Assert.Equal(420f, lab.GetExtraValues()[0], 0);
         }
@@ -79,7 +61,7 @@ namespace ScienceVirtualLab.Tests
                 lab.UpdateView();
             }
             // bubbles shrink by 0.01 of a radius of 3 each redraw: at most 300 redraws of 6 bubbles live
-            Assert.InRange(((ICollection)Field(lab, "bubbles")).Count, 1, 6 * 301);
+            Assert.InRange(Field<ICollection>(lab, "bubbles").Count, 1, 6 * 301);
             // 10 g NaCl (58.44 g/mol, i = 2) in 200 g of water: ΔT = i·m·Kb = 0.87 °C
             Assert.Equal(100.9f, lab.CloneTable().GetResults()[StringTable.GetString1079()][0]);
             Assert.InRange(lab.GetExtraValues()[0], 0.50f, 0.52f);
@@ -99,7 +81,7 @@ namespace ScienceVirtualLab.Tests
                     lab.OnAfterRender();
                     lab.UpdateView();
                 }
-                Assert.Equal(mass == 144f, (float)Field(lab, "vibration") == (float)Field(lab, "vibrationFloor"));
+                Assert.Equal(mass == 144f, Field<float>(lab, "vibration") == Field<float>(lab, "vibrationFloor"));
             }
             Assert.Equal(3774.9f, lab.CloneTable().GetResults()[StringTable.GetString52()][3]);
             Assert.Equal(0.4f, lab.GetExtraValues()[0], 3);
@@ -111,9 +93,9 @@ namespace ScienceVirtualLab.Tests
             ExperimentBase lab = Load(LimitedQuizItemFactory.CreateLimitedQuizItem(2, Scene("waves", "ResonanceTube_2")));
             // 300 Hz at 25 °C: v = 346.2 m/s, first resonance at λ/4 = 28.85 cm (plays the sound), none at 40 cm
             Set(lab, StringTable.GetString54(), 28.85f);
-            Assert.True((bool)Field(lab, "startedPhase"));
+            Assert.True(Field<bool>(lab, "startedPhase"));
             Set(lab, StringTable.GetString54(), 40f);
-            Assert.True((bool)Field(lab, "endedPhase"));
+            Assert.True(Field<bool>(lab, "endedPhase"));
             SweepTable table = lab.CloneTable();
             Assert.Equal(22.54f, table.GetResults()[StringTable.jvb()][0]);
             Assert.Equal(67.62f, table.GetResults()[StringTable.jvc()][0]);

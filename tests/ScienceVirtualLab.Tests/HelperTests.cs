@@ -1,7 +1,3 @@
-using Acoustics.Charting;
-using Controls;
-using Xunit;
-
 namespace ScienceVirtualLab.Tests
 {
     public class HelperTests

@@ -1,9 +1,3 @@
-using System.Drawing;
-using System.Windows.Forms;
-using App.Controls;
-using App.Text;
-using Xunit;
-
 namespace ScienceVirtualLab.Tests
 {
     public class InstrumentTests
@@ -38,6 +32,11 @@ namespace ScienceVirtualLab.Tests
                 else
                 {
                     Assert.Equal(StringTable.GetString308(), text);
+                }
+                scale.CurrentStep = scale.TickCount();   // and at its full reading
+                using (Bitmap bitmap = scale.RenderBitmap(300, 300))
+                {
+                    Assert.True(bitmap.Width > 0, key);
                 }
             }
         }

@@ -1,74 +1,21 @@
 // The lab window (LabWindow) and its pages, driven through the window's own code on the free sample
 // SimplePendulum_1; the electricity experiment OhmsLaw_1 is behind the licence: the window refuses it, so its scene
 // page is made directly. Fresh database copy, a signed-in user. Modal dialogs are answered from a timer.
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Threading;
-using System.Windows.Forms;
-using Acoustics.Charting;
-using App.Controls;
 using App.Experiments;
-using App.Text;
-using Controls;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     public class LabWindowTests
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
         private readonly List<Tuple<string, ExperimentReport>> results = new List<Tuple<string, ExperimentReport>>();
         private readonly ExperimentCatalog catalog;
 
         public LabWindowTests()
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            string copy = Path.Combine(folder, "svldb.lab.db");
-            File.Copy(Path.Combine(folder, "plab", "svldb.db"), copy, true);
-            AppDbContext.dataSource = copy;
+            FreshDatabase("lab");
             UserCache.Initialize();
-            AppConfig.SetUserId(UserCache.GetInstance().AddUser("Ada", "Lovelace", "ada@lab.example.org", "Ghana").Id);
+            SignIn("Ada", "Lovelace", "ada@lab.example.org");
             catalog = new ExperimentCatalog(AppConfig.DataFilePath, StringTable.GetString965());
-        }
-
-        private static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, Private).GetValue(owner);
-        }
-
-        private static object Call(object owner, string method, params object[] args)
-        {
-            return owner.GetType().GetMethod(method, Private).Invoke(owner, args);
-        }
-
-        private static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", Private).Invoke(control, new object[] { EventArgs.Empty });
-            Application.DoEvents();
-        }
-
-        private static bool Pump(Func<bool> done, int milliseconds = 8000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            return done();
-        }
-
-        private static IEnumerable<Control> All(Control root)
-        {
-            foreach (Control child in root.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child)) yield return grandChild;
-            }
         }
 
         private LabWindow Open(string title, out Form form)
@@ -76,7 +23,7 @@ namespace ScienceVirtualLab.Tests
             ExperimentDefinition definition = catalog.FindExperiment(title);
             LabWindow window = new LabWindow(definition, definition.ResolvedPath, (s, e) => { },
                 (name, report) => results.Add(Tuple.Create(name, report)), true);
-            Form shown = form = Get<Form>(window, "form");
+            Form shown = form = Field<Form>(window, "form");
             if (shown == null) return window;
             window.Show();
             Pump(() => shown.Visible && Pages(window)[0].IsActive());
@@ -85,40 +32,20 @@ namespace ScienceVirtualLab.Tests
 
         private static List<BasePage> Pages(LabWindow window)
         {
-            return Get<List<BasePage>>(window, "pages");
+            return Field<List<BasePage>>(window, "pages");
         }
 
         private static void Step(LabWindow window, int index)
         {
-            SegmentedBar bar = Get<SegmentedBar>(window, "stepBar");
+            SegmentedBar bar = Field<SegmentedBar>(window, "stepBar");
             bar.SelectedIndex = index;
             Call(window, "OnStepClicked", bar, null);
             Pump(() => Pages(window)[index].IsActive());
         }
 
-        // Runs the action (which opens a modal dialog) and presses the dialog's button with that text from a timer.
-        private static bool Answer(Action show, string buttonText)
-        {
-            bool pressed = false;
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                ModalDialog dialog = Application.OpenForms.OfType<ModalDialog>().LastOrDefault();
-                ActionButton button = dialog == null ? null : All(dialog).OfType<ActionButton>().FirstOrDefault(b => b.Text == buttonText);
-                if (button == null || pressed) return;
-                pressed = true;
-                timer.Stop();
-                Click(button);
-            };
-            timer.Start();
-            show();
-            timer.Stop();
-            return pressed;
-        }
-
         private static Image Shown(ParameterView page)
         {
-            return Get<PictureBox>(page, "previewBox").Image;
+            return Field<PictureBox>(page, "previewBox").Image;
         }
 
         [Fact]
@@ -127,7 +54,7 @@ namespace ScienceVirtualLab.Tests
             Form form;
             LabWindow window = Open("SimplePendulum_1", out form);
             Assert.True(form.Visible);
-            Assert.Equal(new[] { "Lab", "Readings", "Graph", "Questions" }, Get<SegmentedBar>(window, "stepBar").Items);
+            Assert.Equal(new[] { "Lab", "Readings", "Graph", "Questions" }, Field<SegmentedBar>(window, "stepBar").Items);
             Assert.IsType<ParameterView>(Pages(window)[0]);
             Assert.Equal(5, Pages(window).Count);
             form.Close();
@@ -148,22 +75,22 @@ namespace ScienceVirtualLab.Tests
             Pump(() => Shown(page) != null);
 
             Image before = Shown(page);
-            Slider slider = Get<Slider>(page, "valueSlider");
+            Slider slider = Field<Slider>(page, "valueSlider");
             slider.Value = 60f;
             Assert.Equal(60f, lab.GetGraph().GetVariableAt(0).Value);
             Assert.Equal("60", slider.Text);
             Assert.True(Pump(() => Shown(page) != before), "the scene is drawn again");
 
-            ScaleBase stopwatch = Get<ScaleBase>(lab, "apparatus");
-            Click(Get<ActionButton>(page, "playButton"));
-            Assert.Equal(StringTable.GetStopText(), Get<ActionButton>(page, "playButton").Text);
+            ScaleBase stopwatch = Field<ScaleBase>(lab, "apparatus");
+            Click(Field<ActionButton>(page, "playButton"));
+            Assert.Equal(StringTable.GetStopText(), Field<ActionButton>(page, "playButton").Text);
             Assert.False(slider.Enabled);
             Assert.True(Pump(() => stopwatch.CurrentValue > 0.3f), "the stopwatch runs after the countdown");
             Image swinging = Shown(page);
             Assert.True(Pump(() => Shown(page) != swinging), "the pendulum moves");
 
-            Click(Get<ActionButton>(page, "playButton"));
-            Assert.Equal(StringTable.GetStartText(), Get<ActionButton>(page, "playButton").Text);
+            Click(Field<ActionButton>(page, "playButton"));
+            Assert.Equal(StringTable.GetStartText(), Field<ActionButton>(page, "playButton").Text);
             Assert.True(slider.Enabled);
             form.Close();
         }
@@ -183,10 +110,10 @@ namespace ScienceVirtualLab.Tests
             Pump(() => Shown(page) != null);
 
             ExperimentBase lab = definition.LoadExperiment();
-            ScaleBase ammeter = Get<ScaleBase>(lab, "ammeter");
+            ScaleBase ammeter = Field<ScaleBase>(lab, "ammeter");
             Assert.Equal(0f, ammeter.CurrentValue);
             Image before = Shown(page);
-            Get<CheckBox>(page, "toggleBox").Checked = true;
+            Field<CheckBox>(page, "toggleBox").Checked = true;
             Assert.True(lab.GetIsLocked());
             Assert.True(Pump(() => Shown(page) != before), "the scene is drawn again");
             Assert.True(ammeter.CurrentValue > 0f, "the ammeter reads a current");
@@ -206,7 +133,7 @@ namespace ScienceVirtualLab.Tests
             Assert.Equal(lab0 + 1, counters["Lab"]);
 
             Step(window, 1);
-            DataGridView grid = Get<DataGridView>(Pages(window)[1], "grid");
+            DataGridView grid = Field<DataGridView>(Pages(window)[1], "grid");
             Assert.Equal(lab.GetTable().CountSteps(), grid.Rows.Count);
             grid.Rows[0].Cells[2].Value = "12.5";
             Assert.Equal("12.5", lab.GetTable().GetValueText(1, 0));
@@ -229,30 +156,30 @@ namespace ScienceVirtualLab.Tests
             ExperimentDefinition definition = catalog.FindExperiment("SimplePendulum_1");
             Step(window, 3);
             QuizView quiz = (QuizView)Pages(window)[3];
-            TextBox answer = (TextBox)Get<ImageTextField>(quiz, "noteBox").InnerControl();
-            ActionButton next = Get<ActionButton>(quiz, "nextButton");
+            TextBox answer = (TextBox)Field<ImageTextField>(quiz, "noteBox").InnerControl();
+            ActionButton next = Field<ActionButton>(quiz, "nextButton");
             List<Question> questions = definition.BuildTable().GetModel().Questions;
             foreach (string text in new[] { "1", "", "", "no" })
             {
                 answer.Text = text;
-                typeof(Control).GetMethod("OnKeyUp", Private).Invoke(answer, new object[] { new KeyEventArgs(Keys.O) });
+                Raise(answer, "OnKeyUp", new KeyEventArgs(Keys.O), pump: false);
                 if (next.Enabled) Click(next);
             }
             Assert.Equal("no", questions[3].UserAnswer);
-            Assert.Equal("Question 4 of 4", Get<Divider>(quiz, "pageCounter").Text);
+            Assert.Equal("Question 4 of 4", Field<Divider>(quiz, "pageCounter").Text);
 
             // "No" keeps the run open
-            Assert.True(Answer(() => Call(window, "OnSubmitClicked", null, EventArgs.Empty), StringTable.GetString452()), "no");
+            Assert.True(ShowAndPress(() => Call(window, "OnSubmitClicked", null, EventArgs.Empty), StringTable.GetString452()), "no");
             Assert.Empty(results);
             Assert.True(answer.Enabled);
 
-            Assert.True(Answer(() => Call(window, "OnSubmitClicked", null, EventArgs.Empty), StringTable.GetString451()), "yes");
+            Assert.True(ShowAndPress(() => Call(window, "OnSubmitClicked", null, EventArgs.Empty), StringTable.GetString451()), "yes");
             Assert.True(Pump(() => results.Count == 1), "handed");
             Assert.False(answer.Enabled);
-            Assert.False(Get<Slider>(Pages(window)[0], "valueSlider").Enabled);
-            Assert.False(Get<DataGridView>(Pages(window)[1], "grid").Enabled);
-            Assert.Equal(new[] { false, false, false, true }, Get<List<StatusTile>>(quiz, "pageTiles").Select(t => t.Engaged));
-            Assert.Equal("Result", Get<SegmentedBar>(window, "stepBar").SelectedItem);
+            Assert.False(Field<Slider>(Pages(window)[0], "valueSlider").Enabled);
+            Assert.False(Field<DataGridView>(Pages(window)[1], "grid").Enabled);
+            Assert.Equal(new[] { false, false, false, true }, Field<List<StatusTile>>(quiz, "pageTiles").Select(t => t.Engaged));
+            Assert.Equal("Result", Field<SegmentedBar>(window, "stepBar").SelectedItem);
             Assert.True(Pump(() => Pages(window)[4].IsActive()), "result page");
 
             ExperimentReport report = results[0].Item2;
@@ -277,7 +204,7 @@ namespace ScienceVirtualLab.Tests
                 catch (InvalidOperationException) { dialog.Close(); } // never left blocking
             };
             timer.Start();
-            Click(All(Get<Panel>(Pages(window)[4], "toolbarPanel")).OfType<ActionButton>().Single());
+            Click(All(Field<Panel>(Pages(window)[4], "toolbarPanel")).OfType<ActionButton>().Single());
             timer.Stop();
             string html = File.ReadAllText(path + StringTable.GetString1547());
             Assert.Equal(report.RenderTemplate(ScienceVirtualLab.Properties.Resources.result_template, true), html); // the scored report, corrections shown
@@ -292,15 +219,15 @@ namespace ScienceVirtualLab.Tests
             ExperimentDefinition definition = catalog.FindExperiment("SimplePendulum_1");
             LabWindow window = new LabWindow(definition, definition.ResolvedPath, (s, e) => { },
                 (name, report) => results.Add(Tuple.Create(name, report)), true);
-            form = Get<Form>(window, "form");
+            form = Field<Form>(window, "form");
             definition.LoadExperiment().GetGraph().IsTimed = true;
             definition.LoadExperiment().GetGraph().TimeLimit = 2;
             window.Show();
 
-            Assert.True(Pump(() => results.Count == 1, 10000), "submitted at zero");
-            Assert.Equal("00:00:00", typeof(LabelBase).GetField("tText文本ccp", Private).GetValue(Get<IMenuEntry>(window, "timerItem")));
-            Assert.Equal("Result", Get<SegmentedBar>(window, "stepBar").SelectedItem);
-            Assert.False(Get<System.Windows.Forms.Timer>(window, "timer").Enabled);
+            Assert.True(Pump(() => results.Count == 1), "submitted at zero");
+            Assert.Equal("00:00:00", Field<string>(Field<IMenuEntry>(window, "timerItem"), "tText文本ccp"));
+            Assert.Equal("Result", Field<SegmentedBar>(window, "stepBar").SelectedItem);
+            Assert.False(Field<System.Windows.Forms.Timer>(window, "timer").Enabled);
             Assert.True(definition.LoadExperiment().GetGraph().IsDirty);
             form.Close();
         }
@@ -311,7 +238,7 @@ namespace ScienceVirtualLab.Tests
             Form form;
             LabWindow window = Open("SimplePendulum_1", out form);
             Call(window, "OnCalculatorClicked", null, EventArgs.Empty);
-            CalculatorForm calculator = Get<ExpressionWrapper>(window, "calculator").Inner;
+            CalculatorForm calculator = Field<ExpressionWrapper>(window, "calculator").Inner;
             Form calculatorWindow = calculator.Window2;
             Assert.True(Pump(() => calculatorWindow.Visible));
 

@@ -1,12 +1,4 @@
-using System.IO;
-using System.Linq;
-using System.Threading;
 using System.Xml.Linq;
-using Acoustics.Charting;
-using App.Controls;
-using App.Text;
-using Controls;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {

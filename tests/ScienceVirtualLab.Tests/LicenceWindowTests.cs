@@ -1,71 +1,10 @@
 // The licence window (AccountDialog) driven as a user drives it, against the licence server's replacement
 // (stubs/licenceserver.py, which refuses everything) and a fresh database. The window is built by its own
 // buildMainPanel and shown modeless (ShowAccountForm would block in ShowDialog); its tabs, fields and buttons are clicked.
-using System;
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Diagnostics;
-using System.IO;
-using System.Linq;
-using System.Net;
-using System.Reflection;
-using System.Text;
-using System.Text.RegularExpressions;
-using System.Threading;
-using System.Windows.Forms;
-using Acoustics.Charting;
-using App.Controls;
-using App.Text;
-using Controls;
-using Xunit;
-
 namespace ScienceVirtualLab.Tests
 {
     public class LicenceWindowTests : IDisposable
     {
-        // The licence server's replacement on a free port of 127.0.0.1; its request log (stderr) shows every call.
-        private sealed class Stub : IDisposable
-        {
-            private readonly List<string> output = new List<string>();
-            public readonly string Url;
-            private readonly Process process;
-
-            public Stub()
-            {
-                string root = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(root, "stubs", "licenceserver.py")))
-                    root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-                process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "licenceserver.py") + "\" 0")
-                {
-                    UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-                });
-                process.OutputDataReceived += (s, e) => { lock (output) output.Add(e.Data ?? ""); };
-                process.ErrorDataReceived += (s, e) => { lock (output) output.Add(e.Data ?? ""); };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                Assert.True(SpinWait.SpinUntil(() => Calls("listening") > 0, 20000));
-                lock (output) Url = Regex.Match(output.First(line => line.Contains("listening")), @"http://\S+").Value;
-            }
-
-            public int Calls(string text)
-            {
-                lock (output) return output.Count(line => line.Contains(text));
-            }
-
-            // What the server answers on this path (asked straight, not through the program).
-            public string Refusal(string path)
-            {
-                using (WebClient client = new WebClient())
-                    return new ApiResponse(Encoding.UTF8.GetString(client.UploadValues(Url + path, new NameValueCollection()))).GetMessage();
-            }
-
-            public void Dispose()
-            {
-                if (!process.HasExited) process.Kill();
-                process.WaitForExit();
-            }
-        }
-
         private readonly Stub server;
         private readonly SynchronizationContext oldContext = SynchronizationContext.Current;
         private Form form;
@@ -74,12 +13,10 @@ namespace ScienceVirtualLab.Tests
         public LicenceWindowTests()
         {
             AppConfig.InitializeConfiguration();
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            File.Copy(Path.Combine(folder, "plab", "svldb.db"), Path.Combine(folder, "svldb.licence.db"), true);
-            AppDbContext.dataSource = Path.Combine(folder, "svldb.licence.db");
+            FreshDatabase("licence");
             UserCache.Initialize();
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            server = new Stub();
+            server = new Stub("licenceserver.py");   // its request log shows every call
             AppConfig.LicenseServerUrl = server.Url;
         }
 
@@ -93,23 +30,12 @@ namespace ScienceVirtualLab.Tests
         // The window for a signed-in user of that country, as ShowAccountForm builds it.
         private void Open(string country)
         {
-            AppConfig.SetUserId(UserCache.GetInstance().AddUser("Ada", "Okafor", "ada@lab.example.org", country).Id);
+            SignIn("Ada", "Okafor", "ada@lab.example.org", country);
             window = new AccountDialog();
             form = new Form();
             typeof(AccountDialog).GetField("loginForm", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(window, form);
-            form.Controls.Add((Control)typeof(AccountDialog).GetMethod("buildMainPanel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, null));
+            form.Controls.Add((Control)Call(window, "buildMainPanel"));
             form.Show();
-        }
-
-        private static IEnumerable<Control> All(Control control)
-        {
-            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-        }
-
-        private static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
-            Application.DoEvents();
         }
 
         private string[] TabNames()
@@ -121,17 +47,11 @@ namespace ScienceVirtualLab.Tests
         private Control Tab(string name)
         {
             Click(All(form).OfType<Label>().Single(label => label.Text == name && label.Parent.Height == 50));
-            Panel content = (Panel)typeof(AccountDialog).GetField("contentPanel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
-            return content.Controls.Cast<Control>().Single();
+            return Field<Panel>(window, "contentPanel").Controls.Cast<Control>().Single();
         }
 
-        // Pumps the window's messages until the condition holds (false after 20 s: the window hangs).
-        private static bool Until(Func<bool> condition, int seconds = 20)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(10); }
-            return condition();
-        }
+        // What the server answers on this path (asked straight, not through the program).
+        private string Refusal(string path) => new ApiResponse(server.Post(path)).GetMessage();
 
         // Types a key and presses Activate; gives the field's message once the activator has answered.
         private static string EnterKey(Control tab, string key)
@@ -141,7 +61,7 @@ namespace ScienceVirtualLab.Tests
             field.HelperText("");
             field.InnerTextBox().Text = key;
             Click(button);
-            Assert.True(Until(() => button.Enabled && field.HelperText() != ""));
+            Assert.True(Pump(() => button.Enabled && field.HelperText() != ""));
             Assert.True(field.HasError());
             return field.HelperText();
         }
@@ -170,10 +90,10 @@ namespace ScienceVirtualLab.Tests
             // an empty key is refused at once (the activator's constructor answers before it starts)
             TextField field = tab.Controls.OfType<TextField>().Single();
             field.InnerTextBox().Text = "";
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tab.Controls.OfType<ActionButton>().Single(), new object[] { EventArgs.Empty });
+            Click(tab.Controls.OfType<ActionButton>().Single(), pump: false);
             Assert.True(field.HasError());
             Assert.Equal(StringTable.GetString309(), field.HelperText());
-            Until(() => false, 1);
+            Pump(() => false, 1);
             Assert.True(field.HasError());
             Assert.Equal(0, server.Calls("POST"));
             AssertStillLocked();
@@ -185,7 +105,7 @@ namespace ScienceVirtualLab.Tests
             Open("Ghana");
             Control tab = Tab(StringTable.ilp());
 
-            Assert.Equal(server.Refusal("/v1/licenses/pin"), EnterKey(tab, "K7QX2M9PLR"));
+            Assert.Equal(Refusal("/v1/licenses/pin"), EnterKey(tab, "K7QX2M9PLR"));
             Assert.True(SpinWait.SpinUntil(() => server.Calls("POST /v1/licenses/pin") == 2, 5000));   // the window's call and Refusal's
 
             server.Dispose();   // server down: the window reports it and is usable again
@@ -218,26 +138,20 @@ namespace ScienceVirtualLab.Tests
 
             // the refusal comes back in a message box: read it and close it from a timer in its modal loop
             string shown = null;
-            int ticks = 0;
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                ModalDialog dialog = Application.OpenForms.OfType<ModalDialog>().LastOrDefault();
-                if (dialog == null || ++ticks < 3) return;
-                shown = dialog.GetTitle() + "\n" + string.Join("\n", All(dialog).OfType<Label>().Select(label => label.Text));
-                dialog.Close();
-            };
-            timer.Start();
             account.InnerTextBox().Text = "Ada Okafor";
-            try
+            AnswerDialog(() =>
             {
                 Click(buy);
-                Assert.True(Until(() => shown != null && buy.Enabled && !Application.OpenForms.OfType<ModalDialog>().Any()));
-            }
-            finally { timer.Stop(); }
+                Assert.True(Pump(() => shown != null && buy.Enabled && !Application.OpenForms.OfType<ModalDialog>().Any()));
+            }, dialog =>
+            {
+                shown = dialog.GetTitle() + "\n" + string.Join("\n", All(dialog).OfType<Label>().Select(label => label.Text));
+                dialog.Close();
+                return true;
+            });
 
             Assert.True(SpinWait.SpinUntil(() => server.Calls("POST /v1/licenses/purchase") == 1, 5000));
-            Assert.Contains(server.Refusal("/v1/licenses/purchase"), shown);
+            Assert.Contains(Refusal("/v1/licenses/purchase"), shown);
             Assert.Contains(StringTable.ilq(), shown);
             AssertStillLocked();
         }

@@ -1,24 +1,11 @@
-using System;
-using System.Drawing;
 using System.Drawing.Imaging;
-using System.IO;
-using System.Linq;
-using Acoustics.Charting;
-using App.Text;
 using Experiments;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     // Mechanics experiments 2-6: made as PlotFactory makes them, drawn from their scenes, tables and results at the defaults.
     public class MechanicsExperimentTests1
     {
-        static string Scene(string title)
-        {
-            string folder = Path.GetDirectoryName(typeof(MechanicsExperimentTests1).Assembly.Location);
-            return Path.Combine(folder, "plab", "experiment", "svgs", "mechanics", title + ".svg");
-        }
-
         static T Loaded<T>(T lab) where T : ExperimentBase
         {
             lab.LoadFile();
@@ -43,7 +30,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void HookesLawGivesSpringConstant()
         {
-            var lab = Loaded(new MassSpringExperiment(Scene("HookesLaw_2")));
+            var lab = Loaded(new MassSpringExperiment(Scene("mechanics", "HookesLaw_2")));
             lab.GetGraph().GetVariableAt(0).Value = 200f;
             lab.UpdateView();
             SweepTable table = lab.CloneTable();
@@ -55,7 +42,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void SpringOscillationGivesSpringConstant()
         {
-            var lab = Loaded(new ForcedOscillatorExperiment(Scene("SpringOscillation_3")));
+            var lab = Loaded(new ForcedOscillatorExperiment(Scene("mechanics", "SpringOscillation_3")));
             SweepTable table = lab.CloneTable();
             Assert.Equal(2 * Math.PI * Math.Sqrt(0.05 / 10), Column(table, StringTable.GetString1057(), 0), 2);
             Assert.Equal(10f, lab.GetExtraValues()[0], 1);
@@ -64,7 +51,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void CompoundPendulumGivesGravity()
         {
-            var lab = Loaded(new SpringMassExperiment(Scene("CompoundPendulum_4")));
+            var lab = Loaded(new SpringMassExperiment(Scene("mechanics", "CompoundPendulum_4")));
             SweepTable table = lab.CloneTable();
             double h = 0.45, k2 = (1 + 0.15 * 0.15) / 12;
             Assert.Equal(45f, Column(table, StringTable.GetString122(), 0));
@@ -75,7 +62,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void MomentsGiveUnknownMassAndRuleMass()
         {
-            var lab = Loaded(new TippingBlockExperiment(Scene("PrincipleOfMoments_5")));
+            var lab = Loaded(new TippingBlockExperiment(Scene("mechanics", "PrincipleOfMoments_5")));
             SweepTable table = lab.CloneTable();
             Assert.Equal(90.4f, Column(table, StringTable.joq(), 0), 1);  // (43*30 + 5*25)/40 + 55
             var results = lab.GetExtraValues();
@@ -86,7 +73,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void LeverGivesRelativeDensity()
         {
-            var lab = Loaded(new TiltedSettlingPage(Scene("RelativeDensity_6")));
+            var lab = Loaded(new TiltedSettlingPage(Scene("mechanics", "RelativeDensity_6")));
             lab.GetGraph().GetVariable(StringTable.GetString1226()).Value = 1f;
             lab.UpdateView();
             Assert.Equal(8050f / 1000f, lab.GetExtraValues()[0], 1);
@@ -102,8 +89,8 @@ namespace ScienceVirtualLab.Tests
         public void LeverTipsUnlessBalanced(int number, float liquid, float second, bool level)
         {
             ExperimentBase lab = number == 5
-                ? (ExperimentBase)new TippingBlockExperiment(Scene("PrincipleOfMoments_5"))
-                : new TiltedSettlingPage(Scene("RelativeDensity_6"));
+                ? (ExperimentBase)new TippingBlockExperiment(Scene("mechanics", "PrincipleOfMoments_5"))
+                : new TiltedSettlingPage(Scene("mechanics", "RelativeDensity_6"));
             lab.LoadFile();
             var graph = lab.GetGraph();
             if (number == 6) graph.GetVariable(StringTable.GetString1226()).Value = liquid;

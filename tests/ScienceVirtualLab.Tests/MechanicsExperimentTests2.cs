@@ -1,10 +1,4 @@
-using System;
-using System.Drawing;
-using System.IO;
-using Acoustics.Charting;
-using App.Text;
 using Experiments;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
@@ -13,7 +7,7 @@ namespace ScienceVirtualLab.Tests
     {
         static T Open<T>(Func<string, T> make, string title) where T : ExperimentBase
         {
-            T e = make(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plab", "experiment", "svgs", "mechanics", title + ".svg"));
+            T e = make(Scene("mechanics", title));
             e.LoadFile();
             return e;
         }

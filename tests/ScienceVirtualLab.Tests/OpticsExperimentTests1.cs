@@ -1,10 +1,4 @@
-using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
-using Acoustics.Charting;
-using App.Text;
 using Experiments;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
@@ -14,8 +8,7 @@ namespace ScienceVirtualLab.Tests
         // (aligned pins), measuring aids on, redrawn and saved to look at.
         static T Open<T>(string title, params (string key, float value)[] sliders) where T : ExperimentBase
         {
-            string folder = Path.GetDirectoryName(typeof(OpticsExperimentTests1).Assembly.Location);
-            var lab = (T)System.Activator.CreateInstance(typeof(T), Path.Combine(folder, "plab", "experiment", "svgs", "optics", title + ".svg"));
+            var lab = (T)System.Activator.CreateInstance(typeof(T), Scene("optics", title));
             lab.LoadFile();
             foreach (var slider in sliders)
                 lab.GetGraph().GetVariable(slider.key).Value = slider.value;

@@ -1,23 +1,10 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
-using Acoustics.Charting;
-using App.Text;
 using Experiments;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     // Optics 6-11: each made as QuizItemFactory makes it, loaded, moved, measured and drawn.
     public class OpticsExperimentTests2
     {
-        static string Scene(string title)
-        {
-            string folder = Path.GetDirectoryName(typeof(OpticsExperimentTests2).Assembly.Location);
-            return Path.Combine(folder, "plab", "experiment", "svgs", "optics", title + ".svg");
-        }
-
         // Load, move the first slider to its top, show the measuring aids and draw.
         static SweepTable Run(ExperimentBase lab)
         {
@@ -52,7 +39,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void GlassBlockSinIAgainstSinRGivesIndex()
         {
-            ExperimentBase lab = QuizItemFactory.CreateQuizItem(6, Scene("GlassBlockIndex_6"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(6, Scene("optics", "GlassBlockIndex_6"));
             SweepTable table = Run(lab);
             double sinR = Math.Cos(35 * Math.PI / 180) / 1.6;
             Assert.Equal(sinR, Cell(table, StringTable.GetString1339(), 0), 2);
@@ -64,7 +51,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void GlassBlockCircleConstructionGivesIndex()
         {
-            ExperimentBase lab = QuizItemFactory.CreateQuizItem(7, Scene("GlassBlockCircle_7"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(7, Scene("optics", "GlassBlockCircle_7"));
             SweepTable table = Run(lab);
             Assert.Equal(2.4 * Sin(25), Cell(table, StringTable.GetString304(), 0), 2);
             Assert.Equal(2.4 * Sin(25) / 1.6, Cell(table, StringTable.GetString247(), 0), 2);
@@ -74,7 +61,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void BlockRayDiagramGivesIndex()
         {
-            ExperimentBase lab = QuizItemFactory.CreateQuizItem(8, Scene("BlockRayDiagram_8"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(8, Scene("optics", "BlockRayDiagram_8"));
             SweepTable table = Run(lab);
             double r = Math.Asin(Sin(10) / 1.6);
             Assert.Equal(2 * 6 * Math.Tan(r), Cell(table, StringTable.iwq(), 0), 2);
@@ -85,7 +72,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void PrismMinimumDeviationGivesIndex()
         {
-            ExperimentBase lab = QuizItemFactory.CreateQuizItem(9, Scene("PrismMinimumDeviation_9"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(9, Scene("optics", "PrismMinimumDeviation_9"));
             SweepTable table = Run(lab);
             // surface angle 15: i = 75, r = asin(sin 75 / 1.5), e = asin(1.5 sin(60 - r)), D = i + e - 60
             double r = Math.Asin(Sin(75) / 1.5) * 180 / Math.PI;
@@ -98,7 +85,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void PrismRayDiagramGivesApexAngle()
         {
-            ExperimentBase lab = QuizItemFactory.CreateQuizItem(10, Scene("PrismRayDiagram_10"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(10, Scene("optics", "PrismRayDiagram_10"));
             SweepTable table = Run(lab);
             Assert.Equal(110f, Cell(table, StringTable.DeviationKey(), 0));
             Assert.Equal(10f, Cell(table, StringTable.AngleSumKey(), 0));
@@ -108,7 +95,7 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void PrismByPinsGivesInterceptOfSixty()
         {
-            ExperimentBase lab = QuizItemFactory.CreateQuizItem(11, Scene("PrismPins_11"));
+            ExperimentBase lab = QuizItemFactory.CreateQuizItem(11, Scene("optics", "PrismPins_11"));
             SweepTable table = Run(lab);
             Assert.Equal(70f, Cell(table, StringTable.GetDeviationColumnKey(), 0));
             Assert.Equal(25f, Cell(table, StringTable.GetAngleColumnKey(), 0));

@@ -1,29 +1,15 @@
 // The sign-in window (LoginForm), driven as a user drives it: its form is shown, the fields its panel holds are
 // typed into (their TextChanged runs the window's checks), its link and buttons are clicked.
-using System;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
-using Acoustics.Charting;
-using App.Controls;
-using App.Text;
-using Controls;
-using Xunit;
-
 namespace ScienceVirtualLab.Tests
 {
     public class SignInTests
     {
         private bool signedIn;
 
-        // As DatabaseTests: a fresh copy of plab/svldb.db for the context, the user cache read from it.
+        // A fresh copy of plab/svldb.db for the context, the user cache read from it.
         public SignInTests()
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            string copy = Path.Combine(folder, "svldb.test.db");
-            File.Copy(Path.Combine(folder, "plab", "svldb.db"), copy, true);
-            AppDbContext.dataSource = copy;
+            FreshDatabase("test");
             UserCache.Initialize();
         }
 
@@ -31,43 +17,13 @@ namespace ScienceVirtualLab.Tests
         {
             LoginForm window = new LoginForm((sender, e) => { }, (sender, e) => signedIn = true);
             window.Show();
-            return (Form)typeof(LoginForm).GetField("form", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
-        }
-
-        // The controls of the window's panel, in the order the window adds them.
-        private static Control[] PanelControls(Form form)
-        {
-            return form.Controls[0].Controls.Cast<Control>().ToArray();
-        }
-
-        private static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
-            Application.DoEvents();
-        }
-
-        private static Control MainButton(Form form)
-        {
-            return PanelControls(form).Single(c => !(c is BaseInputControl) && !(c is LinkLabel));
-        }
-
-        // Register panel: first name, last name, country, e-mail.
-        private static Form ToRegister(Form form, string first, string last, string email)
-        {
-            Click(PanelControls(form).OfType<LinkLabel>().Single());
-            TextField[] fields = PanelControls(form).OfType<TextField>().ToArray();
-            fields[0].InnerTextBox().Text = first;
-            fields[1].InnerTextBox().Text = last;
-            fields[2].InnerTextBox().Text = email;
-            PanelControls(form).OfType<ComboBoxField>().Single().InnerComboBox().SelectedItem = "Ghana";
-            return form;
+            return Field<Form>(window, "form");
         }
 
         private Form SignIn(string email)
         {
             Form form = Open();
-            PanelControls(form).OfType<TextField>().Single().InnerTextBox().Text = email;
-            Click(MainButton(form));
+            EnterEmail(form, email);
             return form;
         }
 

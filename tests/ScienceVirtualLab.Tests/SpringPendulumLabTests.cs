@@ -1,26 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
-using Acoustics.Charting;
-using App.Text;
 using Experiments;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     public class SpringPendulumLabTests
     {
-        static string ScenePath(string topic, string title)
-        {
-            string folder = Path.GetDirectoryName(typeof(SpringPendulumLabTests).Assembly.Location);
-            return Path.Combine(folder, "plab", "experiment", "svgs", topic, title + ".svg");
-        }
-
         [Fact]
         public void PendulumTableGivesGravityAsSet()
         {
-            var lab = new SpringPendulumLab(ScenePath("mechanics", "SimplePendulum_1"));
+            var lab = new SpringPendulumLab(Scene("mechanics", "SimplePendulum_1"));
             lab.LoadFile();
             lab.GetGraph().GetVariableAt(0).Value = 80f;
             lab.UpdateView();

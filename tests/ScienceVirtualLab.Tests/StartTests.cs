@@ -2,23 +2,6 @@
 // screen's bubbles, the lab service at start and Program.Main's reset switch. AppConfig's data root is a temporary
 // folder (the local data the start copies and the reset clears); no test runs Application.Run, and every modal
 // window is answered from a timer that runs inside its loop.
-using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.Drawing;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Text.RegularExpressions;
-using System.Threading;
-using System.Windows.Forms;
-using Acoustics.Charting;
-using App.Controls;
-using App.Text;
-using Controls;
-using Newtonsoft.Json.Linq;
-using Xunit;
-
 namespace ScienceVirtualLab.Tests
 {
     public class StartTests : IDisposable
@@ -28,47 +11,9 @@ namespace ScienceVirtualLab.Tests
         private readonly string oldRoot = (string)DataRoot.GetValue(null);
         private readonly string root = Path.Combine(Path.GetTempPath(), "svl_start_" + Guid.NewGuid().ToString("N"));
 
-        // The lab service's replacement on a free port; its state file shows what reached it.
-        private sealed class Stub : IDisposable
-        {
-            public readonly string Url;
-            private readonly string stateFile = Path.Combine(Path.GetTempPath(), "labservice_" + Guid.NewGuid().ToString("N") + ".json");
-            private readonly List<string> output = new List<string>();
-            private readonly Process process;
-
-            public Stub()
-            {
-                string folder = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(folder, "stubs", "labservice.py")))
-                    folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
-                ProcessStartInfo start = new ProcessStartInfo("python3", "\"" + Path.Combine(folder, "stubs", "labservice.py") + "\" 0")
-                {
-                    UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-                };
-                start.EnvironmentVariables["LABSERVICE_STATE"] = stateFile;
-                process = Process.Start(start);
-                process.OutputDataReceived += (s, e) => { lock (output) output.Add(e.Data ?? ""); };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                Assert.True(SpinWait.SpinUntil(() => { lock (output) return output.Any(line => line.Contains("listening")); }, 10000));
-                lock (output) Url = Regex.Match(output.First(line => line.Contains("listening")), @"http://\S+").Value;
-            }
-
-            public JObject Devices()
-            {
-                return File.Exists(stateFile) ? (JObject)JObject.Parse(File.ReadAllText(stateFile))["devices"] : new JObject();
-            }
-
-            public void Dispose()
-            {
-                if (!process.HasExited) process.Kill();
-                process.WaitForExit();
-                File.Delete(stateFile);
-            }
-        }
-
         public StartTests()
         {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();   // other classes' windows
             DataRoot.SetValue(null, root);
         }
 
@@ -91,7 +36,7 @@ namespace ScienceVirtualLab.Tests
         // The splash's own end (its timer calls it after the splash's time).
         private static void Decide(SplashForm splash)
         {
-            typeof(SplashForm).GetMethod("LoadApplication", Hidden).Invoke(splash, null);
+            Call(splash, "LoadApplication");
         }
 
         private static Form SignInWindow()
@@ -104,36 +49,9 @@ namespace ScienceVirtualLab.Tests
             return Application.OpenForms.OfType<MainForm>().LastOrDefault(f => f.Visible);
         }
 
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, Hidden).GetValue(owner);
-        }
-
         private static HomeMenu Menu(MainForm main)
         {
             return Field<PanelHost>(main, "_frameControlManager").Menu;
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child)) yield return grandChild;
-            }
-        }
-
-        private static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", Hidden).Invoke(control, new object[] { EventArgs.Empty });
-            Application.DoEvents();
-        }
-
-        private static void Pump(Func<bool> done, int seconds = 10)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(10); }
-            Assert.True(done());
         }
 
         // Calls act on each new visible form that matches, from a timer (so inside a modal loop too).
@@ -152,22 +70,10 @@ namespace ScienceVirtualLab.Tests
             return timer;
         }
 
-        // The sign-in window's panel: as SignInTests drives it.
-        private static Control[] Panel(Form window)
-        {
-            return window.Controls[0].Controls.Cast<Control>().ToArray();
-        }
-
-        private static void SignIn(Form window, string email)
-        {
-            Panel(window).OfType<TextField>().Single().InnerTextBox().Text = email;
-            Click(Panel(window).Single(c => !(c is BaseInputControl) && !(c is LinkLabel)));
-        }
-
         private static MainForm SignedInMainWindow()
         {
             Splash();
-            AppConfig.SetUserId(UserCache.GetInstance().AddUser("Ada", "Lovelace", "ada@lab.example.org", "Ghana").Id);
+            SignIn("Ada", "Lovelace", "ada@lab.example.org");
             Decide(Splash());
             MainForm main = MainWindow();
             main.WindowState = FormWindowState.Normal;
@@ -187,13 +93,7 @@ namespace ScienceVirtualLab.Tests
             Assert.NotNull(window);
             Assert.Null(MainWindow());
             Assert.False(splash.Visible);
-            Click(Panel(window).OfType<LinkLabel>().Single());   // to the register panel
-            TextField[] fields = Panel(window).OfType<TextField>().ToArray();
-            fields[0].InnerTextBox().Text = "Ada";
-            fields[1].InnerTextBox().Text = "Lovelace";
-            fields[2].InnerTextBox().Text = "ada@lab.example.org";
-            Panel(window).OfType<ComboBoxField>().Single().InnerComboBox().SelectedItem = "Ghana";
-            Click(Panel(window).Single(c => !(c is BaseInputControl) && !(c is LinkLabel)));
+            Click(MainButton(ToRegister(window, "Ada", "Lovelace", "ada@lab.example.org")));   // as SignInTests registers
 
             MainForm main = MainWindow();
             Assert.NotNull(main);
@@ -206,8 +106,7 @@ namespace ScienceVirtualLab.Tests
         public void AfterARestartTheUserGoesStraightInSignsOutAndSignsInByEmail()
         {
             Splash();
-            TELNOTIA.User ada = UserCache.GetInstance().AddUser("Ada", "Lovelace", "ada@lab.example.org", "Ghana");
-            AppConfig.SetUserId(ada.Id);
+            TELNOTIA.User ada = SignIn("Ada", "Lovelace", "ada@lab.example.org");
 
             Decide(Splash());   // the next start
             MainForm main = MainWindow();
@@ -218,7 +117,7 @@ namespace ScienceVirtualLab.Tests
             Assert.False(main.Visible);
             Assert.Equal(0, AppConfig.GetUserId());
             Form window = SignInWindow();
-            SignIn(window, "ada@lab.example.org");
+            EnterEmail(window, "ada@lab.example.org");
 
             Assert.True(window.IsDisposed);
             Assert.Same(main, MainWindow());
@@ -245,17 +144,17 @@ namespace ScienceVirtualLab.Tests
                 float offsetX = (Convert.ToInt32(svg.GetWidth() * scale) - scene.ClientRectangle.Width) / 2f;
                 float offsetY = (Convert.ToInt32(svg.GetHeight() * scale) - scene.ClientRectangle.Height) / 2f;
                 int x = (int)((bounds.X + bounds.Width / 2) * scale - offsetX), y = (int)((bounds.Y + bounds.Height / 2) * scale - offsetY);
-                typeof(Control).GetMethod("OnMouseMove", Hidden).Invoke(scene, new object[] { new MouseEventArgs(MouseButtons.None, 0, x, y, 0) });
+                Raise(scene, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, x, y, 0), pump: false);
                 home.RedrawScene();
                 Assert.Equal(pair.Key + "_menu", home.FindHoveredMenu().FirstText);
                 Click(scene);
 
                 ScreenBase screen = Field<ScreenBase>(home, pair.Value);
                 Assert.NotNull(screen);
-                Pump(() => screen.IsActive());
+                Until(() => screen.IsActive());
                 Assert.False(home.IsActive());
                 Click(Menu(main).HomeItem.GetControl());
-                Pump(() => home.IsActive());
+                Until(() => home.IsActive());
             }
         }
 
@@ -289,22 +188,22 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void StartRegistersTheDeviceAndStartsWithTheServiceStopped()
         {
-            using (Stub service = new Stub())
+            using (Stub service = new Stub("labservice.py"))
             {
                 SplashForm splash = Splash();
                 AppConfig.LabServiceUrl = service.Url;
                 splash.Show();   // its Load starts the preloading worker
-                Pump(() => service.Devices()[AppConfig.MachineId] != null);
+                Until(() => service.Devices()[AppConfig.MachineId] != null);
                 Assert.Equal(AppConfig.LicenseMode, (string)service.Devices()[AppConfig.MachineId]["license"]);
                 splash.Dispose();
             }
 
             string stopped;
-            using (Stub service = new Stub()) stopped = service.Url;
+            using (Stub service = new Stub("labservice.py")) stopped = service.Url;
             SplashForm next = Splash();
             AppConfig.LabServiceUrl = stopped;
             next.Show();
-            Pump(() => SignInWindow() != null, 15);   // the splash's own timer goes on to the sign-in window
+            Until(() => SignInWindow() != null);   // the splash's own timer goes on to the sign-in window
             Assert.False(next.Visible);
         }
 

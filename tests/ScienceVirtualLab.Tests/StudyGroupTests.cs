@@ -2,33 +2,15 @@
 // them, against the lab service's replacement (stubs/labservice.py on a free port). Two users, each on a fresh copy of
 // the template database (as on two computers). The program's dialogs are answered from a background thread through the
 // UI thread's message queue, which runs inside every modal loop (also a context menu's, where timers do not tick).
-using System;
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Diagnostics;
-using System.IO;
-using System.Linq;
-using System.Net;
-using System.Reflection;
-using System.Text;
-using System.Text.RegularExpressions;
-using System.Threading;
-using System.Windows.Forms;
-using Acoustics.Charting;
-using App.Controls;
 using App.Experiments;
-using App.Text;
 using ClosedXML.Excel;
-using Controls;
 using Experiments;
 using TELNOTIA;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     public class StudyGroupTests : IDisposable
     {
-        private readonly string folder = AppDomain.CurrentDomain.BaseDirectory;
         private readonly SynchronizationContext oldContext = SynchronizationContext.Current;
         private readonly Stub service;
         private readonly Dialogs dialogs;
@@ -36,7 +18,7 @@ namespace ScienceVirtualLab.Tests
         public StudyGroupTests()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            service = new Stub();
+            service = new Stub("labservice.py");
             AppConfig.LabServiceUrl = service.Url;
             dialogs = new Dialogs();
         }
@@ -48,51 +30,6 @@ namespace ScienceVirtualLab.Tests
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                 form.Close();
             SynchronizationContext.SetSynchronizationContext(oldContext);
-        }
-
-        // ---- the lab service's replacement ----
-
-        private sealed class Stub : IDisposable
-        {
-            public readonly List<string> Output = new List<string>();
-            public readonly string Url;
-            private readonly Process process;
-
-            public Stub()
-            {
-                string root = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(root, "stubs", "labservice.py")))
-                    root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-                process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "labservice.py") + "\" 0")
-                {
-                    UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-                });
-                process.OutputDataReceived += (s, e) => { lock (Output) Output.Add(e.Data ?? ""); };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                Assert.True(SpinWait.SpinUntil(() => Line("listening") != null, 10000));
-                Url = Regex.Match(Line("listening"), @"http://\S+").Value;
-            }
-
-            public string Line(string text)
-            {
-                lock (Output) return Output.LastOrDefault(line => line.Contains(text));
-            }
-
-            public void Dispose()
-            {
-                if (!process.HasExited) process.Kill();
-                process.WaitForExit();
-            }
-        }
-
-        private static string Post(string url, params string[] fields)
-        {
-            NameValueCollection values = new NameValueCollection();
-            for (int i = 0; i < fields.Length; i += 2)
-                values.Add(fields[i], fields[i + 1]);
-            using (WebClient client = new WebClient())
-                return Encoding.UTF8.GetString(client.UploadValues(url, values));
         }
 
         // ---- the dialogs' answers ----
@@ -158,12 +95,12 @@ namespace ScienceVirtualLab.Tests
                 {
                     steps.Remove(step);
                     step.Item3?.Invoke(form);
-                    if (step.Item2 != null) Click(buttons.First(b => b.Text == step.Item2));
+                    if (step.Item2 != null) Click(buttons.First(b => b.Text == step.Item2), pump: false);
                     return;
                 }
                 // a message, or a dialog nobody expected: its closing button
                 ActionButton close = buttons.LastOrDefault(b => b.Text == StringTable.GetString456() || b.Text == StringTable.GetString470());
-                if (close != null) Click(close);
+                if (close != null) Click(close, pump: false);
                 else form.Close();
             }
 
@@ -174,37 +111,6 @@ namespace ScienceVirtualLab.Tests
         }
 
         // ---- helpers ----
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control inner in All(child)) yield return inner;
-            }
-        }
-
-        private static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
-        }
-
-        private static T Get<T>(object owner, string field)
-        {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-                if (info != null) return (T)info.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, field);
-        }
-
-        private static void Until(Func<bool> done, string what)
-        {
-            DateTime end = DateTime.Now.AddSeconds(30);
-            while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(10); }
-            Assert.True(done(), "timed out waiting: " + what);
-        }
 
         private void Settle()
         {
@@ -227,15 +133,9 @@ namespace ScienceVirtualLab.Tests
         private Person NewPerson(string first, string last)
         {
             string email = first.ToLower() + "@lab.example.org";
-            Post(service.Url + "/v1/registration", "first_name", first, "last_name", last, "email", email, "country", "Ghana");
-            Assert.True(SpinWait.SpinUntil(() => service.Line("Verification code for " + email) != null, 10000));
-            string code = Regex.Match(service.Line("Verification code for " + email), @"\d{6}$").Value;
-            Dictionary<string, string> account = new JsonResponse(Post(service.Url + "/v1/registration/verify",
-                "code", code, "first_name", first, "last_name", last, "email", email, "country", "Ghana")).GetDictionary("data");
+            Dictionary<string, string> account = service.Account(first, last, email, "Ghana");
 
-            Person person = new Person { First = first, Last = last, Database = Path.Combine(folder, "svldb.groups." + first.ToLower() + ".db") };
-            File.Copy(Path.Combine(folder, "plab", "svldb.db"), person.Database, true);
-            AppDbContext.dataSource = person.Database;
+            Person person = new Person { First = first, Last = last, Database = FreshDatabase("groups." + first.ToLower()) };
             UserCache.Initialize();
             person.User = UserCache.GetInstance().AddUser(first, last, email, "Ghana");
             person.User.Username = account["username"];
@@ -272,15 +172,15 @@ namespace ScienceVirtualLab.Tests
             Settle();
         }
 
-        private static Control Root(ScreenBase screen) => Get<Control>(screen, "rootControl");
+        private static Control Root(ScreenBase screen) => Field<Control>(screen, "rootControl");
 
         private static List<string[]> Listed(Person person)
         {
-            DataGridView grid = Get<DataGridView>(person.Screen, "groupsGrid");
+            DataGridView grid = Field<DataGridView>(person.Screen, "groupsGrid");
             return grid.Rows.Cast<DataGridViewRow>().Select(r => new[] { r.Cells[0].Value.ToString(), r.Cells[1].Value.ToString() }).ToList();
         }
 
-        private static T Panel<T>(Person person) where T : GroupPanelBase => Get<List<GroupPanelBase>>(person.Screen, "panels").OfType<T>().Single();
+        private static T Panel<T>(Person person) where T : GroupPanelBase => Field<List<GroupPanelBase>>(person.Screen, "panels").OfType<T>().Single();
 
         private string CreateGroup(Person person, string name, string mode)
         {
@@ -308,13 +208,12 @@ namespace ScienceVirtualLab.Tests
         // Picks the group in the list, then the panel (0 group, 1 members, 2 tasks) on the bar above the panels.
         private void ShowPanel(Person person, string groupId, int index)
         {
-            DataGridView grid = Get<DataGridView>(person.Screen, "groupsGrid");
+            DataGridView grid = Field<DataGridView>(person.Screen, "groupsGrid");
             int row = Listed(person).FindIndex(r => r[1] == groupId);
-            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, row) });
-            SegmentedBar bar = Get<SegmentedBar>(person.Screen, "panelSelector");
-            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, bar.Width * (2 * index + 1) / 6, bar.Height / 2, 0) });
-            GroupPanelBase panel = Get<List<GroupPanelBase>>(person.Screen, "panels")[index];
+            Call(grid, "OnCellClick", new DataGridViewCellEventArgs(0, row));
+            SegmentedBar bar = Field<SegmentedBar>(person.Screen, "panelSelector");
+            Raise(bar, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, bar.Width * (2 * index + 1) / 6, bar.Height / 2, 0), pump: false);
+            GroupPanelBase panel = Field<List<GroupPanelBase>>(person.Screen, "panels")[index];
             Until(() => panel.IsActive(), "the panel to open");
         }
 
@@ -360,13 +259,6 @@ namespace ScienceVirtualLab.Tests
             return report;
         }
 
-        private sealed class Reply : IPage
-        {
-            public string Json, Error;
-            public void HandleResponse(string json, object state) { Json = json; }
-            public void HandleError(string error, object state) { Error = error; }
-        }
-
         // ---- the jobs ----
 
         [Fact]
@@ -391,21 +283,20 @@ namespace ScienceVirtualLab.Tests
         private void Manage(Person admin, Person member, string item, string title)
         {
             ParticipantsPanel panel = Panel<ParticipantsPanel>(admin);
-            DataGridView grid = Get<DataGridView>(panel, "gridView");
+            DataGridView grid = Field<DataGridView>(panel, "gridView");
             int row = grid.Rows.Cast<DataGridViewRow>().Single(r => r.Cells[1].Value.ToString() == member.User.Username).Index;
-            Assert.Equal(StringTable.GetString1558(), grid.Columns[Get<int>(panel, "columnsCount")].Name);   // the admin's button column
-            dialogs.Menu = Get<ContextMenu>(panel, "menu");
+            Assert.Equal(StringTable.GetString1558(), grid.Columns[Field<int>(panel, "columnsCount")].Name);   // the admin's button column
+            dialogs.Menu = Field<ContextMenu>(panel, "menu");
             dialogs.MenuItem = item;
             dialogs.On(title, StringTable.GetString467());
-            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(Get<int>(panel, "columnsCount"), row) });
+            Call(grid, "OnCellClick", new DataGridViewCellEventArgs(Field<int>(panel, "columnsCount"), row));
             Until(() => dialogs.Seen.Count(t => t.StartsWith(title + ": ")) >= 2, "the answer to " + item);   // the question, then the reply
             Settle();
         }
 
         private static string Status(Person admin, Person member)
         {
-            DataGridView grid = Get<DataGridView>(Panel<ParticipantsPanel>(admin), "gridView");
+            DataGridView grid = Field<DataGridView>(Panel<ParticipantsPanel>(admin), "gridView");
             DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().SingleOrDefault(r => r.Cells[1].Value.ToString() == member.User.Username);
             return row == null ? null : row.Cells[2].Value.ToString();
         }
@@ -428,8 +319,8 @@ namespace ScienceVirtualLab.Tests
             Click(Button(Root(Panel<GroupInfoPanel>(ada)), StringTable.GetString947()));
             Until(() => Listed(ada).Single()[0] == "Physics 2", "the new name in the list");
             Settle();
-            Assert.Equal("Physics 2", Get<TextField>(Panel<GroupInfoPanel>(ada), "groupKeyTextInput").GetInnerText());
-            Assert.Equal(StringTable.GetString1034(), Get<TextField>(Panel<GroupInfoPanel>(ada), "groupModeTextInput").GetInnerText());
+            Assert.Equal("Physics 2", Field<TextField>(Panel<GroupInfoPanel>(ada), "groupKeyTextInput").GetInnerText());
+            Assert.Equal(StringTable.GetString1034(), Field<TextField>(Panel<GroupInfoPanel>(ada), "groupModeTextInput").GetInnerText());
 
             ShowPanel(ada, groupId, 1);
             Assert.Equal(StringTable.GetString1599(), Status(ada, bob));   // he asked while the group was private
@@ -480,40 +371,40 @@ namespace ScienceVirtualLab.Tests
             OpenScreen(ada);
             ShowPanel(ada, groupId, 2);
             GroupTaskPanel adaTasks = Panel<GroupTaskPanel>(ada);
-            Until(() => Get<ActionButton>(adaTasks, "editButton").Visible, "the author's edit button");
+            Until(() => Field<ActionButton>(adaTasks, "editButton").Visible, "the author's edit button");
             dialogs.On(StringTable.EditTaskTitle(), StringTable.SaveButtonText(), d => Field(d, 0).InnerTextBox().Text = "Pendulum: g from T");
-            Click(Get<ActionButton>(adaTasks, "editButton"));
-            Until(() => Get<ComboBoxField>(adaTasks, "taskSelector").GetInnerText() == "Pendulum: g from T", "the edited title");
+            Click(Field<ActionButton>(adaTasks, "editButton"));
+            Until(() => Field<ComboBoxField>(adaTasks, "taskSelector").GetInnerText() == "Pendulum: g from T", "the edited title");
             Settle();
 
             OpenScreen(bob);
             ShowPanel(bob, groupId, 2);
             GroupTaskPanel tasks = Panel<GroupTaskPanel>(bob);
-            ActionButton start = Get<ActionButton>(tasks, "startButton");
+            ActionButton start = Field<ActionButton>(tasks, "startButton");
             Until(() => start.Visible, "the start button");
-            Assert.Equal("Pendulum: g from T", Get<ComboBoxField>(tasks, "taskSelector").GetInnerText());
-            Assert.False(Get<ActionButton>(tasks, "editButton").Visible);   // only its author edits a task
+            Assert.Equal("Pendulum: g from T", Field<ComboBoxField>(tasks, "taskSelector").GetInnerText());
+            Assert.False(Field<ActionButton>(tasks, "editButton").Visible);   // only its author edits a task
             Click(start);
             Application.DoEvents();
 
             Form labForm = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Pendulum: g from T");
             LabWindow lab = LabOf(labForm);
-            ExperimentDefinition run = Get<ExperimentDefinition>(lab, "experiment");
-            Assert.Same(Get<ExperimentCatalog>(tasks, "experimentCatalog").FindExperiment("SimplePendulum_1"), run);
+            ExperimentDefinition run = Field<ExperimentDefinition>(lab, "experiment");
+            Assert.Same(Field<ExperimentCatalog>(tasks, "experimentCatalog").FindExperiment("SimplePendulum_1"), run);
             Assert.Equal(new[] { 30f, 90f, 30f }, new[] { run.LoadExperiment().GetTable().GetMinValue(), run.LoadExperiment().GetTable().GetMaxValue(), run.LoadExperiment().GetTable().GetStepValue() });
             Assert.True(run.LoadExperiment().GetGraph().IsTimed);
             Assert.Equal(600, run.LoadExperiment().GetGraph().TimeLimit);
             Assert.False(Root(bob.Screen).FindForm().Visible);   // the lab window stands in for the main window
 
             dialogs.On(StringTable.GetString444(), StringTable.GetString451());
-            Click(Get<IMenuEntry>(lab, "submitItem").GetControl());
+            Click(Field<IMenuEntry>(lab, "submitItem").GetControl());
             Until(() => Result(bob, bob) != null && Result(bob, bob).Code != "", "the uploaded result");
             Settle();
-            Until(() => Get<List<BasePage>>(lab, "pages").Last().IsActive(), "the report page");   // its slide over
+            Until(() => Field<List<BasePage>>(lab, "pages").Last().IsActive(), "the report page");   // its slide over
             labForm.Close();
             Application.DoEvents();
             Assert.True(Root(bob.Screen).FindForm().Visible);
-            Until(() => !start.Visible && Get<DataGridView>(tasks, "resultsGrid").Rows.Count == 1, "the task closed to Bob");
+            Until(() => !start.Visible && Field<DataGridView>(tasks, "resultsGrid").Rows.Count == 1, "the task closed to Bob");
 
             OpenScreen(ada);   // the service holds it
             GroupTaskResultTable sent = Result(ada, bob);
@@ -525,9 +416,9 @@ namespace ScienceVirtualLab.Tests
         {
             return form =>
             {
-                object fileDialog = Get<object>(form, "owner");
-                Get<ComboBox>(fileDialog, "fileNameComboBox").Text = path;
-                Get<Button>(fileDialog, "openSaveButton").PerformClick();
+                object fileDialog = Field<object>(form, "owner");
+                Field<ComboBox>(fileDialog, "fileNameComboBox").Text = path;
+                Field<Button>(fileDialog, "openSaveButton").PerformClick();
             };
         }
 
@@ -545,19 +436,18 @@ namespace ScienceVirtualLab.Tests
             OpenScreen(ada);
             ShowPanel(ada, groupId, 2);
             GroupTaskPanel tasks = Panel<GroupTaskPanel>(ada);
-            DataGridView results = Get<DataGridView>(tasks, "resultsGrid");
+            DataGridView results = Field<DataGridView>(tasks, "resultsGrid");
             Until(() => results.Rows.Count == 1, "Bob's result in the grid");
             Assert.Equal(new object[] { "Bob Stone", bob.User.Username, report.Score }, results.Rows[0].Cells.Cast<DataGridViewCell>().Take(3).Select(c => c.Value).ToArray());
-            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(results, new object[] { new DataGridViewCellEventArgs(Get<int>(tasks, "dataColumnCount"), 0) });
+            Call(results, "OnCellClick", new DataGridViewCellEventArgs(Field<int>(tasks, "dataColumnCount"), 0));
             Settle();
             Assert.Contains(dialogs.Seen, text => text.StartsWith("Bob Stone: "));   // his report, opened
 
-            string excel = Path.Combine(folder, "groups.results.xlsx"), html = Path.Combine(folder, "groups.results.html");
+            string excel = Path.Combine(Folder, "groups.results.xlsx"), html = Path.Combine(Folder, "groups.results.html");
             File.Delete(excel);
             File.Delete(html);
-            dialogs.On("Save As", null, SaveAs(Path.Combine(folder, "groups.results")));   // the extension comes from the panel
-            typeof(GroupTaskPanel).GetMethod("ExportToExcel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tasks, new object[] { null, EventArgs.Empty });
+            dialogs.On("Save As", null, SaveAs(Path.Combine(Folder, "groups.results")));   // the extension comes from the panel
+            Call(tasks, "ExportToExcel", null, EventArgs.Empty);
             Settle();
             using (XLWorkbook workbook = new XLWorkbook(excel))
             {
@@ -568,7 +458,7 @@ namespace ScienceVirtualLab.Tests
             }
 
             dialogs.On("Save As", null, SaveAs(html));
-            typeof(GroupTaskPanel).GetMethod("ExportStatistics", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tasks, new object[] { null, EventArgs.Empty });
+            Call(tasks, "ExportStatistics", null, EventArgs.Empty);
             Settle();
             string page2 = File.ReadAllText(html);
             Assert.Contains("<h1>Pendulum</h1>", page2);
@@ -588,10 +478,10 @@ namespace ScienceVirtualLab.Tests
             OpenScreen(bob);
             ShowPanel(bob, groupId, 1);
             dialogs.On(StringTable.GetString1592(), StringTable.GetString1594());
-            Click(Get<ActionButton>(Panel<ParticipantsPanel>(bob), "removeBtn"));
+            Click(Field<ActionButton>(Panel<ParticipantsPanel>(bob), "removeBtn"));
             Until(() => Listed(bob).Count == 0, "the group gone from Bob's list");
             Settle();
-            Assert.False(Get<Panel>(bob.Screen, "contentPanel").Visible);
+            Assert.False(Field<Panel>(bob.Screen, "contentPanel").Visible);
             OpenScreen(bob);
             Assert.Empty(Listed(bob));
 
@@ -629,21 +519,20 @@ namespace ScienceVirtualLab.Tests
             OpenScreen(bob);
             ShowPanel(bob, groupId, 2);
             GroupTaskPanel tasks = Panel<GroupTaskPanel>(bob);
-            DataGridView results = Get<DataGridView>(tasks, "resultsGrid");
+            DataGridView results = Field<DataGridView>(tasks, "resultsGrid");
             Until(() => results.Rows.Count == 2, "both results in the grid");
             Dictionary<string, object> scores = results.Rows.Cast<DataGridViewRow>().ToDictionary(r => r.Cells[1].Value.ToString(), r => r.Cells[2].Value);
             Assert.Equal(StringTable.HiddenScoreText(), scores[ada.User.Username]);
             Assert.Equal(bobs.Score.ToString(), scores[bob.User.Username]);
 
             int adaRow = results.Rows.Cast<DataGridViewRow>().Single(r => r.Cells[1].Value.ToString() == ada.User.Username).Index;
-            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(results, new object[] { new DataGridViewCellEventArgs(Get<int>(tasks, "dataColumnCount"), adaRow) });
+            Call(results, "OnCellClick", new DataGridViewCellEventArgs(Field<int>(tasks, "dataColumnCount"), adaRow));
             Settle();
             Assert.Contains(dialogs.Seen, text => text.StartsWith(StringTable.ResultAccessTitle() + ": ") && text.Contains(StringTable.ResultHiddenMessage()));
 
             OpenScreen(ada);   // the admin sees every score
             ShowPanel(ada, groupId, 2);
-            DataGridView all = Get<DataGridView>(Panel<GroupTaskPanel>(ada), "resultsGrid");
+            DataGridView all = Field<DataGridView>(Panel<GroupTaskPanel>(ada), "resultsGrid");
             Until(() => all.Rows.Count == 2, "both results for the admin");
             Assert.Equal(bobs.Score, all.Rows.Cast<DataGridViewRow>().Single(r => r.Cells[1].Value.ToString() == bob.User.Username).Cells[2].Value);
         }

@@ -1,8 +1,3 @@
-using System.Drawing;
-using App.Controls;
-using Controls;
-using Xunit;
-
 namespace ScienceVirtualLab.Tests
 {
     public class SvgEngineTests

@@ -2,73 +2,13 @@
 // against the lab-service stub (stubs/labservice.py on a free port, its state written to a JSON file) with a fresh
 // database. The windows are opened as MainForm opens them; their modal dialogs are answered from a timer that runs
 // in whatever modal loop is open, so no test waits on a dialog.
-using System;
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Diagnostics;
-using System.IO;
-using System.Linq;
-using System.Net;
-using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
-using System.Windows.Forms;
-using Acoustics.Charting;
-using App.Controls;
-using App.Text;
-using Controls;
 using Newtonsoft.Json.Linq;
-using Xunit;
 
 namespace ScienceVirtualLab.Tests
 {
     public class UserMenuHelpTests : IDisposable
     {
-        // The lab-service stub; its state file shows what reached it.
-        private sealed class Stub : IDisposable
-        {
-            public readonly List<string> Output = new List<string>();
-            public readonly string Url;
-            private readonly string stateFile = Path.Combine(Path.GetTempPath(), "labservice_" + Guid.NewGuid().ToString("N") + ".json");
-            private readonly Process process;
-
-            public Stub()
-            {
-                string root = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(root, "stubs", "labservice.py")))
-                    root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-                ProcessStartInfo start = new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "labservice.py") + "\" 0")
-                {
-                    UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-                };
-                start.EnvironmentVariables["LABSERVICE_STATE"] = stateFile;
-                process = Process.Start(start);
-                process.OutputDataReceived += (s, e) => { lock (Output) Output.Add(e.Data ?? ""); };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                Assert.True(SpinWait.SpinUntil(() => Line("listening") != null, 10000));
-                Url = Regex.Match(Line("listening"), @"http://\S+").Value;
-            }
-
-            public string Line(string text)
-            {
-                lock (Output) return Output.LastOrDefault(line => line.Contains(text));
-            }
-
-            public JArray Table(string name)
-            {
-                return File.Exists(stateFile) ? (JArray)JObject.Parse(File.ReadAllText(stateFile))[name] : new JArray();
-            }
-
-            public void Dispose()
-            {
-                if (!process.HasExited) process.Kill();
-                process.WaitForExit();
-                File.Delete(stateFile);
-            }
-        }
-
         // Steps run one after another from a timer: each waits for its window, then acts on it (an act may open a
         // modal dialog: the next steps run inside its loop). A dialog is handled by one step only.
         private sealed class Robot : IDisposable
@@ -140,11 +80,9 @@ namespace ScienceVirtualLab.Tests
         public UserMenuHelpTests()
         {
             AppConfig.InitializeConfiguration();   // the settings' texts and the machine id, as at the program's start
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            File.Copy(Path.Combine(folder, "plab", "svldb.db"), Path.Combine(folder, "svldb.usermenu.db"), true);
-            AppDbContext.dataSource = Path.Combine(folder, "svldb.usermenu.db");
+            FreshDatabase("usermenu");
             UserCache.Initialize();
-            service = new Stub();
+            service = new Stub("labservice.py");   // its state file shows what reached it
             AppConfig.LabServiceUrl = service.Url;
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         }
@@ -155,42 +93,15 @@ namespace ScienceVirtualLab.Tests
             service.Dispose();
         }
 
-        private static TELNOTIA.User SignIn(string first, string last, string email)
-        {
-            TELNOTIA.User user = UserCache.GetInstance().AddUser(first, last, email, "Ghana");
-            AppConfig.SetUserId(user.Id);
-            return user;
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child)) yield return grandChild;
-            }
-        }
-
-        private static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
-        }
-
+        // Clicks the button (or label) with that text; the robot's steps run in the timer's tick: no pumping there.
         private static void Press(Control window, string text)
         {
-            Click(All(window).Single(c => (c is ActionButton || c is Label) && c.Text == text));
+            Click(All(window).Single(c => (c is ActionButton || c is Label) && c.Text == text), pump: false);
         }
 
         private static string Labels(ModalDialog dialog)
         {
             return string.Join("|", All(dialog).OfType<Label>().Select(label => label.Text).Where(text => text != ""));
-        }
-
-        private static void Pump(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(30);
-            while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(10); }
-            Assert.True(done());
         }
 
         private UserMenuControl OpenMenu()
@@ -202,7 +113,7 @@ namespace ScienceVirtualLab.Tests
         private void EditProfile(Robot robot)
         {
             OpenMenu().Menu.MenuItems[1].PerformClick();
-            Pump(() => robot.Done);
+            Until(() => robot.Done);
         }
 
         private static TELNOTIA.User Stored(int id)
@@ -343,13 +254,11 @@ namespace ScienceVirtualLab.Tests
         public void EditedProfileIsSavedLocallyAndSentToTheService()
         {
             // an account the service knows (registered and verified on it), stored as verified on this computer
-            string code = Register("Ada", "Lovelace", "ada@lab.example.org");
-            JObject data = (JObject)JObject.Parse(Post("/v1/registration/verify", "code", code, "first_name", "Ada",
-                "last_name", "Lovelace", "email", "ada@lab.example.org", "country", "Ghana"))["data"];
+            Dictionary<string, string> data = service.Account("Ada", "Lovelace", "ada@lab.example.org", "Ghana");
             TELNOTIA.User ada = SignIn("Ada", "Lovelace", "ada@lab.example.org");
             ada.Verified = 1;
-            ada.Username = (string)data["username"];
-            ada.Hash = (string)data["hash"];
+            ada.Username = data["username"];
+            ada.Hash = data["hash"];
             UserCache.GetInstance().RemoveUser(ada);   // (the cache's save)
 
             string refused = null, said = null;
@@ -434,22 +343,6 @@ namespace ScienceVirtualLab.Tests
             TELNOTIA.User stored = Stored(ada.Id);
             Assert.False(stored.IsVerified());
             Assert.Equal("", stored.Username);
-        }
-
-        private string Register(string first, string last, string email)
-        {
-            Post("/v1/registration", "first_name", first, "last_name", last, "email", email, "country", "Ghana");
-            Assert.True(SpinWait.SpinUntil(() => service.Line("Verification code for " + email) != null, 10000));
-            return Regex.Match(service.Line("Verification code for " + email), @"\d{6}$").Value;
-        }
-
-        private string Post(string path, params string[] fields)
-        {
-            NameValueCollection values = new NameValueCollection();
-            for (int i = 0; i < fields.Length; i += 2)
-                values.Add(fields[i], fields[i + 1]);
-            using (WebClient client = new WebClient())
-                return Encoding.UTF8.GetString(client.UploadValues(service.Url + path, values));
         }
     }
 }

@@ -4,7 +4,7 @@ namespace App.Text
     /// The program's strings: file names, SVG ids and tags, JSON keys, formats, colours and UI texts.
     /// Every value is worked out from its uses; members are grouped by the area that uses them.
     /// </summary>
-    public static partial class StringTable
+    public static class StringTable
     {
         // ---- Helpers and controls (text, time, colours, theme, input fields) ----
         public static string GetString0() => "";
@@ -148,10 +148,10 @@ namespace App.Text
         public static string GetString282() => "Arial";
         public static string GetString283() => "#58A8D1";
         public static string GetString284() => "#9E9E9E";
-        public static string GetString287() => "#F5F5F5";
+        public static string GetString287() => "#2B2E50";
         public static string GetString288() => "_";
         public static string GetString290() => "#0478B2";
-        public static string GetString292() => "#2B2E50";
+        public static string GetString292() => "#FFFFFF";
         public static string GetString298() => "#F4F6FA";
         public static string GetString305() => "#00A896";
         public static string GetString407() => "success";
@@ -163,7 +163,7 @@ namespace App.Text
         public static string GetString556() => "#FF7F50";
         public static string GetString557() => "#FFBF00";
         public static string GetString558() => "#FFDAB9";
-        public static string GetString559() => "#FFFFFF";
+        public static string GetString559() => "#2B2E50";
         public static string GetString560() => "#EDE4E6";
         public static string GetDateTimeFormat() => "yyyy-MM-dd HH:mm";
         public static string PrivateMode() => "private";
@@ -1320,7 +1320,7 @@ namespace App.Text
         public static string GetString286() => "#010101";
         public static string GetString289() => "A control with this name is already in the dialog.";
         public static string GetString291() => "#FFFFFF";
-        public static string GetString293() => "#FFFFFF";
+        public static string GetString293() => "#2B2E50";
         public static string GetString294() => "ModalDialog";
         public static string GetString456() => "Close";
 

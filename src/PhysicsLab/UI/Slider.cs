@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using Acoustics.Charting;
 using App.Text;
 
 namespace Controls
@@ -113,6 +114,7 @@ namespace Controls
             SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint
                 | ControlStyles.OptimizedDoubleBuffer | ControlStyles.Selectable, true);
             Cursor = Cursors.Hand;
+            ForeColor = Theme.TextColor;
         }
 
         /// <summary>
