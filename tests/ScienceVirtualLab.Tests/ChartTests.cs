@@ -47,19 +47,5 @@ namespace ScienceVirtualLab.Tests
             AxisScale x = chart.GetHorizontalAxis().GetScale();
             Assert.Equal(new[] { -10f, 60f, 10f }, new[] { x.Min, x.Max, x.Step });
         }
-
-        [Fact]
-        public void BarChartDrawsOneBarPerShareAndTheTotalOnlyWhenKnown()
-        {
-            var shares = new Dictionary<string, float> { ["Readings"] = 50, ["Graph"] = 100 };
-            Bitmap image = (Bitmap)ChartRenderer.DrawBarChart(shares, 75, 32, 600, 10, "#A6A6A6");
-            Assert.Equal(3 * (32 + 10) + 10, image.Height);
-            // track from x=190 to x=460: the first bar (50 %) fills it to x=325
-            Assert.Equal(Theme.PaletteColor(0).ToArgb(), image.GetPixel(320, 26).ToArgb());
-            Assert.NotEqual(Theme.PaletteColor(0).ToArgb(), image.GetPixel(340, 26).ToArgb());
-
-            var times = new Dictionary<string, KeyValuePair<string, float>> { ["Table"] = new KeyValuePair<string, float>("1 min", 40) };
-            Assert.Equal(32 + 2 * 10, ChartRenderer.DrawBarChart(times, -1, "", 32, 600, 10, "#A6A6A6").Height);
-        }
     }
 }

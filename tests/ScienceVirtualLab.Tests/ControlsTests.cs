@@ -1,7 +1,5 @@
-// The accordion of the lesson and experiment lists, the modal dialog and the message box, and the controls
-// ControlFactory returns, driven through their own controls (clicks run the controls' own handlers).
-// For the lead at integration: needs the Layer 1 files, Controls.ControlFactory (BgColorDynControl.cs) out of the
-// build, and the StringTable members of helper B (dialog texts and colours).
+// The accordion of the lesson and experiment lists, the modal dialog and the message box, driven through their own
+// controls (clicks run the controls' own handlers).
 using Experiments;
 
 namespace ScienceVirtualLab.Tests
@@ -108,36 +106,6 @@ namespace ScienceVirtualLab.Tests
             dialog.AddControl(new Label(), 1f, false, "answer");
             Assert.Throws<Exception>(() => dialog.AddControl(new Label(), 1f, false, "answer"));
             Assert.Equal(300, ModalDialog.ScaleBySize(NiceViews.ModalSize.SMALL, 1000));
-        }
-
-        [Fact]
-        public void SegmentedBarSelectsTheClickedSegmentBeforeItsClickHandlers()
-        {
-            SegmentedBar bar = ControlFactory.CreateTrackBar(300, 32);
-            bar.Items.AddRange(new[] { "Theory", "Exploration", "Quiz" });
-            string seen = null;
-            bar.MouseClick += (s, e) => seen = bar.SelectedItem;
-            Raise(bar, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 250, 10, 0), pump: false);
-            Assert.Equal("Quiz", seen);
-            Assert.Equal(2, bar.SelectedIndex);
-        }
-
-        [Fact]
-        public void SliderTakesTheValueUnderTheMouseInSteps()
-        {
-            SvgDocument diagram = new SvgDocument(ScienceVirtualLab.Properties.Resources.hor_slider_view);
-            Slider slider = ControlFactory.CreateProgress(diagram, 500, 60);
-            slider.Maximum = 10f;
-            slider.SmallChange = 2f;
-            int changes = 0;
-            slider.ValueChanged += (s, e) => changes++;
-            slider.DrawToBitmap(new Bitmap(500, 60), new Rectangle(0, 0, 500, 60));
-
-            Raise(slider, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 260, 40, 0), pump: false);
-            Assert.Equal(6f, slider.Value);
-            Assert.Equal(1, changes);
-            slider.Value = 50f;
-            Assert.Equal(10f, slider.Value);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
-using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using System.Drawing;
 
 namespace Controls
 {
@@ -12,41 +11,30 @@ namespace Controls
     {
         public Color preColor = Color.Gray;
         public Color postColor = Color.DarkGray;
-        private bool hovered;
 
-        public RoundButton()
+        protected override void OnCreateControl()
         {
-            SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint
-                | ControlStyles.OptimizedDoubleBuffer, true);
+            base.OnCreateControl();
+            BackColor = preColor;
         }
 
         protected override void OnMouseEnter(EventArgs e)
         {
             base.OnMouseEnter(e);
-            hovered = true;
-            Invalidate();
+            BackColor = postColor;
         }
 
         protected override void OnMouseLeave(EventArgs e)
         {
             base.OnMouseLeave(e);
-            hovered = false;
-            Invalidate();
+            BackColor = preColor;
         }
 
-        protected override void OnPaint(PaintEventArgs e)
+        protected override void OnResize(EventArgs e)
         {
-            Graphics g = e.Graphics;
-            g.SmoothingMode = SmoothingMode.HighQuality;
-            g.Clear(Parent != null ? Parent.BackColor : BackColor);
-            float radius = (Math.Min(Width, Height) - 1) / 2f;
-            using (GraphicsPath path = ImageExtensions.CreateRoundedRectPath(0, 0, Width - 1, Height - 1, radius, radius))
-            using (SolidBrush brush = new SolidBrush(hovered ? postColor : preColor))
-            {
-                g.FillPath(brush, path);
-            }
-            TextRenderer.DrawText(g, Text, Font, ClientRectangle, ForeColor, Color.Transparent,
-                TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            base.OnResize(e);
+            float radius = Math.Min(Width, Height) / 2f;
+            Region = new Region(ImageExtensions.CreateRoundedRectPath(0, 0, Width, Height, radius, radius));
         }
     }
 }
