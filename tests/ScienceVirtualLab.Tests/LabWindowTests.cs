@@ -168,6 +168,9 @@ namespace ScienceVirtualLab.Tests
             Assert.Equal("no", questions[3].UserAnswer);
             Assert.Equal("Question 4 of 4", Field<Divider>(quiz, "pageCounter").Text);
 
+            // the instructions read and closed first (their page's browser goes with them)
+            Assert.True(ShowAndPress(() => Call(window, "OnInstructionsClicked", null, EventArgs.Empty), StringTable.GetString456()), "instructions");
+
             // "No" keeps the run open
             Assert.True(ShowAndPress(() => Call(window, "OnSubmitClicked", null, EventArgs.Empty), StringTable.GetString452()), "no");
             Assert.Empty(results);
@@ -209,7 +212,18 @@ namespace ScienceVirtualLab.Tests
             string html = File.ReadAllText(path + StringTable.GetString1547());
             Assert.Equal(report.RenderTemplate(ScienceVirtualLab.Properties.Resources.result_template, true), html); // the scored report, corrections shown
             File.Delete(path + StringTable.GetString1547());
-            form.Close();
+
+            // "Stay" keeps the window, "Leave" closes it
+            Assert.True(ShowAndPress(() => Call(window, "OnBackClicked", null, EventArgs.Empty), StringTable.GetString449()), "stay");
+            Assert.True(form.Visible);
+            bool left = false;   // pressed once; the dialog must be gone by a later tick (a dialog left open is closed, and fails)
+            Assert.True(AnswerDialog(() => Call(window, "OnBackClicked", null, EventArgs.Empty), dialog =>
+            {
+                if (!left) { left = true; Click(All(dialog).OfType<ActionButton>().Single(b => b.Text == StringTable.GetString447())); }
+                return !dialog.Visible;
+            }), "leave");
+            Assert.True(Pump(() => form.IsDisposed), "the lab window closes");
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is ModalDialog);
         }
 
         [Fact]

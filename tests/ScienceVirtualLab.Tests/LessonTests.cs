@@ -196,6 +196,12 @@ namespace ScienceVirtualLab.Tests
             Assert.Equal(15, StoredScore("vernier"));
             Assert.True(((ImageTextButton)Field<Accordion>(page, "_contentView").SelectedItem).GetChecked());
 
+            // A new attempt starts on "Check", at reading 1
+            Click(Field<ActionButton>(quiz, "_restartButn"));
+            Click(Field<ActionButton>(quiz, "_startButn"));
+            Assert.Equal("Check", next.Text);
+            Assert.Equal(0, Field<ReadingSession>(quiz, "_smallBeeds").StepIndex);
+
             // The screen made anew (scores read again from the database): the vernier row has its check mark.
             ScoreCache.ResetInstance();
             LessonListPage again = OpenPage();

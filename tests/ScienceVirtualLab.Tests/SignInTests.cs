@@ -31,6 +31,11 @@ namespace ScienceVirtualLab.Tests
         public void NewUserRegistersAndIsSignedIn()
         {
             Form form = ToRegister(Open(), "Ada", "Lovelace", "ada@lab.example.org");
+            ComboBox country = PanelControls(form).OfType<ComboBoxField>().Single().InnerComboBox();
+            country.SelectedIndex = -1;   // first without the country: it is required
+            Click(MainButton(form));
+            Assert.False(signedIn);
+            country.SelectedItem = "Ghana";
             Click(MainButton(form));
 
             Assert.True(signedIn);

@@ -106,7 +106,7 @@ namespace Acoustics.Charting
 
         static public WebBrowser CreateBrowser(bool hasScroll = true)
         {
-            return new WebBrowser
+            var browser = new WebBrowser
             {
                 ScriptErrorsSuppressed = true,
                 IsWebBrowserContextMenuEnabled = false,
@@ -115,6 +115,8 @@ namespace Acoustics.Charting
                 WebBrowserShortcutsEnabled = false,
                 BackColor = Theme.CanvasColor,
             };
+            browser.Stop(); // binds its engine now: under Mono one bound after another browser is disposed throws when a dialog disables its form
+            return browser;
         }
         static string GetStyle(string title)
         {

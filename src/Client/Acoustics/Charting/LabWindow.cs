@@ -235,6 +235,8 @@ namespace Acoustics.Charting
             public ModalDialog Dialog;
             public void OnCloseClicked(object sender, EventArgs e)
             {
+                Dialog.Hide();
+                Dialog.Close();
                 Owner.form.Close();
             }
             public void OnDismissClicked(object sender, EventArgs e)

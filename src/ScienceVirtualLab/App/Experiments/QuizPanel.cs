@@ -189,6 +189,7 @@ namespace App.Experiments
             }
             this._nextButn.Enabled = true;
             this._nextButn.Visible = true;
+            this._nextButn.Text = StringTable.CheckButtonText();
             this._smallBeedsScn2.Reset();
             this.ResetAnswerField();
             _panel.Controls.Add(this._picureBox);

@@ -80,6 +80,7 @@ namespace Acoustics.Charting
             //学生班级
             var classBox = ControlFactory.CreateDropdown(StringTable.GetString480(), AppConfig.GetCountryNames(), pWidth / 2, 80, 4);
             classBox.ErrorColor(Theme.PeachColor);
+            classBox.InnerComboBox().SelectedIndexChanged += (sender, e) => { classBox.HasError(false); classBox.HelperText(StringTable.GetString0()); };
             nameBox.InnerTextBox().TextChanged += ValidateEmailInput;
             nameBox.InnerTextBox().Tag = nameBox;
             emailBox.InnerTextBox().TextChanged += ValidateEmailInput;
