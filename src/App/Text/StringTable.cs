@@ -1828,6 +1828,16 @@ namespace App.Text
         public static string GetString910() => "_shift";
         public static string GetString911() => "<text id=\"{0}\" fill=\"{1}\" font-size=\"{2}\" font-family=\"{3}\" x=\"{4}\" y=\"{5}\">{6}</text>";
 
+        // ---- Calculator: the symbols keys with a placeholder (x, y, n, r) enter ----
+        public static string GetSquareSymbol() => "²";
+        public static string GetReciprocalSymbol() => "⁻¹";
+        public static string GetPowerSymbol() => "^";
+        public static string GetFactorialSymbol() => "!";
+        public static string GetRootSymbol() => "ˣ√";
+        public static string GetCombinationSymbol() => "C";
+        public static string GetExpSymbol() => "e^";
+        public static string GetTenPowerSymbol() => "10^";
+
         // ---- Experiments screen (ExperimentView): title, page tabs, start ----
         public static string GetString969() => "Experiments";
         public static string GetString970() => "Guide";
