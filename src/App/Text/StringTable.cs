@@ -1828,7 +1828,7 @@ namespace App.Text
         public static string GetString910() => "_shift";
         public static string GetString911() => "<text id=\"{0}\" fill=\"{1}\" font-size=\"{2}\" font-family=\"{3}\" x=\"{4}\" y=\"{5}\">{6}</text>";
 
-        // ---- Calculator: the symbols keys with a placeholder (x, y, n, r) enter ----
+        // ---- Calculator: the symbols keys with a placeholder (x, y, n, r) enter, the screen's texts ----
         public static string GetSquareSymbol() => "²";
         public static string GetReciprocalSymbol() => "⁻¹";
         public static string GetPowerSymbol() => "^";
@@ -1837,6 +1837,11 @@ namespace App.Text
         public static string GetCombinationSymbol() => "C";
         public static string GetExpSymbol() => "e^";
         public static string GetTenPowerSymbol() => "10^";
+        public static string GetScreenTextId() => "screen_text";
+        public static string GetScreenStateId() => "screen_state";
+        public static string GetScreenNumberFormat() => "G10";
+        public static string GetSyntaxErrorText() => "Syntax error";
+        public static string GetMathErrorText() => "Math error";
 
         // ---- Experiments screen (ExperimentView): title, page tabs, start ----
         public static string GetString969() => "Experiments";

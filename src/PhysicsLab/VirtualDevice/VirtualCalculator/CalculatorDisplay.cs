@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using App.Text;
@@ -35,6 +36,22 @@ namespace Acoustics.Charting {
         private Font screenNumFont = new Font(StringTable.GetString282(), 22, FontStyle.Regular);
 
         private Dictionary<string, string> contents = new Dictionary<string, string>();
+        private Dictionary<string, string> symbols = new Dictionary<string, string>() {
+            { StringTable.GetString881(), StringTable.GetSquareSymbol() },
+            { StringTable.GetString886(), StringTable.GetReciprocalSymbol() },
+            { StringTable.GetString888(), StringTable.GetPowerSymbol() },
+            { StringTable.GetString889(), StringTable.GetFactorialSymbol() },
+            { StringTable.GetString902(), StringTable.GetRootSymbol() },
+            { StringTable.GetString903(), StringTable.GetCombinationSymbol() },
+            { StringTable.GetString904(), StringTable.GetExpSymbol() },
+            { StringTable.GetString906(), StringTable.GetTenPowerSymbol() } };
+        private List<string> entries = new List<string>();
+        private string error = null;
+        private bool shift = false;
+        private bool degrees = true;
+        private bool fresh = false;
+        private double answer = 0;
+        private double memory = 0;
 
         public SvgDocument Scene2 {
             get { return calc; }
@@ -55,6 +72,7 @@ namespace Acoustics.Charting {
             HideButtonGroups();
             InitialzeJSContent();
             ConnectButtonLinks();
+            WriteScreen();
             InitializeCurrentSize();
         }
 
@@ -155,6 +173,12 @@ namespace Acoustics.Charting {
             if (item.Equals(calc.GetElementById(StringTable.GetString866()))) {
                 HideWindow();
             }
+            else {
+                var key = calc.HitTest(p, true, false);
+                if (key != null && GetSvgItemGroup(key).BoundsContainPoint(p)) {
+                    PressKey(key.ElementId);
+                }
+            }
         }
 
         private void Pb_MouseMove(object sender, MouseEventArgs e) {
@@ -216,6 +240,117 @@ namespace Acoustics.Charting {
 
         public void DisposeWindow() {
             f.Dispose();
+        }
+
+        #endregion
+
+        #region Keys and Screen
+
+        /**
+         * A key's label (its shift label after SHIFT) enters its symbol in the expression or acts on it
+         * */
+        private void PressKey(string id) {
+            string shiftId = id + StringTable.GetString910();
+            bool shifted = shift && calc.registry.Index().ContainsKey(shiftId);
+            string label = ((App.Controls.Text2)calc.GetElementById(shifted ? shiftId : id + StringTable.GetString909())).Text;
+            string symbol;
+            shift = label.Equals(StringTable.GetString877()) && !shift;
+            error = null;
+
+            if (label.Equals(StringTable.GetString878()) || label.Equals(StringTable.GetString879())) {
+                degrees = label.Equals(StringTable.GetString878());
+            }
+            else if (label.Equals(StringTable.GetString880())) {
+                if (entries.Count > 0) {
+                    entries.RemoveAt(entries.Count - 1);
+                }
+            }
+            else if (label.Equals(StringTable.GetString550())) {
+                entries.Clear();
+            }
+            else if (label.Equals(StringTable.GetString80())) {
+                Evaluate();
+            }
+            else if (label.Equals(StringTable.GetString897())) {
+                memory = 0;
+            }
+            else if (label.Equals(StringTable.GetString896()) || label.Equals(StringTable.GetString907())) {
+                if (Evaluate()) {
+                    memory += label.Equals(StringTable.GetString896()) ? answer : -answer;
+                }
+            }
+            else if (!label.Equals(StringTable.GetString877())) {
+                if (fresh) {
+                    entries.Clear();
+                }
+                fresh = false;
+                if (!symbols.TryGetValue(label, out symbol)) {
+                    symbol = label.Equals(StringTable.GetString893()) ? Format(answer)
+                        : label.Equals(StringTable.GetString895()) ? Format(memory) : label;
+                }
+                entries.Add(symbol);
+            }
+
+            WriteScreen();
+            RefreshImage();
+        }
+
+        /**
+         * Puts the value of the expression on the screen (it becomes Ans), or the error; the next symbol starts afresh
+         * */
+        private bool Evaluate() {
+            double value;
+            fresh = true;
+            try {
+                value = new ExpressionParser(entries, degrees).Parse().Sum();
+                error = double.IsNaN(value) || double.IsInfinity(value) ? StringTable.GetMathErrorText() : null;
+            }
+            catch (FormatException) {
+                value = 0;
+                error = StringTable.GetSyntaxErrorText();
+            }
+
+            entries.Clear();
+            if (error != null) {
+                return false;
+            }
+            answer = value;
+            entries.Add(Format(value));
+            return true;
+        }
+
+        private string Format(double value) {
+            return value.ToString(StringTable.GetScreenNumberFormat(), CultureInfo.InvariantCulture);
+        }
+
+        /**
+         * Writes the expression (its end if it is too long) or the error on the screen, SHIFT and the angle unit above it;
+         * the svg text draws its font size in pixels
+         * */
+        private void WriteScreen() {
+            RectangleF screen = calc.GetRootElement().FindDescendantsByTag(StringTable.GetString206())
+                .First(item => SCREEN_COLOR.Equals(item.Attributes.Fill)).GetTransformedPath().GetBounds();
+            string text = error ?? string.Concat(entries);
+            Font pixels = new Font(screenNumFont.FontFamily, screenNumFont.Size, GraphicsUnit.Pixel);
+            SizeF size = ImageExtensions.MeasureStringSize(text, pixels, 0, 0);
+            while (size.Width > screen.Width - 16) {
+                text = text.Substring(1);
+                size = ImageExtensions.MeasureStringSize(text, pixels, 0, 0);
+            }
+            pixels.Dispose();
+            AddScreenText(StringTable.GetScreenTextId(), text, screenNumFont, screen.Right - 8 - size.Width, screen.Bottom - 6);
+
+            string state = (shift ? StringTable.GetString877() + StringTable.GetString45() : StringTable.GetString0())
+                + (degrees ? StringTable.GetString878() : StringTable.GetString879());
+            AddScreenText(StringTable.GetScreenStateId(), state, functionFont, screen.X + 8, screen.Y + 6 + functionFont.Height);
+        }
+
+        private void AddScreenText(string id, string text, Font font, float x, float y) {
+            if (calc.registry.Index().ContainsKey(id)) {
+                calc.GetRootElement().RemoveChild(calc.GetElementById(id));
+            }
+            calc.GetRootElement().AddChildFromXml(string.Format(StringTable.GetString911(),
+                new object[] { id, StringTable.GetString780(), font.Size, font.FontFamily.Name, x, y, text }), -1);
         }
 
         #endregion
