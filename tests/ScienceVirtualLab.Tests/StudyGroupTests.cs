@@ -289,7 +289,10 @@ namespace ScienceVirtualLab.Tests
             dialogs.Menu = Field<ContextMenu>(panel, "menu");
             dialogs.MenuItem = item;
             dialogs.On(title, StringTable.GetString467());
-            Call(grid, "OnCellClick", new DataGridViewCellEventArgs(Field<int>(panel, "columnsCount"), row));
+            Rectangle cell = grid.GetCellDisplayRectangle(Field<int>(panel, "columnsCount"), row, false);   // the button clicked: it becomes the current cell
+            MouseEventArgs at = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
+            Raise(grid, "OnMouseDown", at, pump: false);
+            Raise(grid, "OnMouseUp", at, pump: false);
             Until(() => dialogs.Seen.Count(t => t.StartsWith(title + ": ")) >= 2, "the answer to " + item);   // the question, then the reply
             Settle();
         }

@@ -366,6 +366,7 @@ namespace App.Experiments
         public override void RefreshView()
         {
             DataTable dataTable = getDataTable();
+            gridView.CurrentCell = null;
             gridView.Columns.Clear();
             gridView.DataSource = dataTable;
             columnsCount = dataTable.Columns.Count;
