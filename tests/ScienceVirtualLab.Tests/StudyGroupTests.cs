@@ -185,13 +185,16 @@ namespace ScienceVirtualLab.Tests
         private string CreateGroup(Person person, string name, string mode)
         {
             OpenScreen(person);
+            bool reached = false;
             dialogs.On(StringTable.CreateGroupText(), StringTable.GetString985(), d =>
             {
                 Field(d, 0).InnerTextBox().Text = name;
                 All(d).OfType<ComboBoxField>().Single().InnerComboBox().SelectedItem = mode;
+                reached = Reachable(All(d).OfType<ComboBoxField>().Single());
             });
             Click(Button(Root(person.Screen), StringTable.CreateGroupText()));
             Until(() => Listed(person).Any(row => row[0] == name), "the new group in the list");
+            Assert.True(reached, "the mode field");
             Settle();
             return Listed(person).Single(row => row[0] == name)[1];
         }

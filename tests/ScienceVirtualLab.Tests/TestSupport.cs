@@ -85,6 +85,18 @@ namespace ScienceVirtualLab.Tests
             }
         }
 
+        // Seen and reached by a user: the control lies wholly inside its parent, and that inside its own, up to a panel
+        // that scrolls (or the window), within whose width it lies (such a panel scrolls up and down).
+        public static bool Reachable(Control control)
+        {
+            Control c = control;
+            for (; c.Parent != null && !(c.Parent is ScrollableControl && ((ScrollableControl)c.Parent).AutoScroll); c = c.Parent)
+            {
+                if (!c.Parent.ClientRectangle.Contains(c.Bounds)) return false;
+            }
+            return c.Parent == null || c.Right <= c.Parent.ClientSize.Width;
+        }
+
         // Pumps the windows' messages until done holds or the time is up; gives done.
         public static bool Pump(Func<bool> done, int seconds = 30)
         {

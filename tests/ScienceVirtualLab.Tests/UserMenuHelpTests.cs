@@ -262,10 +262,11 @@ namespace ScienceVirtualLab.Tests
             UserCache.GetInstance().RemoveUser(ada);   // (the cache's save)
 
             string refused = null, said = null;
-            bool stayed = false;
+            bool stayed = false, reached = false;
             using (Robot robot = new Robot()
                 .OnDialog(edit =>
                 {
+                    reached = All(edit).OfType<BaseInputControl>().Count() == 4 && All(edit).OfType<BaseInputControl>().All(Reachable);
                     TextField first = All(edit).OfType<TextField>().First();
                     first.InnerTextBox().Text = "";
                     Press(edit, StringTable.GetString947());
@@ -279,6 +280,7 @@ namespace ScienceVirtualLab.Tests
                 EditProfile(robot);
             }
 
+            Assert.True(reached);   // first and last name, country and e-mail
             Assert.Equal(StringTable.GetString487(), refused);
             Assert.True(stayed);
             TELNOTIA.User stored = Stored(ada.Id);
@@ -293,10 +295,12 @@ namespace ScienceVirtualLab.Tests
         {
             TELNOTIA.User ada = SignIn("Ada", "Lovelace", "ada@lab.example.org");
             string said = null;
+            bool reached = false;
             using (Robot robot = new Robot()
                 .OnDialog(edit => Press(edit, StringTable.GetString947()))
                 .OnDialog(codeDialog =>
                 {
+                    reached = Reachable(All(codeDialog).OfType<TextField>().Single());
                     string code = Regex.Match(service.Line("Verification code for ada@lab.example.org"), @"\d{6}$").Value;
                     All(codeDialog).OfType<TextField>().Single().InnerTextBox().Text = code;
                     Press(codeDialog, StringTable.GetString467());
@@ -306,6 +310,7 @@ namespace ScienceVirtualLab.Tests
                 EditProfile(robot);
             }
 
+            Assert.True(reached);
             Assert.Equal(StringTable.GetString962(), said);
             JObject account = (JObject)service.Table("accounts").Single();
             TELNOTIA.User stored = Stored(ada.Id);

@@ -5,6 +5,7 @@ using NiceViews;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Controls {
@@ -427,6 +428,7 @@ namespace Controls {
             foreach (Control control in contentControls.Values) {
                 contentPanel.Controls.Add(control);
             }
+            contentPanel.MinimumSize = new Size(0, contentControls.Values.Select(control => control.Bottom).DefaultIfEmpty().Max());
             LayoutFooter();
         }
 
