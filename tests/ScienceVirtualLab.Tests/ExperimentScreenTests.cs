@@ -109,6 +109,9 @@ namespace ScienceVirtualLab.Tests
         public void TheParametersReachTheLabWindowAndBadValuesAreRefused()
         {
             ExperimentView view = Open();
+            Choose(view, 1, 0);   // Specific Heat of a Solid: its eight readings fill three rows above the time fields
+            Assert.True(Reachable(Field<TimePicker>(Page<ParameterPage>(view, 1), "timeLimitPicker")), "the time limit");
+            Choose(view, 0, 0);
             ParameterPage page = Page<ParameterPage>(view, 1);
             SuffixTextField min = Field<SuffixTextField>(page, "minValueInput");
             SuffixTextField max = Field<SuffixTextField>(page, "maxValueInput");

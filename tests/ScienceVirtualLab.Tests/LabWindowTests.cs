@@ -166,6 +166,7 @@ namespace ScienceVirtualLab.Tests
                 if (next.Enabled) Click(next);
             }
             Assert.Equal("no", questions[3].UserAnswer);
+            Assert.True(Reachable(Field<List<StatusTile>>(quiz, "pageTiles")[3]), "tile 4");
             Assert.Equal("Question 4 of 4", Field<Divider>(quiz, "pageCounter").Text);
 
             // "No" keeps the run open

@@ -274,6 +274,8 @@ namespace App.Experiments
             {
                 extraInputs[qwe].Visible = false;
             }
+            extraFlow.MinimumSize = Size.Empty;
+            extraFlow.MinimumSize = new Size(0, extraFlow.GetPreferredSize(mainFlow.MaximumSize).Height);
         }
         /// <summary>
         /// offers known constants for the clicked reading

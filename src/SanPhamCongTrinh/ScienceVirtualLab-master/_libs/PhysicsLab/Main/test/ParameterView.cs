@@ -322,6 +322,7 @@ namespace App.Experiments
                 option.Click += KeyOption_Click;
                 flow.Controls.Add(option);
             }
+            flow.MinimumSize = new Size(0, flow.GetPreferredSize(flow.MaximumSize).Height);
             return flow;
         }
 

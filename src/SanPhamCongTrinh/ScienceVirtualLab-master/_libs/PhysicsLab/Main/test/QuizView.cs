@@ -126,6 +126,7 @@ namespace App.Experiments
                     tb.ShowBorder = true;
                 }
             }
+            tagFlow.MinimumSize = new Size(0, tagFlow.GetPreferredSize(tagFlow.MaximumSize).Height);
         }
 
         private void Tb_Click(object sender, EventArgs e)
