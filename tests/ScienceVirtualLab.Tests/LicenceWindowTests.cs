@@ -179,6 +179,7 @@ namespace ScienceVirtualLab.Tests
             Open("Ghana");
             Label terms = Assert.IsType<Label>(Tab(StringTable.ils()));
             Assert.Equal(AppConfig.ApiEndpoint, terms.Text);
+            Assert.True(ShowsAllText(terms));
             Assert.Contains(AppConfig.MachineId, terms.Text);   // the settings' account_info with its placeholders filled
         }
     }

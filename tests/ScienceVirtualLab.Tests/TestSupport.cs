@@ -97,6 +97,12 @@ namespace ScienceVirtualLab.Tests
             return c.Parent == null || c.Right <= c.Parent.ClientSize.Width;
         }
 
+        // The label is as high as its whole text needs, wrapped at its width.
+        public static bool ShowsAllText(Label label)
+        {
+            return label.GetPreferredSize(new Size(label.Width, 0)).Height <= label.Height;
+        }
+
         // Pumps the windows' messages until done holds or the time is up; gives done.
         public static bool Pump(Func<bool> done, int seconds = 30)
         {

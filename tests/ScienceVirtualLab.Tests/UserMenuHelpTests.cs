@@ -200,12 +200,15 @@ namespace ScienceVirtualLab.Tests
             JObject settings = JObject.Parse(File.ReadAllText(AppConfig.SettingsJsonPath));
             List<string> about = null, account = null, contact = null;
             string copied = null;
+            bool whole = false;
             using (Robot robot = new Robot()
                 .OnHelpWindow(help =>
                 {
                     about = All(help).OfType<Label>().Select(l => l.Text).ToList();
+                    whole = ShowsAllText(All(help).OfType<Label>().Single(l => l.Text == AppConfig.ResourcePath));
                     Press(help, StringTable.jgb());
                     account = All(help).Select(c => c.Text).ToList();
+                    whole &= ShowsAllText(All(help).OfType<Label>().Single(l => l.Text == AppConfig.ApiEndpoint));
                     Press(help, StringTable.ilo() + AppConfig.MachineId);
                     Thread.Sleep(500);   // the copy runs on its own STA thread
                     Thread reader = new Thread(() => copied = Clipboard.GetText());
@@ -222,6 +225,7 @@ namespace ScienceVirtualLab.Tests
             }
 
             Assert.Contains(AppConfig.ExpandPlaceholders((string)settings["about"]), about);
+            Assert.True(whole);   // the about and account texts, wrapped
             Assert.StartsWith((string)settings["product_name"], AppConfig.ExpandPlaceholders((string)settings["about"]));
             Assert.NotEqual("", AppConfig.MachineId);
             Assert.Contains(StringTable.ilo() + AppConfig.MachineId, account);

@@ -105,6 +105,7 @@ namespace App.Controls
             layout.Controls.Add(serial);
             layout.Controls.Add(lblAccount);
             layout.Controls.Add(yourAccount);
+            yourAccount.MinimumSize = yourAccount.GetPreferredSize(yourAccount.MaximumSize);
 
             Padding margin = new Padding((mainUi.Width - machineId.Width) / 2, 4, 4, 4);
             machineId.Margin = margin;
@@ -204,6 +205,7 @@ namespace App.Controls
         {
             mainUi.Controls.Clear();
             mainUi.Controls.Add(aboutLabel);
+            aboutLabel.MinimumSize = aboutLabel.GetPreferredSize(aboutLabel.MaximumSize);
             LayoutHelpers.CenterFirstVertically(mainUi, null);
             LayoutHelpers.CenterFirstHorizontally(mainUi, null);
         }

@@ -231,6 +231,7 @@ namespace Acoustics.Charting
                 activateContent = activateUi();
             }
             contentPanel.Controls.Add(activateContent);
+            activateContent.MinimumSize = activateContent.GetPreferredSize(activateContent.MaximumSize);
         }
 
 
