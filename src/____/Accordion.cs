@@ -68,6 +68,7 @@ namespace Acoustics.Charting
             panel = new FlowLayoutPanel
             {
                 FlowDirection = FlowDirection.TopDown,
+                WrapContents = false,
                 AutoSize = true,
                 AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 Margin = new Padding(0),

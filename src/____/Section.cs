@@ -118,6 +118,7 @@ namespace Acoustics.Charting
             container = new FlowLayoutPanel()
             {
                 FlowDirection = FlowDirection.TopDown,
+                WrapContents = false,
                 AutoSize = true,
                 AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 Margin = new Padding(0),

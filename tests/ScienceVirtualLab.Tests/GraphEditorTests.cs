@@ -64,6 +64,7 @@ namespace ScienceVirtualLab.Tests
         // Typed into, as a user does (the box is modified by the user).
         private static void Type(TextField field, string text)
         {
+            Assert.True(Reachable(field), field.Text);
             TextBox box = field.InnerTextBox();
             box.Modified = true;
             box.Text = text;
@@ -86,6 +87,7 @@ namespace ScienceVirtualLab.Tests
         private void Draw(int toolbar)
         {
             Control surface = options.Controls.Cast<Control>().Where(c => c.Controls.OfType<SvgButton>().Any()).ElementAt(toolbar);
+            Assert.True(Reachable(surface), "toolbar " + toolbar);
             Raise(surface.Controls.OfType<SvgButton>().ElementAt(1), "OnClick", EventArgs.Empty);
         }
 

@@ -166,6 +166,7 @@ namespace ScienceVirtualLab.Tests
         {
             Control panel = Field<Control>(accordion, "panel");
             if (!accordion.Sections[section].IsExpanded) Click(panel.Controls[section].Controls[1]);
+            Assert.True(Reachable(panel.Controls[section].Controls[2].Controls[row]), "row " + row + " of section " + section);
             Click(panel.Controls[section].Controls[2].Controls[row]);
         }
 

@@ -341,6 +341,7 @@ namespace App.Experiments
             var p = new FlowLayoutPanel()
             {
                 FlowDirection = FlowDirection.LeftToRight,
+                WrapContents = false,
                 AutoSize = true,
                 AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 Padding = new Padding(0)
@@ -381,6 +382,7 @@ namespace App.Experiments
             var p = new FlowLayoutPanel()
             {
                 FlowDirection = FlowDirection.LeftToRight,
+                WrapContents = false,
                 AutoSize = true,
                 AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 Padding = new Padding(0)
@@ -403,6 +405,7 @@ namespace App.Experiments
             var p = new FlowLayoutPanel()
             {
                 FlowDirection = FlowDirection.LeftToRight,
+                WrapContents = false,
                 AutoSize = true,
                 AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 Padding = new Padding(0)
@@ -485,6 +488,7 @@ namespace App.Experiments
             var p = new FlowLayoutPanel()
             {
                 FlowDirection = FlowDirection.LeftToRight,
+                WrapContents = false,
                 AutoSize = true,
                 AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 Padding = new Padding(0)
