@@ -85,6 +85,24 @@ namespace ScienceVirtualLab.Tests
             }
         }
 
+        // Seen and reached by a user: the control lies wholly inside its parent, and that inside its own, up to a panel
+        // that scrolls (or the window), within whose width it lies (such a panel scrolls up and down).
+        public static bool Reachable(Control control)
+        {
+            Control c = control;
+            for (; c.Parent != null && !(c.Parent is ScrollableControl && ((ScrollableControl)c.Parent).AutoScroll); c = c.Parent)
+            {
+                if (!c.Parent.ClientRectangle.Contains(c.Bounds)) return false;
+            }
+            return c.Parent == null || c.Right <= c.Parent.ClientSize.Width;
+        }
+
+        // The label is as high as its whole text needs, wrapped at its width.
+        public static bool ShowsAllText(Label label)
+        {
+            return label.GetPreferredSize(new Size(label.Width, 0)).Height <= label.Height;
+        }
+
         // Pumps the windows' messages until done holds or the time is up; gives done.
         public static bool Pump(Func<bool> done, int seconds = 30)
         {
@@ -148,6 +166,7 @@ namespace ScienceVirtualLab.Tests
         {
             Control panel = Field<Control>(accordion, "panel");
             if (!accordion.Sections[section].IsExpanded) Click(panel.Controls[section].Controls[1]);
+            Assert.True(Reachable(panel.Controls[section].Controls[2].Controls[row]), "row " + row + " of section " + section);
             Click(panel.Controls[section].Controls[2].Controls[row]);
         }
 

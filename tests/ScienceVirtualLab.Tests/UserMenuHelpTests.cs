@@ -200,12 +200,15 @@ namespace ScienceVirtualLab.Tests
             JObject settings = JObject.Parse(File.ReadAllText(AppConfig.SettingsJsonPath));
             List<string> about = null, account = null, contact = null;
             string copied = null;
+            bool whole = false;
             using (Robot robot = new Robot()
                 .OnHelpWindow(help =>
                 {
                     about = All(help).OfType<Label>().Select(l => l.Text).ToList();
+                    whole = ShowsAllText(All(help).OfType<Label>().Single(l => l.Text == AppConfig.ResourcePath));
                     Press(help, StringTable.jgb());
                     account = All(help).Select(c => c.Text).ToList();
+                    whole &= ShowsAllText(All(help).OfType<Label>().Single(l => l.Text == AppConfig.ApiEndpoint));
                     Press(help, StringTable.ilo() + AppConfig.MachineId);
                     Thread.Sleep(500);   // the copy runs on its own STA thread
                     Thread reader = new Thread(() => copied = Clipboard.GetText());
@@ -222,6 +225,7 @@ namespace ScienceVirtualLab.Tests
             }
 
             Assert.Contains(AppConfig.ExpandPlaceholders((string)settings["about"]), about);
+            Assert.True(whole);   // the about and account texts, wrapped
             Assert.StartsWith((string)settings["product_name"], AppConfig.ExpandPlaceholders((string)settings["about"]));
             Assert.NotEqual("", AppConfig.MachineId);
             Assert.Contains(StringTable.ilo() + AppConfig.MachineId, account);
@@ -262,10 +266,11 @@ namespace ScienceVirtualLab.Tests
             UserCache.GetInstance().RemoveUser(ada);   // (the cache's save)
 
             string refused = null, said = null;
-            bool stayed = false;
+            bool stayed = false, reached = false;
             using (Robot robot = new Robot()
                 .OnDialog(edit =>
                 {
+                    reached = All(edit).OfType<BaseInputControl>().Count() == 4 && All(edit).OfType<BaseInputControl>().All(Reachable);
                     TextField first = All(edit).OfType<TextField>().First();
                     first.InnerTextBox().Text = "";
                     Press(edit, StringTable.GetString947());
@@ -279,6 +284,7 @@ namespace ScienceVirtualLab.Tests
                 EditProfile(robot);
             }
 
+            Assert.True(reached);   // first and last name, country and e-mail
             Assert.Equal(StringTable.GetString487(), refused);
             Assert.True(stayed);
             TELNOTIA.User stored = Stored(ada.Id);
@@ -293,10 +299,12 @@ namespace ScienceVirtualLab.Tests
         {
             TELNOTIA.User ada = SignIn("Ada", "Lovelace", "ada@lab.example.org");
             string said = null;
+            bool reached = false;
             using (Robot robot = new Robot()
                 .OnDialog(edit => Press(edit, StringTable.GetString947()))
                 .OnDialog(codeDialog =>
                 {
+                    reached = Reachable(All(codeDialog).OfType<TextField>().Single());
                     string code = Regex.Match(service.Line("Verification code for ada@lab.example.org"), @"\d{6}$").Value;
                     All(codeDialog).OfType<TextField>().Single().InnerTextBox().Text = code;
                     Press(codeDialog, StringTable.GetString467());
@@ -306,6 +314,7 @@ namespace ScienceVirtualLab.Tests
                 EditProfile(robot);
             }
 
+            Assert.True(reached);
             Assert.Equal(StringTable.GetString962(), said);
             JObject account = (JObject)service.Table("accounts").Single();
             TELNOTIA.User stored = Stored(ada.Id);
