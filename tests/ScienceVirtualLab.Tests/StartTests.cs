@@ -13,12 +13,14 @@ namespace ScienceVirtualLab.Tests
 
         public StartTests()
         {
+            Pump(() => false, 1);   // slides still running finish first: a window disposed mid-slide leaves its timer to throw
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();   // other classes' windows
             DataRoot.SetValue(null, root);
         }
 
         public void Dispose()
         {
+            Pump(() => false, 1);
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
             DataRoot.SetValue(null, oldRoot);
             if (Directory.Exists(root)) Directory.Delete(root, true);
