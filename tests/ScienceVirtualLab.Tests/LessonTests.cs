@@ -27,18 +27,31 @@ namespace ScienceVirtualLab.Tests
             LessonListPage page = new LessonListPage(Host(out _), ScreenBase.CreateSlideTransition(1));
             BrowserStandIn.Attach((WebBrowser)Field<Control>(Field<object>(page, "_scn0"), "rootControl"));
             page.Open();
-            Application.DoEvents();
+            SlideDone();
             return page;
+        }
+
+        // Pumps past the page's 200-ms slide, as a user's next click comes after it (two slides at once share the host's
+        // one slide effect, and the first one's timer then throws).
+        private static void SlideDone()
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(300);
+            Pump(() => DateTime.Now > end);
         }
 
         private static string Theory(LessonListPage page) => ((WebBrowser)Field<Control>(Field<object>(page, "_scn0"), "rootControl")).DocumentText;
 
-        private static void ChooseInstrument(LessonListPage page, int section, int row) => ChooseRow(Field<Accordion>(page, "_contentView"), section, row);
+        private static void ChooseInstrument(LessonListPage page, int section, int row)
+        {
+            ChooseRow(Field<Accordion>(page, "_contentView"), section, row);
+            SlideDone();
+        }
 
         private static void ChooseTab(LessonListPage page, int tab)
         {
             SegmentedBar bar = Field<SegmentedBar>(page, "_contentTypePanel");
             Raise(bar, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, bar.Width * (2 * tab + 1) / 6, bar.Height / 2, 0));
+            SlideDone();
         }
 
         // Types the answer and presses the quiz's check/continue button.

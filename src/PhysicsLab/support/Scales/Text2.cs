@@ -109,6 +109,7 @@ namespace App.Controls
                 Font f = GetFont();
                 gps.AddString(myText, 
                     f.FontFamily, 0, f.Size, GetTextOrigin(), StringFormat.GenericTypographic);
+                f.Dispose();
             }
             else
             { 

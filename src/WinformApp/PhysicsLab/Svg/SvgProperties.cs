@@ -876,7 +876,9 @@ namespace Controls
         {
             Bitmap _bitmap = new Bitmap(10, 10);
             Graphics _g = Graphics.FromImage(_bitmap);
-            SizeF _result = _g.MeasureString(_str, CreateFont(), new PointF(0, 0),StringFormat.GenericTypographic);
+            Font _font = CreateFont();
+            SizeF _result = _g.MeasureString(_str, _font, new PointF(0, 0),StringFormat.GenericTypographic);
+            _font.Dispose();
             _g.Dispose();
             _bitmap.Dispose();
             return _result;
