@@ -45,8 +45,8 @@ namespace ScienceVirtualLab.Tests
         [Fact]
         public void KeysEnterTheExpressionOnTheScreenAndEqualsShowsItsValue()
         {
-            Assert.Equal("12×3+4", Press("72", "73", "35", "74", "65", "62"));
-            Assert.Equal("40", Press("85"));
+            Assert.Equal("12.5×2+100", Press("72", "73", "83", "63", "35", "73", "65", "72", "82", "82"));
+            Assert.Equal("125", Press("85"));
             Assert.Equal("2^10", Press("73", "33", "72", "82"));
             Assert.Equal("1024", Press("85"));
             Assert.Equal("3", Press("32", "54", "85"));                 // √9

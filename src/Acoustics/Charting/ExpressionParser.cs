@@ -129,7 +129,8 @@ namespace Acoustics.Charting
             string symbol = Next;
             index++;
             if (IsNumber(symbol)) {
-                while (symbol.Length == 1 && Next.Length == 1 && IsNumber(Next)) {
+                bool typed = symbol.Length == 1;
+                while (typed && Next.Length == 1 && IsNumber(Next)) {
                     symbol += symbols[index++];
                 }
                 return Number(double.Parse(symbol, NumberStyles.Float, CultureInfo.InvariantCulture));
