@@ -69,6 +69,7 @@ namespace App.Controls
             control控件ccp.MouseLeave += f自绘ccp;
             Graphics g = control控件ccp.CreateGraphics();
             fl自绘ccp(g);
+            g.Dispose();
             return control控件ccp;
         }
 
@@ -81,6 +82,7 @@ namespace App.Controls
             this.t当前背景颜色ccp = this.t常规颜色ccp;
             Graphics g = ((Control)obj).CreateGraphics();
             fl自绘ccp(g);
+            g.Dispose();
         }
         void f进入ccp(object obj, EventArgs e)
         {
@@ -88,6 +90,7 @@ namespace App.Controls
             this.t当前背景颜色ccp = this.t鼠标移动颜色ccp;
             Graphics g = ((Control)obj).CreateGraphics();
             fl自绘ccp(g);
+            g.Dispose();
         }
         void f单击ccp(object obj, EventArgs e)
         {
@@ -124,7 +127,7 @@ namespace App.Controls
                 var rect = new Rectangle(x2,2* this.height/3-2,this.width-x2-2,this.height/3);
                 TextRenderer.DrawText(g, this.t下标题细节ccp, Theme.SmallFont(false), rect , this.t下标题细节z文格式ccp, Color.Transparent, TextFormatFlags.VerticalCenter | TextFormatFlags.WordEllipsis);
             }
-            image.Dispose(); g.Dispose();
+            image.Dispose();
 
         }
 
@@ -134,6 +137,7 @@ namespace App.Controls
             this.view.Invalidate();
             Graphics g = this.view.CreateGraphics();
             fl自绘ccp(g);
+            g.Dispose();
         }
 
         public override void ApplyState(bool sele)
