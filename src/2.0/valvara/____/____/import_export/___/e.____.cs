@@ -49,6 +49,7 @@ namespace Experiments
 
             Graphics g = control.CreateGraphics();
             fl自绘null(g);
+            g.Dispose();
             return control;
         }
 
@@ -58,6 +59,7 @@ namespace Experiments
             this.t当前颜色ar = this.t常规颜色ar;
             Graphics g = ((Control)obj).CreateGraphics();
             fl自绘null(g);
+            g.Dispose();
         }
 
         void f进入null(object obj, EventArgs e)
@@ -65,6 +67,7 @@ namespace Experiments
             this.t当前颜色ar = this.t鼠标移入颜色ar;
             Graphics g = ((Control)obj).CreateGraphics();
             fl自绘null(g);
+            g.Dispose();
         }
 
         void f单击null(object obj, EventArgs e)
@@ -91,7 +94,6 @@ namespace Experiments
             brush.Dispose();
 
             g.DrawImage(this.tImage, new PointF(this.width - this.tImage.Width - r边值int, (this.height - this.tImage.Height) / 2));
-            g.Dispose();
         }
 
         public override void ApplyState(bool sele)
@@ -106,6 +108,7 @@ namespace Experiments
             this.view.Invalidate();
             Graphics g = this.view.CreateGraphics();
             fl自绘null(g);
+            g.Dispose();
         }
     }
 }
