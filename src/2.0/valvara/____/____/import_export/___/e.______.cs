@@ -97,7 +97,7 @@ namespace Experiments
 
             this.t荒控件ccp.Width = w宽;
             this.t荒控件ccp.Height = h高;
-            brush.Dispose(); g.Dispose();
+            brush.Dispose();
         }
         //---------外部接口
         public override void Redraw()
@@ -106,6 +106,7 @@ namespace Experiments
             this.t荒控件ccp.Invalidate();
             Graphics g = this.t荒控件ccp.IsHandleCreated ? this.t荒控件ccp.CreateGraphics() : Graphics.FromImage(new Bitmap(1, 1));
             g自绘ccp(g);
+            g.Dispose();
         }
     }
 }
