@@ -29,9 +29,9 @@ namespace Experiments
                 while (b)
                 {
                     i间刻++;
+                    float f位移 = i间刻 * f每分格数值;
                     if (i间刻 % this.divisions != 0)
                     {
-                        float f位移 = i间刻 * f每分格数值;
                         PointF fzu = new PointF(fr.X, f起始.Y - f位移), fzu2 = new PointF(fr.Right, f起始.Y - f位移),
                             foo = new PointF(fr.X, f起始.Y + f位移), fo2 = new PointF(fr.Right, f起始.Y + f位移);
 
@@ -43,8 +43,8 @@ namespace Experiments
                         {
                             g.DrawLine(p虚, foo, fo2);
                         }
-                        b = fzu.Y >= fr.Y || foo.Y <= fr.Bottom;
                     }
+                    b = f起始.Y - f位移 >= fr.Y || f起始.Y + f位移 <= fr.Bottom;
                 }
             }
             i间刻 = 0; b = true;
