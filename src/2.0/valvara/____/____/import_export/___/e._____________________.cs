@@ -44,8 +44,8 @@ namespace Experiments
                         {
                             g.DrawLine(p虚, foo, fo2);
                         }
-                        b = fz.X <= fr.Right || foo.X >= fr.X;
                     }
+                    b = f起始.X + i间刻 * fg <= fr.Right || f起始.X - i间刻 * fg >= fr.X;
                 }
             }
 
