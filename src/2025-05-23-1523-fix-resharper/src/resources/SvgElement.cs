@@ -225,7 +225,11 @@ namespace Controls
       Children = new List<SvgElement>();
       foreach (XElement child in element.Elements())
       {
-        Children.Add(CreateElement(registry, child, this, depth + 1));
+        SvgElement created = CreateElement(registry, child, this, depth + 1);
+        if (created != null)
+        {
+          Children.Add(created);
+        }
       }
     }
 
