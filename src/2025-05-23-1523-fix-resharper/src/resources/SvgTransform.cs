@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using App.Text;
@@ -61,7 +62,7 @@ namespace Controls
         Regex matrixRegex = new Regex(StringTable.GetString223(), RegexOptions.IgnoreCase);
         float[] values = matrixRegex.Match(transform).Groups[1].Value
           .Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries)
-          .Select(value => Convert.ToSingle(value))
+          .Select(value => Convert.ToSingle(value, CultureInfo.InvariantCulture))
           .ToArray();
         CombinedMatrix = new Matrix(values[0], values[1], values[2], values[3], values[4], values[5]);
         return;
@@ -71,19 +72,19 @@ namespace Controls
       {
         Regex translateRegex = new Regex(StringTable.GetString224());
         Match match = translateRegex.Match(transform);
-        TranslateX = Convert.ToSingle(match.Groups[1].Value);
-        TranslateY = Convert.ToSingle(match.Groups[2].Value);
+        TranslateX = Convert.ToSingle(match.Groups[1].Value, CultureInfo.InvariantCulture);
+        TranslateY = Convert.ToSingle(match.Groups[2].Value, CultureInfo.InvariantCulture);
       }
 
       if (transform.Contains(StringTable.GetString153()))
       {
         Regex rotateRegex = new Regex(StringTable.GetString225());
         string[] parts = rotateRegex.Match(transform).Groups[1].Value.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        RotateAngle = Convert.ToSingle(parts[0]);
+        RotateAngle = Convert.ToSingle(parts[0], CultureInfo.InvariantCulture);
         if (parts.Length > 1)
         {
-          RotateCenterX = Convert.ToSingle(parts[1]);
-          RotateCenterY = Convert.ToSingle(parts[2]);
+          RotateCenterX = Convert.ToSingle(parts[1], CultureInfo.InvariantCulture);
+          RotateCenterY = Convert.ToSingle(parts[2], CultureInfo.InvariantCulture);
         }
       }
 
@@ -91,11 +92,11 @@ namespace Controls
       {
         Regex scaleRegex = new Regex(StringTable.GetString226());
         string[] parts = scaleRegex.Match(transform).Groups[1].Value.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        ScaleX = Convert.ToSingle(parts[0]);
+        ScaleX = Convert.ToSingle(parts[0], CultureInfo.InvariantCulture);
         ScaleY = ScaleX;
         if (parts.Length > 1)
         {
-          ScaleY = Convert.ToSingle(parts[1]);
+          ScaleY = Convert.ToSingle(parts[1], CultureInfo.InvariantCulture);
         }
       }
 
@@ -103,14 +104,14 @@ namespace Controls
       {
         Regex skewXRegex = new Regex(StringTable.GetString227());
         string[] parts = skewXRegex.Match(transform).Groups[1].Value.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        SkewX = Convert.ToSingle(parts[0]);
+        SkewX = Convert.ToSingle(parts[0], CultureInfo.InvariantCulture);
       }
 
       if (transform.Contains(StringTable.GetString221()))
       {
         Regex skewYRegex = new Regex(StringTable.GetString228());
         string[] parts = skewYRegex.Match(transform).Groups[1].Value.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        SkewY = Convert.ToSingle(parts[0]);
+        SkewY = Convert.ToSingle(parts[0], CultureInfo.InvariantCulture);
       }
 
       CombinedMatrix = BuildMatrix();
@@ -126,22 +127,22 @@ namespace Controls
         {
           if (operation.Key.Equals(StringTable.GetString216()))
           {
-            matrix.Translate(TranslateX, TranslateY, MatrixOrder.Append);
+            matrix.Translate(TranslateX, TranslateY, MatrixOrder.Prepend);
           }
           else if (operation.Key.Equals(StringTable.GetString153()))
           {
-            matrix.RotateAt(RotateAngle, new PointF(RotateCenterX, RotateCenterY), MatrixOrder.Append);
+            matrix.RotateAt(RotateAngle, new PointF(RotateCenterX, RotateCenterY), MatrixOrder.Prepend);
           }
           else if (operation.Key.Equals(StringTable.GetString217()))
           {
-            matrix.Scale(ScaleX, ScaleY, MatrixOrder.Append);
+            matrix.Scale(ScaleX, ScaleY, MatrixOrder.Prepend);
           }
           else if (operation.Key.Equals(StringTable.GetString218()) || operation.Key.Equals(StringTable.GetString220()))
           {
             if (!skewApplied)
             {
               skewApplied = true;
-              matrix.Shear(SkewX, SkewY, MatrixOrder.Append);
+              matrix.Shear((float)Math.Tan(SkewX * Math.PI / 180.0), (float)Math.Tan(SkewY * Math.PI / 180.0), MatrixOrder.Prepend);
             }
           }
         }
