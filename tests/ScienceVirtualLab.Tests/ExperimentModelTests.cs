@@ -44,6 +44,8 @@ namespace ScienceVirtualLab.Tests
             Assert.False(number.IsCorrect());
             number.UserAnswer = "";
             Assert.False(number.IsCorrect());
+            number.UserAnswer = "nine";
+            Assert.False(number.IsCorrect());
 
             Question text = new Question { Type = CBT.QuestionType.SubObjText, CorrectAnswer = "Convex  converging" };
             text.UserAnswer = " converging.";

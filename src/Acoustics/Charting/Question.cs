@@ -132,7 +132,8 @@ internal class Question {
             return Double.NaN;
         }
 
-        return Convert.ToDouble(givenAns);
+        double value;
+        return double.TryParse(givenAns, out value) ? value : Double.NaN;
     }
 
     /**
