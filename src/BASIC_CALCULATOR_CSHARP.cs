@@ -106,7 +106,7 @@ namespace Controls
         {
             if (_rectangle.Width == 0)
             {
-                _rectangle = new Rectangle(this.Location, this.Size);
+                _rectangle = new Rectangle(Point.Empty, this.Size);
             }
         }
         private void drawPie(Graphics g)
@@ -135,6 +135,7 @@ namespace Controls
             }
             else if (_textAlign == ContentAlignment.BottomLeft)
             {
+                xPos = 0;
                 yPos = controlRect.Height - (int)sizeText.Height;
             }
             else if (_textAlign == ContentAlignment.BottomRight)
@@ -165,7 +166,7 @@ namespace Controls
                 yPos = 0;
             }
 
-            TextRenderer.DrawText(g, this.Text, Font, controlRect, this.ForeColor, Color.Transparent, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.WordBreak);
+            TextRenderer.DrawText(g, this.Text, Font, new Point(xPos, yPos), this.ForeColor, Color.Transparent);
 
         }
     }
