@@ -21,7 +21,7 @@ namespace Controls
         public int Value
         {
             get { return currentValue; }
-            set { currentValue = value; }
+            set { currentValue = value; Invalidate(); }
         }
         public LineCap StartCap
         {
