@@ -96,11 +96,11 @@ namespace Controls
         {
             int count = (int)(System.Math.Abs(n - begin) / d + 1),
 
-                direction = count == 1 ? 1 : System.Math.Sign(n - begin + 1);
+                direction = count == 1 ? 1 : System.Math.Sign(n - begin);
             int[] array = new int[count];
 
             int index = 0, i = begin;
-            while (i <= n)
+            while (index < count)
             {
                 array[index] = i;
                 index++;
@@ -142,7 +142,7 @@ namespace Controls
                 {
                     if (tempChar >= 53)
                     {
-                        roundFactor = Math.Pow(10, -decimalplace);
+                        roundFactor = dValue < 0 ? -Math.Pow(10, -decimalplace) : Math.Pow(10, -decimalplace);
                     }
                     break;
                 }
