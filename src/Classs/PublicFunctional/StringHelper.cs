@@ -28,7 +28,7 @@ namespace Controls
 
             for (int i = 0; i < strTime.Length; i++)
             {
-                strOutput[i] = strTime[i].ToString().ToShortDurationText();
+                strOutput[i] = Convert.ToInt64(strTime[i]).ToString(CultureInfo.InvariantCulture).ToShortDurationText();
             }
             return strOutput;
         }
