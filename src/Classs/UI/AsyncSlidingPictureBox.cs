@@ -86,7 +86,11 @@ namespace Controls
             _counter = 0;
 
             if (_bOrg && _pic.Image != null) _pic.Image.Dispose();
-            if (_bOrg && _pic.BackgroundImage != null) _pic.BackgroundImage.Dispose();
+            if (_bOrg && _pic.BackgroundImage != null)
+            {
+                _pic.BackgroundImage.Dispose();
+                _pic.BackgroundImage = null;
+            }
 
             _imgInitial.Dispose();
             _pic.Image = _imgTarget;// 使Image与下面的Dispose没有联系，免得Image被Dispose掉了。
