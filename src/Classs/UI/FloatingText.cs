@@ -87,6 +87,7 @@ namespace Controls
             Init();
             Create();
 
+            _duration = duration;
             _pnlBox.Controls.Add(control);
 
             parent.Controls.Add(_pnlBox);
