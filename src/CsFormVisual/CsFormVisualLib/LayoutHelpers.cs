@@ -709,6 +709,8 @@ namespace Controls
                 int leftSpace = parentClientWidth - paddingLeftWithBorderWidth - paddingRightWithBorderWidth;
                 int x = c.Left;
                 int y = c.Width + 2 * x;
+                if (y == 0)
+                    return;
                 c.Width = ((leftSpace - (c.Margin.Left + c.Margin.Right)) * c.Width) / y;
                 c.Left = (leftSpace - (c.Width + c.Margin.Left + c.Margin.Right)) / 2;
             }
