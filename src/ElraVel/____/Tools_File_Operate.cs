@@ -501,7 +501,10 @@ namespace Controls
             Image sImage;
             using (FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read))
             {
-                sImage = Image.FromStream(fs);
+                MemoryStream ms = new MemoryStream();
+                fs.CopyTo(ms);
+                ms.Position = 0;
+                sImage = Image.FromStream(ms);
                 fs.Close();
             }
             return sImage;
@@ -595,6 +598,7 @@ namespace Controls
             Graphics g = Graphics.FromImage(endImage);
             g.TranslateTransform(centerPoint.X, centerPoint.Y);
             g.RotateTransform(angleDegree);
+            g.TranslateTransform(-centerPoint.X, -centerPoint.Y);
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;//设置高质量插值法
             g.DrawImage(img, new Point(0, 0));
             g.Dispose();
@@ -938,7 +942,7 @@ namespace Controls
                 gBitmap.DrawPath(lybiantuzi, radiusRectangle);//画出当前边框
                 lybiantuzi.Dispose();
 
-                Rectangle rect = new Rectangle(0, 0, wh.Width - 2 * borderSize, wh.Height - 2 * borderSize);
+                Rectangle rect = new Rectangle(borderSize, borderSize, wh.Width - 2 * borderSize, wh.Height - 2 * borderSize);
                 gBitmap.FillRectangle(whiteBrush, rect);
             }
             else
