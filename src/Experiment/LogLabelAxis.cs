@@ -61,6 +61,11 @@ namespace App.Experiments
             int qe = Convert.ToInt32(qd);
             int qs = qe == 0 ? 0 : Convert.ToInt32(Math.Floor(Math.Log10(qe)));
             int qv = qm - qs;
+            if (qv < -2)
+            {
+                qd = Convert.ToInt32(Math.Round(qe * Math.Pow(10, qv + 2))).ToString().PadLeft(precision, '0');
+                qv = -2;
+            }
             for (int qf = 0; qf < 3; qf++)
             {
                 int qx = Convert.ToInt32(((char)qd[qf]).ToString());
