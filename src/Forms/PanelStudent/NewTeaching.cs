@@ -38,7 +38,7 @@ namespace App.Controls
         List<PageBase> pages;
         PageBase currentPage;
 
-        string selectedKey = StringTable.GetString0();
+        string selectedKey = null;
         ExperimentDefinition selectedExperiment;
         ExperimentCatalog catalog;
 
