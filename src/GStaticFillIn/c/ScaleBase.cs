@@ -195,7 +195,7 @@ namespace App.Controls
             string text = StringTable.GetString0();
             for (int i = 0; i < length; i++)
             {
-                text += random.Next(65, 90).ToString();
+                text += ((char)random.Next(65, 91)).ToString();
             }
             return text;
         }
