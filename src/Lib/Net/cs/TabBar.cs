@@ -173,6 +173,10 @@ namespace Controls
             this.Tabs.Clear();
             this.SelectedTab = null;
             this.HostPanel.Controls.Clear();
+            if (this.separatorLine != null)
+            {
+                this.HostPanel.Controls.Add(this.separatorLine);
+            }
         }
 
         public void FitToContents()
