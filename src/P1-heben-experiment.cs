@@ -130,7 +130,7 @@ namespace Experiments {
             float cosComplement = (float)Math.Cos(complement);
             float leftOffsetY = this.pivot.Y - this.leftWheelCenter.Y;
             float rightOffsetY = this.pivot.Y - this.rightWheelCenter.Y;
-            float leftRiseY = Convert.ToSingle(this.leftWheelOffsetX * sinAngle - leftOffsetY * sinComplement);
+            float leftRiseY = Convert.ToSingle(this.leftWheelOffsetX * sinAngle + leftOffsetY * sinComplement);
             float leftRunX = Convert.ToSingle(this.leftWheelOffsetX * cosAngle - leftOffsetY * cosComplement);
             float rightRiseY = Convert.ToSingle(this.rightWheelOffsetX * sinAngle + rightOffsetY * sinComplement);
             float rightRunX = Convert.ToSingle(this.rightWheelOffsetX * cosAngle - rightOffsetY * cosComplement);
@@ -263,7 +263,7 @@ namespace Experiments {
             }
 
             this.elapsedSeconds += this.Scale / 1000f;
-            this.displacement += this.ToPixels(0.5f * this.acceleration * this.elapsedSeconds * this.elapsedSeconds * 100);
+            this.displacement += this.ToPixels(0.5f * this.acceleration * (2 * this.elapsedSeconds - this.Scale / 1000f) * (this.Scale / 1000f) * 100);
             this.displacement = Math.Min(this.travelLength, this.displacement);
             this.displacement = Math.Max(0, this.displacement);
             if (this.displacement == 0 || this.displacement == this.travelLength)

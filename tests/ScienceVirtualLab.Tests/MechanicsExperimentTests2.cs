@@ -43,6 +43,14 @@ namespace ScienceVirtualLab.Tests
             }
         }
 
+        // Plays the given number of frames of a timed run and tells how far the block has gone.
+        static float Travel(ExperimentBase e, int frames)
+        {
+            e.OnBeforeRender();
+            for (int i = 1; i < frames; i++) e.OnAfterRender();
+            return Field<float>(e, "displacement");
+        }
+
         static float Cell(ExperimentBase e, string key, int row) => e.CloneTable().GetResults()[key][row];
 
         [Fact]
@@ -61,6 +69,7 @@ namespace ScienceVirtualLab.Tests
             var e = Open(p => new InclinePlaneExperiment(p), "InclinedPlane_8");
             Assert.True(Moves(e, StringTable.GetString1079(), 45f));
             Assert.True(Runs(e));
+            Assert.Equal(4f, Travel(e, 4) / Travel(e, 2), 3);   // uniformly accelerated: twice the time, four times the way
             Assert.Equal(320f * (Math.Sin(Math.PI / 12) - 0.01 * Math.Cos(Math.PI / 12)), Cell(e, StringTable.GetString1126(), 0), 1);
             Assert.InRange(e.GetExtraValues()[0], 318f, 324f);
         }
