@@ -152,16 +152,16 @@ namespace Acoustics.Charting {
             return this.coefficients.ContainsKey(StringTable.GetString744());
         }
         public bool HasSecondIntercept() {
-            return this.coefficients.ContainsKey(StringTable.GetString304());
+            return this.boundValues.ContainsKey(StringTable.GetString304());
         }
         public bool HasFirstIntercept() {
-            return this.coefficients.ContainsKey(StringTable.GetString247());
+            return this.boundValues.ContainsKey(StringTable.GetString247());
         }
         public bool HasFirstBound() {
-            return this.coefficients.ContainsKey(StringTable.GetString135());
+            return this.boundValues.ContainsKey(StringTable.GetString135());
         }
         public bool HasSecondBound() {
-            return this.coefficients.ContainsKey(StringTable.GetString136());
+            return this.boundValues.ContainsKey(StringTable.GetString136());
         }
         public bool HasFirstInterceptValue() {
             return this.interceptValues.ContainsKey(StringTable.GetString247());
@@ -252,7 +252,7 @@ namespace Acoustics.Charting {
             return 0;
         }
         public float ComputeCombinedError(SweepTable data) {
-            if (this.slopePoints.Count == 0 || this.coefficients.Count == 0 || this.shape.Equals(LineShape.QUADRATIC)) { return 0; }
+            if (this.slopePoints.Count < 2 || this.coefficients.Count == 0 || this.shape.Equals(LineShape.QUADRATIC)) { return 0; }
             LinearFit predline = new LinearFit();
             predline.FitPoints(this.secondaryPoints);
 
