@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D; 
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -27,7 +28,7 @@ namespace App.Controls
 
             // Standardlize path data string
             Attributes.PathData = Regex.Replace(Attributes.PathData, StringTable.jea(), (m) =>
-            { return Convert.ToSingle(m.Value).ToString(StringTable.jzb()); });
+            { return Convert.ToSingle(m.Value, CultureInfo.InvariantCulture).ToString(StringTable.jzb(), CultureInfo.InvariantCulture); });
             Paths = new List<KeyValuePair<string, float[]>>();
 
             // Extract path information
@@ -46,7 +47,7 @@ namespace App.Controls
                 List<float> fNumbers = new List<float>();
                 try
                 {
-                    fNumbers = Convert2StringArray(strNumbers).Select(c => Convert.ToSingle(c)).ToList();
+                    fNumbers = Convert2StringArray(strNumbers).Select(c => Convert.ToSingle(c, CultureInfo.InvariantCulture)).ToList();
                 }
                 catch (Exception)
                 {
@@ -156,11 +157,14 @@ namespace App.Controls
             float xAngle = 0;
             float largeradFlag = 0;
             float sweepFlag = 0;
+            string lastCommand = "";
 
             foreach (var item in Paths)
             {
                 string character = item.Key;
                 float[] data = item.Value;
+                string prevCommand = lastCommand;
+                lastCommand = character.ToUpper();
                 switch (character)
                 {
                     case "M":                        
@@ -235,13 +239,15 @@ namespace App.Controls
                         // Control curve to a bezier used four points
                         x1 = data[0];
                         y1 = data[1];
+                        x2 = x1;
+                        y2 = y1;
                         curPointX = data[2];
                         curPointY = data[3];
 
                         List<PointF> curvePF = new List<PointF>();
                         curvePF.Add(new PointF(lastX, lastY));
-                        curvePF.Add(new PointF(x1, y1));
-                        curvePF.Add(new PointF(x1, y1));
+                        curvePF.Add(new PointF(lastX + (x1 - lastX) * 2 / 3, lastY + (y1 - lastY) * 2 / 3));
+                        curvePF.Add(new PointF(curPointX + (x1 - curPointX) * 2 / 3, curPointY + (y1 - curPointY) * 2 / 3));
                         curvePF.Add(new PointF(curPointX, curPointY));
 
                         p.AddBeziers(curvePF.ToArray());
@@ -253,13 +259,15 @@ namespace App.Controls
                         // Same as above but all the coordinates are in the relative coordinates
                         x1 = data[0] + lastX;
                         y1 = data[1] + lastY;
+                        x2 = x1;
+                        y2 = y1;
                         curPointX = data[2] + lastX;
                         curPointY = data[3] + lastY;
 
                         List<PointF> curvePF1 = new List<PointF>();
                         curvePF1.Add(new PointF(lastX, lastY));
-                        curvePF1.Add(new PointF(x1, y1));
-                        curvePF1.Add(new PointF(x1, y1));
+                        curvePF1.Add(new PointF(lastX + (x1 - lastX) * 2 / 3, lastY + (y1 - lastY) * 2 / 3));
+                        curvePF1.Add(new PointF(curPointX + (x1 - curPointX) * 2 / 3, curPointY + (y1 - curPointY) * 2 / 3));
                         curvePF1.Add(new PointF(curPointX, curPointY));
 
                         p.AddBeziers(curvePF1.ToArray());
@@ -309,8 +317,8 @@ namespace App.Controls
                         break;
                     case "S":
                         // Same as above but the first control point is set to the reflection of the previous point
-                        x1 = lastX * 2 - x2;
-                        y1 = lastY * 2 - y2;
+                        x1 = (prevCommand == "C" || prevCommand == "S") ? lastX * 2 - x2 : lastX;
+                        y1 = (prevCommand == "C" || prevCommand == "S") ? lastY * 2 - y2 : lastY;
 
                         x2 = data[0];
                         y2 = data[1];
@@ -331,8 +339,8 @@ namespace App.Controls
                         break;
                     case "s":
                         // Same as above but all the coordinates are in the relative coordinates
-                        x1 = lastX * 2 - x2;
-                        y1 = lastY * 2 - y2;
+                        x1 = (prevCommand == "C" || prevCommand == "S") ? lastX * 2 - x2 : lastX;
+                        y1 = (prevCommand == "C" || prevCommand == "S") ? lastY * 2 - y2 : lastY;
 
                         x2 = data[0] + lastX;
                         y2 = data[1] + lastY;
@@ -354,8 +362,8 @@ namespace App.Controls
                     case "T":
                         // Same as above but the “control” points of the bezier are absent and must be calculated 
                         // based on the previous coordinates, which is calculated in the following way:
-                        x1 = lastX * 2 - x2;
-                        y1 = lastY * 2 - y2;
+                        x1 = (prevCommand == "Q" || prevCommand == "T") ? lastX * 2 - x2 : lastX;
+                        y1 = (prevCommand == "Q" || prevCommand == "T") ? lastY * 2 - y2 : lastY;
                         x2 = x1;
                         y2 = y1;
                         curPointX = data[0];
@@ -363,8 +371,8 @@ namespace App.Controls
 
                         List<PointF> curvePF4 = new List<PointF>();
                         curvePF4.Add(new PointF(lastX, lastY));
-                        curvePF4.Add(new PointF(x1, y1));
-                        curvePF4.Add(new PointF(x2, y2));
+                        curvePF4.Add(new PointF(lastX + (x1 - lastX) * 2 / 3, lastY + (y1 - lastY) * 2 / 3));
+                        curvePF4.Add(new PointF(curPointX + (x2 - curPointX) * 2 / 3, curPointY + (y2 - curPointY) * 2 / 3));
                         curvePF4.Add(new PointF(curPointX, curPointY));
 
                         p.AddBeziers(curvePF4.ToArray());
@@ -374,8 +382,8 @@ namespace App.Controls
                         break;
                     case "t":
                         // Same as above but all the coordinates are in the relative coordinates
-                        x1 = lastX * 2 - x2;
-                        y1 = lastY * 2 - y2;
+                        x1 = (prevCommand == "Q" || prevCommand == "T") ? lastX * 2 - x2 : lastX;
+                        y1 = (prevCommand == "Q" || prevCommand == "T") ? lastY * 2 - y2 : lastY;
                         x2 = x1;
                         y2 = y1;
                         curPointX = data[0] + lastX;
@@ -383,8 +391,8 @@ namespace App.Controls
 
                         List<PointF> curvePF5 = new List<PointF>();
                         curvePF5.Add(new PointF(lastX, lastY));
-                        curvePF5.Add(new PointF(x1, y1));
-                        curvePF5.Add(new PointF(x2, y2));
+                        curvePF5.Add(new PointF(lastX + (x1 - lastX) * 2 / 3, lastY + (y1 - lastY) * 2 / 3));
+                        curvePF5.Add(new PointF(curPointX + (x2 - curPointX) * 2 / 3, curPointY + (y2 - curPointY) * 2 / 3));
                         curvePF5.Add(new PointF(curPointX, curPointY));
 
                         p.AddBeziers(curvePF5.ToArray());
