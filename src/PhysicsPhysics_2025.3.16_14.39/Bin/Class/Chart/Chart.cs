@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -807,34 +808,17 @@ namespace Controls
             clone.TextColor = TextColor;
             clone.Chart = new Chart();
             clone.hostControl = host;
-            int seriesCount = this.Chart.Series.Count;
+            using (MemoryStream stream = new MemoryStream())
             {
-                int areaCount = this.Chart.ChartAreas.Count;
-                for (int index = 0; index < areaCount; index++)
-                {
-                    ChartArea area = this.Chart.ChartAreas[index];
-                    clone.Chart.ChartAreas.Add(area);
-                }
-            }
-            for (int index = 0; index < seriesCount; index++)
-            {
-                Series series = this.Chart.Series[index];
-                clone.Chart.Series.Add(series);
-            }
-            {
-                int legendCount = this.Chart.Legends.Count;
-                for (int index = 0; index < legendCount; index++)
-                {
-                    Legend legend = this.Chart.Legends[index];
-                    clone.Chart.Legends.Add(legend);
-                }
+                this.Chart.Serializer.Save(stream);
+                stream.Position = 0;
+                clone.Chart.Serializer.Load(stream);
             }
             {
                 int titleCount = this.Chart.Titles.Count;
                 for (int index = 0; index < titleCount; index++)
                 {
                     clone.chartTitle = this.Chart.Titles[index].Text;
-                    clone.Chart.Titles.Add(this.Chart.Titles[index]);
                 }
             }
             clone.ApplyChartSettings();
