@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Acoustics.Charting;
 using App.Controls;
@@ -41,6 +42,7 @@ namespace App.Experiments
         private bool pendingRedraw;
         private BackgroundWorker cursorWorker;
         private Cursor customCursor;
+        private IntPtr cursorIcon;
         private Point cursorPoint;
         private ToolTip tooltip;
         private List<KeyValuePair<BackgroundWorker, object>> pendingJobs;
@@ -467,20 +469,36 @@ namespace App.Experiments
                 {
                     customCursor.Dispose();
                 }
+                ReleaseCursorIcon();
             }
             else
             {
                 Bitmap bitmap = (Bitmap)e.Result;
-                previewBox.Cursor = new Cursor(bitmap.GetHicon());
+                IntPtr icon = bitmap.GetHicon();
+                previewBox.Cursor = new Cursor(icon);
                 if (customCursor != null)
                 {
                     customCursor.Dispose();
                 }
+                ReleaseCursorIcon();
+                cursorIcon = icon;
                 customCursor = previewBox.Cursor;
                 bitmap.Dispose();
             }
             isRendering = false;
             RunNextJob();
+        }
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr handle);
+
+        private void ReleaseCursorIcon()
+        {
+            if (cursorIcon != IntPtr.Zero && Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                DestroyIcon(cursorIcon);
+            }
+            cursorIcon = IntPtr.Zero;
         }
 
         private void CursorWorker_DoWork(object sender, DoWorkEventArgs e)
