@@ -165,6 +165,9 @@ namespace ScienceVirtualLab.Tests
                 Raise(answer, "OnKeyUp", new KeyEventArgs(Keys.O), pump: false);
                 if (next.Enabled) Click(next);
             }
+            answer.Text = "";             // cut and pasted back with the mouse: no key goes up
+            Assert.Equal("", questions[3].UserAnswer);
+            answer.Text = "no";
             Assert.Equal("no", questions[3].UserAnswer);
             Assert.True(Reachable(Field<List<StatusTile>>(quiz, "pageTiles")[3]), "tile 4");
             Assert.Equal("Question 4 of 4", Field<Divider>(quiz, "pageCounter").Text);

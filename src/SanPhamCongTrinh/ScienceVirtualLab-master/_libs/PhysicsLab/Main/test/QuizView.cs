@@ -272,6 +272,7 @@ namespace App.Experiments
         {
             noteBox = ControlFactory.CreateMultilineField(StringTable.GetAnswerCaption(), 260, 100);
             ((TextBox)noteBox.InnerControl()).KeyUp += fs_KeyUp;
+            ((TextBox)noteBox.InnerControl()).TextChanged += (s, ev) => model.GetModel().CurrentQuestion().UserAnswer = noteBox.GetInnerText();
             noteBox.Left = 40;
 
             holder.Controls.Add(noteBox);
