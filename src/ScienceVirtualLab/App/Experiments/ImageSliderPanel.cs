@@ -3,6 +3,7 @@ using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
+using System.Runtime.InteropServices;
 using App.Controls;
 using App.Text;
 using Acoustics.Charting;
@@ -28,6 +29,9 @@ namespace App.Experiments
         private int _border = 10;
         private int _panelHeight = 60;
         private ToolTip _toolTip;
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr handle);
 
         /**
          * Creates the slider slide.
@@ -123,7 +127,12 @@ namespace App.Experiments
             _picureBox.Cursor = (Cursor)e.Result;
             if(_cursor != null)
             {
+                IntPtr _oldHandle = _cursor.Handle;
                 _cursor.Dispose();
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    DestroyIcon(_oldHandle);
+                }
             }
             _cursor = _picureBox.Cursor;
         }
