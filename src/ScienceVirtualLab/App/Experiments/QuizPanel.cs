@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
 using System.Media;
+using System.Runtime.InteropServices;
 using NiceViews;
 using App.Controls;
 using App.Text;
@@ -34,6 +35,9 @@ namespace App.Experiments
         
         /** the sound player. */
         private static SoundPlayer _player;
+
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern bool DestroyIcon(IntPtr hIcon);
 
         /**
          * Creates the reading quiz slide.
@@ -214,7 +218,12 @@ namespace App.Experiments
             _picureBox.Cursor = (Cursor)e.Result;
             if (_cursor != null)
             {
+                IntPtr _oldHandle = _cursor.Handle;
                 _cursor.Dispose();
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    DestroyIcon(_oldHandle);
+                }
             }
             _cursor = _picureBox.Cursor;
         }
