@@ -208,7 +208,7 @@ namespace Acoustics.Charting
         /// </summary>
         public ReadingItem Clone()
         {
-            ReadingItem clone = new ReadingItem(key, name, unit, currentValue);
+            ReadingItem clone = new ReadingItem(key, name, unit, currentValue, group, isNegated);
             clone.Min = min;
             clone.Max = max;
             clone.Step = step;
@@ -243,10 +243,10 @@ namespace Acoustics.Charting
         public void FromJson(string json)
         {
             Dictionary<string, object> values = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
-            name = values[StringTable.GetString148()].ToString();
-            unit = values[StringTable.GetString849()].ToString();
+            name = values[StringTable.GetString148()]?.ToString();
+            unit = values[StringTable.GetString849()]?.ToString();
             currentValue = Convert.ToSingle(values[StringTable.GetString850()]);
-            key = values[StringTable.GetString851()].ToString();
+            key = values[StringTable.GetString851()]?.ToString();
             min = Convert.ToSingle(values[StringTable.GetString111()]);
             max = Convert.ToSingle(values[StringTable.GetString656()]);
             step = Convert.ToSingle(values[StringTable.GetString657()]);
