@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using System.Drawing;
 using App.Controls;
 using App.Text;
@@ -60,8 +61,8 @@ namespace Acoustics.Charting
 			float x = (targetBounds.X + ((targetBounds.Width - captionBounds.Width) / 2f));
 			float y = ((targetBounds.Bottom + 10f) + captionBounds.Height);
 			caption.Attributes.Transform = null;
-			caption.SetAttribute(StringTable.GetString247(), (x.ToString() ?? StringTable.GetString0()), false);
-			caption.SetAttribute(StringTable.GetString304(), (y.ToString() ?? StringTable.GetString0()), false);
+			caption.SetAttribute(StringTable.GetString247(), (x.ToString(CultureInfo.InvariantCulture) ?? StringTable.GetString0()), false);
+			caption.SetAttribute(StringTable.GetString304(), (y.ToString(CultureInfo.InvariantCulture) ?? StringTable.GetString0()), false);
 		}
 		
 		public void CheckHit(float x, float y)
