@@ -41,6 +41,7 @@ namespace TELNOTIA
   {
     Code = newCopy.Code;
     AggregateScore = newCopy.AggregateScore;
+    Data = newCopy.Data;
     EntryTimeStamp = newCopy.EntryTimeStamp;
   }
 
