@@ -439,7 +439,7 @@ namespace App.Experiments
             {
                 StartValue = System.Convert.ToSingle(options[StringTable.jjj()]);
             }
-            StepSize = 1f * ScaleFactor / (float)MinorPerMajor / (float)TicksPerDivision;
+            StepSize = 1f * ScaleFactor / (float)MinorPerMajor / (float)SubdivisionsPerTick / (float)TicksPerDivision;
             StartAngle = System.Convert.ToSingle(System.Math.Atan2(Marker2Bounds.Height - Marker1Bounds.Height, Marker1Bounds.Width / 2f));
             EndAngle = (float)System.Math.PI - StartAngle;
             TotalDivisions = MajorDivisions * MinorPerMajor * SubdivisionsPerTick * TicksPerDivision;
