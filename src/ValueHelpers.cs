@@ -176,7 +176,7 @@ namespace Controls
         {
             int gcd = GreatestCommonDivisor(values);
             int result = 1;
-            foreach (double value in values) { result = Convert.ToInt32(value) * result / gcd; }
+            foreach (double value in values) { int n = Convert.ToInt32(value); result = n * result / GreatestCommonDivisor(new List<int> { n, result }); }
             return result;
         }
 
