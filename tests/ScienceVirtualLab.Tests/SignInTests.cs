@@ -32,10 +32,14 @@ namespace ScienceVirtualLab.Tests
         {
             Form form = ToRegister(Open(), "Ada", "Lovelace", "ada@lab.example.org");
             ComboBox country = PanelControls(form).OfType<ComboBoxField>().Single().InnerComboBox();
-            country.SelectedIndex = -1;   // first without the country: it is required
+            country.SelectedIndex = -1;   // first without the country and the e-mail: both are required
+            TextBox email = PanelControls(form).OfType<TextField>().Last().InnerTextBox();
+            email.Text = "";
             Click(MainButton(form));
             Assert.False(signedIn);
+            Assert.Equal(StringTable.GetString487(), PanelControls(form).OfType<TextField>().Last().HelperText());
             country.SelectedItem = "Ghana";
+            email.Text = "ada@lab.example.org";
             Click(MainButton(form));
 
             Assert.True(signedIn);

@@ -247,6 +247,12 @@ namespace Acoustics.Charting
                 codeField.HelperText(StringTable.GetString487());
                 flag = true;
             }
+            if (string.IsNullOrEmpty(text3))
+            {
+                accountField.HasError(true);
+                accountField.HelperText(StringTable.GetString487());
+                flag = true;
+            }
             if (string.IsNullOrEmpty(text4))
             {
                 classField.HasError(true);
