@@ -119,6 +119,11 @@ namespace Experiments
         private void OnWorkerCompleted(object sender,
             RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                browser.DocumentText = e.Error.Message;
+                return;
+            }
             var text = e.Result.ToString();
             browser.DocumentText = text;
         }
