@@ -83,10 +83,16 @@ namespace ScienceVirtualLab.Tests
             }
         }
 
-        // The draw button of the n-th toolbar (points, line or curve, slope).
+        // The n-th toolbar (points, line or curve, slope).
+        private Control Toolbar(int toolbar)
+        {
+            return options.Controls.Cast<Control>().Where(c => c.Controls.OfType<SvgButton>().Any()).ElementAt(toolbar);
+        }
+
+        // The draw button of the n-th toolbar.
         private void Draw(int toolbar)
         {
-            Control surface = options.Controls.Cast<Control>().Where(c => c.Controls.OfType<SvgButton>().Any()).ElementAt(toolbar);
+            Control surface = Toolbar(toolbar);
             Assert.True(Reachable(surface), "toolbar " + toolbar);
             Raise(surface.Controls.OfType<SvgButton>().ElementAt(1), "OnClick", EventArgs.Empty);
         }
@@ -146,6 +152,8 @@ namespace ScienceVirtualLab.Tests
             Assert.Equal(1f, line.ComputeResidualError(lab.GetTable()));    // the line lies on the readings' line
             Click(Reading(line, 1).X, Reading(line, 1).Y);                  // the line is done: a further click draws nothing
             Assert.Equal(2, line.SecondaryPoints.Count);
+            Raise(Toolbar(1).Controls.OfType<SvgButton>().ElementAt(2), "OnClick", EventArgs.Empty);   // the done line cleared
+            Assert.Empty(line.SecondaryPoints);
 
             page.InitializeContent();                                       // the window's 1-second tick on this page
             Assert.Equal(1, lab.GetGraph().NotCounts[StringTable.GetString440()]);

@@ -697,20 +697,20 @@ namespace App.Experiments
         {
             var l = sender as GraphToolbar;
 
-            if (_activeToolbar != null)
+            if (l != null)
             {
                 // 删除已有线的情况
-                var i = _activeToolbar.ColorIndex;
+                var i = l.ColorIndex;
 
-                if (_activeToolbar.PlotType.Equals(GraphPlotType.POINT))
+                if (l.PlotType.Equals(GraphPlotType.POINT))
                 {
                     _series.Items[i].GraphPoints.Clear();
                 }
-                else if (_activeToolbar.PlotType.Equals(GraphPlotType.LINE))
+                else if (l.PlotType.Equals(GraphPlotType.LINE) || l.PlotType.Equals(GraphPlotType.QUADRATIC))
                 {
                     _series.Items[i].SecondaryPoints.Clear();
                 }
-                else if (_activeToolbar.PlotType.Equals(GraphPlotType.SLOPE))
+                else if (l.PlotType.Equals(GraphPlotType.SLOPE))
                 {
                     _series.Items[i].SlopePoints.Clear();
                 }
