@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -127,7 +128,8 @@ namespace Controls
         {
             foreach (XAttribute _xa in _el.Attributes())
             {
-                string _xaName = _xa.Name.ToString();
+                string _xaPrefix = _xa.Name.Namespace == XNamespace.None ? null : _el.GetPrefixOfNamespace(_xa.Name.Namespace);
+                string _xaName = string.IsNullOrEmpty(_xaPrefix) ? _xa.Name.LocalName : _xaPrefix + ":" + _xa.Name.LocalName;
                 string _xaValue = _xa.Value;
                 if (_xaName.Equals(StringTable.GetString129()))
                 {
@@ -323,7 +325,7 @@ namespace Controls
                         case 'r':
                             if (_name == StringTable.GetString153())
                             {
-                                Rotate = _value.Trim().Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(_s => Convert.ToSingle(_s)).ToArray();
+                                Rotate = _value.Trim().Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(_s => Convert.ToSingle(_s, CultureInfo.InvariantCulture)).ToArray();
                             }
                             return;
                         case 'o':
@@ -335,7 +337,7 @@ namespace Controls
                         case 'p':
                             if (_name == StringTable.GetString152())
                             {
-                                Points = _value.Trim().Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(_s => Convert.ToSingle(_s)).ToArray();
+                                Points = _value.Trim().Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(_s => Convert.ToSingle(_s, CultureInfo.InvariantCulture)).ToArray();
                             }
                             return;
                     }
@@ -406,7 +408,7 @@ namespace Controls
                             {
                                 SvgTransform _transform = new SvgTransform(_value.Trim());
                                 Transform = _transform.CombinedMatrix;
-                                Attributes[_name] = StringTable.GetString177() + string.Join(StringTable.GetString40(), Transform.Elements) + StringTable.GetString81();
+                                Attributes[_name] = StringTable.GetString177() + string.Join(StringTable.GetString40(), Transform.Elements.Select(_e => _e.ToString(CultureInfo.InvariantCulture))) + StringTable.GetString81();
                             }
                             return;
                     }
@@ -483,7 +485,7 @@ namespace Controls
                 case 16:
                     if (_name == StringTable.GetString171())
                     {
-                        StrokeDasharray = _value.Trim().Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(_s => Convert.ToSingle(_s)).ToArray();
+                        StrokeDasharray = _value.Trim().Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(_s => Convert.ToSingle(_s, CultureInfo.InvariantCulture)).ToArray();
                     }
                     return;
                 case 15:
@@ -515,14 +517,14 @@ namespace Controls
                         case 'd':
                             if (_name == StringTable.GetString169())
                             {
-                                StrokeDashoffset = _value.Trim().Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(_s => Convert.ToSingle(_s)).ToArray();
+                                StrokeDashoffset = _value.Trim().Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(_s => Convert.ToSingle(_s, CultureInfo.InvariantCulture)).ToArray();
                             }
                             return;
                         case 't':
                             if (_name == StringTable.GetString170())
                             {
                                 GradientTransform = new SvgTransform(_value.Trim()).CombinedMatrix;
-                                Attributes[_name] = StringTable.GetString177() + string.Join(StringTable.GetString40(), GradientTransform.Elements) + StringTable.GetString81();
+                                Attributes[_name] = StringTable.GetString177() + string.Join(StringTable.GetString40(), GradientTransform.Elements.Select(_e => _e.ToString(CultureInfo.InvariantCulture))) + StringTable.GetString81();
                             }
                             return;
                     }
@@ -540,9 +542,14 @@ namespace Controls
         {
             // 提取数值
             string _num = Regex.Replace(_value, StringTable.GetString178(), StringTable.GetString0(), RegexOptions.IgnoreCase);
+            if (_num.Length == 0)
+            {
+                UnitStrings[_name] = _value.Trim();
+                return 0F;
+            }
             string _unit = _value.Replace(_num, StringTable.GetString0()).Trim();
             UnitStrings[_name] = _unit;
-            return Convert.ToSingle(_num);
+            return Convert.ToSingle(_num, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -598,7 +605,7 @@ namespace Controls
             _copyed.SpreadMethod = SpreadMethod;
             _copyed.UnitStrings = new Dictionary<string, string>(UnitStrings);
             _copyed.ClipPath = ClipPath;
-            _copyed.Attributes = Attributes;
+            _copyed.Attributes = new Dictionary<string, string>(Attributes);
         }
 
         public bool HasId()
