@@ -383,6 +383,7 @@ namespace Controls
                 if (value < minimum || value > maximum)
                     return;
                 this.value = value;
+                Invalidate();
             }
         }
 
@@ -893,7 +894,7 @@ namespace Controls
             set
             {
                 highlightOnHover = value;
-                highlighted = true;
+                highlighted = false;
                 this.Invalidate();
             }
         }
