@@ -218,6 +218,13 @@ namespace Acoustics.Charting
             divider.Invalidate();//重绘
             container.Controls.Add(itemsPanel);
 
+            if (expanded)
+            {
+                expanded = false;
+
+                Expand();
+            }
+
             return container;
         }
 
