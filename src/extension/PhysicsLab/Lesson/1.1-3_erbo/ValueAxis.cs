@@ -27,6 +27,8 @@ namespace App.Experiments
 
         private string labelGroupId;
 
+        private string horizontalUnitText;
+
         public float Scale
         {
             get { return this.scale; }
@@ -101,6 +103,10 @@ namespace App.Experiments
             var hGuai = (Text2)this.Drawing.registry.GetElement(StringTable.GetString1465());
             hGuai.Attributes.FontFamily = Theme.FontFamilyName;
             hGuai.Attributes.FontSize = Theme.FontSizeXLarge;
+            if (this.horizontalUnitText == null)
+            {
+                this.horizontalUnitText = hGuai.Text;
+            }
 
             var vGuai = (Text2)this.Drawing.registry.GetElement(StringTable.GetString1466());
             vGuai.Attributes.FontFamily = Theme.FontFamilyName;
@@ -112,6 +118,10 @@ namespace App.Experiments
             {
                 bs = 1000;
                 hGuai.Text = StringTable.GetString691();
+            }
+            else
+            {
+                hGuai.Text = this.horizontalUnitText;
             }
 
             var label = this.Drawing.registry.GetElement(this.labelGroupId);
