@@ -20,6 +20,7 @@ namespace App.Experiments
         private BackgroundWorker UpdateWorker;
         private BackgroundWorker FillDetailWorker;
         private List<int> resultIds;
+        private int pendingResultId = -1;
 
         public ExperimentResultsPage(PanelHost host, TransitionBase transition)
             : base(host, transition)
@@ -106,6 +107,11 @@ namespace App.Experiments
             int result_id = resultIds[this.cmbTask.InnerComboBox().SelectedIndex];
             if (result_id < 0) return;
             ControlFactory.SetBrowserHtml(sbswTable, AppConfig.GetLocalUrl(), StringTable.GetString0(), StringTable.GetString0());
+            if (this.FillDetailWorker.IsBusy)
+            {
+                this.pendingResultId = result_id;
+                return;
+            }
             this.FillDetailWorker.RunWorkerAsync(result_id);
         }
 
@@ -174,7 +180,7 @@ namespace App.Experiments
 
         private void UpdateWorker_WorkCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            List<TELNOTIA.ExperimentResultTable> result = (List<TELNOTIA.ExperimentResultTable>)e.Result;
+            List<TELNOTIA.ExperimentResultTable> result = e.Error == null ? (List<TELNOTIA.ExperimentResultTable>)e.Result : null;
             if (result == null || result.Count == 0)
             {
                 ShowPlaceholder();
@@ -191,7 +197,14 @@ namespace App.Experiments
 
         private void FillDetailWorker_WorkCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Result == null) return;
+            if (this.pendingResultId >= 0)
+            {
+                int next_id = this.pendingResultId;
+                this.pendingResultId = -1;
+                this.FillDetailWorker.RunWorkerAsync(next_id);
+                return;
+            }
+            if (e.Error != null || e.Result == null) return;
             ExperimentReport report = e.Result as ExperimentReport;
             if (report == null) return;
             String template = ScienceVirtualLab.Properties.Resources.result_template;
