@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Xml.Linq;
 using App.Controls;
 using App.Experiments;
@@ -745,7 +746,7 @@ namespace Controls
     /// </summary>
     public void SetAttribute(string name, object value, bool recursive = false)
     {
-      Attributes.SetProperty(name, value.ToString(), true);
+      Attributes.SetProperty(name, Convert.ToString(value, CultureInfo.InvariantCulture), true);
 
       if (recursive)
       {
@@ -998,7 +999,7 @@ namespace Controls
       string family = font.FontFamily.Name;
 
       SetAttribute(StringTable.GetString172(), family, false);
-      SetAttribute(StringTable.GetString161(), size.ToString() + unit, false);
+      SetAttribute(StringTable.GetString161(), size.ToString(CultureInfo.InvariantCulture) + unit, false);
       SetAttribute(StringTable.GetString173(), weight, false);
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Controls
 {
@@ -19,10 +20,10 @@ namespace Controls
         return;
       }
       string[] parts = viewBox.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-      MinX = Convert.ToSingle(parts[0]);
-      MinY = Convert.ToSingle(parts[1]);
-      Width = Convert.ToSingle(parts[2]);
-      Height = Convert.ToSingle(parts[3]);
+      MinX = Convert.ToSingle(parts[0], CultureInfo.InvariantCulture);
+      MinY = Convert.ToSingle(parts[1], CultureInfo.InvariantCulture);
+      Width = Convert.ToSingle(parts[2], CultureInfo.InvariantCulture);
+      Height = Convert.ToSingle(parts[3], CultureInfo.InvariantCulture);
     }
   }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Controls;
@@ -233,8 +234,8 @@ namespace App.Controls
                 }
                 else
                 {
-                    cloud.SetAttribute(StringTable.GetString131(), changeX.ToString() ?? StringTable.GetString0(), false);
-                    cloud.SetAttribute(StringTable.GetString132(), changeY.ToString() ?? StringTable.GetString0(), false);
+                    cloud.SetAttribute(StringTable.GetString131(), changeX.ToString(CultureInfo.InvariantCulture) ?? StringTable.GetString0(), false);
+                    cloud.SetAttribute(StringTable.GetString132(), changeY.ToString(CultureInfo.InvariantCulture) ?? StringTable.GetString0(), false);
                     nc.Add(cloud);
                 }
             }
