@@ -100,7 +100,6 @@ namespace Experiments
 
             this.t荒控件ccp.Width = w宽;
             this.t荒控件ccp.Height = h高;
-            g.Dispose();
         }
         //---------外部接口
         public override void Redraw()
@@ -108,6 +107,7 @@ namespace Experiments
             this.t荒控件ccp.Invalidate();
             Graphics g = this.t荒控件ccp.IsHandleCreated ? this.t荒控件ccp.CreateGraphics() : Graphics.FromImage(new Bitmap(1, 1));
             g自绘ccp(g);
+            g.Dispose();
         }
     }
 }
