@@ -132,7 +132,7 @@ namespace ScienceVirtualLab.Tests
             Assert.Empty(ResultRepository.GetExperimentResults(8, "SimplePendulum_1"));
             Assert.Equal(report.Score, saved.AggregateScore, 3);
             Assert.Equal(1, saved.IsTimed);
-            Assert.Equal(report.TurningPointScore, saved.GraphAxisScore);   // the shifted field names (data.md §4)
+            Assert.Equal(report.AxisScore, saved.GraphAxisScore);
             ExperimentReport reread = new ExperimentReport(ResultRepository.GetExperimentResult(saved.Id), ResultRepository.GetResultDetail(saved.Id));
             Assert.Equal(report.Score, reread.Score, 3);
             Assert.Equal(report.ScoreBreakdown(), reread.ScoreBreakdown());

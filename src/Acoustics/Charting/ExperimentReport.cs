@@ -154,9 +154,7 @@ namespace Acoustics.Charting
 
         public float ReadingsScore => readingsScore;
 
-        public float GraphScore => graphScore;
-
-        public float QuestionScore => questionScore;
+        public float PointScore => pointScore;
 
         public float LineScore => lineScore;
 
@@ -166,7 +164,9 @@ namespace Acoustics.Charting
 
         public float TurningPointScore => turningPointScore;
 
-        public float QuestionRatio => questionRatio;
+        public float AxisScore => axisScore;
+
+        public float QuestionScore => questionScore;
 
         public float AverageScore => averageScore;
 
@@ -178,10 +178,10 @@ namespace Acoustics.Charting
         private float score;
 
         private float readingsScore;
-        private float graphScore;
+        private float pointScore;
+        private float lineScore;
+        private float axisScore;
         private float questionScore;
-        private float turningPointScore;
-        private float questionRatio;
         private float averageScore;
 
         /// <summary>
@@ -197,11 +197,6 @@ namespace Acoustics.Charting
         #region CorrectData properties
 
         /// <summary>
-        /// Percentage correct of the graph line
-        /// </summary>
-        private float lineScore = -1;
-
-        /// <summary>
         /// Percentage Correct of Gradient
         /// </summary>
         private float slopeScore = -1;
@@ -210,6 +205,11 @@ namespace Acoustics.Charting
         /// Percentage correct of the intercept
         /// </summary>
         private float interceptScore = -1;
+
+        /// <summary>
+        /// Percentage correct of the turning point
+        /// </summary>
+        private float turningPointScore = -1;
 
         #endregion CorrectData properties
 
@@ -273,25 +273,25 @@ namespace Acoustics.Charting
         {
             Dictionary<string, float> breakdown = new Dictionary<string, float>();
             breakdown[StringTable.GetString439()] = readingsScore;
-            breakdown[StringTable.GetString797()] = turningPointScore;
-            breakdown[StringTable.GetString798()] = graphScore;
-            breakdown[StringTable.GetString799()] = questionScore;
+            breakdown[StringTable.GetString797()] = axisScore;
+            breakdown[StringTable.GetString798()] = pointScore;
+            breakdown[StringTable.GetString799()] = lineScore;
             if (graph.HasLinearItemFlag())
             {
-                breakdown[StringTable.GetString800()] = lineScore;
+                breakdown[StringTable.GetString800()] = slopeScore;
             }
 
             if (graph.HasCustomMarkers())
             {
-                breakdown[StringTable.GetString801()] = slopeScore;
+                breakdown[StringTable.GetString801()] = interceptScore;
             }
 
             if (graph.HasQuadraticItemFlag())
             {
-                breakdown[StringTable.GetString802()] = interceptScore;
+                breakdown[StringTable.GetString802()] = turningPointScore;
             }
 
-            breakdown[StringTable.GetString803()] = questionRatio;
+            breakdown[StringTable.GetString803()] = questionScore;
             return breakdown;
         }
 
@@ -307,37 +307,37 @@ namespace Acoustics.Charting
             }
 
             readingsScore = ToPercent((double)userReadings.ComputeAgreement(correctReadings, false));
-            graphScore = ToPercent((double)graph.AverageLowerBound(userReadings));
-            questionScore = ToPercent((double)graph.AverageUpperBound(userReadings));
-            lineScore = graph.HasLinearItemFlag() ? ToPercent((double)graph.AverageMidpoint(correctReadings)) : -1;
-            slopeScore = graph.HasCustomMarkers() ? ToPercent((double)graph.AverageSpread(correctReadings)) : -1;
-            interceptScore = graph.HasQuadraticItemFlag() ? ToPercent((double)graph.AverageWeight(correctReadings)) : -1;
-            turningPointScore = ToPercent((double)graph.ComputeAxisMismatch(correctReadings));
-            questionRatio = ToPercent((double)(question.ScoreEarned() / question.TotalMarks()));
+            pointScore = ToPercent((double)graph.AverageLowerBound(userReadings));
+            lineScore = ToPercent((double)graph.AverageUpperBound(userReadings));
+            slopeScore = graph.HasLinearItemFlag() ? ToPercent((double)graph.AverageMidpoint(correctReadings)) : -1;
+            interceptScore = graph.HasCustomMarkers() ? ToPercent((double)graph.AverageSpread(correctReadings)) : -1;
+            turningPointScore = graph.HasQuadraticItemFlag() ? ToPercent((double)graph.AverageWeight(correctReadings)) : -1;
+            axisScore = ToPercent((double)graph.ComputeAxisMismatch(correctReadings));
+            questionScore = ToPercent((double)(question.ScoreEarned() / question.TotalMarks()));
             float readingsPart = readingsScore * readingsWeight;
-            float graphValue = turningPointScore + graphScore + questionScore;
+            float graphValue = axisScore + pointScore + lineScore;
             int graphCount = 3;
             if (graph.HasLinearItemFlag())
-            {
-                graphValue += lineScore;
-                graphCount++;
-            }
-
-            if (graph.HasCustomMarkers())
             {
                 graphValue += slopeScore;
                 graphCount++;
             }
 
-            if (graph.HasQuadraticItemFlag())
+            if (graph.HasCustomMarkers())
             {
                 graphValue += interceptScore;
                 graphCount++;
             }
 
+            if (graph.HasQuadraticItemFlag())
+            {
+                graphValue += turningPointScore;
+                graphCount++;
+            }
+
             averageScore = graphValue / graphCount;
             graphValue = graphWeight * averageScore;
-            var questionPart = questionRatio * questionWeight;
+            var questionPart = questionScore * questionWeight;
             score = readingsPart + graphValue + questionPart;
         }
 

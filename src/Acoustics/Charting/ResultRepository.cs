@@ -32,13 +32,13 @@ namespace Acoustics.Charting
             header.IsTimed = (er.TotalTime >= 0 ? 1 : 0);
 
             header.ReadingsScore = er.ReadingsScore;
-            header.GraphPointScore = er.GraphScore;
-            header.GraphLineScore = er.QuestionScore;
-            header.GraphSlopeScore = er.LineScore;
-            header.GraphInterceptScore = er.SlopeScore;
-            header.GraphTurningPointScore = er.InterceptScore;
-            header.GraphAxisScore = er.TurningPointScore;
-            header.QuestionScore = er.QuestionRatio;
+            header.GraphPointScore = er.PointScore;
+            header.GraphLineScore = er.LineScore;
+            header.GraphSlopeScore = er.SlopeScore;
+            header.GraphInterceptScore = er.InterceptScore;
+            header.GraphTurningPointScore = er.TurningPointScore;
+            header.GraphAxisScore = er.AxisScore;
+            header.QuestionScore = er.QuestionScore;
 
             header.TimePerPageData = JsonConvert.SerializeObject(er.TimePerPage);
             long timeStamp = TextUtils.FileTimeToUnixSeconds(DateTime.Now.ToFileTime());
