@@ -11,8 +11,8 @@ namespace Experiments
         private float markerSize;
         private float markerBorderWidth;
         private Color fillColor;
-        private Color lineColor;
         private Color markerBorderColor;
+        private Color lineColor;
         private float lineWidth;
         private bool showMarkers;
         private bool showLine;
@@ -40,15 +40,15 @@ namespace Experiments
             get { return fillColor; }
             set { fillColor = value; }
         }
-        public Color LineColor
-        {
-            get { return lineColor; }
-            set { lineColor = value; }
-        }
         public Color MarkerBorderColor
         {
             get { return markerBorderColor; }
             set { markerBorderColor = value; }
+        }
+        public Color LineColor
+        {
+            get { return lineColor; }
+            set { lineColor = value; }
         }
         public float LineWidth
         {
@@ -90,8 +90,8 @@ namespace Experiments
             markerSize = 4f;
             markerBorderWidth = 2f;
             fillColor = Color.Blue;
-            lineColor = Color.Green;
-            markerBorderColor = Color.Blue;
+            markerBorderColor = Color.Green;
+            lineColor = Color.Blue;
             lineWidth = 2f;
             showMarkers = true;
             showLine = true;
@@ -103,8 +103,8 @@ namespace Experiments
             markerSize = 4f;
             markerBorderWidth = 2f;
             fillColor = Color.Blue;
-            lineColor = Color.Green;
-            markerBorderColor = Color.Blue;
+            markerBorderColor = Color.Green;
+            lineColor = Color.Blue;
             lineWidth = 2f;
             showMarkers = true;
             showLine = true;
@@ -116,8 +116,8 @@ namespace Experiments
             markerSize = 4f;
             markerBorderWidth = 2f;
             fillColor = Color.Blue;
-            lineColor = Color.Green;
-            markerBorderColor = Color.Blue;
+            markerBorderColor = Color.Green;
+            lineColor = Color.Blue;
             lineWidth = 2f;
             showMarkers = true;
             showLine = true;
@@ -134,8 +134,8 @@ namespace Experiments
             markerSize = 4f;
             markerBorderWidth = 2f;
             fillColor = Color.Blue;
-            lineColor = Color.Green;
-            markerBorderColor = Color.Blue;
+            markerBorderColor = Color.Green;
+            lineColor = Color.Blue;
             lineWidth = 2f;
             showMarkers = true;
             showLine = true;
@@ -152,8 +152,8 @@ namespace Experiments
             markerSize = 4f;
             markerBorderWidth = 2f;
             fillColor = Color.Blue;
-            lineColor = Color.Green;
-            markerBorderColor = Color.Blue;
+            markerBorderColor = Color.Green;
+            lineColor = Color.Blue;
             lineWidth = 2f;
             showMarkers = true;
             showLine = true;
@@ -202,8 +202,8 @@ namespace Experiments
         protected override void DrawElement(Graphics graphics, ViewState view)
         {
             SolidBrush fillBrush = new SolidBrush(fillColor);
-            SolidBrush borderBrush = new SolidBrush(lineColor);
-            Pen pen = new Pen(markerBorderColor, lineWidth);
+            SolidBrush borderBrush = new SolidBrush(markerBorderColor);
+            Pen pen = new Pen(lineColor, lineWidth);
             pen.DashStyle = dashStyle;
             if (dashPattern != null)
             {

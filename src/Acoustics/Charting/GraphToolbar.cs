@@ -97,11 +97,11 @@ namespace Acoustics.Charting
             series.MarkerSize = 6;
             series.MarkerBorderWidth = 6;
             series.FillColor = Theme.PaletteColor(paletteIndex);
-            series.LineColor = Color.FromArgb(150, Color.White);
+            series.MarkerBorderColor = Color.FromArgb(150, Color.White);
             series.ShowLine = !type.Equals(GraphPlotType.POINT);
             series.ShowMarkers = type.Equals(GraphPlotType.POINT);
             series.LineWidth = 4;
-            series.MarkerBorderColor = type.Equals(GraphPlotType.SLOPE) ? Theme.FlagColor : Theme.PaletteColor(paletteIndex);
+            series.LineColor = type.Equals(GraphPlotType.SLOPE) ? Theme.FlagColor : Theme.PaletteColor(paletteIndex);
             if (type.Equals(GraphPlotType.SLOPE)) series.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
             return series;
         }
