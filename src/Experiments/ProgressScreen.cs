@@ -183,7 +183,7 @@ namespace Experiments
                         }
                         i = apparatusQuizResult.Score;
                     }
-                    str += string.Format(StringTable.GetString813(), apparatus.Category, i, str2);
+                    str += string.Format(StringTable.GetString813(), apparatus.DisplayName, i, str2);
                 }
             }
             var template = Resources.progress_level;

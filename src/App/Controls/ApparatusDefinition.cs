@@ -33,10 +33,10 @@ namespace App.Controls {
         private const string IMGS = "imgs";
         private const string PNG = ".png";
         private string optRoot;
-        public string Variant = StringTable.GetString0();
+        public string Category = StringTable.GetString0();
         public string Name;
         public string FileName;
-        public string Category;
+        public string DisplayName;
         public string Description;
         public List<string> Tips;
         public string ImagePath;
@@ -45,10 +45,10 @@ namespace App.Controls {
 
         public ApparatusDefinition(string root, XElement item, string type) {
             optRoot = root;
-            Variant = type;
+            Category = type;
             Name = item.Attribute(StringTable.GetString130()).Value.ToString();
             FileName = item.Attribute(StringTable.GetString912()).Value.ToString();
-            Category = item.Attribute(StringTable.GetString148()).Value.ToString();
+            DisplayName = item.Attribute(StringTable.GetString148()).Value.ToString();
             Description = StringTable.GetString0();
             Tips = new List<string>();
             foreach (XElement ele in item.Elements()) {

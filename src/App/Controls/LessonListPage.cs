@@ -190,7 +190,7 @@ namespace App.Controls
             foreach (ApparatusDefinition _experiment in _experiments)
             {
                 bool _done = ScoreCache.GetInstance().GetScore(AppConfig.GetUserId(), _experiment.Name) == ReadingSession.MaxDigits;
-                _items.Add(new ImageTextButton(_experiment.Name, _experiment.Category, AppConfig.CheckMarkImage(),
+                _items.Add(new ImageTextButton(_experiment.Name, _experiment.DisplayName, AppConfig.CheckMarkImage(),
                     _done, this.UpdatePanelString, StringTable.GetString0()));
             }
             Section _section = new Section(new SelectableButton(_category, AppConfig.ArrowUpImage(), AppConfig.ArrowDownImage()), _items);
