@@ -16,7 +16,7 @@ namespace Experiments
         private TabBar tabBar;
         private WebBrowser browser;
         private BackgroundWorker worker;
-        private static ExperimentCatalog2 apparatusCatalog;
+        private static ApparatusCatalog apparatusCatalog;
         private static ExperimentCatalog experimentCatalog;
 
         public ProgressScreen(PanelHost host, TransitionBase transition) : base(host, transition)
@@ -139,11 +139,11 @@ namespace Experiments
             e.Result = BuildExperimentReport();
         }
 
-        private static ExperimentCatalog2 GetApparatusCatalog()
+        private static ApparatusCatalog GetApparatusCatalog()
         {
             if (apparatusCatalog == null)
             {
-                apparatusCatalog = new ExperimentCatalog2(AppConfig.SettingsFilePath, StringTable.GetString965());
+                apparatusCatalog = new ApparatusCatalog(AppConfig.SettingsFilePath, StringTable.GetString965());
             }
             return apparatusCatalog;
         }
@@ -164,9 +164,9 @@ namespace Experiments
             var num = 0;
             var num2 = 0;
             var str = StringTable.GetString1016();
-            foreach (var key in catalog.ExperimentsByCategory.Keys)
+            foreach (var key in catalog.ApparatusByCategory.Keys)
             {
-                var list = catalog.ExperimentsByCategory[key];
+                var list = catalog.ApparatusByCategory[key];
                 str = str + StringTable.GetString1017() + key + StringTable.GetString1018();
                 foreach (var apparatus in list)
                 {

@@ -84,11 +84,11 @@ namespace ScienceVirtualLab.Tests
         public void ListsTheInstrumentsByCategoryAndShowsTheChosenOneWithItsTheory()
         {
             LessonListPage page = OpenPage();
-            ExperimentCatalog2 catalog = Field<ExperimentCatalog2>(page, "_catalog");
+            ApparatusCatalog catalog = Field<ApparatusCatalog>(page, "_catalog");
             Accordion accordion = Field<Accordion>(page, "_contentView");
             Assert.Equal(new[] { "Length", "Mass and Weight", "Volume", "Time and Temperature", "Angles and Light", "Electricity" },
-                catalog.ExperimentsByCategory.Keys.ToArray());
-            Assert.Equal(catalog.ExperimentsByCategory.Values.Select(list => list.Select(a => a.Name)),
+                catalog.ApparatusByCategory.Keys.ToArray());
+            Assert.Equal(catalog.ApparatusByCategory.Values.Select(list => list.Select(a => a.Name)),
                 accordion.Sections.Select(s => s.Items.Cast<ImageTextButton>().Select(i => i.Key)));
             Assert.Equal(22, accordion.Sections.Sum(s => s.Items.Count));
 

@@ -41,7 +41,7 @@ namespace App.Controls
         private ApparatusDefinition _currentApparatus;
 
         /** The catalog of all experiments. */
-        private ExperimentCatalog2 _catalog;
+        private ApparatusCatalog _catalog;
 
         /** the current experiment name. */
         private string currentKey = StringTable.GetString0();
@@ -65,7 +65,7 @@ namespace App.Controls
                 Margin = new Padding(0),
                 Padding = new Padding(0)
             };
-            this._catalog = new ExperimentCatalog2(AppConfig.SettingsFilePath, StringTable.CatalogFileName());
+            this._catalog = new ApparatusCatalog(AppConfig.SettingsFilePath, StringTable.CatalogFileName());
             _panel.Controls.Add(this.CreateSidebar());
             _panel.Controls.Add(this.CreateContentArea());
             LayoutHelpers.LayoutChildrenHorizontally(_panel);
@@ -173,9 +173,9 @@ namespace App.Controls
         private Accordion CreateAccordion()
         {
             List<Section> _sections = new List<Section>();
-            foreach (string _category in this._catalog.ExperimentsByCategory.Keys)
+            foreach (string _category in this._catalog.ApparatusByCategory.Keys)
             {
-                Section _section = this.CreateSection(_category, this._catalog.ExperimentsByCategory[_category]);
+                Section _section = this.CreateSection(_category, this._catalog.ApparatusByCategory[_category]);
                 _sections.Add(_section);
             }
             return new Accordion(_sections);

@@ -6,12 +6,12 @@ using System.IO;
 using System.Xml.Linq;
 
 namespace Acoustics.Charting {
-    class ExperimentCatalog2 {
+    class ApparatusCatalog {
         private string root;
         private Dictionary<string, List<ApparatusDefinition>> pluginList;
-        public Dictionary<string, List<ApparatusDefinition>> ExperimentsByCategory => pluginList;
+        public Dictionary<string, List<ApparatusDefinition>> ApparatusByCategory => pluginList;
 
-        public ExperimentCatalog2(string pluginPathRoot, string itemXmlName) {
+        public ApparatusCatalog(string pluginPathRoot, string itemXmlName) {
             root = pluginPathRoot;
             pluginList = new Dictionary<string, List<ApparatusDefinition>>();
             XDocument xml = XDocument.Parse(FileContentReader.ReadText(
