@@ -33,7 +33,7 @@ namespace ScienceVirtualLab.Tests
             ExperimentView view = new ExperimentView(Window(), ScreenBase.CreateSlideTransition(1));
             document = BrowserStandIn.Attach((WebBrowser)Field<Control>(Field<PageBase>(view, "documentPage"), "rootControl"));
             resources = BrowserStandIn.Attach((WebBrowser)Field<Control>(Field<PageBase>(view, "resourcePage"), "rootControl"));
-            details = BrowserStandIn.Attach(Field<WebBrowser>(Field<PageBase>(view, "resultsPage"), "sbswTable"));
+            details = BrowserStandIn.Attach(Field<WebBrowser>(Field<PageBase>(view, "resultsPage"), "detailBrowser"));
             view.Open();
             Application.DoEvents();
             return view;

@@ -15,7 +15,7 @@ namespace App.Experiments
     {
         private System.Windows.Forms.Panel StageContainer;
         private Label NoGraphLabel;
-        private System.Windows.Forms.WebBrowser sbswTable;
+        private System.Windows.Forms.WebBrowser detailBrowser;
         private ComboBoxField cmbTask;
         private BackgroundWorker UpdateWorker;
         private BackgroundWorker FillDetailWorker;
@@ -36,14 +36,14 @@ namespace App.Experiments
 
         public override Control BuildControl()
         {
-            Panel ko = ControlFactory.CreatePanel(10, 10, null);
-            ko.AutoScroll = true;
+            Panel content = ControlFactory.CreatePanel(10, 10, null);
+            content.AutoScroll = true;
 
             int line1 = 20;
             int graphWidth = 300;
             this.StageContainer = ControlFactory.CreatePanel(200, graphWidth, null);//stage group box
             this.StageContainer.Left = line1;
-            ko.Controls.Add(StageContainer);
+            content.Controls.Add(StageContainer);
 
 
             int line2 = 80;
@@ -60,23 +60,23 @@ namespace App.Experiments
                );
             this.cmbTask.Left = 20;
             container.Controls.Add(this.cmbTask);
-            this.cmbTask.InnerComboBox().SelectedIndexChanged += new System.EventHandler(this.FillDetailWorker_DoWork);
-            ko.Controls.Add(container);
+            this.cmbTask.InnerComboBox().SelectedIndexChanged += new System.EventHandler(this.OnResultSelected);
+            content.Controls.Add(container);
 
 
 
-            this.sbswTable = ControlFactory.CreateBrowser(true);
-            this.sbswTable.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(LayoutHelpers.FitWebBrowserHeight);
-            this.sbswTable.ScrollBarsEnabled = false;
-            this.sbswTable.Left = 10;
-            ControlFactory.SetBrowserHtml(this.sbswTable, StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0());
-            ko.Controls.Add(this.sbswTable);
+            this.detailBrowser = ControlFactory.CreateBrowser(true);
+            this.detailBrowser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(LayoutHelpers.FitWebBrowserHeight);
+            this.detailBrowser.ScrollBarsEnabled = false;
+            this.detailBrowser.Left = 10;
+            ControlFactory.SetBrowserHtml(this.detailBrowser, StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0());
+            content.Controls.Add(this.detailBrowser);
 
 
 
-            LayoutHelpers.LayoutChildrenVertically(ko);
-            ko.Resize += new System.EventHandler(LayoutHelpers.StretchChildWidths);
-            ko.Resize += new System.EventHandler(this.UpdateWorker_DoWork);
+            LayoutHelpers.LayoutChildrenVertically(content);
+            content.Resize += new System.EventHandler(LayoutHelpers.StretchChildWidths);
+            content.Resize += new System.EventHandler(this.OnContentResize);
 
             this.NoGraphLabel = new Label()
             {
@@ -86,27 +86,27 @@ namespace App.Experiments
                 Text = StringTable.GetString1486(),
                 TextAlign = ContentAlignment.MiddleCenter,
             };
-            return ko;
+            return content;
         }
 
-        private void UpdateWorker_DoWork(object sender, EventArgs e)
+        private void OnContentResize(object sender, EventArgs e)
         {
-            if (this.sbswTable.Document == null) return;
-            LayoutHelpers.FitWebBrowserHeight(this.sbswTable, null);
+            if (this.detailBrowser.Document == null) return;
+            LayoutHelpers.FitWebBrowserHeight(this.detailBrowser, null);
         }
 
         public override void LoadContent()
         {
             if (this.currentExperiment == null) return;
-            ControlFactory.SetBrowserHtml(this.sbswTable, StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0());
+            ControlFactory.SetBrowserHtml(this.detailBrowser, StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0());
             this.UpdateWorker.RunWorkerAsync();
         }
 
-        private void FillDetailWorker_DoWork(object sender, System.EventArgs e)
+        private void OnResultSelected(object sender, System.EventArgs e)
         {
             int result_id = resultIds[this.cmbTask.InnerComboBox().SelectedIndex];
             if (result_id < 0) return;
-            ControlFactory.SetBrowserHtml(sbswTable, AppConfig.GetLocalUrl(), StringTable.GetString0(), StringTable.GetString0());
+            ControlFactory.SetBrowserHtml(detailBrowser, AppConfig.GetLocalUrl(), StringTable.GetString0(), StringTable.GetString0());
             if (this.FillDetailWorker.IsBusy)
             {
                 this.pendingResultId = result_id;
@@ -121,7 +121,7 @@ namespace App.Experiments
             this.StageContainer.Controls.Clear();
             this.StageContainer.Controls.Add(this.NoGraphLabel);
             this.NoGraphLabel.Dock = DockStyle.Fill;
-            ControlFactory.SetBrowserHtml(sbswTable, StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0());
+            ControlFactory.SetBrowserHtml(detailBrowser, StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0());
         }
 
         private void UpdateGraphs(List<TELNOTIA.ExperimentResultTable> a)
@@ -208,7 +208,7 @@ namespace App.Experiments
             ExperimentReport report = e.Result as ExperimentReport;
             if (report == null) return;
             String template = ScienceVirtualLab.Properties.Resources.result_template;
-            ControlFactory.SetBrowserHtml(this.sbswTable, report.RenderTemplate(template, true), StringTable.GetString0(), StringTable.GetString0());
+            ControlFactory.SetBrowserHtml(this.detailBrowser, report.RenderTemplate(template, true), StringTable.GetString0(), StringTable.GetString0());
         }
 
         private void FillDetailWorker_DoWork(object sender, DoWorkEventArgs e)
