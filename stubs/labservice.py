@@ -2,9 +2,9 @@
 """Local replacement of Science Virtual Lab's online lab service (the server AlvoToApi posts to).
 
 The real service cannot be had. This one handles every call the program makes (AlvoToApi in
-src/base/networks/base/EData.cs, sent by ie.duu): devices, account registration and verification with a code,
-profile update, support messages, study groups (create, join, exit, edit, fetch), tasks and results, approve,
-block and contributor. Activation and payments are refused: this service makes no licence keys.
+src/Acoustics/Charting/AlvoToApi.cs, sent by LabServiceRequest.Send): devices, account registration and
+verification with a code, profile update, support messages, study groups (create, join, exit, edit, fetch), tasks
+and results, approve, block and contributor. Activation and payments are refused: this service makes no licence keys.
 State is kept in memory, and in a JSON file too when LABSERVICE_STATE names one.
 Verification codes, which the real service e-mails, are printed on standard output.
 
@@ -13,7 +13,7 @@ It listens on 127.0.0.1 and prints "Lab service listening on http://127.0.0.1:PO
 The program finds it through its setting lab_service_url = http://127.0.0.1:PORT (plab settings JSON).
 
 Every call is a POST of form fields; every answer is JSON: {"success": true|false, "message": "...", ...}
-with the keys of JsonResponse (src/main/Acoustics/Charting/JsonResponse.cs). Python 3 standard library only.
+with the keys of JsonResponse (src/Acoustics/Charting/JsonResponse.cs). Python 3 standard library only.
 """
 import json
 import os

@@ -4,7 +4,7 @@
 The real licence server cannot be had, and the licence check stays in force: this replacement ALWAYS refuses.
 Every call (short key check, online purchase, periodic check of a purchase, and anything else) is answered
 {"success": false, "message": "..."}; it never makes, stores or returns a key.
-Calls (ApiClient in src/x/crypto/Software/ApiClient.cs): POST /v1/licenses/pin, /v1/licenses/purchase,
+Calls (ApiClient in src/Controls/ApiClient.cs): POST /v1/licenses/pin, /v1/licenses/purchase,
 /v1/licenses/check, with form fields. Python 3 standard library only.
 
 Start:  python3 stubs/licenceserver.py [PORT]      (or LICENSESERVER_PORT=PORT; default 8766; 0 = any free port)

@@ -46,7 +46,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString310()] = AppConfig.LicenseMode;
             payload[StringTable.GetString372()] = StringTable.GetString373();
             payload[StringTable.GetString321()] = Newtonsoft.Json.JsonConvert.SerializeObject(Controls.SystemInfo.GetInstance().GetUserFields());
-            ie.duu(StringTable.GetString374(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString374(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void RegisterUserProfile(TELNOTIA.User user,
@@ -59,7 +59,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString256()] = user.Email;
             payload[StringTable.GetString250()] = user.Country;
             payload[StringTable.GetString262()] = AppConfig.MachineId;
-            ie.duu(StringTable.GetString375(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString375(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void RegisterUserWithCode(TELNOTIA.User user,
@@ -74,7 +74,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString251()] = user.FirstName;
             payload[StringTable.GetString252()] = user.LastName;
             payload[StringTable.GetString250()] = user.Country;
-            ie.duu(StringTable.GetString377(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString377(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void UpdateUserProfile(TELNOTIA.User user,
@@ -86,7 +86,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString251()] = user.FirstName;
             payload[StringTable.GetString252()] = user.LastName;
             payload[StringTable.GetString250()] = user.Country;
-            ie.duu(StringTable.GetString378(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString378(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void JoinGroupWithKey(TELNOTIA.User user, 
@@ -97,7 +97,7 @@ namespace Acoustics.Charting {
             var payload = CreateAuthPayload(user);
             payload[StringTable.GetString379()] = key;
             payload[StringTable.GetString232()] = name;
-            ie.duu(StringTable.GetString380(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString380(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void UpdateUserReference(TELNOTIA.User user,
@@ -106,7 +106,7 @@ namespace Acoustics.Charting {
                                       object state = null) {
             var payload = CreateAuthPayload(user);
             payload[StringTable.GetString230()] = groupCode;
-            ie.duu(StringTable.GetString381(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString381(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void SubmitGroupEntry(TELNOTIA.User user,
@@ -119,7 +119,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString230()] = groupCode;
             payload[StringTable.GetString379()] = key;
             payload[StringTable.GetString232()] = name;
-            ie.duu(StringTable.GetString382(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString382(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void UpdateGroupEntry(TELNOTIA.User user, 
@@ -130,7 +130,7 @@ namespace Acoustics.Charting {
             var payload = CreateAuthPayload(user);
             payload[StringTable.GetString235()] = member;
             payload[StringTable.GetString230()] = groupCode;
-            ie.duu(StringTable.GetString383(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString383(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void SubmitDeviceInfo(TELNOTIA.User user,
@@ -141,7 +141,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString230()] = groupCode;
             payload[StringTable.GetString384()] = App.Controls.SyncRequestHandler.lastResponse;
             payload[StringTable.GetString385()] = Newtonsoft.Json.JsonConvert.SerializeObject(ResultRepository.GetGroupTaskCodes());
-            ie.duu(StringTable.GetString386(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString386(), payload, StringTable.GetString268(), page, state);
         }
 
 
@@ -168,7 +168,7 @@ namespace Acoustics.Charting {
             details[StringTable.GetString391()] = firstOption;
             details[StringTable.GetString392()] = secondOption;
             payload[StringTable.GetString244()] = Newtonsoft.Json.JsonConvert.SerializeObject(details);
-            ie.duu(StringTable.GetString393(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString393(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void SubmitFeedback(TELNOTIA.User user,
@@ -182,7 +182,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString394()] = taskCode;
             payload[StringTable.GetString246()] = report.Score.ToString();
             payload[StringTable.GetString244()] = report.ToJson();
-            ie.duu(StringTable.GetString395(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString395(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void SubmitTaskResultRecord(TELNOTIA.User user,
@@ -195,7 +195,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString394()] = result.TaskCode;
             payload[StringTable.GetString246()] = result.AggregateScore.ToString();
             payload[StringTable.GetString244()] = result.Data;
-            ie.duu(StringTable.GetString395(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString395(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void CreateGroupTask(TELNOTIA.User user,
@@ -207,7 +207,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString22()] = task.Title;
             payload[StringTable.GetString243()] = task.Deadline.ToString();
             payload[StringTable.GetString244()] = task.Data;
-            ie.duu(StringTable.GetString396(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString396(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void SetGroupScore(TELNOTIA.User user,
@@ -220,7 +220,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString235()] = member;
             payload[StringTable.GetString230()] = groupCode;
             payload[StringTable.GetString239()] = score.ToString();
-            ie.duu(StringTable.GetString397(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString397(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void ApproveContributor(TELNOTIA.User user,
@@ -231,7 +231,7 @@ namespace Acoustics.Charting {
             var payload = CreateAuthPayload(user);
             payload[StringTable.GetString235()] = member;
             payload[StringTable.GetString230()] = groupCode;
-            ie.duu(StringTable.GetString398(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString398(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void SetGroupLimit(TELNOTIA.User user,
@@ -244,7 +244,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString235()] = member;
             payload[StringTable.GetString230()] = groupCode;
             payload[StringTable.GetString236()] = limit.ToString();
-            ie.duu(StringTable.GetString399(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString399(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void ActivateUser(TELNOTIA.User user,
@@ -254,7 +254,7 @@ namespace Acoustics.Charting {
             var payload = CreateAuthPayload(user);
             payload[StringTable.GetString400()] = user.Email;
             payload[StringTable.GetString253()] = code;
-            ie.duu(StringTable.GetString401(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString401(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void ActivateUserCountry(TELNOTIA.User user,
@@ -266,7 +266,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString250()] = user.Country;
             payload[StringTable.GetString148()] = name;
             payload[StringTable.GetString402()] = code;
-            ie.duu(StringTable.GetString403(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString403(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void BlockUser(TELNOTIA.User user,
@@ -275,7 +275,7 @@ namespace Acoustics.Charting {
                                object state = null) {
             var payload = CreateAuthPayload(user);
             payload[StringTable.GetString404()] = target;
-            ie.duu(StringTable.GetString405(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString405(), payload, StringTable.GetString268(), page, state);
         }
 
         public static void NotifyUser(TELNOTIA.User user,
@@ -286,7 +286,7 @@ namespace Acoustics.Charting {
             payload[StringTable.GetString148()] = user.FullName();
             payload[StringTable.GetString256()] = user.Email;
             payload[StringTable.GetString275()] = message;
-            ie.duu(StringTable.GetString406(), payload, StringTable.GetString268(), page, state);
+            LabServiceRequest.Send(StringTable.GetString406(), payload, StringTable.GetString268(), page, state);
         }
     }
 }

@@ -7,9 +7,9 @@ using System.Text;
 namespace Acoustics.Charting {
     // Sends a payload to the lab service (path joined to AppConfig.LabServiceUrl) without blocking the caller;
     // the reply or the error reaches the page on the thread that made the call (the UI thread).
-    internal static class ie {
+    internal static class LabServiceRequest {
 
-        public static void duu(string url, Dictionary<string, string> payload, string method, IPage page, object state)
+        public static void Send(string url, Dictionary<string, string> payload, string method, IPage page, object state)
         {
             NameValueCollection values = new NameValueCollection();
             foreach (KeyValuePair<string, string> entry in payload)
