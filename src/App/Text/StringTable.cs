@@ -1885,7 +1885,7 @@ namespace App.Text
         public static string GetString1494() => "Graph";
         public static string GetString1495() => "Questions";
 
-        // ---- Parameters page (ParameterPage); 1035 is also the group mode field (hn.cs) ----
+        // ---- Parameters page (ParameterPage); 1035 is also the group mode field (GroupInfoPanel) ----
         public static string GetString1035() => "Mode";
         public static string GetString1508() => "Maximum";
         public static string GetString1509() => "Minimum";
@@ -1909,7 +1909,7 @@ namespace App.Text
         public static string GetString238() => "approved";
         public static string GetString1610() => "participant";
 
-        // ---- Study groups: group details (hn.cs) ----
+        // ---- Study groups: group details (GroupInfoPanel) ----
         public static string GetString602() => "Name";
         public static string GetString1032() => "Group name";
         public static string GetString1033() => "Private";
@@ -1921,7 +1921,7 @@ namespace App.Text
         public static string GetString1616() => "Admin";
         public static string GetString1617() => "Created on";
 
-        // ---- Study groups: members (he.cs) ----
+        // ---- Study groups: members (ParticipantsPanel) ----
         public static string GetString1558() => "Manage";
         public static string GetString1562() => "Username";
         public static string GetString1592() => "Leave group";
