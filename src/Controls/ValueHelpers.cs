@@ -174,7 +174,6 @@ namespace Controls
 
         public static int LeastCommonMultiple(this List<double> values)
         {
-            int gcd = GreatestCommonDivisor(values);
             int result = 1;
             foreach (double value in values) { int n = Convert.ToInt32(value); result = n * result / GreatestCommonDivisor(new List<int> { n, result }); }
             return result;
