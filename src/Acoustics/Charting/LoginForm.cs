@@ -58,36 +58,36 @@ namespace Acoustics.Charting
 
         private void ShowRegisterPanel()
         {
-            FlowLayoutPanel Ulultraman = new FlowLayoutPanel();
-            Ulultraman.MaximumSize = new Size(PanelMaxWidth, 0);
-            Ulultraman.AutoSize = true;
-            Ulultraman.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            Ulultraman.FlowDirection = FlowDirection.LeftToRight;
+            FlowLayoutPanel registerPanel = new FlowLayoutPanel();
+            registerPanel.MaximumSize = new Size(PanelMaxWidth, 0);
+            registerPanel.AutoSize = true;
+            registerPanel.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            registerPanel.FlowDirection = FlowDirection.LeftToRight;
 
             int pWidth = PanelMaxWidth - 30;
             Padding pPadding = new Padding(10);
             //真实姓名
-            var nameBox = ControlFactory.CreateTextBox(StringTable.GetString478(), pWidth / 2, 80, 4);
-            nameBox.ErrorColor(Theme.PeachColor);
+            var firstNameBox = ControlFactory.CreateTextBox(StringTable.GetString478(), pWidth / 2, 80, 4);
+            firstNameBox.ErrorColor(Theme.PeachColor);
             //学生学号
-            var emailBox = ControlFactory.CreateTextBox(StringTable.GetString479(), pWidth / 2, 80, 4);
-            emailBox.ErrorColor(Theme.PeachColor);
+            var lastNameBox = ControlFactory.CreateTextBox(StringTable.GetString479(), pWidth / 2, 80, 4);
+            lastNameBox.ErrorColor(Theme.PeachColor);
             //账号
-            var passwordBox = ControlFactory.CreateTextBox(StringTable.GetString466(), pWidth / 2, 80, 4);
-            passwordBox.ErrorColor(Theme.PeachColor);
-            passwordBox.InnerTextBox().TextChanged += ValidateUsernameInput;
-            passwordBox.InnerTextBox().Tag = passwordBox;
-            //学生班级
-            var classBox = ControlFactory.CreateDropdown(StringTable.GetString480(), AppConfig.GetCountryNames(), pWidth / 2, 80, 4);
-            classBox.ErrorColor(Theme.PeachColor);
-            classBox.InnerComboBox().SelectedIndexChanged += (sender, e) => { classBox.HasError(false); classBox.HelperText(StringTable.GetString0()); };
-            nameBox.InnerTextBox().TextChanged += ValidateEmailInput;
-            nameBox.InnerTextBox().Tag = nameBox;
+            var emailBox = ControlFactory.CreateTextBox(StringTable.GetString466(), pWidth / 2, 80, 4);
+            emailBox.ErrorColor(Theme.PeachColor);
             emailBox.InnerTextBox().TextChanged += ValidateEmailInput;
             emailBox.InnerTextBox().Tag = emailBox;
-            var y2 = ImageExtensions.ApplyColorTint(Resources.register, Color.White);
+            //学生班级
+            var countryBox = ControlFactory.CreateDropdown(StringTable.GetString480(), AppConfig.GetCountryNames(), pWidth / 2, 80, 4);
+            countryBox.ErrorColor(Theme.PeachColor);
+            countryBox.InnerComboBox().SelectedIndexChanged += (sender, e) => { countryBox.HasError(false); countryBox.HelperText(StringTable.GetString0()); };
+            firstNameBox.InnerTextBox().TextChanged += ValidateNameInput;
+            firstNameBox.InnerTextBox().Tag = firstNameBox;
+            lastNameBox.InnerTextBox().TextChanged += ValidateNameInput;
+            lastNameBox.InnerTextBox().Tag = lastNameBox;
+            var registerIcon = ImageExtensions.ApplyColorTint(Resources.register, Color.White);
             //注册按钮
-            var registerButton = ControlFactory.CreateButton(StringTable.GetString481(), y2, 160, 40);
+            var registerButton = ControlFactory.CreateButton(StringTable.GetString481(), registerIcon, 160, 40);
             registerButton.CornerRadius(6);
             //跳转登录界面
             var linkLabel = new LinkLabel
@@ -99,17 +99,17 @@ namespace Acoustics.Charting
                 Margin = new Padding(2, 2, pWidth - 150, 2)
             };
             linkLabel.Click += (sender, e) => ShowLoginPanel();
-            registerButton.Click += (sender, e) => Register(registerButton, nameBox, emailBox, passwordBox, classBox);
+            registerButton.Click += (sender, e) => Register(registerButton, firstNameBox, lastNameBox, emailBox, countryBox);
             
-            Ulultraman.Controls.Add(nameBox);
-            Ulultraman.Controls.Add(emailBox);
-            Ulultraman.Controls.Add(classBox);
-            Ulultraman.Controls.Add(passwordBox);
-            Ulultraman.Controls.Add(registerButton);
-            Ulultraman.Controls.Add(linkLabel);
-            Ulultraman.MinimumSize = Ulultraman.GetPreferredSize(new Size(PanelMaxWidth, 0));
+            registerPanel.Controls.Add(firstNameBox);
+            registerPanel.Controls.Add(lastNameBox);
+            registerPanel.Controls.Add(countryBox);
+            registerPanel.Controls.Add(emailBox);
+            registerPanel.Controls.Add(registerButton);
+            registerPanel.Controls.Add(linkLabel);
+            registerPanel.MinimumSize = registerPanel.GetPreferredSize(new Size(PanelMaxWidth, 0));
             form.Controls.Clear();
-            form.Controls.Add(Ulultraman);
+            form.Controls.Add(registerPanel);
             LayoutHelpers.CenterFirstVertically(form, null);
             LayoutHelpers.CenterFirstHorizontally(form, null);
         }
@@ -125,13 +125,13 @@ namespace Acoustics.Charting
             int pWidth = PanelMaxWidth - 30;
             Padding pPadding = new Padding(10);
             //账号
-            var passwordBox = ControlFactory.CreateTextBox(StringTable.GetString466(), pWidth, 80, 4);
-            passwordBox.ErrorColor(Theme.PeachColor);
-            passwordBox.InnerTextBox().TextChanged += ValidateUsernameInput;
-            passwordBox.InnerTextBox().Tag = passwordBox;
-            var y2 = ImageExtensions.ApplyColorTint(Resources.login, Color.White);
+            var emailBox = ControlFactory.CreateTextBox(StringTable.GetString466(), pWidth, 80, 4);
+            emailBox.ErrorColor(Theme.PeachColor);
+            emailBox.InnerTextBox().TextChanged += ValidateEmailInput;
+            emailBox.InnerTextBox().Tag = emailBox;
+            var loginIcon = ImageExtensions.ApplyColorTint(Resources.login, Color.White);
             //登陆按钮
-            var loginButton = ControlFactory.CreateButton(StringTable.GetString483(), y2, 160, 40);
+            var loginButton = ControlFactory.CreateButton(StringTable.GetString483(), loginIcon, 160, 40);
             loginButton.CornerRadius(6);
             //跳转注册界面
             var linkLabel = new LinkLabel
@@ -142,16 +142,16 @@ namespace Acoustics.Charting
                 LinkColor = Color.White
             };
             linkLabel.Click += (sender, e) => ShowRegisterPanel();
-            loginButton.Click += (sender, e) => Login(loginButton, passwordBox);
-            passwordBox.InnerTextBox().KeyPress += (sender, e) =>
+            loginButton.Click += (sender, e) => Login(loginButton, emailBox);
+            emailBox.InnerTextBox().KeyPress += (sender, e) =>
             {
                 if (e.KeyChar == '\r')
                 {
-                    Login(loginButton, passwordBox);
+                    Login(loginButton, emailBox);
                     e.Handled = true;
                 }
             };
-            layoutPanel.Controls.Add(passwordBox);
+            layoutPanel.Controls.Add(emailBox);
             layoutPanel.Controls.Add(loginButton);
             layoutPanel.Controls.Add(linkLabel);
             form.Controls.Clear();
@@ -160,103 +160,103 @@ namespace Acoustics.Charting
             LayoutHelpers.CenterFirstHorizontally(form, null);
         }
         
-        public static void ValidateUsernameInput(object sender, EventArgs e)
-        {
-            var textBox = sender as TextBox;
-            var xfEntryPanel = textBox.Tag as TextField;
-            var text = textBox.Text.Trim();
-            if (text.Length > 0 && !TextUtils.IsValidFormatTwo(text))
-            {
-                xfEntryPanel.HasError(true);
-                xfEntryPanel.HelperText(StringTable.GetString485());
-            }
-            else
-            {
-                xfEntryPanel.HasError(false);
-                xfEntryPanel.HelperText(StringTable.GetString0());
-            }
-            xfEntryPanel.Invalidate();
-        }
-
         public static void ValidateEmailInput(object sender, EventArgs e)
         {
             var textBox = sender as TextBox;
-            var xfEntryPanel = textBox.Tag as TextField;
+            var field = textBox.Tag as TextField;
             var text = textBox.Text.Trim();
-            if (text.Length > 0 && !TextUtils.DoesNotMatchIgnoreCase(text))
+            if (text.Length > 0 && !TextUtils.IsValidFormatTwo(text))
             {
-                xfEntryPanel.HasError(true);
-                xfEntryPanel.HelperText(StringTable.GetString486());
+                field.HasError(true);
+                field.HelperText(StringTable.GetString485());
             }
             else
             {
-                xfEntryPanel.HasError(false);
-                xfEntryPanel.HelperText(StringTable.GetString0());
+                field.HasError(false);
+                field.HelperText(StringTable.GetString0());
             }
-            xfEntryPanel.Invalidate();
+            field.Invalidate();
+        }
+
+        public static void ValidateNameInput(object sender, EventArgs e)
+        {
+            var textBox = sender as TextBox;
+            var field = textBox.Tag as TextField;
+            var text = textBox.Text.Trim();
+            if (text.Length > 0 && !TextUtils.DoesNotMatchIgnoreCase(text))
+            {
+                field.HasError(true);
+                field.HelperText(StringTable.GetString486());
+            }
+            else
+            {
+                field.HasError(false);
+                field.HelperText(StringTable.GetString0());
+            }
+            field.Invalidate();
         }
 
         private void Login(ActionButton button, TextField field)
         {
             var userCache = UserCache.GetInstance();
-            var text = field.InnerTextBox().Text.Trim();
+            var email = field.InnerTextBox().Text.Trim();
 
             if (field.HasError())
             {
                 return;
             }
-            if (!TextUtils.IsValidFormatTwo(text))
+            if (!TextUtils.IsValidFormatTwo(email))
             {
                 field.HasError(true);
                 field.HelperText(StringTable.GetString487());
                 return;
             }
-            if (!userCache.ContainsEmail(text))
+            if (!userCache.ContainsEmail(email))
             {
                 field.HasError(true);
                 field.HelperText(StringTable.GetString488());
                 return;
             }
-            var user = userCache.GetByEmail(text);
+            var user = userCache.GetByEmail(email);
             AppConfig.SetUserId(user.Id);
             loggedIn = true;
             form.Close();
         }
 
-        private void Register(ActionButton button, TextField nameField, TextField codeField, TextField accountField, ComboBoxField classField)
+        private void Register(ActionButton button, TextField firstNameField, TextField lastNameField, TextField emailField, ComboBoxField countryField)
         {
-            var text = nameField.InnerTextBox().Text.Trim();
-            var text2 = codeField.InnerTextBox().Text.Trim();
-            var text3 = accountField.InnerTextBox().Text.Trim();
-            var text4 = classField.GetInnerText();
-            if (nameField.HasError() || codeField.HasError() || accountField.HasError() || classField.HasError())
+            var firstName = firstNameField.InnerTextBox().Text.Trim();
+            var lastName = lastNameField.InnerTextBox().Text.Trim();
+            var email = emailField.InnerTextBox().Text.Trim();
+            var country = countryField.GetInnerText();
+            if (firstNameField.HasError() || lastNameField.HasError() || emailField.HasError() || countryField.HasError())
             {
                 return;
             }
             var flag = false;
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(firstName))
             {
-                nameField.HasError(true);
-                nameField.HelperText(StringTable.GetString487());
+                firstNameField.HasError(true);
+                firstNameField.HelperText(StringTable.GetString487());
                 flag = true;
             }
 
-            if (string.IsNullOrEmpty(text2))
+            if (string.IsNullOrEmpty(lastName))
             {
-                codeField.HasError(true);
-                codeField.HelperText(StringTable.GetString487());
+                lastNameField.HasError(true);
+                lastNameField.HelperText(StringTable.GetString487());
                 flag = true;
             }
-            if (string.IsNullOrEmpty(text3))
+            if (string.IsNullOrEmpty(email))
             {
-                accountField.HasError(true);
-                accountField.HelperText(StringTable.GetString487());
+                emailField.HasError(true);
+                emailField.HelperText(StringTable.GetString487());
                 flag = true;
             }
-            if (string.IsNullOrEmpty(text4))
+            if (string.IsNullOrEmpty(country))
             {
-                classField.HasError(true);
-                classField.HelperText(StringTable.GetString487());
+                countryField.HasError(true);
+                countryField.HelperText(StringTable.GetString487());
                 flag = true;
             }
             if (flag)
@@ -265,14 +265,14 @@ namespace Acoustics.Charting
             }
             var userCache = UserCache.GetInstance();
             
-            if (userCache.ContainsEmail(text3))
+            if (userCache.ContainsEmail(email))
             {
-                accountField.HasError(true);
-                accountField.HelperText(StringTable.GetString489());
+                emailField.HasError(true);
+                emailField.HelperText(StringTable.GetString489());
                 return;
             }
             button.Enabled = false;
-            var user = userCache.AddUser(text, text2, text3, text4);
+            var user = userCache.AddUser(firstName, lastName, email, country);
             AppConfig.SetUserId(user.Id);
             button.Enabled = true;
             loggedIn = true;

@@ -59,13 +59,13 @@ namespace App.Controls
             state.FirstNameBox.IdleColor(Theme.TextColor);
             state.FirstNameBox.InnerTextBox().Text = state.User.FirstName;
             state.FirstNameBox.InnerTextBox().Tag = state.FirstNameBox;
-            state.FirstNameBox.InnerTextBox().TextChanged += new EventHandler(LoginForm.ValidateEmailInput);
+            state.FirstNameBox.InnerTextBox().TextChanged += new EventHandler(LoginForm.ValidateNameInput);
 
             state.LastNameBox = state.Dialog.AddTextField(StringTable.GetString479(), 0.5f, StringTable.GetString0(), false, StringTable.GetString0());
             state.LastNameBox.IdleColor(Theme.TextColor);
             state.LastNameBox.InnerTextBox().Text = state.User.LastName;
             state.LastNameBox.InnerTextBox().Tag = state.LastNameBox;
-            state.LastNameBox.InnerTextBox().TextChanged += new EventHandler(LoginForm.ValidateEmailInput);
+            state.LastNameBox.InnerTextBox().TextChanged += new EventHandler(LoginForm.ValidateNameInput);
 
             state.CountryBox = state.Dialog.AddComboField(StringTable.GetString480(), AppConfig.GetCountryNames().ToList(), 0.5f, StringTable.GetString0(), false, StringTable.GetString0());
             state.CountryBox.IdleColor(Theme.TextColor);
@@ -76,7 +76,7 @@ namespace App.Controls
             state.EmailBox.IdleColor(Theme.TextColor);
             state.EmailBox.InnerTextBox().Text = state.User.Email;
             state.EmailBox.InnerTextBox().Tag = state.EmailBox;
-            state.EmailBox.InnerTextBox().TextChanged += new EventHandler(LoginForm.ValidateUsernameInput);
+            state.EmailBox.InnerTextBox().TextChanged += new EventHandler(LoginForm.ValidateEmailInput);
             state.EmailBox.InnerTextBox().Enabled = !state.User.IsVerified();
 
             state.Dialog.InsertButton(StringTable.GetString947(), null, new EventHandler(state.SaveProfile), StringTable.GetString0(), StringTable.GetString0());
