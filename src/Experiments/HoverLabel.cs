@@ -10,102 +10,102 @@ namespace Experiments
     internal class HoverLabel : LabelBase
     {
         public HoverLabel(
-            string 标题 = null, 
-            Image 左侧图标 = null)
+            string title = null, 
+            Image icon = null)
         {
             // ---设置值
-            this.tText文本ccp = 标题;
+            this.tText文本ccp = title;
 
-            this.fao图标初始化处ccp(左侧图标);
-            this.t荒控件ccp = new Control
+            this.SetIcon(icon);
+            this.control = new Control
             {
-                Height = this.r固定高度Taa,
+                Height = this.fixedHeight,
                 Margin = new Padding(0),
                 Padding = new Padding(0)
             };
-            this.t荒控件ccp.Paint += f自绘ccp;
-            this.t荒控件ccp.MouseEnter += f鼠标移入ccp;
-            this.t荒控件ccp.MouseLeave += f鼠标移出ccp;
-            this.t荒控件ccp.Click += f自绘ccp;
+            this.control.Paint += HandlePaint;
+            this.control.MouseEnter += HandleMouseEnter;
+            this.control.MouseLeave += HandleMouseLeave;
+            this.control.Click += HandleClick;
             // ---离开颜色设置
-            this.t字rgb = this.t字rgb离开raa;
-            this.t图rgb = this.t图rgb离开rab;
+            this.textColor = this.textNormalColor;
+            this.iconColor = this.iconNormalColor;
 
         }
-        void f自绘ccp(object obj, PaintEventArgs e)
+        void HandlePaint(object obj, PaintEventArgs e)
         {
-            g自绘ccp(e.Graphics);
+            Draw(e.Graphics);
         }
-        void f自绘ccp(object obj, EventArgs e)
+        void HandleClick(object obj, EventArgs e)
         {
-            fe激活回调函数ccp();
+            RaiseClick();
         }
-        void f鼠标移出ccp(object obj, EventArgs e)
+        void HandleMouseLeave(object obj, EventArgs e)
         {
-            this.t选中ccp = false;
-            this.t荒控件ccp.Cursor = Cursors.Default;
-            fl设置参数ccp();
+            this.isHovered = false;
+            this.control.Cursor = Cursors.Default;
+            UpdateColorsAndRedraw();
         }
 
-        void f鼠标移入ccp(object obj, EventArgs e)
+        void HandleMouseEnter(object obj, EventArgs e)
         {
-            this.t选中ccp = true;
-            this.t荒控件ccp.Cursor = Cursors.Hand;
-            fl设置参数ccp();
+            this.isHovered = true;
+            this.control.Cursor = Cursors.Hand;
+            UpdateColorsAndRedraw();
         }
 
         //---------方法
-        void g自绘ccp(Graphics g)
+        void Draw(Graphics g)
         {
             g.SmoothingMode = SmoothingMode.HighQuality;
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            fl设置参数rt();//---设置当前应该有的参数
-            int x起点 = this.r边距Taa;
-            int y起点 = this.r边距Taa;
-            int h高 = this.r固定高度Taa;
-            int w宽 = this.r边距Taa;
-            if (this.i图片ccp != null)
+            UpdateColors();//---设置当前应该有的参数
+            int x = this.margin;
+            int y = this.margin;
+            int height = this.fixedHeight;
+            int width = this.margin;
+            if (this.iconImage != null)
             {
-                w宽 += LabelBase.r图宽taa;
+                width += LabelBase.iconSize;
             }
-            int w文 = 0;
+            int textWidth = 0;
             if (!string.IsNullOrEmpty(this.tText文本ccp))
             {
-                w文 = Convert.ToInt32(TextRenderer.MeasureText(this.tText文本ccp, this.t字体Font).Width);
-                w宽 += w文;
+                textWidth = Convert.ToInt32(TextRenderer.MeasureText(this.tText文本ccp, this.textFont).Width);
+                width += textWidth;
             }
 
-            w宽 += this.r边距Taa;
+            width += this.margin;
 
-            GraphicsPath path = ImageExtensions.CreateRoundedRectPath(0, 0, w宽 - 1, h高 - 1, this.r圆r, this.r圆r);
+            GraphicsPath path = ImageExtensions.CreateRoundedRectPath(0, 0, width - 1, height - 1, this.cornerRadius, this.cornerRadius);
 
-            Brush brush = this.fb背景画刷ccp();
+            Brush brush = this.CreateBackBrush();
             g.FillPath(brush, path);
 
-            if (i图片ccp != null)
+            if (iconImage != null)
             {
-                g.DrawImage(ImageExtensions.ApplyColorTint(this.i图片ccp, this.t图rgb), new PointF(x起点, y起点));
+                g.DrawImage(ImageExtensions.ApplyColorTint(this.iconImage, this.iconColor), new PointF(x, y));
 
-                x起点 += LabelBase.r图宽taa;
+                x += LabelBase.iconSize;
             }
 
             if (!string.IsNullOrEmpty(this.tText文本ccp))
             {
-                Rectangle rect = new Rectangle(x起点, y起点, w文, h高 - 2 * this.r边距Taa);
-                TextRenderer.DrawText(g, this.tText文本ccp, this.t字体Font, rect, this.t图rgb, Color.Transparent, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                Rectangle rect = new Rectangle(x, y, textWidth, height - 2 * this.margin);
+                TextRenderer.DrawText(g, this.tText文本ccp, this.textFont, rect, this.iconColor, Color.Transparent, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
 
-            this.t荒控件ccp.Width = w宽;
-            this.t荒控件ccp.Height = h高;
+            this.control.Width = width;
+            this.control.Height = height;
             brush.Dispose();
         }
         //---------外部接口
         public override void Redraw()
         {
-            if (this.t荒控件ccp == null || this.t荒控件ccp.IsDisposed) { return; }
-            this.t荒控件ccp.Invalidate();
-            Graphics g = this.t荒控件ccp.IsHandleCreated ? this.t荒控件ccp.CreateGraphics() : Graphics.FromImage(new Bitmap(1, 1));
-            g自绘ccp(g);
+            if (this.control == null || this.control.IsDisposed) { return; }
+            this.control.Invalidate();
+            Graphics g = this.control.IsHandleCreated ? this.control.CreateGraphics() : Graphics.FromImage(new Bitmap(1, 1));
+            Draw(g);
             g.Dispose();
         }
     }

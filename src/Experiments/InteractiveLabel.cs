@@ -8,105 +8,105 @@ namespace Experiments
 {
     internal class InteractiveLabel : LabelBase
     {
-        public InteractiveLabel(string 标题 = null, Image 左侧图标 = null
+        public InteractiveLabel(string title = null, Image icon = null
             )
         {
             // ---设置值
-            this.tText文本ccp = 标题;
+            this.tText文本ccp = title;
 
-            this.fao图标初始化处ccp(左侧图标);
-            this.t荒控件ccp = new Control
+            this.SetIcon(icon);
+            this.control = new Control
             {
-                Height = this.r固定高度Taa,
+                Height = this.fixedHeight,
                 Margin = new Padding(0),
                 Padding = new Padding(0)
             };
-            this.t荒控件ccp.Paint += f自绘ccp;
-            this.t荒控件ccp.MouseEnter += f进入ccp;
-            this.t荒控件ccp.MouseLeave += f离开ccp;
-            this.t荒控件ccp.Click += f自绘ccp;
+            this.control.Paint += HandlePaint;
+            this.control.MouseEnter += HandleMouseEnter;
+            this.control.MouseLeave += HandleMouseLeave;
+            this.control.Click += HandleClick;
             // ---离开颜色设置
-            this.t字rgb = this.t字rgb离开raa;
-            this.t图rgb = this.t图rgb离开rab;
+            this.textColor = this.textNormalColor;
+            this.iconColor = this.iconNormalColor;
 
         }
 
 
 
         //---------回调
-        void f自绘ccp(object obj, PaintEventArgs e)
+        void HandlePaint(object obj, PaintEventArgs e)
         {
-            g自绘ccp(e.Graphics);
+            Draw(e.Graphics);
         }
-        void f自绘ccp(object obj, EventArgs e)
+        void HandleClick(object obj, EventArgs e)
         {
-            fe激活回调函数ccp();
+            RaiseClick();
         }
-        void f离开ccp(object obj, EventArgs e)
+        void HandleMouseLeave(object obj, EventArgs e)
         {
-            if (!this.b允许悬停ccp())
+            if (!this.CanHover())
             {
                 return;
             }
-            this.t选中ccp = false;
-            this.t荒控件ccp.Cursor = Cursors.Default;
-            fl设置参数ccp();
+            this.isHovered = false;
+            this.control.Cursor = Cursors.Default;
+            UpdateColorsAndRedraw();
         }
 
-        void f进入ccp(object obj, EventArgs e)
+        void HandleMouseEnter(object obj, EventArgs e)
         {
-            if (!this.b允许悬停ccp())
+            if (!this.CanHover())
             {
                 return;
             }
-            this.t选中ccp = true;
-            this.t荒控件ccp.Cursor = Cursors.Hand;
-            fl设置参数ccp();
+            this.isHovered = true;
+            this.control.Cursor = Cursors.Hand;
+            UpdateColorsAndRedraw();
         }
         //---------方法
-        void g自绘ccp(Graphics g)
+        void Draw(Graphics g)
         {
             g.SmoothingMode = SmoothingMode.HighQuality;
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            fl设置参数rt();//---设置当前应该有的参数
-            int x起点 = this.r边距Taa;
-            int y起点 = this.r边距Taa;
-            int h高 = this.r固定高度Taa;
-            int w宽 = this.r边距Taa;
-            if (this.i图片ccp != null)//---左侧图片部分
+            UpdateColors();//---设置当前应该有的参数
+            int x = this.margin;
+            int y = this.margin;
+            int height = this.fixedHeight;
+            int width = this.margin;
+            if (this.iconImage != null)//---左侧图片部分
             {
-                w宽 +=LabelBase.r图宽taa;
+                width +=LabelBase.iconSize;
             }
-            int w文 = 0;
+            int textWidth = 0;
             if (!string.IsNullOrEmpty(this.tText文本ccp))//---右侧文字部分
             {
-                w文 = Convert.ToInt32(TextRenderer.MeasureText(this.tText文本ccp, this.t字体Font).Width);
-                w宽 += w文;
+                textWidth = Convert.ToInt32(TextRenderer.MeasureText(this.tText文本ccp, this.textFont).Width);
+                width += textWidth;
             }
-            w宽 += this.r边距Taa;
-            if (this.i图片ccp != null)
+            width += this.margin;
+            if (this.iconImage != null)
             {
-                g.DrawImage(this.i图片ccp, new PointF(x起点, y起点));
+                g.DrawImage(this.iconImage, new PointF(x, y));
 
-                x起点 += LabelBase.r图宽taa;
+                x += LabelBase.iconSize;
             }
 
             if (!string.IsNullOrEmpty(this.tText文本ccp))
             {
-                Rectangle rect = new Rectangle(x起点, y起点, w文, h高 - 2 * this.r边距Taa);
-                TextRenderer.DrawText(g, this.tText文本ccp, this.t字体Font, rect, this.t图rgb, Color.Transparent, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                Rectangle rect = new Rectangle(x, y, textWidth, height - 2 * this.margin);
+                TextRenderer.DrawText(g, this.tText文本ccp, this.textFont, rect, this.iconColor, Color.Transparent, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
             }
 
 
-            this.t荒控件ccp.Width = w宽;
-            this.t荒控件ccp.Height = h高;
+            this.control.Width = width;
+            this.control.Height = height;
         }
         //---------外部接口
         public override void Redraw()
         {
-            this.t荒控件ccp.Invalidate();
-            Graphics g = this.t荒控件ccp.IsHandleCreated ? this.t荒控件ccp.CreateGraphics() : Graphics.FromImage(new Bitmap(1, 1));
-            g自绘ccp(g);
+            this.control.Invalidate();
+            Graphics g = this.control.IsHandleCreated ? this.control.CreateGraphics() : Graphics.FromImage(new Bitmap(1, 1));
+            Draw(g);
             g.Dispose();
         }
     }

@@ -12,166 +12,166 @@ namespace Acoustics.Charting
     abstract class LabelBase : IMenuEntry
     {
         //---------参数
-        protected static int r图宽taa = 24;
-        protected int r固定高度Taa = 40, r边距Taa = 8, r圆r = 8;
+        protected static int iconSize = 24;
+        protected int fixedHeight = 40, margin = 8, cornerRadius = 8;
         protected string tText文本ccp;
-        protected Control t荒控件ccp;
-        protected Image i图片ccp;
-        protected Font t字体Font;
-        protected bool t选中ccp;
-        protected Color t字rgb, t图rgb, t字rgb离开raa, t图rgb离开rab, t字rgb悬停ccp, t图rgb悬停ccp, t背景rgb, t背景rgb悬停ccp;
-        string t提示ccp;
-        ItemAlignment t对齐ccp;
-        EventHandler e单击ccp;
+        protected Control control;
+        protected Image iconImage;
+        protected Font textFont;
+        protected bool isHovered;
+        protected Color textColor, iconColor, textNormalColor, iconNormalColor, textHoverColor, iconHoverColor, backColor, backHoverColor;
+        string toolTipText;
+        ItemAlignment itemAlignment;
+        EventHandler clickHandler;
 
         //---------方法
-        protected void fao图标初始化处ccp(Image 图标)
+        protected void SetIcon(Image icon)
         {
-            if (图标 == null) { return; }
-            this.i图片ccp = ImageExtensions.ResizeImage(图标, new Size(r图宽taa, r图宽taa));
+            if (icon == null) { return; }
+            this.iconImage = ImageExtensions.ResizeImage(icon, new Size(iconSize, iconSize));
         }
 
-        protected void fe激活回调函数ccp()
+        protected void RaiseClick()
         {
-            this.e单击ccp?.Invoke(this, EventArgs.Empty);
+            this.clickHandler?.Invoke(this, EventArgs.Empty);
         }
 
-        protected bool b允许悬停ccp()
+        protected bool CanHover()
         {
-            return this.e单击ccp != null;
+            return this.clickHandler != null;
         }
 
-        protected void fl设置参数ccp()
+        protected void UpdateColorsAndRedraw()
         {
-            fl设置参数rt();
+            UpdateColors();
             Redraw();
         }
 
-        protected void fl设置参数rt()
+        protected void UpdateColors()
         {
-            if (this.t选中ccp)
+            if (this.isHovered)
             {
-                this.t字rgb = this.t字rgb悬停ccp;
-                this.t图rgb = this.t图rgb悬停ccp;
+                this.textColor = this.textHoverColor;
+                this.iconColor = this.iconHoverColor;
                 return;
             }
-            this.t字rgb = this.t字rgb离开raa;
-            this.t图rgb = this.t图rgb离开rab;
+            this.textColor = this.textNormalColor;
+            this.iconColor = this.iconNormalColor;
         }
 
-        protected Brush fb背景画刷ccp()
+        protected Brush CreateBackBrush()
         {
-            return new SolidBrush(this.t选中ccp ? this.t背景rgb悬停ccp : this.t背景rgb);
+            return new SolidBrush(this.isHovered ? this.backHoverColor : this.backColor);
         }
 
         //---------构建 (ControlFactory)
-        public void TextColor(Color 颜色)
+        public void TextColor(Color color)
         {
-            this.t字rgb悬停ccp = 颜色;
+            this.textHoverColor = color;
         }
 
-        public void ItemForeColor(Color 颜色)
+        public void ItemForeColor(Color color)
         {
-            this.t图rgb悬停ccp = 颜色;
+            this.iconHoverColor = color;
         }
 
-        public void BackgroundColor(Color 颜色)
+        public void BackgroundColor(Color color)
         {
-            this.t背景rgb悬停ccp = 颜色;
+            this.backHoverColor = color;
         }
 
-        public void MenuLineColor(Color 颜色)
+        public void MenuLineColor(Color color)
         {
-            this.t字rgb离开raa = 颜色;
-            this.t图rgb离开rab = 颜色;
+            this.textNormalColor = color;
+            this.iconNormalColor = color;
         }
 
-        public void ItemFont(Font 字体)
+        public void ItemFont(Font font)
         {
-            this.t字体Font = 字体;
+            this.textFont = font;
         }
 
-        public void ItemTextAlign(ItemAlignment 对齐)
+        public void ItemTextAlign(ItemAlignment alignment)
         {
-            this.t对齐ccp = 对齐;
+            this.itemAlignment = alignment;
         }
 
-        public void ExtraColor(string 提示)
+        public void ExtraColor(string toolTip)
         {
-            this.t提示ccp = 提示;
+            this.toolTipText = toolTip;
         }
 
         public void Build()
         {
-            if (!string.IsNullOrEmpty(this.t提示ccp))
+            if (!string.IsNullOrEmpty(this.toolTipText))
             {
-                new ToolTip().SetToolTip(this.t荒控件ccp, this.t提示ccp);
+                new ToolTip().SetToolTip(this.control, this.toolTipText);
             }
             Refresh();
         }
 
         //---------外部接口
-        public void AddClickHandler(EventHandler 回调)
+        public void AddClickHandler(EventHandler handler)
         {
-            this.e单击ccp += 回调;
+            this.clickHandler += handler;
         }
 
-        public void SetVisible(bool 可见)
+        public void SetVisible(bool visible)
         {
-            this.t荒控件ccp.Visible = 可见;
+            this.control.Visible = visible;
         }
 
-        public void SetText(string 文本)
+        public void SetText(string text)
         {
-            this.tText文本ccp = 文本;
+            this.tText文本ccp = text;
         }
 
-        public void SetBackColor(Color 颜色)
+        public void SetBackColor(Color color)
         {
-            this.t背景rgb = 颜色;
+            this.backColor = color;
         }
 
-        public void SetHoverColor(Color 颜色)
+        public void SetHoverColor(Color color)
         {
-            this.t背景rgb悬停ccp = 颜色;
+            this.backHoverColor = color;
         }
 
-        public void SetMaximumWidth(int 宽)
+        public void SetMaximumWidth(int width)
         {
-            this.t荒控件ccp.MaximumSize = new Size(宽, 0);
+            this.control.MaximumSize = new Size(width, 0);
         }
 
-        public void SetMinimumWidth(int 宽)
+        public void SetMinimumWidth(int width)
         {
-            this.t荒控件ccp.MinimumSize = new Size(宽, 0);
+            this.control.MinimumSize = new Size(width, 0);
         }
 
-        public void SetItemWidth(int 宽)
+        public void SetItemWidth(int width)
         {
-            SetMinimumWidth(宽);
-            SetMaximumWidth(宽);
+            SetMinimumWidth(width);
+            SetMaximumWidth(width);
         }
 
-        public void SetEnabled(bool 启用)
+        public void SetEnabled(bool enabled)
         {
-            this.t荒控件ccp.Enabled = 启用;
+            this.control.Enabled = enabled;
         }
 
         public void Refresh()
         {
-            fl设置参数ccp();
+            UpdateColorsAndRedraw();
         }
 
         public abstract void Redraw();
 
         public Control GetControl()
         {
-            return this.t荒控件ccp;
+            return this.control;
         }
 
         public ItemAlignment GetAlignment()
         {
-            return this.t对齐ccp;
+            return this.itemAlignment;
         }
     }
 }
