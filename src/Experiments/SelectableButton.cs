@@ -8,30 +8,30 @@ namespace Experiments
 {
     internal class SelectableButton : SectionHeader
     {
-        public SelectableButton(string 字, Image cur, Image def)
+        public SelectableButton(string text, Image openIcon, Image closedIcon)
         {
-            this.t当前颜色ar = Color.Green;
-            this.t文字颜色ar = Color.Black;
-            this.t标题string = 字;
-            this.t鼠标移入Iamge = cur;
-            this.t正常Image = def;
-            this.tImage = def;
-            this.t鼠标移入颜色ar = Theme.DarkCanvasColor;
-            this.t常规颜色ar = Theme.CanvasAltColor;
-            this.t当前颜色ar = this.t常规颜色ar;
+            this.currentBackColor = Color.Green;
+            this.textColor = Color.Black;
+            this.title = text;
+            this.openImage = openIcon;
+            this.closedImage = closedIcon;
+            this.currentImage = closedIcon;
+            this.hoverColor = Theme.DarkCanvasColor;
+            this.normalColor = Theme.CanvasAltColor;
+            this.currentBackColor = this.normalColor;
         }
 
         //---------非接口
-        private static int r边值int = 10;
+        private static int edgeMargin = 10;
 
-        private string t标题string;
-        private Image t鼠标移入Iamge, t正常Image, tImage;
-        private Color t当前颜色ar, t文字颜色ar, t鼠标移入颜色ar, t常规颜色ar;
+        private string title;
+        private Image openImage, closedImage, currentImage;
+        private Color currentBackColor, textColor, hoverColor, normalColor;
 
 
         public override Control CreateControl()
         {
-            this.t文字颜色ar = Theme.TextAltColor;
+            this.textColor = Theme.TextAltColor;
             Control control = new Control
             {
                 Width = this.width,
@@ -42,63 +42,63 @@ namespace Experiments
                 Top = 0,
                 Cursor = Cursors.Hand
             };
-            control.Click += f单击null;
-            control.Paint += f绘制null;
-            control.MouseEnter += f进入null;
-            control.MouseLeave += f自绘null;
+            control.Click += HandleClick;
+            control.Paint += HandlePaint;
+            control.MouseEnter += HandleMouseEnter;
+            control.MouseLeave += HandleMouseLeave;
 
             Graphics g = control.CreateGraphics();
-            fl自绘null(g);
+            Draw(g);
             g.Dispose();
             return control;
         }
 
         //---------回调
-        void f自绘null(object obj, EventArgs e)
+        void HandleMouseLeave(object obj, EventArgs e)
         {
-            this.t当前颜色ar = this.t常规颜色ar;
+            this.currentBackColor = this.normalColor;
             Graphics g = ((Control)obj).CreateGraphics();
-            fl自绘null(g);
+            Draw(g);
             g.Dispose();
         }
 
-        void f进入null(object obj, EventArgs e)
+        void HandleMouseEnter(object obj, EventArgs e)
         {
-            this.t当前颜色ar = this.t鼠标移入颜色ar;
+            this.currentBackColor = this.hoverColor;
             Graphics g = ((Control)obj).CreateGraphics();
-            fl自绘null(g);
+            Draw(g);
             g.Dispose();
         }
 
-        void f单击null(object obj, EventArgs e)
+        void HandleClick(object obj, EventArgs e)
         {
             this.OnToggle();
         }
 
-        void f绘制null(object obj, PaintEventArgs e)
+        void HandlePaint(object obj, PaintEventArgs e)
         {
-            fl自绘null(e.Graphics);
+            Draw(e.Graphics);
         }
         //---------方法
-        void fl自绘null(Graphics g)
+        void Draw(Graphics g)
         {
             g.SmoothingMode = SmoothingMode.HighQuality;
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
 
             Rectangle rect_all = new Rectangle(0, 0, this.width, this.height);
-            Rectangle rect_text = new Rectangle(r边值int, 0, this.width - 2 * r边值int, this.height);
+            Rectangle rect_text = new Rectangle(edgeMargin, 0, this.width - 2 * edgeMargin, this.height);
 
-            SolidBrush brush = new SolidBrush(this.t当前颜色ar);
+            SolidBrush brush = new SolidBrush(this.currentBackColor);
             g.FillRectangle(brush, rect_all);
-            TextRenderer.DrawText(g, this.t标题string, Theme.MediumFont(true), rect_text, this.t文字颜色ar, Color.Transparent, TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(g, this.title, Theme.MediumFont(true), rect_text, this.textColor, Color.Transparent, TextFormatFlags.VerticalCenter);
             brush.Dispose();
 
-            g.DrawImage(this.tImage, new PointF(this.width - this.tImage.Width - r边值int, (this.height - this.tImage.Height) / 2));
+            g.DrawImage(this.currentImage, new PointF(this.width - this.currentImage.Width - edgeMargin, (this.height - this.currentImage.Height) / 2));
         }
 
         public override void ApplyState(bool sele)
         {
-            this.tImage = sele ? this.t鼠标移入Iamge : this.t正常Image;
+            this.currentImage = sele ? this.openImage : this.closedImage;
             this.isOpen = sele;
             this.Refresh();
         }
@@ -107,7 +107,7 @@ namespace Experiments
             if (this.view == null) { return; }
             this.view.Invalidate();
             Graphics g = this.view.CreateGraphics();
-            fl自绘null(g);
+            Draw(g);
             g.Dispose();
         }
     }
