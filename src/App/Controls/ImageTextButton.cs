@@ -9,53 +9,53 @@ namespace App.Controls
 {
     internal class ImageTextButton : SectionItem
     {
-        public ImageTextButton(string 上标题, string 下标题, Image 图, bool 下箭, EventHandler 单击回调, string 下标题细节 = "")
+        public ImageTextButton(string key, string caption, Image image, bool done, EventHandler onClick, string detail = "")
         {
-            this.t上标题z文格式ccp = Theme.PureWhiteColor;
-            this.t下标题细节z文格式ccp = Theme.InkColor;
-            this.t上标题ccp = 上标题;
-            this.t下标题ccp = 下标题;
-            this.t下标题细节ccp = 下标题细节;
-            this.t渲染图ccp = 图;
-            this.t下箭ccp = 下箭;
-            this.activated = 单击回调;
-            this.t选中颜色ccp = Theme.LightCanvasColor;
-            this.t常规颜色ccp = Theme.PanelColor;
-            this.t鼠标移动颜色ccp = Theme.ShadowCanvasColor;
-            this.t当前背景颜色ccp = this.t常规颜色ccp;
+            this.captionColor = Theme.PureWhiteColor;
+            this.detailColor = Theme.InkColor;
+            this.keyText = key;
+            this.captionText = caption;
+            this.detailText = detail;
+            this.icon = image;
+            this.isChecked = done;
+            this.activated = onClick;
+            this.selectedColor = Theme.LightCanvasColor;
+            this.normalColor = Theme.PanelColor;
+            this.hoverColor = Theme.ShadowCanvasColor;
+            this.currentBackColor = this.normalColor;
         }
 
         //---------非接口
-        static int t边距左ccp = 20, t边距中ccp = 10, t宽度图圆ccp = 8;
+        static int leftMargin = 20, textGap = 10, markWidth = 8;
 
-        string t上标题ccp, t下标题ccp, t下标题细节ccp;
-        Image t渲染图ccp;
-        bool t下箭ccp;
-        Color t上标题z文格式ccp, t下标题细节z文格式ccp, t选中颜色ccp, t常规颜色ccp, t鼠标移动颜色ccp, t当前背景颜色ccp;
+        string keyText, captionText, detailText;
+        Image icon;
+        bool isChecked;
+        Color captionColor, detailColor, selectedColor, normalColor, hoverColor, currentBackColor;
 
         public string Key
         {
-            get { return t上标题ccp; }
+            get { return keyText; }
         }
 
         public string CodeText
         {
-            get { return t下标题ccp; }
+            get { return captionText; }
         }
 
         public bool GetChecked()
         {
-            return t下箭ccp;
+            return isChecked;
         }
 
         public void SetChecked(bool value)
         {
-            t下箭ccp = value;
+            isChecked = value;
         }
 
         public override Control CreateControl()
         {
-            var control控件ccp = new Control
+            var control = new Control
             {
                 Width = this.width,
                 Height = this.height,
@@ -63,69 +63,69 @@ namespace App.Controls
                 Margin = new Padding(0),
                 Padding = new Padding(0)
             };
-            control控件ccp.Click += f单击ccp;
-            control控件ccp.Paint += f绘制ccp;
-            control控件ccp.MouseEnter += f进入ccp;
-            control控件ccp.MouseLeave += f自绘ccp;
-            Graphics g = control控件ccp.CreateGraphics();
-            fl自绘ccp(g);
+            control.Click += HandleClick;
+            control.Paint += HandlePaint;
+            control.MouseEnter += HandleMouseEnter;
+            control.MouseLeave += HandleMouseLeave;
+            Graphics g = control.CreateGraphics();
+            Draw(g);
             g.Dispose();
-            return control控件ccp;
+            return control;
         }
 
 
 
         //---------回调
-        void f自绘ccp(object obj, EventArgs e)
+        void HandleMouseLeave(object obj, EventArgs e)
         {
             if (this.isOn) { return; }
-            this.t当前背景颜色ccp = this.t常规颜色ccp;
+            this.currentBackColor = this.normalColor;
             Graphics g = ((Control)obj).CreateGraphics();
-            fl自绘ccp(g);
+            Draw(g);
             g.Dispose();
         }
-        void f进入ccp(object obj, EventArgs e)
+        void HandleMouseEnter(object obj, EventArgs e)
         {
             if (this.isOn) { return; }
-            this.t当前背景颜色ccp = this.t鼠标移动颜色ccp;
+            this.currentBackColor = this.hoverColor;
             Graphics g = ((Control)obj).CreateGraphics();
-            fl自绘ccp(g);
+            Draw(g);
             g.Dispose();
         }
-        void f单击ccp(object obj, EventArgs e)
+        void HandleClick(object obj, EventArgs e)
         {
             this.OnActivate();
         }
-        void f绘制ccp(object obj, PaintEventArgs e)
+        void HandlePaint(object obj, PaintEventArgs e)
         {
-            fl自绘ccp(e.Graphics);
+            Draw(e.Graphics);
         }
 
         //---------方法
-        void fl自绘ccp(Graphics g)
+        void Draw(Graphics g)
         {
             g.SmoothingMode = SmoothingMode.HighQuality;
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            SolidBrush brush = new SolidBrush(this.t当前背景颜色ccp);
+            SolidBrush brush = new SolidBrush(this.currentBackColor);
             g.FillRectangle(brush, new RectangleF(0, -1, this.width, this.height +1));
             brush.Dispose();
             if (this.isOn)
             {
-                SolidBrush brush选中 = new SolidBrush(Theme.MarkColor);
-                g.FillRectangle(brush选中, new RectangleF(0, 0, t宽度图圆ccp, this.height));
-                brush选中.Dispose();
+                SolidBrush markBrush = new SolidBrush(Theme.MarkColor);
+                g.FillRectangle(markBrush, new RectangleF(0, 0, markWidth, this.height));
+                markBrush.Dispose();
             }
-            Image image = ImageExtensions.ApplyColorTint(this.t渲染图ccp, this.t下箭ccp ? Theme.RoseColor : Theme.BorderColor);
+            Image image = ImageExtensions.ApplyColorTint(this.icon, this.isChecked ? Theme.RoseColor : Theme.BorderColor);
             //---
             int y = (this.height - image.Height) / 2;
-            g.DrawImage(image, new PointF(t边距左ccp, y));
+            g.DrawImage(image, new PointF(leftMargin, y));
 
-            int x2 = y + image.Width + t边距中ccp;
-            TextRenderer.DrawText(g, this.t下标题ccp, Theme.NormalFont(false), new Rectangle(x2, 0, this.width - x2, this.height), this.t上标题z文格式ccp, Color.Transparent, TextFormatFlags.VerticalCenter);
-            if (!string.IsNullOrEmpty(this.t下标题细节ccp))
+            int x2 = y + image.Width + textGap;
+            TextRenderer.DrawText(g, this.captionText, Theme.NormalFont(false), new Rectangle(x2, 0, this.width - x2, this.height), this.captionColor, Color.Transparent, TextFormatFlags.VerticalCenter);
+            if (!string.IsNullOrEmpty(this.detailText))
             {
                 var rect = new Rectangle(x2,2* this.height/3-2,this.width-x2-2,this.height/3);
-                TextRenderer.DrawText(g, this.t下标题细节ccp, Theme.SmallFont(false), rect , this.t下标题细节z文格式ccp, Color.Transparent, TextFormatFlags.VerticalCenter | TextFormatFlags.WordEllipsis);
+                TextRenderer.DrawText(g, this.detailText, Theme.SmallFont(false), rect , this.detailColor, Color.Transparent, TextFormatFlags.VerticalCenter | TextFormatFlags.WordEllipsis);
             }
             image.Dispose();
 
@@ -136,7 +136,7 @@ namespace App.Controls
             if (this.view == null) { return; }
             this.view.Invalidate();
             Graphics g = this.view.CreateGraphics();
-            fl自绘ccp(g);
+            Draw(g);
             g.Dispose();
         }
 
@@ -145,10 +145,10 @@ namespace App.Controls
             this.isOn = sele;
             if (sele)
             {
-                this.t当前背景颜色ccp = this.t选中颜色ccp;
+                this.currentBackColor = this.selectedColor;
                 return;
             }
-            this.t当前背景颜色ccp = this.t常规颜色ccp;
+            this.currentBackColor = this.normalColor;
         }
     }
 }
