@@ -8,7 +8,7 @@ namespace App.Experiments
 {
     partial class LogLabelAxis : ScaleBase
     {
-        public LogLabelAxis(SvgDocument vz, float fg = 10000)
+        public LogLabelAxis(SvgDocument document, float maxValue = 10000)
         {
             primaryLabels = new Dictionary<int, string>();
             secondaryLabels = new Dictionary<int, string>();
@@ -17,9 +17,9 @@ namespace App.Experiments
             range = 1000;
             majorStep = 200;
             precision = 3;
-            Drawing = vz;
+            Drawing = document;
             StepSize = 0.1f;
-            range = fg;
+            range = maxValue;
             StepAngle = 1;
             primaryLabels[0] = StringTable.ixz();
             primaryLabels[1] = StringTable.jvt();
@@ -55,38 +55,38 @@ namespace App.Experiments
 
         void UpdateLabels()
         {
-            double qb = RoundSignificant(CurrentValue, precision);
-            int qm = qb == 0 ? 0 : Convert.ToInt32(Math.Floor(Math.Log10(qb)));
-            string qd = Convert.ToInt32(qb.ToString().Replace(StringTable.GetString51(), StringTable.GetString0())).ToString().PadLeft(precision, '0').Substring(0, precision);//先取整数，再左对齐的方法来进行裁剪操作
-            int qe = Convert.ToInt32(qd);
-            int qs = qe == 0 ? 0 : Convert.ToInt32(Math.Floor(Math.Log10(qe)));
-            int qv = qm - qs;
-            if (qv < -2)
+            double rounded = RoundSignificant(CurrentValue, precision);
+            int magnitude = rounded == 0 ? 0 : Convert.ToInt32(Math.Floor(Math.Log10(rounded)));
+            string digits = Convert.ToInt32(rounded.ToString().Replace(StringTable.GetString51(), StringTable.GetString0())).ToString().PadLeft(precision, '0').Substring(0, precision);//先取整数，再左对齐的方法来进行裁剪操作
+            int digitValue = Convert.ToInt32(digits);
+            int digitMagnitude = digitValue == 0 ? 0 : Convert.ToInt32(Math.Floor(Math.Log10(digitValue)));
+            int exponent = magnitude - digitMagnitude;
+            if (exponent < -2)
             {
-                qd = Convert.ToInt32(Math.Round(qe * Math.Pow(10, qv + 2))).ToString().PadLeft(precision, '0');
-                qv = -2;
+                digits = Convert.ToInt32(Math.Round(digitValue * Math.Pow(10, exponent + 2))).ToString().PadLeft(precision, '0');
+                exponent = -2;
             }
-            for (int qf = 0; qf < 3; qf++)
+            for (int band = 0; band < 3; band++)
             {
-                int qx = Convert.ToInt32(((char)qd[qf]).ToString());
-                string qy = primaryLabels[qx];
-                Drawing.GetElementById(StringTable.jwa() + (qf + 1)).SetAttribute(StringTable.GetString117(), qy, true);
+                int digit = Convert.ToInt32(((char)digits[band]).ToString());
+                string color = primaryLabels[digit];
+                Drawing.GetElementById(StringTable.jwa() + (band + 1)).SetAttribute(StringTable.GetString117(), color, true);
             }
 
-            string br = secondaryLabels[qv];
-            Drawing.GetElementById(StringTable.jwb()).SetAttribute(StringTable.GetString117(), br, true);
-            string bs = tertiaryLabels[majorStep];
-            Drawing.GetElementById(StringTable.jwc()).SetAttribute(StringTable.GetString117(), bs, true);
+            string multiplierColor = secondaryLabels[exponent];
+            Drawing.GetElementById(StringTable.jwb()).SetAttribute(StringTable.GetString117(), multiplierColor, true);
+            string toleranceColor = tertiaryLabels[majorStep];
+            Drawing.GetElementById(StringTable.jwc()).SetAttribute(StringTable.GetString117(), toleranceColor, true);
         }
 
-        static double RoundSignificant(double df, int fa)
+        static double RoundSignificant(double number, int digits)
         {
-            if (df == 0)
+            if (number == 0)
             {
                 return 0;
             }
-            double dx = Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(df))) + 1);//保留几位有效数字
-            return dx * Math.Round(df / dx, fa);
+            double scale = Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(number))) + 1);//保留几位有效数字
+            return scale * Math.Round(number / scale, digits);
         }
 
         public override int TickCount()
@@ -99,26 +99,26 @@ namespace App.Experiments
             UpdateLabels();
         }
 
-        public override float PickRandomReading(int fq = 1, int dg = 3)
+        public override float PickRandomReading(int mode = 1, int digits = 3)
         {
-            int ce = ScaleBase.random.Next(0, TickCount());
-            float cu = StepSize * TickCount() + StartValue;
-            float ci = StepSize * ce + StartValue;
-            if (fq == 1)
+            int step = ScaleBase.random.Next(0, TickCount());
+            float maxReading = StepSize * TickCount() + StartValue;
+            float reading = StepSize * step + StartValue;
+            if (mode == 1)
             {
-                ci = ScaleBase.random.Next(0, 1000);
+                reading = ScaleBase.random.Next(0, 1000);
             }
-            else if (fq == 2)
+            else if (mode == 2)
             {
-                ci = ScaleBase.random.Next(1, 1000) * 0.001f;
+                reading = ScaleBase.random.Next(1, 1000) * 0.001f;
             }
-            else if (fq == 3)
+            else if (mode == 3)
             {
-                ci = ScaleBase.random.Next(1, 1000) * 1000;
+                reading = ScaleBase.random.Next(1, 1000) * 1000;
             }
 
-            ci = Math.Min(ci, cu);
-            return ci;
+            reading = Math.Min(reading, maxReading);
+            return reading;
         }
     }
 }
