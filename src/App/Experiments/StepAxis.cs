@@ -9,37 +9,37 @@ namespace App.Experiments
 {
     partial class StepAxis : ScaleBase
     {
-        public StepAxis(SvgDocument vz)
+        public StepAxis(SvgDocument document)
         {
             divisions = 12;
             maxHeight = 600;
             labelStep = 50;
             Precision = 0.01f;
-            Drawing = vz;
-            SvgElement by = vz.registry.GetElement(StringTable.jwk());
-            SvgElement ofk = vz.registry.GetElement(StringTable.jwl());
-            by.SetVisibility(false);
-            ofk.SetVisibility(false);
+            Drawing = document;
+            SvgElement shortTick = document.registry.GetElement(StringTable.jwk());
+            SvgElement longTick = document.registry.GetElement(StringTable.jwl());
+            shortTick.SetVisibility(false);
+            longTick.SetVisibility(false);
             labelWidths = new float[2] {
-                by.GetBounds2().Width,
-                ofk.GetBounds2().Width
+                shortTick.GetBounds2().Width,
+                longTick.GetBounds2().Width
             };
-            labelOrigin = vz.registry.GetElement(StringTable.jwm()).GetBounds2();
-            RectangleF clc = vz.registry.transformTarget.GetBounds2();
-            plotArea = clc;
+            labelOrigin = document.registry.GetElement(StringTable.jwm()).GetBounds2();
+            RectangleF bounds = document.registry.transformTarget.GetBounds2();
+            plotArea = bounds;
             StepSize = 1;
             int ro = Convert.ToInt32(divisions) + 1;
             StepAngle = plotArea.Height / maxHeight;
-            vz.registry.transformTarget.AddChildFromXml(BuildFrame(clc.X, clc.Y, clc.Width, clc.Height), -1);
-            vz.registry.transformTarget.AddChildFromXml(BuildTicks(ro, labelStep), -1);
+            document.registry.transformTarget.AddChildFromXml(BuildFrame(bounds.X, bounds.Y, bounds.Width, bounds.Height), -1);
+            document.registry.transformTarget.AddChildFromXml(BuildTicks(ro, labelStep), -1);
             UnitLabel = StringTable.jwn();
         }
 
-        string BuildFrame(float ip, float iq, float ir, float iu)
+        string BuildFrame(float x, float y, float width, float height)
         {
             return
                 string.Format(StringTable.jwo(),
-                ip, iq, ir, iu);
+                x, y, width, height);
         }
 
         string BuildTicks(int iw, int ol)
@@ -88,12 +88,12 @@ namespace App.Experiments
         }
         public override void Refresh(int fy, int fz)
         {
-            float zc = plotArea.Height - StepIndex * StepAngle;
-            float zd = plotArea.Height - zc + 1;
+            float liquidTop = plotArea.Height - StepIndex * StepAngle;
+            float liquidHeight = plotArea.Height - liquidTop + 1;
             Drawing.registry.GetElement(StringTable.juz()).Attributes.SetProperty(StringTable.GetString162(), StringTable.jwu(), true);
-            SvgElement bl = Drawing.registry.GetElement(StringTable.GetString303());
-            bl.Attributes.SetProperty(StringTable.GetString150(), zd.ToString() ?? StringTable.GetString0(), true);
-            bl.Attributes.SetProperty(StringTable.GetString304(), zc.ToString() ?? StringTable.GetString0(), true);
+            SvgElement level = Drawing.registry.GetElement(StringTable.GetString303());
+            level.Attributes.SetProperty(StringTable.GetString150(), liquidHeight.ToString() ?? StringTable.GetString0(), true);
+            level.Attributes.SetProperty(StringTable.GetString304(), liquidTop.ToString() ?? StringTable.GetString0(), true);
         }
 
 
@@ -103,48 +103,48 @@ namespace App.Experiments
         }
 
 
-        public void SetValue(float ia)
+        public void SetValue(float opacity)
         {
-            Drawing.registry.GetElement(StringTable.juz()).SetAttribute(StringTable.GetString146(), ia, false);
+            Drawing.registry.GetElement(StringTable.juz()).SetAttribute(StringTable.GetString146(), opacity, false);
         }
 
 
         public RectangleF GetLabelBounds()
         {
-            float zc = plotArea.Height - StepIndex * StepAngle;
-            float zd = plotArea.Height - zc + 1;
-            RectangleF ado = Drawing.registry.GetElement(StringTable.juz()).GetTransformedPath().GetBounds();
+            float liquidTop = plotArea.Height - StepIndex * StepAngle;
+            float liquidHeight = plotArea.Height - liquidTop + 1;
+            RectangleF liquidBounds = Drawing.registry.GetElement(StringTable.juz()).GetTransformedPath().GetBounds();
 
-            return new RectangleF(ado.X, zc, ado.Width, zd);
+            return new RectangleF(liquidBounds.X, liquidTop, liquidBounds.Width, liquidHeight);
         }
 
-        public override float PickRandomReading(int fq = 1, int dg = 3)
+        public override float PickRandomReading(int mode = 1, int digits = 3)
         {
-            int ce = ScaleBase.random.Next(0, TickCount());
-            float cu = StepSize * TickCount() + StartValue;
-            float ci = StepSize * ce + StartValue;
-            if (fq == 1)
+            int step = ScaleBase.random.Next(0, TickCount());
+            float maxReading = StepSize * TickCount() + StartValue;
+            float reading = StepSize * step + StartValue;
+            if (mode == 1)
             {
-                ci = (int)Math.Floor(ci / 50) * 50;
+                reading = (int)Math.Floor(reading / 50) * 50;
             }
-            else if (fq == 2)
+            else if (mode == 2)
             {
-                ci = (int)Math.Floor(ci / 10) * 10;
-                if (ci % 50 == 0)
+                reading = (int)Math.Floor(reading / 10) * 10;
+                if (reading % 50 == 0)
                 {
-                    ci += 10;
+                    reading += 10;
                 }
             }
-            else if (fq == 3)
+            else if (mode == 3)
             {
-                ci = (int)Math.Floor(ci / 5) * 5;
-                if (ci % 10 == 0)
+                reading = (int)Math.Floor(reading / 5) * 5;
+                if (reading % 10 == 0)
                 {
-                    ci += 5;
+                    reading += 5;
                 }
             }
-            ci = Math.Min(ci, cu);
-            return ci;
+            reading = Math.Min(reading, maxReading);
+            return reading;
         }
     }
 }
