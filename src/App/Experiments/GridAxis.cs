@@ -9,50 +9,50 @@ namespace App.Experiments
 {
     class GridAxis : ScaleBase
     {
-        public GridAxis(SvgDocument vz)
+        public GridAxis(SvgDocument document)
         {
-            Drawing = vz;
-            RectangleF ado = vz.registry.transformTarget.GetBounds2();
-            vz.registry.transformTarget.AddChildFromXml(BuildGridLines(ado, false, 5, 100), -1);
+            Drawing = document;
+            RectangleF bounds = document.registry.transformTarget.GetBounds2();
+            document.registry.transformTarget.AddChildFromXml(BuildGridLines(bounds, false, 5, 100), -1);
         }
 
-        public static string BuildGridPath(RectangleF clc, string ef = "", bool ih = false, int ie = 5, int id = 100)
+        public static string BuildGridPath(RectangleF bounds, string groupId = "", bool detailed = false, int subdivisions = 5, int maxPosition = 100)
         {
-            if (string.IsNullOrEmpty(ef))
+            if (string.IsNullOrEmpty(groupId))
             {
-                ef = ScaleBase.RandomLetters(20);
+                groupId = ScaleBase.RandomLetters(20);
             }
-            string eah = BuildGridLines(clc, ih, ie, id);
+            string gridLines = BuildGridLines(bounds, detailed, subdivisions, maxPosition);
 
-            return string.Format(StringTable.jwd(), clc.X, clc.Y, clc.Width, clc.Height, eah, ef);
+            return string.Format(StringTable.jwd(), bounds.X, bounds.Y, bounds.Width, bounds.Height, gridLines, groupId);
         }
 
-        /// <param name="ie">小分度数</param>
-        /// <param name="id">最大位置</param>
-        public static string BuildGridLines(RectangleF clc, bool ih = false, int ie = 5, int id = 100)
+        /// <param name="subdivisions">小分度数</param>
+        /// <param name="maxPosition">最大位置</param>
+        public static string BuildGridLines(RectangleF bounds, bool detailed = false, int subdivisions = 5, int maxPosition = 100)
         {
-            float roCenterX = clc.X;
-            float roCenterY = clc.Y;
-            float Right = clc.Right;
-            float Bottom = clc.Bottom;
-            float Width = clc.Width;
-            float Height = clc.Height;
+            float roCenterX = bounds.X;
+            float roCenterY = bounds.Y;
+            float Right = bounds.Right;
+            float Bottom = bounds.Bottom;
+            float Width = bounds.Width;
+            float Height = bounds.Height;
             bool status = Width > Height;
 
             string t = StringTable.GetString0();
             string t2 = StringTable.GetString0();
-            Font sb = new Font(Theme.FontFamilyName, Theme.FontSizeSmall, FontStyle.Regular);
-            Bitmap vk = new Bitmap(2, 2);
-            Graphics qn = Graphics.FromImage(vk);
+            Font font = new Font(Theme.FontFamilyName, Theme.FontSizeSmall, FontStyle.Regular);
+            Bitmap bitmap = new Bitmap(2, 2);
+            Graphics graphics = Graphics.FromImage(bitmap);
 
-            int ro = id;
+            int ro = maxPosition;
             int ro2 = 0;
             int roSc = ro - ro2 * 2;
 
             int ro3 = ro2 + roSc;
             int rr = ro3 + 1;
 
-            int dc = ie;//小分度
+            int minorDivisions = subdivisions;//小分度
 
             if (status)
             {
@@ -79,22 +79,22 @@ namespace App.Experiments
                     {
                         dd = dp;
                     }
-                    if ((i % 10 == 0 || ih) && i > 0 && i < rr - 1)
+                    if ((i % 10 == 0 || detailed) && i > 0 && i < rr - 1)
                     {
                         string ds = Convert.ToInt32(i).ToString() ?? StringTable.GetString0();//中心文本
-                        PointF dw = ScaleBase.GetMiddleCenterAnchor(ds, dr, Height / 2 + roCenterY, sb, qn);
+                        PointF dw = ScaleBase.GetMiddleCenterAnchor(ds, dr, Height / 2 + roCenterY, font, graphics);
                         t2 += string.Format(StringTable.jwe(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, Theme.FontFamilyName, Theme.FontSizeTiny);
                     }
 
                     t += string.Format(StringTable.jwf(), dr, a1, dd, a2, dh, -dd);
-                    if (ih)
+                    if (detailed)
                     {
                         if (i < rr - 1)
                         {
-                            for (var ri = 1; ri < dc; ri++)
+                            for (var ri = 1; ri < minorDivisions; ri++)
                             {
                                 float fo = dp * 0.6f;//内部分度
-                                var newdr = dr + ri * df / dc;
+                                var newdr = dr + ri * df / minorDivisions;
                                 t += string.Format(StringTable.jwf(), newdr, a1, fo, newdr, dh, -fo);
                             }
                         }
@@ -127,22 +127,22 @@ namespace App.Experiments
                     {
                         dh = dp;
                     }
-                    if ((i % 10 == 0 || ih) && i > 0 && i < rr - 1)
+                    if ((i % 10 == 0 || detailed) && i > 0 && i < rr - 1)
                     {
                         string ds = Convert.ToInt32(i).ToString() ?? StringTable.GetString0();//中心文本
-                        PointF dw = ScaleBase.GetMiddleCenterAnchor(ds, roCenterX + Width / 2, dv, sb, qn);
+                        PointF dw = ScaleBase.GetMiddleCenterAnchor(ds, roCenterX + Width / 2, dv, font, graphics);
                         t2 += string.Format(StringTable.jwe(), ds, ScaleBase.DefaultUnit, dw.X, dw.Y, Theme.FontFamilyName, Theme.FontSizeTiny);
                     }
 
                     t += string.Format(StringTable.jwg(), a1, dv, dh, a2, dx, -dh);
-                    if (ih)
+                    if (detailed)
                     {
                         if (i < rr - 1)
                         {
-                            for (var ri = 1; ri < dc; ri++)
+                            for (var ri = 1; ri < minorDivisions; ri++)
                             {
                                 float fo = dp * 0.6f;//内部分度
-                                var newdv = dv + ri * dt / dc;
+                                var newdv = dv + ri * dt / minorDivisions;
                                 t += string.Format(StringTable.jwg(), a1, newdv, fo, a2, newdv, -fo);
                             }
                         }
@@ -150,8 +150,8 @@ namespace App.Experiments
                 }
             }
 
-            qn.Dispose();
-            vk.Dispose();
+            graphics.Dispose();
+            bitmap.Dispose();
             return string.Format(StringTable.jvo(), t, ScaleBase.DefaultUnit, ScaleBase.DefaultScale, t2);
         }
 
