@@ -32,16 +32,16 @@ namespace Experiments
                     float f位移 = i间刻 * f每分格数值;
                     if (i间刻 % this.divisions != 0)
                     {
-                        PointF fzu = new PointF(fr.X, f起始.Y - f位移), fzu2 = new PointF(fr.Right, f起始.Y - f位移),
-                            foo = new PointF(fr.X, f起始.Y + f位移), fo2 = new PointF(fr.Right, f起始.Y + f位移);
+                        PointF upperStart = new PointF(fr.X, f起始.Y - f位移), upperEnd = new PointF(fr.Right, f起始.Y - f位移),
+                            lowerStart = new PointF(fr.X, f起始.Y + f位移), lowerEnd = new PointF(fr.Right, f起始.Y + f位移);
 
-                        if (fr.Contains(fzu))
+                        if (fr.Contains(upperStart))
                         {
-                            g.DrawLine(p虚, fzu, fzu2);
+                            g.DrawLine(p虚, upperStart, upperEnd);
                         }
-                        if (fr.Contains(foo))
+                        if (fr.Contains(lowerStart))
                         {
-                            g.DrawLine(p虚, foo, fo2);
+                            g.DrawLine(p虚, lowerStart, lowerEnd);
                         }
                     }
                     b = f起始.Y - f位移 >= fr.Y || f起始.Y + f位移 <= fr.Bottom;
@@ -53,17 +53,17 @@ namespace Experiments
                 i间刻++;
                 float f需求 = i间刻 * this.extent;
 
-                PointF fzu = new PointF(fr.X, f起始.Y - f需求), fzu2 = new PointF(fr.Right, f起始.Y - f需求),
-                    foo = new PointF(fr.X, f起始.Y + f需求), fo2 = new PointF(fr.Right, f起始.Y + f需求);
-                if (fr.Contains(fzu))
+                PointF upperStart = new PointF(fr.X, f起始.Y - f需求), upperEnd = new PointF(fr.Right, f起始.Y - f需求),
+                    lowerStart = new PointF(fr.X, f起始.Y + f需求), lowerEnd = new PointF(fr.Right, f起始.Y + f需求);
+                if (fr.Contains(upperStart))
                 {
-                    g.DrawLine(p, fzu, fzu2);
+                    g.DrawLine(p, upperStart, upperEnd);
                 }
-                if (fr.Contains(foo))
+                if (fr.Contains(lowerStart))
                 {
-                    g.DrawLine(p, foo, fo2);
+                    g.DrawLine(p, lowerStart, lowerEnd);
                 }
-                b = fzu.Y >= fr.Y || foo.Y <= fr.Bottom;
+                b = upperStart.Y >= fr.Y || lowerStart.Y <= fr.Bottom;
             }
             //---原点
             if (fr.Contains(f左))
