@@ -33,16 +33,16 @@ namespace Experiments
                     if (i间刻 % this.divisions != 0)
                     {
                         float f位移 = i间刻 * fg;
-                        PointF fz = new PointF(f起始.X + f位移, fr.Y), fzz = new PointF(f起始.X + f位移, fr.Bottom),
-                            foo = new PointF(f起始.X - f位移, fr.Y), fo2 = new PointF(f起始.X - f位移, fr.Bottom);
+                        PointF rightTop = new PointF(f起始.X + f位移, fr.Y), rightBottom = new PointF(f起始.X + f位移, fr.Bottom),
+                            leftTop = new PointF(f起始.X - f位移, fr.Y), leftBottom = new PointF(f起始.X - f位移, fr.Bottom);
 
-                        if (fr.Contains(fz))
+                        if (fr.Contains(rightTop))
                         {
-                            g.DrawLine(p虚, fz, fzz);
+                            g.DrawLine(p虚, rightTop, rightBottom);
                         }
-                        if (fr.Contains(foo))
+                        if (fr.Contains(leftTop))
                         {
-                            g.DrawLine(p虚, foo, fo2);
+                            g.DrawLine(p虚, leftTop, leftBottom);
                         }
                     }
                     b = f起始.X + i间刻 * fg <= fr.Right || f起始.X - i间刻 * fg >= fr.X;
@@ -55,17 +55,17 @@ namespace Experiments
                 i间刻++;
                 float f位移 = i间刻 * this.extent;
                 //上下两方
-                PointF fz = new PointF(f起始.X + f位移, fr.Y), fzz = new PointF(f起始.X + f位移, fr.Bottom),
-                foo = new PointF(f起始.X - f位移, fr.Y), fo2 = new PointF(f起始.X - f位移, fr.Bottom);
-                if (fr.Contains(fz))
+                PointF rightTop = new PointF(f起始.X + f位移, fr.Y), rightBottom = new PointF(f起始.X + f位移, fr.Bottom),
+                leftTop = new PointF(f起始.X - f位移, fr.Y), leftBottom = new PointF(f起始.X - f位移, fr.Bottom);
+                if (fr.Contains(rightTop))
                 {
-                    g.DrawLine(p, fz, fzz);
+                    g.DrawLine(p, rightTop, rightBottom);
                 }
-                if (fr.Contains(foo))
+                if (fr.Contains(leftTop))
                 {
-                    g.DrawLine(p, foo, fo2);
+                    g.DrawLine(p, leftTop, leftBottom);
                 }
-                b = fz.X <= fr.Right || foo.X >= fr.X;
+                b = rightTop.X <= fr.Right || leftTop.X >= fr.X;
             }
             //---原点
             if (fr.Contains(f左))
@@ -84,40 +84,40 @@ namespace Experiments
             PointF f上 = new PointF(fr.X, f起始.Y);
             SolidBrush brush = d界面.CreateTextBrush();
             //---
-            PointF fzu = f上;
+            PointF lastLabelPoint = f上;
             Boolean b = true; int f = 0;
             while (b)
             {
                 f++;
                 float f位移 = f * this.extent;
-                PointF fz = new PointF(f起始.X + f位移, fr.Y),
-               foo = new PointF(f起始.X - f位移, fr.Y);
+                PointF rightTick = new PointF(f起始.X + f位移, fr.Y),
+               leftTick = new PointF(f起始.X - f位移, fr.Y);
 
-                if (fr.Contains(fz))
+                if (fr.Contains(rightTick))
                 {
                     string s = this.FormatTickLabel(f);
                     SizeF all = ImageExtensions.MeasureStringSize(s, d界面.GetLabelFont(), 0, 0);
                     //---
-                    PointF fq1 = new PointF(fz.X - all.Width / 2, f上.Y + this.majorWidth);
+                    PointF fq1 = new PointF(rightTick.X - all.Width / 2, f上.Y + this.majorWidth);
                     fq1 = new PointF(fq1.X, Math.Min(fq1.Y, fr.Bottom - all.Height));//---右下
                     fq1 = new PointF(fq1.X, Math.Max(fq1.Y, fr.Y));//---左上
-                    fzu = fq1;
+                    lastLabelPoint = fq1;
 
                     g.DrawString(s, d界面.GetLabelFont(), brush, fq1);
                 }
-                if (fr.Contains(foo))
+                if (fr.Contains(leftTick))
                 {
                     string s = this.FormatTickLabel(-f);
                     SizeF all = ImageExtensions.MeasureStringSize(s, d界面.GetLabelFont(), 0, 0);
 
-                    PointF fq1 = new PointF(foo.X - all.Width / 2, f上.Y + this.majorWidth);
+                    PointF fq1 = new PointF(leftTick.X - all.Width / 2, f上.Y + this.majorWidth);
                     fq1 = new PointF(fq1.X, Math.Min(fq1.Y, fr.Bottom - all.Height));//---右下
                     fq1 = new PointF(fq1.X, Math.Max(fq1.Y, fr.Y));//---左上
-                    fzu = fq1;
+                    lastLabelPoint = fq1;
 
                     g.DrawString(s, d界面.GetLabelFont(), brush, fq1);
                 }
-                b = fz.X <= fr.Right || foo.X >= fr.X;
+                b = rightTick.X <= fr.Right || leftTick.X >= fr.X;
             }
             //---单位处理
             string s单位 = StringTable.GetString105();
@@ -136,7 +136,7 @@ namespace Experiments
 
                 if ((fq2.Y + all.Height) > fr.Bottom)//---上界始不满足可移
                 {
-                    float fDown = Math.Min(f上.Y, fzu.Y) - all.Height;//---实际的最下
+                    float fDown = Math.Min(f上.Y, lastLabelPoint.Y) - all.Height;//---实际的最下
                     fq2 = new PointF(fq2.X, fDown);
                 }
                 else if ((fq2.Y - all.Height) < fr.Y)//---超出界面可移
