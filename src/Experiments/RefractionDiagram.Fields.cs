@@ -7,21 +7,21 @@ namespace Experiments {
         
         private System.Drawing.RectangleF gqb;
         
-        private System.Drawing.RectangleF gqc;
+        private System.Drawing.RectangleF paperBounds;
         
-        private System.Drawing.RectangleF gqd;
+        private System.Drawing.RectangleF markerBounds;
         
-        private System.Drawing.RectangleF gqe;
+        private System.Drawing.RectangleF sourceBounds;
         
-        private System.Drawing.PointF gqf;
+        private System.Drawing.PointF pin1;
         
-        private System.Drawing.PointF gqg;
+        private System.Drawing.PointF pin2;
         
-        private System.Drawing.PointF gqh;
+        private System.Drawing.PointF pin3;
         
-        private System.Drawing.PointF gqi;
+        private System.Drawing.PointF pin4;
         
-        private System.Drawing.PointF gqj;
+        private System.Drawing.PointF incidentStart;
         
         private System.Drawing.PointF gqk;
         
@@ -29,57 +29,57 @@ namespace Experiments {
         
         private System.Drawing.PointF gqm;
         
-        private System.Drawing.PointF gqn;
+        private System.Drawing.PointF reflectionNormalEnd;
         
         private System.Drawing.PointF gqo;
         
-        private System.Drawing.PointF gqp;
+        private System.Drawing.PointF exitNormalTop;
         
         private System.Drawing.PointF gqq;
         
-        private System.Drawing.PointF gqr;
+        private System.Drawing.PointF viewPin1;
         
-        private System.Drawing.PointF gqs;
+        private System.Drawing.PointF viewPin2;
         
-        private System.Drawing.PointF gqt;
+        private System.Drawing.PointF viewLineEnd;
         
         private System.Drawing.PointF gqu;
         
-        private Controls.SvgElement gqv;
+        private Controls.SvgElement incidentLabel;
         
-        private Controls.SvgElement gqw;
+        private Controls.SvgElement pin1Label;
         
-        private Controls.SvgElement gqx;
+        private Controls.SvgElement pin2Label;
         
-        private Controls.SvgElement gqy;
+        private Controls.SvgElement pin3Label;
         
-        private Controls.SvgElement gqz;
+        private Controls.SvgElement pin4Label;
         
-        private Controls.SvgElement gra;
+        private Controls.SvgElement exitLabel;
         
-        private Controls.SvgElement grb;
+        private Controls.SvgElement exitNormalLabel;
         
-        private Controls.SvgElement grc;
+        private Controls.SvgElement reflectionLabel;
         
-        private Controls.SvgElement grd;
+        private Controls.SvgElement incidentRay;
         
-        private Controls.SvgElement gre;
+        private Controls.SvgElement innerRay;
         
-        private Controls.SvgElement grf;
+        private Controls.SvgElement reflectedRay;
         
-        private Controls.SvgElement grg;
+        private Controls.SvgElement emergentRay;
         
-        private Controls.SvgElement grh;
+        private Controls.SvgElement exitNormal;
         
-        private Controls.SvgElement gri;
+        private Controls.SvgElement reflectionNormal;
         
-        private Controls.SvgElement grj;
+        private Controls.SvgElement pin1Marker;
         
-        private Controls.SvgElement grk;
+        private Controls.SvgElement pin2Marker;
         
-        private Controls.SvgElement grl;
+        private Controls.SvgElement pin3Marker;
         
-        private Controls.SvgElement grm;
+        private Controls.SvgElement pin4Marker;
         
         private Controls.SvgElement grn;
         
@@ -89,19 +89,19 @@ namespace Experiments {
         
         private float grq;
         
-        private float grr;
+        private float entryRatio;
         
         private float grs;
         
-        private float grt;
+        private float pin1Ratio;
         
-        private float gru;
+        private float pin2Ratio;
         
-        private float grv;
+        private float pin3Ratio;
         
-        private float grw;
+        private float pin4Ratio;
         
-        private float grx;
+        private float incidentRatio;
         
         private float gry;
         
@@ -109,7 +109,7 @@ namespace Experiments {
         
         private float gsa;
         
-        private float gsb;
+        private float blockHeight;
         
         private Controls.SvgElement gsc;
         

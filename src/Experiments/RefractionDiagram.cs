@@ -7,13 +7,13 @@ namespace Experiments {
         public RefractionDiagram(string name) : 
                 base(name) {
             this.grq = 1F;
-            this.grr = 0.25F;
+            this.entryRatio = 0.25F;
             this.grs = 0.1F;
-            this.grt = 0.3F;
-            this.gru = 0.4F;
-            this.grv = 0.2F;
-            this.grw = 0.3F;
-            this.grx = 0.55F;
+            this.pin1Ratio = 0.3F;
+            this.pin2Ratio = 0.4F;
+            this.pin3Ratio = 0.2F;
+            this.pin4Ratio = 0.3F;
+            this.incidentRatio = 0.55F;
             this.gry = 0.55F;
             this.IsHighlighted = true;
         }
@@ -22,15 +22,15 @@ namespace Experiments {
             Controls.SvgElement r = this.Document.GetElementById(App.Text.StringTable.jrm());
             Controls.SvgElement op = this.Document.GetElementById(App.Text.StringTable.jqq());
             Controls.SvgElement r0 = this.Document.GetElementById(App.Text.StringTable.jrn());
-            Controls.SvgElement r1 = this.Document.GetElementById(App.Text.StringTable.jro());
-            Controls.SvgElement r2 = this.Document.GetElementById(App.Text.StringTable.jrp());
+            Controls.SvgElement marker = this.Document.GetElementById(App.Text.StringTable.jro());
+            Controls.SvgElement source = this.Document.GetElementById(App.Text.StringTable.jrp());
             Controls.SvgElement op0 = this.Document.GetRootElement();
             op.SetAttribute(App.Text.StringTable.GetString146(), 0.5F, true);
-            this.gqc = r.GetBounds2();
+            this.paperBounds = r.GetBounds2();
             this.gqa = op.GetBounds2();
             this.gqb = r0.GetBounds2();
-            this.gqd = r1.GetBounds2();
-            this.gqe = r2.GetBounds2();
+            this.markerBounds = marker.GetBounds2();
+            this.sourceBounds = source.GetBounds2();
             float nn = this.Graph.GetValue(App.Text.StringTable.jja());
             this.grq = ((100F * this.gqa.Height) 
                         / nn);
@@ -38,35 +38,35 @@ namespace Experiments {
             System.Drawing.PointF pt0 = new System.Drawing.PointF(this.gqa.Right, this.gqa.Y);
             System.Drawing.PointF pt1 = new System.Drawing.PointF(this.gqa.Right, this.gqa.Bottom);
             System.Drawing.PointF pt2 = new System.Drawing.PointF(this.gqa.X, this.gqa.Bottom);
-            this.gsb = this.gqa.Height;
-            this.gqk = new System.Drawing.PointF((this.gqa.X + (this.grr * this.gqa.Width)), this.gqa.Bottom);
+            this.blockHeight = this.gqa.Height;
+            this.gqk = new System.Drawing.PointF((this.gqa.X + (this.entryRatio * this.gqa.Width)), this.gqa.Bottom);
             this.gql = new System.Drawing.PointF(this.gqk.X, (this.gqk.Y - (this.grs * this.gqa.Width)));
             Acoustics.Charting.ExperimentBase.AddRectangleBox(r, this.gqa);
             Acoustics.Charting.ExperimentBase.SetLineEndpoints(Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.ixz()), this.gql, new System.Drawing.PointF(this.gqk.X, (this.gqk.Y + (this.grs * this.gqa.Width))));
-            this.grd = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
-            this.gre = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
-            this.grf = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
-            this.grh = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.ixz());
-            this.grg = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
-            this.gri = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.ixz());
+            this.incidentRay = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
+            this.innerRay = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
+            this.reflectedRay = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
+            this.exitNormal = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.ixz());
+            this.emergentRay = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.jrq());
+            this.reflectionNormal = Acoustics.Charting.ExperimentBase.AddOptionalBold(r, false, App.Text.StringTable.ixz());
             Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.GetString369(), pt, System.Drawing.ContentAlignment.BottomRight);
             Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.iif(), pt0, System.Drawing.ContentAlignment.BottomLeft);
             Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.ipd(), pt1, System.Drawing.ContentAlignment.TopLeft);
             Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jsm(), pt2, System.Drawing.ContentAlignment.TopRight);
             Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jtw(), this.gqk, System.Drawing.ContentAlignment.TopLeft);
             Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jtx(), this.gql, System.Drawing.ContentAlignment.BottomCenter);
-            this.gqv = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jlj(), this.gqk, System.Drawing.ContentAlignment.TopRight);
-            this.grc = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jta(), this.gqk, System.Drawing.ContentAlignment.TopRight);
-            this.gqw = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jrr(), this.gqk, System.Drawing.ContentAlignment.TopRight);
-            this.gqx = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jrs(), this.gqk, System.Drawing.ContentAlignment.TopRight);
-            this.gqy = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jrt(), this.gqk, System.Drawing.ContentAlignment.TopRight);
-            this.gqz = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jru(), this.gqk, System.Drawing.ContentAlignment.TopRight);
-            this.grb = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jty(), this.gqk, System.Drawing.ContentAlignment.TopRight);
-            this.gra = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jtz(), this.gqk, System.Drawing.ContentAlignment.TopRight);
-            this.grj = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jrv(), this.gqk, 6F);
-            this.grk = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jrw(), this.gqk, 6F);
-            this.grl = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jrx(), this.gqk, 6F);
-            this.grm = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jry(), this.gqk, 6F);
+            this.incidentLabel = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jlj(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.reflectionLabel = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jta(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.pin1Label = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jrr(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.pin2Label = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jrs(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.pin3Label = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jrt(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.pin4Label = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jru(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.exitNormalLabel = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jty(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.exitLabel = Acoustics.Charting.ExperimentBase.AddBoldLabel(r, App.Text.StringTable.jtz(), this.gqk, System.Drawing.ContentAlignment.TopRight);
+            this.pin1Marker = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jrv(), this.gqk, 6F);
+            this.pin2Marker = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jrw(), this.gqk, 6F);
+            this.pin3Marker = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jrx(), this.gqk, 6F);
+            this.pin4Marker = Acoustics.Charting.ExperimentBase.AddPositionedText(r, App.Text.StringTable.jry(), this.gqk, 6F);
             this.grp = Acoustics.Charting.ExperimentBase.AddOptionalBold(op0, false, App.Text.StringTable.jrq());
             this.gro = Acoustics.Charting.ExperimentBase.AddTextLabel(op0, App.Text.StringTable.jrw());
             this.grn = Acoustics.Charting.ExperimentBase.AddTextLabel(op0, App.Text.StringTable.jrv());
@@ -82,7 +82,7 @@ namespace Experiments {
             this.gsd = op0.AddChildFromXml(App.Experiments.GridAxis.BuildGridPath(rt0, App.Text.StringTable.GetString0(), true, 5, 100), -1);
 			this.gsc = op0.AddChildFromXml(App.Experiments.GridAxis.BuildGridPath(rt, App.Text.StringTable.GetString0(), true, 5, 100), -1);
 			System.Drawing.Drawing2D.GraphicsPath gp0 = new System.Drawing.Drawing2D.GraphicsPath();
-            gp0.AddRectangle(this.gqc);
+            gp0.AddRectangle(this.paperBounds);
             this.gsc.ClipPath = gp0;
             this.gsc.SetVisibility(false);
             this.gsd.SetVisibility(false);
@@ -106,31 +106,31 @@ namespace Experiments {
             this.ComputeGeometry();
             this.Document.GetElementById(App.Text.StringTable.jrm());
             Controls.SvgElement r0 = this.Document.GetElementById(App.Text.StringTable.jro());
-            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grd, this.gqj, this.gqk);
-            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.gre, this.gqk, this.gqm);
-            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grf, this.gqm, this.gqo);
-            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.gri, this.gqm, this.gqn);
-            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grg, this.gqo, this.gqq);
-            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grh, this.gqp, new System.Drawing.PointF(this.gqo.X, (this.gqo.Y + (this.grs * this.gqa.Width))));
-            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grp, this.gqu, this.gqt);
-            this.grj.AlignTo(this.gqf, System.Drawing.ContentAlignment.MiddleCenter, true);
-            this.grk.AlignTo(this.gqg, System.Drawing.ContentAlignment.MiddleCenter, true);
-            this.grl.AlignTo(this.gqh, System.Drawing.ContentAlignment.MiddleCenter, true);
-            this.grm.AlignTo(this.gqi, System.Drawing.ContentAlignment.MiddleCenter, true);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.incidentRay, this.incidentStart, this.gqk);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.innerRay, this.gqk, this.gqm);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.reflectedRay, this.gqm, this.gqo);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.reflectionNormal, this.gqm, this.reflectionNormalEnd);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.emergentRay, this.gqo, this.gqq);
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.exitNormal, this.exitNormalTop, new System.Drawing.PointF(this.gqo.X, (this.gqo.Y + (this.grs * this.gqa.Width))));
+            Acoustics.Charting.ExperimentBase.SetLineEndpoints(this.grp, this.gqu, this.viewLineEnd);
+            this.pin1Marker.AlignTo(this.pin1, System.Drawing.ContentAlignment.MiddleCenter, true);
+            this.pin2Marker.AlignTo(this.pin2, System.Drawing.ContentAlignment.MiddleCenter, true);
+            this.pin3Marker.AlignTo(this.pin3, System.Drawing.ContentAlignment.MiddleCenter, true);
+            this.pin4Marker.AlignTo(this.pin4, System.Drawing.ContentAlignment.MiddleCenter, true);
             this.grn.Attributes.Transform = null;
             this.gro.Attributes.Transform = null;
             this.grn.ScaleBy(0.5F, 0.5F, false);
             this.gro.ScaleBy(0.5F, 0.5F, false);
-            this.grn.AlignTo(this.gqr, System.Drawing.ContentAlignment.BottomCenter, true);
-            this.gro.AlignTo(this.gqs, System.Drawing.ContentAlignment.BottomCenter, true);
-            this.gqv.AlignTo(this.gqj, System.Drawing.ContentAlignment.TopRight, true);
-            this.gqw.AlignTo(new System.Drawing.PointF((this.gqf.X + 6F), (this.gqf.Y + 6F)), System.Drawing.ContentAlignment.TopLeft, true);
-            this.gqx.AlignTo(new System.Drawing.PointF((this.gqg.X + 6F), (this.gqg.Y + 6F)), System.Drawing.ContentAlignment.TopLeft, true);
-            this.grc.AlignTo(new System.Drawing.PointF(this.gqm.X, (this.gqm.Y - this.gqe.Height)), System.Drawing.ContentAlignment.BottomCenter, true);
-            this.gra.AlignTo(this.gqo, System.Drawing.ContentAlignment.TopRight, true);
-            this.gqy.AlignTo(new System.Drawing.PointF((this.gqh.X - 6F), (this.gqh.Y + 6F)), System.Drawing.ContentAlignment.TopRight, true);
-            this.gqz.AlignTo(new System.Drawing.PointF((this.gqi.X - 6F), (this.gqi.Y + 6F)), System.Drawing.ContentAlignment.TopRight, true);
-            this.grb.AlignTo(this.gqp, System.Drawing.ContentAlignment.BottomCenter, true);
+            this.grn.AlignTo(this.viewPin1, System.Drawing.ContentAlignment.BottomCenter, true);
+            this.gro.AlignTo(this.viewPin2, System.Drawing.ContentAlignment.BottomCenter, true);
+            this.incidentLabel.AlignTo(this.incidentStart, System.Drawing.ContentAlignment.TopRight, true);
+            this.pin1Label.AlignTo(new System.Drawing.PointF((this.pin1.X + 6F), (this.pin1.Y + 6F)), System.Drawing.ContentAlignment.TopLeft, true);
+            this.pin2Label.AlignTo(new System.Drawing.PointF((this.pin2.X + 6F), (this.pin2.Y + 6F)), System.Drawing.ContentAlignment.TopLeft, true);
+            this.reflectionLabel.AlignTo(new System.Drawing.PointF(this.gqm.X, (this.gqm.Y - this.sourceBounds.Height)), System.Drawing.ContentAlignment.BottomCenter, true);
+            this.exitLabel.AlignTo(this.gqo, System.Drawing.ContentAlignment.TopRight, true);
+            this.pin3Label.AlignTo(new System.Drawing.PointF((this.pin3.X - 6F), (this.pin3.Y + 6F)), System.Drawing.ContentAlignment.TopRight, true);
+            this.pin4Label.AlignTo(new System.Drawing.PointF((this.pin4.X - 6F), (this.pin4.Y + 6F)), System.Drawing.ContentAlignment.TopRight, true);
+            this.exitNormalLabel.AlignTo(this.exitNormalTop, System.Drawing.ContentAlignment.BottomCenter, true);
             r0.Attributes.Transform = null;
             r0.AlignTo(this.gqq, System.Drawing.ContentAlignment.MiddleCenter, true);
             r0.Rotate((90F 
@@ -152,33 +152,33 @@ namespace Experiments {
             float nn0 = this.Graph.GetValue(App.Text.StringTable.jkl());
             float nn1 = this.gqa.Height;
             float nn2 = ((this.grz * 3.1415927F) / 180F);
-            float nn3 = ((float)(System.Math.Tan(nn2)));
+            float incidenceTan = ((float)(System.Math.Tan(nn2)));
             float nn4 = ((float)(System.Math.Cos(nn2)));
             float nn5 = ((float)(System.Math.Sin(nn2)));
             float nn6 = ((float)(System.Math.Tan(((nn * 3.141592653589793D) / 180))));
             float nn7 = this.gqa.Width;
-            this.gqj = new System.Drawing.PointF((this.gqk.X - ((this.grx * nn7) 
-                                * nn5)), (this.gqk.Y + ((this.grx * nn7) 
+            this.incidentStart = new System.Drawing.PointF((this.gqk.X - ((this.incidentRatio * nn7) 
+                                * nn5)), (this.gqk.Y + ((this.incidentRatio * nn7) 
                                 * nn4)));
-            this.gqf = new System.Drawing.PointF((this.gqk.X - ((this.grt * nn7) 
-                                * nn5)), (this.gqk.Y + ((this.grt * nn7) 
+            this.pin1 = new System.Drawing.PointF((this.gqk.X - ((this.pin1Ratio * nn7) 
+                                * nn5)), (this.gqk.Y + ((this.pin1Ratio * nn7) 
                                 * nn4)));
-            this.gqg = new System.Drawing.PointF((this.gqk.X - ((this.gru * nn7) 
-                                * nn5)), (this.gqk.Y + ((this.gru * nn7) 
+            this.pin2 = new System.Drawing.PointF((this.gqk.X - ((this.pin2Ratio * nn7) 
+                                * nn5)), (this.gqk.Y + ((this.pin2Ratio * nn7) 
                                 * nn4)));
             this.gqm = new System.Drawing.PointF((this.gqk.X + (nn6 * nn1)), this.gqa.Y);
             this.gqo = new System.Drawing.PointF((this.gqm.X + (nn6 * nn1)), this.gqa.Bottom);
-            this.gqp = new System.Drawing.PointF(this.gqo.X, (this.gqo.Y - (this.grs * nn7)));
-            this.gqh = new System.Drawing.PointF((this.gqo.X + ((this.grv * nn7) 
-                                * nn5)), (this.gqo.Y + ((this.grv * nn7) 
+            this.exitNormalTop = new System.Drawing.PointF(this.gqo.X, (this.gqo.Y - (this.grs * nn7)));
+            this.pin3 = new System.Drawing.PointF((this.gqo.X + ((this.pin3Ratio * nn7) 
+                                * nn5)), (this.gqo.Y + ((this.pin3Ratio * nn7) 
                                 * nn4)));
-            this.gqi = new System.Drawing.PointF((this.gqo.X + ((this.grw * nn7) 
-                                * nn5)), (this.gqo.Y + ((this.grw * nn7) 
+            this.pin4 = new System.Drawing.PointF((this.gqo.X + ((this.pin4Ratio * nn7) 
+                                * nn5)), (this.gqo.Y + ((this.pin4Ratio * nn7) 
                                 * nn4)));
             this.gqq = new System.Drawing.PointF((this.gqo.X + ((this.gry * nn7) 
                                 * nn5)), (this.gqo.Y + ((this.gry * nn7) 
                                 * nn4)));
-            this.gqn = new System.Drawing.PointF(this.gqm.X, (this.gqm.Y + nn1));
+            this.reflectionNormalEnd = new System.Drawing.PointF(this.gqm.X, (this.gqm.Y + nn1));
             this.gsa = ((float)(((System.Math.Asin(((double)(nn5 / nn0))) 
                         * 180 / System.Math.PI))));
             double nn10 = ((((this.gsa - nn) 
@@ -187,14 +187,14 @@ namespace Experiments {
             float nn8 = ((float)(((System.Math.Abs(nn10) / System.Math.PI))));
             float nn9 = (nn1 / 2);
             float nn11 = ((float)(System.Math.Tan(nn10)));
-            this.gqs = new System.Drawing.PointF((this.gqu.X - (((nn8 * nn9) 
+            this.viewPin2 = new System.Drawing.PointF((this.gqu.X - (((nn8 * nn9) 
                                 * nn11) 
                                 * 1F)), (this.gqu.Y - (nn8 * nn9)));
-            this.gqr = new System.Drawing.PointF((this.gqu.X 
+            this.viewPin1 = new System.Drawing.PointF((this.gqu.X 
                                 - (((0.2F * nn8) 
                                     * nn9) 
                                     * nn11)), (this.gqu.Y - ((0.2F * nn8) * nn9)));
-            this.gqt = new System.Drawing.PointF((this.gqu.X - ((0.5F * nn9) * nn11)), (this.gqu.Y - (0.5F * nn9)));
+            this.viewLineEnd = new System.Drawing.PointF((this.gqu.X - ((0.5F * nn9) * nn11)), (this.gqu.Y - (0.5F * nn9)));
         }
         
         protected override Acoustics.Charting.Chart2 CreateSeries() {
