@@ -114,7 +114,7 @@ namespace Experiments
         public override int MinorTickCount() { return 1; }
         public override int MajorTickCount() { return 10; }
 
-        public override void Refresh(int fy, int fz)
+        public override void Refresh(int width, int height)
         {
         }
 
