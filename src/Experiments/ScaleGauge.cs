@@ -12,7 +12,7 @@ namespace Experiments
 {
     partial class ScaleGauge : ExperimentBase
     {
-        public ScaleGauge(string vc) : base(vc)
+        public ScaleGauge(string name) : base(name)
         {
             enableScale = true;
             enableLabels = true;
@@ -52,7 +52,7 @@ namespace Experiments
             Document.GetRootElement().ResetComputedStyles();
 
             SvgElement vl = Document.GetElementById(StringTable.jui());
-            var vo = Document.GetElementById(StringTable.juh());
+            var hammer = Document.GetElementById(StringTable.juh());
             var vj = Document.GetElementById(StringTable.jux());
             labelBox.AlignTo(tickPointB, ContentAlignment.TopLeft, true);
             vj.AlignTo(tickPointA, ContentAlignment.TopLeft, true);
