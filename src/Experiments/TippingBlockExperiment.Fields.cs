@@ -4,20 +4,20 @@ namespace Experiments
 {
     partial class TippingBlockExperiment
     {
-        private RectangleF fzj;
+        private RectangleF barBounds;
 
-        private RectangleF fzk;
+        private RectangleF supportBounds;
 
-        private PointF fzn;
+        private PointF barTopLeft;
 
-        private PointF fzo;
+        private PointF firstHangerPoint;
 
-        private PointF fzp;
+        private PointF secondHangerPoint;
 
-        private float fzq;
+        private float tiltAngle;
 
-        private PointF fzr;
+        private PointF pivotPoint;
 
-        private float fzs;
+        private float pixelsPerMetre;
     }
 }

@@ -14,7 +14,7 @@ namespace Experiments
         #region 初始化
         public TippingBlockExperiment(string pno) : base(pno)
         {
-            fzs = 1;
+            pixelsPerMetre = 1;
             IsBusy = true;
         }
         #endregion
@@ -28,14 +28,14 @@ namespace Experiments
             SvgElement support = Document.registry.GetElement(StringTable.joh());
             Document.registry.GetElement(StringTable.joi());
             Document.registry.GetElement(StringTable.joj());
-            fzj = bar.GetBounds2();
-            fzk = support.GetBounds2();
+            barBounds = bar.GetBounds2();
+            supportBounds = support.GetBounds2();
             float chm = Graph.GetVariable(StringTable.GetString54()).Value;
-            fzs = (fzj.Width / chm) * 100;
+            pixelsPerMetre = (barBounds.Width / chm) * 100;
             float dist = Graph.GetVariable(StringTable.jok()).Value;
-            dist = ToPixels(dist) + fzj.X;
-            float y = fzj.Height / 2 + fzj.Y;
-            float size = fzj.Height / 4;
+            dist = ToPixels(dist) + barBounds.X;
+            float y = barBounds.Height / 2 + barBounds.Y;
+            float size = barBounds.Height / 4;
             bar.AddChildFromXml(string.Format(StringTable.jnv(), dist, y, size), -1);
         }
         #endregion
@@ -50,13 +50,13 @@ namespace Experiments
             SvgElement firstMark = Document.registry.GetElement(StringTable.joi());
             SvgElement secondMark = Document.registry.GetElement(StringTable.joj());
             bar.Attributes.Transform = null;
-            bar.AlignTo(fzn, ContentAlignment.TopLeft, true);
+            bar.AlignTo(barTopLeft, ContentAlignment.TopLeft, true);
             firstMark.Attributes.Transform = null;
-            firstMark.AlignTo(fzo, ContentAlignment.TopCenter, true);
+            firstMark.AlignTo(firstHangerPoint, ContentAlignment.TopCenter, true);
             secondMark.Attributes.Transform = null;
-            secondMark.AlignTo(fzp, ContentAlignment.TopCenter, true);
+            secondMark.AlignTo(secondHangerPoint, ContentAlignment.TopCenter, true);
             System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix();
-            matrix.RotateAt(fzq, fzr);
+            matrix.RotateAt(tiltAngle, pivotPoint);
             bar.Attributes.PrependTransform(matrix);
         }
 
@@ -64,36 +64,36 @@ namespace Experiments
         {
             float shift = Graph.GetVariable(StringTable.jol()).Value;
 
-            fzn = new PointF(fzk.X + fzk.Width / 2 - ToPixels(shift), fzj.Y);
+            barTopLeft = new PointF(supportBounds.X + supportBounds.Width / 2 - ToPixels(shift), barBounds.Y);
 
-            float x = fzk.X + fzk.Width / 2;
-            float y = fzk.Y;
-            fzr = new PointF(x, y);
+            float x = supportBounds.X + supportBounds.Width / 2;
+            float y = supportBounds.Y;
+            pivotPoint = new PointF(x, y);
             float first = Graph.GetValueAt(0);
             float second = Graph.GetValueAt(1);
-            float firstX = fzn.X + ToPixels(first);
-            float secondX = fzn.X + ToPixels(second);
-            fzo = new PointF(firstX, fzn.Y - 2);
-            fzp = new PointF(secondX, fzn.Y - 2);
-            if (fzq != 0)
+            float firstX = barTopLeft.X + ToPixels(first);
+            float secondX = barTopLeft.X + ToPixels(second);
+            firstHangerPoint = new PointF(firstX, barTopLeft.Y - 2);
+            secondHangerPoint = new PointF(secondX, barTopLeft.Y - 2);
+            if (tiltAngle != 0)
             {
-                fzo = RotatePoint(fzo);
-                fzp = RotatePoint(fzp);
+                firstHangerPoint = RotatePoint(firstHangerPoint);
+                secondHangerPoint = RotatePoint(secondHangerPoint);
             }
         }
         private PointF RotatePoint(PointF del)
         {
-            float radians = Convert.ToSingle(3.1415926535897931 * fzq / 180);
-            if (del.X < fzr.X)
+            float radians = Convert.ToSingle(3.1415926535897931 * tiltAngle / 180);
+            if (del.X < pivotPoint.X)
             {
-                float distance = fzr.X - del.X;//该点到榫合点距离
+                float distance = pivotPoint.X - del.X;//该点到榫合点距离
                 float dbt = Convert.ToSingle(distance * (1 - Math.Cos(radians)));
                 float dbu = -Convert.ToSingle(distance * Math.Sin(radians));
                 del = new PointF(del.X + dbt, del.Y + dbu);//新坐标=原始坐标+位移
             }
             else
             {
-                float distance = del.X - fzr.X;
+                float distance = del.X - pivotPoint.X;
                 float dbt = -Convert.ToSingle(distance * (1 - Math.Cos(radians)));
                 float dbu = Convert.ToSingle(distance * Math.Sin(radians));
                 del = new PointF(del.X + dbt, del.Y + dbu);
@@ -150,7 +150,7 @@ namespace Experiments
         }
         private float ToPixels(float ram)
         {
-            return ram * fzs / 100f;
+            return ram * pixelsPerMetre / 100f;
         }
         private float ComputeBalancePosition()
         {
@@ -294,7 +294,7 @@ namespace Experiments
         public override void OnResetting()
         {
             Count = 0;
-            fzq = 0;
+            tiltAngle = 0;
         }
         private void AnimateStep()
         {
@@ -304,24 +304,24 @@ namespace Experiments
             // 结束条件
             if (System.Math.Abs(second - balance) <= tolerance)
             {
-                fzq = 0;
+                tiltAngle = 0;
                 return;
             }
             float pivot = Graph.GetVariable(StringTable.jol()).Value;
             float leftTorque = ComputeLeftTorque();
             float rightTorque = ComputeRightTorque();
-            float height = fzk.Height;
+            float height = supportBounds.Height;
             float leftArm = ToPixels(pivot);
-            float rightArm = fzj.Width - leftArm;
+            float rightArm = barBounds.Width - leftArm;
             double leftLimit = Math.Asin(height / leftArm) * 180 / Math.PI;
             double rightLimit = Math.Asin(height / rightArm) * 180 / Math.PI;
             if (leftTorque > rightTorque)
             {
-                fzq = -Convert.ToSingle(Math.Min(leftLimit, leftLimit * Count / 1000d));
+                tiltAngle = -Convert.ToSingle(Math.Min(leftLimit, leftLimit * Count / 1000d));
             }
             else
             {
-                fzq = Convert.ToSingle(Math.Min(rightLimit, rightLimit * Count / 1000d));
+                tiltAngle = Convert.ToSingle(Math.Min(rightLimit, rightLimit * Count / 1000d));
             }
         }
         #endregion
