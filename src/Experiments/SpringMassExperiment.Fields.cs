@@ -5,24 +5,24 @@ namespace Experiments
 {
     partial class SpringMassExperiment
     {
-        private RectangleF fyo;
+        private RectangleF pointerBounds;
 
-        private RectangleF fyp;
+        private RectangleF ruleBounds;
 
-        private RectangleF fyq;
+        private RectangleF gridBounds;
 
-        private RectangleF fyr;
+        private RectangleF stopwatchBounds;
 
-        private int fys;
+        private int swingAngle;
 
-        private int fyt;
+        private int halfRodLength;
 
-        private int fyu;
+        private int rodLengthCm;
 
-        private int fyv;
+        private int rodWidthCm;
 
-        private float fyw;
+        private float ruleHeight;
 
-        private ScaleBase fyx;
+        private ScaleBase stopwatch;
     }
 }

@@ -15,9 +15,9 @@ namespace Experiments
         #region 初始化
         public SpringMassExperiment(string pno) : base(pno)
         {
-            fyt = 50;
-            fyu = 100;
-            fyv = 5;
+            halfRodLength = 50;
+            rodLengthCm = 100;
+            rodWidthCm = 5;
             IsReady = true;
         }
         #endregion
@@ -25,30 +25,30 @@ namespace Experiments
         //图形实验方案
         public override void BuildLayout()
         {
-            SvgElement bdFAN = Document.registry.GetElement(StringTable.jnd());
-            SvgElement bdJZD = Document.registry.GetElement(StringTable.GetString253());
-            fyo = bdJZD.GetBounds2();
-            fyp = bdFAN.GetBounds2();
+            SvgElement rule = Document.registry.GetElement(StringTable.jnd());
+            SvgElement pointer = Document.registry.GetElement(StringTable.GetString253());
+            pointerBounds = pointer.GetBounds2();
+            ruleBounds = rule.GetBounds2();
 
-            fyu = Convert.ToInt32(Graph.GetValue(StringTable.GetString54()));
-            fyv = Convert.ToInt32(Graph.GetValue(StringTable.iif()));
-            fyt = fyu / 2;
-            fyw = fyp.Height;
-            fyq = new RectangleF(fyp.X + (fyp.Width - ToPixels(fyv)) / 2, fyp.Y, ToPixels(fyv), ToPixels(fyu));
-            string path = GridAxis.BuildGridPath(fyq, StringTable.GetString0(), false, 5, fyu);
-            bdFAN.Children.Clear();
-            bdFAN.AddChildFromXml(path, -1);
-            float x = fyq.X + fyq.Width / 2;
-            float y = fyq.Y + fyq.Height / 2;
+            rodLengthCm = Convert.ToInt32(Graph.GetValue(StringTable.GetString54()));
+            rodWidthCm = Convert.ToInt32(Graph.GetValue(StringTable.iif()));
+            halfRodLength = rodLengthCm / 2;
+            ruleHeight = ruleBounds.Height;
+            gridBounds = new RectangleF(ruleBounds.X + (ruleBounds.Width - ToPixels(rodWidthCm)) / 2, ruleBounds.Y, ToPixels(rodWidthCm), ToPixels(rodLengthCm));
+            string path = GridAxis.BuildGridPath(gridBounds, StringTable.GetString0(), false, 5, rodLengthCm);
+            rule.Children.Clear();
+            rule.AddChildFromXml(path, -1);
+            float x = gridBounds.X + gridBounds.Width / 2;
+            float y = gridBounds.Y + gridBounds.Height / 2;
             float radius = 4;
-            Document.GetRootElement().AddChildFromXml(string.Format(StringTable.jnu(), fyo.X + fyo.Width / 2, fyo.Y + fyo.Height / 2, radius), -1);
-            bdFAN.AddChildFromXml(string.Format(StringTable.jnv(), x, y, radius), -1);
+            Document.GetRootElement().AddChildFromXml(string.Format(StringTable.jnu(), pointerBounds.X + pointerBounds.Width / 2, pointerBounds.Y + pointerBounds.Height / 2, radius), -1);
+            rule.AddChildFromXml(string.Format(StringTable.jnv(), x, y, radius), -1);
 
-            fyx = ApparatusDefinition.CreateInstrument(StringTable.jdh());
-            fyr = Document.registry.GetElement(StringTable.jdh()).GetBounds2();
+            stopwatch = ApparatusDefinition.CreateInstrument(StringTable.jdh());
+            stopwatchBounds = Document.registry.GetElement(StringTable.jdh()).GetBounds2();
             Annotations.Clear();
-            Annotations.Add(fyx.Canvas.GetRootElement());
-            fyx.RenderInBounds(fyr, ContentAlignment.MiddleCenter);
+            Annotations.Add(stopwatch.Canvas.GetRootElement());
+            stopwatch.RenderInBounds(stopwatchBounds, ContentAlignment.MiddleCenter);
         }
         #endregion
         #region 图形实验数据              
@@ -56,26 +56,26 @@ namespace Experiments
         public override void UpdateView()
         {
             Document.GetRootElement().ResetComputedStyles();
-            fyx.Canvas.GetRootElement().ResetComputedStyles();
+            stopwatch.Canvas.GetRootElement().ResetComputedStyles();
 
             SvgElement dAN = Document.registry.GetElement(StringTable.jnd());
             float offset = Graph.GetValueAt(0);
-            float length = fyt - offset;
-            float y = ToPixels(length) + fyo.Y + fyo.Height / 2;
-            float x = fyo.X + fyo.Width / 2;
+            float length = halfRodLength - offset;
+            float y = ToPixels(length) + pointerBounds.Y + pointerBounds.Height / 2;
+            float x = pointerBounds.X + pointerBounds.Width / 2;
             dAN.Attributes.Transform = null;
             dAN.MoveCenterTo(new PointF(x, y));
-            if (fys != 0)
+            if (swingAngle != 0)
             {
                 System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix();
-                matrix.RotateAt(Convert.ToSingle(fys), new PointF(fyo.X + fyo.Width / 2, fyo.Y + fyo.Height / 2));
+                matrix.RotateAt(Convert.ToSingle(swingAngle), new PointF(pointerBounds.X + pointerBounds.Width / 2, pointerBounds.Y + pointerBounds.Height / 2));
                 dAN.Attributes.PrependTransform(matrix);
             }
-            fyx.RefreshDefault();
+            stopwatch.RefreshDefault();
         }
         private float ToPixels(float ram)
         {
-            return fyw * ram / 100f;
+            return ruleHeight * ram / 100f;
         }
         #endregion
         #region 定义表格方案
@@ -109,7 +109,7 @@ namespace Experiments
             for (int index = 0; index < steps; index++)
             {
                 float offset = table.GetResults()[StringTable.iwq()][index];
-                float length = fyt - offset;
+                float length = halfRodLength - offset;
 
                 // 周期
                 float period = AcousticMath.RoundSignificant(6.283185307179586 * Math.Sqrt((Math.Pow(rodLength, 2) + Math.Pow(rodWidth, 2)) / (12f * gravity * length * 0.01) + length * 0.01 / gravity));
@@ -188,22 +188,22 @@ namespace Experiments
         public override void OnResetting()
         {
             Count = 0;
-            fys = 0;
+            swingAngle = 0;
         }
         private void AnimateStep()
         {
-            fyx.CurrentValue = Count / 1000f;
+            stopwatch.CurrentValue = Count / 1000f;
 
             float angle = Graph.GetVariable(StringTable.ivz()).Value;
             float gravity = Graph.GetVariable(StringTable.GetString194()).Value;
             float complement = 90 - angle;
             float offset = Graph.GetValueAt(0);
-            float length = fyt - offset;
+            float length = halfRodLength - offset;
             double amplitude = length * Math.Cos(complement / 180f * Math.PI);
-            double period = 2 * Math.PI * Math.Sqrt((Math.Pow(fyu * 0.01, 2) + Math.Pow(fyv * 0.01, 2)) / (12f * gravity * length * 0.01) + length * 0.01 / gravity);
+            double period = 2 * Math.PI * Math.Sqrt((Math.Pow(rodLengthCm * 0.01, 2) + Math.Pow(rodWidthCm * 0.01, 2)) / (12f * gravity * length * 0.01) + length * 0.01 / gravity);
             double time = Count / 1000f;
             double position = amplitude * Math.Cos(2 * Math.PI * time / period);
-            fys = Convert.ToInt32(Math.Acos(position / length) * 180 / Math.PI - 90);
+            swingAngle = Convert.ToInt32(Math.Acos(position / length) * 180 / Math.PI - 90);
         }
         #endregion
         #region 实验数据
