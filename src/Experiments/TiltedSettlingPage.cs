@@ -13,7 +13,7 @@ namespace Experiments
 {
     class TiltedSettlingPage : ExperimentBase
     {
-        private RectangleF m_labBasePascRec;
+        private RectangleF m_labBaseBounds;
         private RectangleF m_shelfPascRec;
         private RectangleF m_massPasRec;
         private PointF m_labBasePoint;
@@ -40,7 +40,7 @@ namespace Experiments
             var springBox = Document.registry.GetElement(StringTable.GetString932());
             springBox.SetVisibility(false);
 
-            m_labBasePascRec = labBase.GetBounds2();
+            m_labBaseBounds = labBase.GetBounds2();
             m_shelfPascRec = shelf.GetBounds2();
 
             Annotations = new List<SvgElement>();
@@ -52,13 +52,13 @@ namespace Experiments
 
             m_massPasRec = springBox.GetBounds2();
             float boardLength = Graph.GetVariable(StringTable.GetString54()).Value;
-            m_k = m_labBasePascRec.Width / boardLength * 100f;
+            m_k = m_labBaseBounds.Width / boardLength * 100f;
             float guideX = Graph.GetVariable(StringTable.GetString1207()).Value;
-            guideX = G2pas(guideX) + m_labBasePascRec.X;
-            float guideY = m_labBasePascRec.Height / 2f + m_labBasePascRec.Y;
-            float guideSize = m_labBasePascRec.Height / 4f;
-            string startGuild = string.Format(StringTable.GetString1192(), guideX, guideY, guideSize);
-            labBase.AddChildFromXml(startGuild, -1);
+            guideX = ToPixels(guideX) + m_labBaseBounds.X;
+            float guideY = m_labBaseBounds.Height / 2f + m_labBaseBounds.Y;
+            float guideSize = m_labBaseBounds.Height / 4f;
+            string guideMarkup = string.Format(StringTable.GetString1192(), guideX, guideY, guideSize);
+            labBase.AddChildFromXml(guideMarkup, -1);
         }
 
         public override void UpdateView()
@@ -98,7 +98,7 @@ namespace Experiments
         private void ProductSprintPoint()
         {
             float pivot = Graph.GetVariable(StringTable.GetString1208()).Value;
-            m_labBasePoint = new PointF(m_shelfPascRec.X + m_shelfPascRec.Width / 2f - G2pas(pivot), m_labBasePascRec.Y);
+            m_labBasePoint = new PointF(m_shelfPascRec.X + m_shelfPascRec.Width / 2f - ToPixels(pivot), m_labBaseBounds.Y);
 
             float rotateX = m_shelfPascRec.X + m_shelfPascRec.Width / 2f;
             float rotateY = m_shelfPascRec.Y;
@@ -106,8 +106,8 @@ namespace Experiments
 
             float firstPos = Graph.GetValueByName(StringTable.GetString1212());
             float secondPos = Graph.GetValueByName(StringTable.GetString1213());
-            float firstX = m_labBasePoint.X + G2pas(firstPos);
-            float secondX = m_labBasePoint.X + G2pas(secondPos);
+            float firstX = m_labBasePoint.X + ToPixels(firstPos);
+            float secondX = m_labBasePoint.X + ToPixels(secondPos);
             m_shelfLinkPoint = new PointF(firstX, m_labBasePoint.Y - 2f);
             m_handlePoint = new PointF(secondX, m_labBasePoint.Y - 2f);
             if (m_equipmentAngle != 0f)
@@ -209,7 +209,7 @@ namespace Experiments
         /// <summary>
         /// 实际长度转换为画面长度
         /// </summary>
-        private float G2pas(float val)
+        private float ToPixels(float val)
         {
             return val * m_k / 100f;
         }
@@ -398,8 +398,8 @@ namespace Experiments
             float distance = CalcAngle();
             float inverse = CalcAngleInverse();
             float height = m_shelfPascRec.Height;
-            float lastElementWidth = G2pas(pivot);
-            float equipmentWidth = m_labBasePascRec.Width - lastElementWidth;
+            float lastElementWidth = ToPixels(pivot);
+            float equipmentWidth = m_labBaseBounds.Width - lastElementWidth;
             double positiveMaxAngle = Math.Asin(height / lastElementWidth) * 180d / Math.PI;
             double negativeMaxAngle = Math.Asin(height / equipmentWidth) * 180d / Math.PI;
             if (distance > inverse)
