@@ -16,7 +16,7 @@ namespace Experiments
         private RectangleF m_balancePascRec;
         private RectangleF m_foustanglePascRec;
         private StepAxis m_balance;
-        private ValueAxis m_foustangle;
+        private ValueAxis m_springBalance;
 
         public SettlingDragPage(string XpID) : base(XpID)
         {
@@ -40,15 +40,15 @@ namespace Experiments
             balanceTran.Translate(m_balancePascRec.X, m_balancePascRec.Y);
             m_balance.Canvas.GetRootElement().Attributes.PrependTransform(balanceTran);
 
-            m_foustangle = (ValueAxis)ApparatusDefinition.CreateInstrument(StringTable.GetString924());
+            m_springBalance = (ValueAxis)ApparatusDefinition.CreateInstrument(StringTable.GetString924());
             var options = new Dictionary<string, object>();
             options[StringTable.GetString217()] = 5f;
             options[StringTable.GetString1124()] = Graph.GetValue(StringTable.GetString194());
-            m_foustangle.ApplyOptions(options);
-            Annotations.Add(m_foustangle.Canvas.GetRootElement());
+            m_springBalance.ApplyOptions(options);
+            Annotations.Add(m_springBalance.Canvas.GetRootElement());
             m_foustanglePascRec = circpipeline.GetBounds2();
-            m_foustangle.Canvas.RenderFitted(0f, m_foustanglePascRec.Height, ContentAlignment.TopLeft);
-            var scaleRoot = m_foustangle.Canvas.GetRootElement();
+            m_springBalance.Canvas.RenderFitted(0f, m_foustanglePascRec.Height, ContentAlignment.TopLeft);
+            var scaleRoot = m_springBalance.Canvas.GetRootElement();
             scaleRoot.GetTransformedPath().GetBounds();
             Matrix tran = new Matrix();
             tran.Translate(m_foustanglePascRec.X - 3f, m_foustanglePascRec.Y);
@@ -57,7 +57,7 @@ namespace Experiments
 
         public override void UpdateView()
         {
-            m_foustangle.CurrentValue = GetApparentWeight();
+            m_springBalance.CurrentValue = GetApparentWeight();
             float heightRatio = Graph.GetVariableByName(StringTable.GetString52()).NormalizedValue() * 0.8f + 0.2f;
             var labbase = Document.registry.GetElement(StringTable.GetString1175());
             labbase.Attributes.Transform = null;
@@ -75,7 +75,7 @@ namespace Experiments
             float level = Graph.GetVariable(StringTable.GetString125()).Value + GetVolume();
             m_balance.CurrentValue = level;
             m_balance.RefreshDefault();
-            m_foustangle.RefreshDefault();
+            m_springBalance.RefreshDefault();
         }
 
         /// <summary>
