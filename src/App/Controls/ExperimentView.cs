@@ -45,15 +45,15 @@ namespace App.Controls
         //initialize all controls
         public override Control BuildControl()
         {
-            var anz = new Panel() { BackColor = System.Drawing.Color.Green, Top=0,Left=0, Margin=new Padding(0), Padding=new Padding(0) };
+            var screenPanel = new Panel() { BackColor = System.Drawing.Color.Green, Top=0,Left=0, Margin=new Padding(0), Padding=new Padding(0) };
 
             catalog = new ExperimentCatalog(AppConfig.DataFilePath, StringTable.GetString965());
-            anz.Controls.Add(BuildNavigationPanel());
-            anz.Controls.Add(BuildContentPanel());
-            LayoutHelpers.LayoutChildrenHorizontally(anz);
-            anz.Resize += LayoutHelpers.StretchChildHeights;
-            anz.Resize += LayoutHelpers.FitWidthToRemaining;
-            return anz;
+            screenPanel.Controls.Add(BuildNavigationPanel());
+            screenPanel.Controls.Add(BuildContentPanel());
+            LayoutHelpers.LayoutChildrenHorizontally(screenPanel);
+            screenPanel.Resize += LayoutHelpers.StretchChildHeights;
+            screenPanel.Resize += LayoutHelpers.FitWidthToRemaining;
+            return screenPanel;
         }
         public override void OnActivated()
         {
@@ -69,16 +69,16 @@ namespace App.Controls
         }
         Control BuildNavigationPanel()
         {
-            var anz = new Panel() { Width=270, Left=0,Top=0, Padding=new Padding(0), Margin=new Padding(0), BackColor=Theme.CanvasAltColor
+            var navigationPanel = new Panel() { Width=270, Left=0,Top=0, Padding=new Padding(0), Margin=new Padding(0), BackColor=Theme.CanvasAltColor
                 ,AutoScrollMargin= new Size(0,0),AutoScrollPosition= new Point(0)};
 
             //header
-            var diaIndicator = new Panel() { Left = 0, Top = 0, Margin = new Padding(0), Padding = new Padding(0), Height = 40,BackColor= Theme.PrimaryColor
+            var headerPanel = new Panel() { Left = 0, Top = 0, Margin = new Padding(0), Padding = new Padding(0), Height = 40,BackColor= Theme.PrimaryColor
             ,Width=270};
             var diaNavigation = new Panel() { Left = 0, Top = 0, Margin = new Padding(0), Padding = new Padding(0), Height = 40
             ,BackColor= Theme.CanvasAltColor,Width=270};
-            anz.Controls.Add(diaIndicator);
-            anz.Controls.Add(diaNavigation);
+            navigationPanel.Controls.Add(headerPanel);
+            navigationPanel.Controls.Add(diaNavigation);
             //body
             diaNavigation.AutoScroll = true;
             diaNavigation.HorizontalScroll.Visible = false;
@@ -86,16 +86,16 @@ namespace App.Controls
             diaNavigation.HorizontalScroll.Enabled = false;
             diaNavigation.VerticalScroll.Visible = true;
             experimentAccordion = BuildAccordion();
-            Control cti = experimentAccordion.RenderView();
-            cti.BackColor = Theme.CanvasAltColor;
-            diaNavigation.Controls.Add(cti);
+            Control accordionView = experimentAccordion.RenderView();
+            accordionView.BackColor = Theme.CanvasAltColor;
+            diaNavigation.Controls.Add(accordionView);
 
-            LayoutHelpers.LayoutChildrenVertically(anz);
-            anz.Resize += LayoutHelpers.FitHeightToRemaining;
+            LayoutHelpers.LayoutChildrenVertically(navigationPanel);
+            navigationPanel.Resize += LayoutHelpers.FitHeightToRemaining;
             diaNavigation.Resize += OnNavigationResize;
 
 
-            return anz;
+            return navigationPanel;
         }
 
         private void OnNavigationResize(object sender, EventArgs e)
@@ -112,26 +112,26 @@ namespace App.Controls
         Accordion BuildAccordion()
         {
             var sections = new List<Section>();
-            foreach (string ctu in catalog.TopicGroups.Keys)
+            foreach (string topic in catalog.TopicGroups.Keys)
             {
-                var section = BuildSection(ctu, catalog.TopicGroups[ctu]);
+                var section = BuildSection(topic, catalog.TopicGroups[topic]);
                 sections.Add(section);
             }
             return new Accordion(sections);
         }
 
-        Section BuildSection(string chb, List<ExperimentDefinition> fgd)
+        Section BuildSection(string topic, List<ExperimentDefinition> experiments)
         {
-            List<SectionItem> fgg = new List<SectionItem>();
-            ExperimentCache fge = ExperimentCache.GetInstance();
+            List<SectionItem> items = new List<SectionItem>();
+            ExperimentCache cache = ExperimentCache.GetInstance();
             //list of experiments of that topic
-            foreach (ExperimentDefinition fgf in fgd)
+            foreach (ExperimentDefinition experiment in experiments)
             {
-                string key = (fgf.Apparatus2.Count > 0 ? fgf.Apparatus2[0] : StringTable.GetString0());
-                fgg.Add(new ImageTextButton(fgf.Title, fgf.Code, AppConfig.CheckMarkImage(), fge.HasExperiment(AppConfig.GetUserId(),fgf.Title), OnExperimentSelected, key));
+                string key = (experiment.Apparatus2.Count > 0 ? experiment.Apparatus2[0] : StringTable.GetString0());
+                items.Add(new ImageTextButton(experiment.Title, experiment.Code, AppConfig.CheckMarkImage(), cache.HasExperiment(AppConfig.GetUserId(),experiment.Title), OnExperimentSelected, key));
             }
 
-            var section = new Section(new SelectableButton(chb, AppConfig.ArrowUpImage(), AppConfig.ArrowDownImage()), fgg);
+            var section = new Section(new SelectableButton(topic, AppConfig.ArrowUpImage(), AppConfig.ArrowDownImage()), items);
             section.AccentColor = Theme.DarkCanvasColor;
             section.Level = 1;
             return section;
@@ -139,71 +139,71 @@ namespace App.Controls
 
         Control BuildContentPanel()
         {
-            var boo = ControlFactory.CreatePanel(10, 10, null);
+            var contentPanel = ControlFactory.CreatePanel(10, 10, null);
 
-            boo.BackColor = Theme.CanvasColor;
-            var phhbt = ControlFactory.CreatePanel(10, 40, null);
-            phhbt.BackColor = Theme.PrimaryColor;
+            contentPanel.BackColor = Theme.CanvasColor;
+            var titlePanel = ControlFactory.CreatePanel(10, 40, null);
+            titlePanel.BackColor = Theme.PrimaryColor;
             titleLabel = new Label() { TextAlign = ContentAlignment.MiddleCenter, Font = Theme.MediumFont(true), AutoSize = false, ForeColor = Color.White, Text = StringTable.GetString0() };
-            phhbt.Controls.Add(titleLabel);
+            titlePanel.Controls.Add(titleLabel);
             titleLabel.Dock = DockStyle.Fill;
             pageContainer = ControlFactory.CreatePanel(10, 10, null);
             pageContainer.BackColor = Theme.CanvasColor;
             pageContainer.Resize += LayoutHelpers.StretchChildWidths;
             pageContainer.Resize += LayoutHelpers.StretchChildHeights;
-            int pagn=400;
-            int fbbt = 32;
-            pageSelector = ControlFactory.CreateTrackBar(pagn, fbbt);
+            int selectorWidth=400;
+            int selectorHeight = 32;
+            pageSelector = ControlFactory.CreateTrackBar(selectorWidth, selectorHeight);
             pageSelector.Items.Add(StringTable.GetString970());
             pageSelector.Items.Add(StringTable.GetString971());
             pageSelector.Items.Add(StringTable.GetString972());
             pageSelector.Items.Add(StringTable.GetString973());
             pageSelector.MouseClick += OnPageSelected;
-            var hhdn = ControlFactory.CreatePanel(100, fbbt+8, null);
-            hhdn.BackColor = Theme.CanvasColor;
-            hhdn.Resize += LayoutHelpers.CenterFirstHorizontally;
-            hhdn.Resize += LayoutHelpers.CenterFirstVertically;
-            hhdn.Controls.Add(pageSelector);
+            var selectorPanel = ControlFactory.CreatePanel(100, selectorHeight+8, null);
+            selectorPanel.BackColor = Theme.CanvasColor;
+            selectorPanel.Resize += LayoutHelpers.CenterFirstHorizontally;
+            selectorPanel.Resize += LayoutHelpers.CenterFirstVertically;
+            selectorPanel.Controls.Add(pageSelector);
 
-            var hff = 40;
-            startPanel = ControlFactory.CreatePanel(100, hff + 10, null);
+            var buttonHeight = 40;
+            startPanel = ControlFactory.CreatePanel(100, buttonHeight + 10, null);
             startPanel.BackColor = Theme.CanvasColor;
 
-            startButton = ControlFactory.CreateButton(StringTable.GetString974(), ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.start, Color.White), 220, hff);
+            startButton = ControlFactory.CreateButton(StringTable.GetString974(), ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.start, Color.White), 220, buttonHeight);
             //开始训练
             startPanel.Controls.Add(startButton);
             //居中处理
             startPanel.Resize += CenterStartButton;
             startPanel.Resize += LayoutHelpers.CenterFirstVertically;
             //share the experiment with a study group as a task
-            var scheduleButton = ControlFactory.CreateButton(StringTable.GetString976(), ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.send, Color.White), 220, hff);
+            var scheduleButton = ControlFactory.CreateButton(StringTable.GetString976(), ImageExtensions.ApplyColorTint(ScienceVirtualLab.Properties.Resources.send, Color.White), 220, buttonHeight);
             scheduleButton.Top = 5;
             startPanel.Controls.Add(scheduleButton);
             startPanel.Resize += LayoutHelpers.AlignLastToRight;
             scheduleButton.Click += OnScheduleClick;
 
             
-            boo.Controls.Add(phhbt);
-            boo.Controls.Add(hhdn);
-            boo.Controls.Add(pageContainer);
-            boo.Controls.Add(startPanel);
-            LayoutHelpers.LayoutChildrenVertically(boo);
-            boo.Resize += LayoutHelpers.StretchChildWidths;
-            boo.Resize += OnContentResize;
+            contentPanel.Controls.Add(titlePanel);
+            contentPanel.Controls.Add(selectorPanel);
+            contentPanel.Controls.Add(pageContainer);
+            contentPanel.Controls.Add(startPanel);
+            LayoutHelpers.LayoutChildrenVertically(contentPanel);
+            contentPanel.Resize += LayoutHelpers.StretchChildWidths;
+            contentPanel.Resize += OnContentResize;
 
-            var mhkpd = new PanelHost(pageContainer);
-            TransitionBase phhbu = new SlideEffect2(1, TransitionBase.SlidePath.Horizontal, 45f);
-            documentPage = new DocumentPage(mhkpd, phhbu);
-            parameterPage = new ParameterPage(mhkpd, phhbu);
-            resourcePage = new ResourcePage(mhkpd, phhbu);
-            resultsPage = new ExperimentResultsPage(mhkpd, phhbu);
+            var pageHost = new PanelHost(pageContainer);
+            TransitionBase pageTransition = new SlideEffect2(1, TransitionBase.SlidePath.Horizontal, 45f);
+            documentPage = new DocumentPage(pageHost, pageTransition);
+            parameterPage = new ParameterPage(pageHost, pageTransition);
+            resourcePage = new ResourcePage(pageHost, pageTransition);
+            resultsPage = new ExperimentResultsPage(pageHost, pageTransition);
             pages = new List<PageBase>();
             pages.Add(documentPage);
             pages.Add(parameterPage);
             pages.Add(resourcePage);
             pages.Add(resultsPage);
             startButton.Click += OnStartClick;
-            return boo;
+            return contentPanel;
         }
         ModalDialog dialog;
         TextField nameInput;
@@ -315,9 +315,9 @@ namespace App.Controls
                 return;
             }
 
-            LabWindow lemma = new LabWindow(selectedExperiment, selectedExperiment.ResolvedPath, OnLabClosed, SaveResult,true);
+            LabWindow labWindow = new LabWindow(selectedExperiment, selectedExperiment.ResolvedPath, OnLabClosed, SaveResult,true);
             this.rootControl.FindForm().Visible = false;
-            lemma.Show();
+            labWindow.Show();
             return;
 
         }
@@ -335,26 +335,26 @@ namespace App.Controls
 
         private void OnContentResize(object sender, EventArgs e)
         {
-            Panel dilm = (sender as Panel);
-            int dille = dilm.Width;
-            int dilh=dilm.Height;
+            Panel panel = (sender as Panel);
+            int width = panel.Width;
+            int height=panel.Height;
 
-            pageContainer.Height = dilh - pageContainer.Top - startPanel.Height;
+            pageContainer.Height = height - pageContainer.Top - startPanel.Height;
             startPanel.Top = pageContainer.Bottom;
         }
 
         private void OnExperimentSelected(object sender, EventArgs e)
         {
 
-            var diala = (ImageTextButton)sender;
-            if (diala.Key.Equals(selectedKey))
+            var button = (ImageTextButton)sender;
+            if (button.Key.Equals(selectedKey))
             {
                 return;
             }
-            selectedKey = diala.Key;
+            selectedKey = button.Key;
             selectedExperiment = catalog.FindExperiment(selectedKey);
             //change panel
-            titleLabel.Text = selectedExperiment.Subject+StringTable.GetString42()+ diala.Key+ StringTable.GetString42() + diala.CodeText;
+            titleLabel.Text = selectedExperiment.Subject+StringTable.GetString42()+ button.Key+ StringTable.GetString42() + button.CodeText;
             if (currentPage == null)
             {
                 pageSelector.SelectedIndex = 0;
@@ -368,9 +368,9 @@ namespace App.Controls
 
         private void OnPageSelected(object sender,EventArgs e)
         {
-            var pagn = currentPage;
+            var previousPage = currentPage;
             currentPage = pages[pageSelector.SelectedIndex];
-            if (pagn == currentPage)
+            if (previousPage == currentPage)
             {
                 return;
             }
@@ -378,32 +378,32 @@ namespace App.Controls
             currentPage.Open();
         }
 
-        public void HandleResponse(string v, object fhu)
+        public void HandleResponse(string json, object state)
         {
 
-            JsonResponse phkbb = new JsonResponse(v);
-            if (phkbb.Failed)
+            JsonResponse response = new JsonResponse(json);
+            if (response.Failed)
             {
                 ControlFactory.ShowMessage(StringTable.GetString408(), StringTable.GetString976());
                 return;
             }
             
-            if (phkbb.Success)
+            if (response.Success)
             {
-                SyncRequestHandler kkk;
-                kkk = new SyncRequestHandler(AppConfig.GetCurrentUser(),null,null, StringTable.GetString0());
+                SyncRequestHandler syncHandler;
+                syncHandler = new SyncRequestHandler(AppConfig.GetCurrentUser(),null,null, StringTable.GetString0());
             }
-            ControlFactory.ShowMessage(phkbb.BuildDisplayText(), StringTable.GetString976());
+            ControlFactory.ShowMessage(response.BuildDisplayText(), StringTable.GetString976());
         }
 
-        public void HandleError(string erma, object fhu)
+        public void HandleError(string error, object state)
         {
             ControlFactory.ShowMessage(StringTable.GetString964(), StringTable.GetString976());
         }
 
-        private void SaveResult(string v, ExperimentReport fhe)
+        private void SaveResult(string experimentId, ExperimentReport report)
         {
-            ResultRepository.SaveExperimentResult(fhe, AppConfig.GetUserId(),v,StringTable.GetString988() );
+            ResultRepository.SaveExperimentResult(report, AppConfig.GetUserId(),experimentId,StringTable.GetString988() );
         }
     }
 }
