@@ -50,8 +50,8 @@ namespace Controls
         /// </summary>
         /// <param name="image">原图</param>
         /// <param name="resize">缩略图尺寸，某项为0或负数的话，为不限制该维度</param>
-        /// <param name="touming">为false时强制拉伸到该尺寸，忽略原图长宽比</param>
-        public static Image ResizeImage(this Image image, Size resize, bool touming = true)
+        /// <param name="keepAspectRatio">为false时强制拉伸到该尺寸，忽略原图长宽比</param>
+        public static Image ResizeImage(this Image image, Size resize, bool keepAspectRatio = true)
         {
             int width = image.Width;
             int height = image.Height;
@@ -59,7 +59,7 @@ namespace Controls
             float m = 0;//缩放倍数
             int w = resize.Width;
             int h = resize.Height;
-            if (touming)
+            if (keepAspectRatio)
             {
                 if (resize.Width <= 0)
                 {
@@ -229,7 +229,7 @@ namespace Controls
         /// </summary>
         /// <param name="whthDlg">是否弹窗选择保存位置</param>
         /// <param name="openAfterSave">保存截图后是否直接打开查看</param>
-        public static void SaveControlAsImage(this Control tempTCim, string title = "image.png", bool whthDlg = true, bool openAfterSave = true)
+        public static void SaveControlAsImage(this Control control, string title = "image.png", bool whthDlg = true, bool openAfterSave = true)
         {
 
             if (whthDlg)
@@ -240,7 +240,7 @@ namespace Controls
                 if (saveFile.ShowDialog() == DialogResult.Cancel) return;
                 title = saveFile.FileName;
             }
-            Image img = tempTCim.CaptureControl();//获取截图
+            Image img = control.CaptureControl();//获取截图
 
             img.Save(title);
             if (openAfterSave)
@@ -936,11 +936,11 @@ namespace Controls
             {
                 Color newBorderColor = borderColor ?? Color.DarkOrange;
                 GraphicsPath radiusRectangle = CreateRoundedRectangle(b_rec, cutValue, true, true, true, true);
-                Pen lybiantuzi = new Pen(newBorderColor);//颜色和画笔宽度
-                lybiantuzi.Width = borderSize;//画笔宽度
-                lybiantuzi.Alignment = PenAlignment.Inset;//画笔对齐方式
-                gBitmap.DrawPath(lybiantuzi, radiusRectangle);//画出当前边框
-                lybiantuzi.Dispose();
+                Pen borderPen = new Pen(newBorderColor);//颜色和画笔宽度
+                borderPen.Width = borderSize;//画笔宽度
+                borderPen.Alignment = PenAlignment.Inset;//画笔对齐方式
+                gBitmap.DrawPath(borderPen, radiusRectangle);//画出当前边框
+                borderPen.Dispose();
 
                 Rectangle rect = new Rectangle(borderSize, borderSize, wh.Width - 2 * borderSize, wh.Height - 2 * borderSize);
                 gBitmap.FillRectangle(whiteBrush, rect);
@@ -967,20 +967,20 @@ namespace Controls
         {
             List<PointF> list = new List<PointF>();
             //需要画一个360°的星星 , 且分成n份，那么每一份的度数
-            float ZHPoints = 360f / n;
+            float stepAngle = 360f / n;
 
             //设置自定义三角形的计算坐标默认角度
             float f1 = f;
             for (int i = 0; i < n; i++)
             {
                 float q = Convert.ToSingle(f1 * Math.PI / 180);//起始点角度
-                float h = Convert.ToSingle(((f1 + ZHPoints) % 360.0) * Math.PI / 180);//末尾点角度
+                float h = Convert.ToSingle(((f1 + stepAngle) % 360.0) * Math.PI / 180);//末尾点角度
 
                 float x1 = r * Convert.ToSingle(Math.Cos(q)) + x;
                 float y1 = r * Convert.ToSingle(Math.Sin(q)) + y;
                 float x2 = r * Convert.ToSingle(Math.Cos(h)) + x;
                 float y2 = r * Convert.ToSingle(Math.Sin(h)) + y;
-                f1 = f1 + ZHPoints;
+                f1 = f1 + stepAngle;
 
                 list.Add(new PointF(x1, y1));
                 list.Add(new PointF(x2, y2));
