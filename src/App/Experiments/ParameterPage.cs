@@ -42,8 +42,8 @@ namespace App.Experiments
         public override Control BuildControl()
         {
 
-            var ibga = ControlFactory.CreatePanel(10, 10, null);
-            ibga.AutoScroll = true;
+            var scrollPanel = ControlFactory.CreatePanel(10, 10, null);
+            scrollPanel.AutoScroll = true;
             
             mainFlow= new FlowLayoutPanel() {
                 FlowDirection = FlowDirection.TopDown,
@@ -53,7 +53,7 @@ namespace App.Experiments
                 BackColor =Theme.CanvasColor
 
             };
-            ibga.Controls.Add(mainFlow);
+            scrollPanel.Controls.Add(mainFlow);
             variableBadge = ControlFactory.CreateLabel(StringTable.GetString0(), 10,10,100, 40);
 
             BadgeControl rangeBadge = ControlFactory.CreateLabel(StringTable.GetString570(), 10, 10, 100, 40);
@@ -106,14 +106,14 @@ namespace App.Experiments
             modeCombo.InnerComboBox().SelectedIndexChanged += OnModeChanged;
             mainFlow.Resize += OnFlowResize;
             mainFlow.Resize += LayoutHelpers.StretchChildWidths;
-            ibga.Resize += LayoutHelpers.StretchMaximumWidths;
+            scrollPanel.Resize += LayoutHelpers.StretchMaximumWidths;
 
             minValueInput.InnerControl().TextChanged += OnRangeTextChanged;
             maxValueInput.InnerControl().TextChanged += OnRangeTextChanged;
             stepValueInput.InnerControl().TextChanged +=OnRangeTextChanged;
             suggestionMenu=new ContextMenuStrip();
             suggestionMenu.Cursor = System.Windows.Forms.Cursors.Hand;
-            return ibga;
+            return scrollPanel;
         }
 
         private void OnModeChanged(object sender, EventArgs e)
@@ -146,8 +146,8 @@ namespace App.Experiments
             {
                 return;
             }
-            SweepTable kja = currentExperiment.LoadExperiment().GetTable();
-            ReadingItem temp = kja.GetFirstVariable();
+            SweepTable sweep = currentExperiment.LoadExperiment().GetTable();
+            ReadingItem temp = sweep.GetFirstVariable();
             variableBadge.Text=temp.FormatLabel(StringTable.GetString1488()) ;
             variableBadge.Invalidate();
 
@@ -159,9 +159,9 @@ namespace App.Experiments
             maxValueInput.SuffixText(temp.Unit);
             stepValueInput.SuffixText(temp.Unit);
 
-            minValueInput.InnerControl().Text= kja.GetMinValue().ToString() ;
-            maxValueInput.InnerControl().Text= kja.GetMaxValue().ToString() ;
-            stepValueInput.InnerControl().Text= kja.GetStepValue().ToString() ;
+            minValueInput.InnerControl().Text= sweep.GetMinValue().ToString() ;
+            maxValueInput.InnerControl().Text= sweep.GetMaxValue().ToString() ;
+            stepValueInput.InnerControl().Text= sweep.GetStepValue().ToString() ;
 
             timeLimitPicker.GetPicker().Text = TimeExtensions.ToClockText(currentExperiment.LoadExperiment().GetGraph().TimeLimit.ToString());
 
@@ -287,7 +287,7 @@ namespace App.Experiments
 
             var cr= sender as TextBox;
             int index = (int)cr.Tag;
-            ExperimentSession heok = currentExperiment.LoadExperiment().GetGraph();
+            ExperimentSession session = currentExperiment.LoadExperiment().GetGraph();
             ReadingItem temp = extraReadings[index];
             var mp = ExperimentConstants.GetConstants(temp.Group,temp.Unit);
             if (mp.Count == 0)
@@ -325,18 +325,18 @@ namespace App.Experiments
 
         private void OnExtraValueChanged(object sender,EventArgs e)
         {
-            var wo = sender as Control;
-            int fle = (int)wo.Tag;
-            ExperimentSession er = currentExperiment.LoadExperiment().GetGraph();
-            var el = extraReadings[fle];
-            var jyen = extraInputs[fle];
-            var inputText = wo.Text;
+            var innerControl = sender as Control;
+            int index = (int)innerControl.Tag;
+            ExperimentSession session = currentExperiment.LoadExperiment().GetGraph();
+            var el = extraReadings[index];
+            var field = extraInputs[index];
+            var inputText = innerControl.Text;
             string back = Validate(inputText, max: float.MaxValue);
-            bool gob = !string.IsNullOrEmpty(back);
+            bool hasError = !string.IsNullOrEmpty(back);
             //prompt
-            jyen.HasError(gob);
-            jyen.HelperText(back);
-            if (!gob)
+            field.HasError(hasError);
+            field.HelperText(back);
+            if (!hasError)
             {
                 el.Value = Convert.ToSingle(inputText);
             }
