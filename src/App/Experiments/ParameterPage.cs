@@ -355,9 +355,9 @@ namespace App.Controls
         {
             return currentExperiment;
         }
-        public void SetCurrentExperiment(ExperimentDefinition fc)
+        public void SetCurrentExperiment(ExperimentDefinition experiment)
         {
-            this.currentExperiment = fc;
+            this.currentExperiment = experiment;
         }
         public PageBase(PanelHost compatible, TransitionBase effect) : base(compatible, effect)
         {
