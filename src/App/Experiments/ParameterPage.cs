@@ -386,12 +386,12 @@ namespace App.Experiments
         }
         public override void LoadContent()
         {
-            var possibly_facebook = (System.Windows.Forms.WebBrowser)rootControl;
+            var browser = (System.Windows.Forms.WebBrowser)rootControl;
             if (currentExperiment == null)
             {
                 return;
             }
-            ControlFactory.SetBrowserHtml(possibly_facebook, ControlFactory.BuildReport(currentExperiment, false), StringTable.GetString0(), StringTable.GetString0());
+            ControlFactory.SetBrowserHtml(browser, ControlFactory.BuildReport(currentExperiment, false), StringTable.GetString0(), StringTable.GetString0());
         }
     }
 }
