@@ -36,9 +36,9 @@ namespace App.Experiments
         }
 
         public ValueAxis(
-            SvgDocument __xamlTable,
-            float bupinLine = 10.0F,
-            int bupinDuan = 10
+            SvgDocument document,
+            float segmentValue = 10.0F,
+            int divisionsPerSegment = 10
             ) : base()
         {
             this.scale = 10.0F;
@@ -48,13 +48,13 @@ namespace App.Experiments
             this.kiloThreshold = 100;
             this.labelGroupId = StringTable.GetString0();
             this.Precision = 0.02F;
-            this.Drawing = __xamlTable;
-            this.lineValue = bupinLine;
-            this.segmentDivisions = bupinDuan;
+            this.Drawing = document;
+            this.lineValue = segmentValue;
+            this.segmentDivisions = divisionsPerSegment;
 
-            var mainLine = __xamlTable.registry.GetElement(StringTable.GetString1458());
-            this.horizontalRect = __xamlTable.registry.GetElement(StringTable.GetString1459()).GetBounds2();
-            this.verticalRect = __xamlTable.registry.GetElement(StringTable.GetString1460()).GetBounds2();
+            var mainLine = document.registry.GetElement(StringTable.GetString1458());
+            this.horizontalRect = document.registry.GetElement(StringTable.GetString1459()).GetBounds2();
+            this.verticalRect = document.registry.GetElement(StringTable.GetString1460()).GetBounds2();
             this.mainLineBounds = mainLine.GetBounds2();
 
             var xStart = this.horizontalRect.X;
@@ -70,25 +70,25 @@ namespace App.Experiments
             mainLine.AlignTo(cursorOrigin, System.Drawing.ContentAlignment.MiddleCenter, true);
 
             this.labelGroupId = ScaleBase.RandomLetters(20);
-            __xamlTable.registry.transformTarget.AddChildFromXml(string.Format(StringTable.GetString1412(), this.labelGroupId), -1);
+            document.registry.transformTarget.AddChildFromXml(string.Format(StringTable.GetString1412(), this.labelGroupId), -1);
             this.ApplyOptions(new System.Collections.Generic.Dictionary<string, object>());
         }
 
-        public override void ApplyOptions(Dictionary<string, object> theArgs)
+        public override void ApplyOptions(Dictionary<string, object> options)
         {
-            if (theArgs.ContainsKey(StringTable.GetString217()))
+            if (options.ContainsKey(StringTable.GetString217()))
             {
-                this.lineValue = System.Convert.ToSingle(theArgs[StringTable.GetString217()]);
+                this.lineValue = System.Convert.ToSingle(options[StringTable.GetString217()]);
             }
 
-            if (theArgs.ContainsKey(StringTable.GetString1429()))
+            if (options.ContainsKey(StringTable.GetString1429()))
             {
-                this.segmentDivisions = System.Convert.ToInt32(theArgs[StringTable.GetString1429()]);
+                this.segmentDivisions = System.Convert.ToInt32(options[StringTable.GetString1429()]);
             }
 
-            if (theArgs.ContainsKey(StringTable.GetString1124()))
+            if (options.ContainsKey(StringTable.GetString1124()))
             {
-                this.scale = System.Convert.ToSingle(theArgs[StringTable.GetString1124()]);
+                this.scale = System.Convert.ToSingle(options[StringTable.GetString1124()]);
             }
 
             this.Drawing.registry.transformTarget.ResetComputedStyles();
@@ -98,37 +98,37 @@ namespace App.Experiments
             this.StepAngle = this.horizontalRect.Height / this.segmentCount / this.segmentDivisions;
             this.StepSize = this.lineValue * 1.0F / this.segmentDivisions;
 
-            int howManyXulun = 2;
+            int labelInterval = 2;
 
-            var hGuai = (Text2)this.Drawing.registry.GetElement(StringTable.GetString1465());
-            hGuai.Attributes.FontFamily = Theme.FontFamilyName;
-            hGuai.Attributes.FontSize = Theme.FontSizeXLarge;
+            var horizontalUnit = (Text2)this.Drawing.registry.GetElement(StringTable.GetString1465());
+            horizontalUnit.Attributes.FontFamily = Theme.FontFamilyName;
+            horizontalUnit.Attributes.FontSize = Theme.FontSizeXLarge;
             if (this.horizontalUnitText == null)
             {
-                this.horizontalUnitText = hGuai.Text;
+                this.horizontalUnitText = horizontalUnit.Text;
             }
 
-            var vGuai = (Text2)this.Drawing.registry.GetElement(StringTable.GetString1466());
-            vGuai.Attributes.FontFamily = Theme.FontFamilyName;
-            vGuai.Attributes.FontSize = Theme.FontSizeXLarge;
+            var verticalUnit = (Text2)this.Drawing.registry.GetElement(StringTable.GetString1466());
+            verticalUnit.Attributes.FontFamily = Theme.FontFamilyName;
+            verticalUnit.Attributes.FontSize = Theme.FontSizeXLarge;
 
-            int bs = 1;
+            int unitDivisor = 1;
 
             if (this.lineValue >= this.kiloThreshold)
             {
-                bs = 1000;
-                hGuai.Text = StringTable.GetString691();
+                unitDivisor = 1000;
+                horizontalUnit.Text = StringTable.GetString691();
             }
             else
             {
-                hGuai.Text = this.horizontalUnitText;
+                horizontalUnit.Text = this.horizontalUnitText;
             }
 
             var label = this.Drawing.registry.GetElement(this.labelGroupId);
             label.UnregisterChildren();
-            var h = BuildAxis(this.horizontalRect, howManyXulun, true, this.lineValue / bs);
+            var h = BuildAxis(this.horizontalRect, labelInterval, true, this.lineValue / unitDivisor);
 
-            var v = BuildAxis(this.verticalRect, howManyXulun, false, this.scale * 0.001F * this.lineValue);//levelToSpeedConvert
+            var v = BuildAxis(this.verticalRect, labelInterval, false, this.scale * 0.001F * this.lineValue);//levelToSpeedConvert
 
             label.AddChildFromXml(h, -1);
             label.AddChildFromXml(v, -1);
