@@ -113,10 +113,10 @@ namespace Experiments
 			prismBounds = sign.GetBounds2();
 
 
-			float totOP = Graph.GetValue(StringTable.GetString53());
-			unitScale = 100 * prismBounds.Width / totOP;
+			float sideLength = Graph.GetValue(StringTable.GetString53());
+			unitScale = 100 * prismBounds.Width / sideLength;
 			
-			SvgElement semicircle_auxiliary = Document.GetRootElement();
+			SvgElement root = Document.GetRootElement();
 			float cos60 = (float)Math.Cos(Math.PI / 3);
 			float sin60 = (float)Math.Sin(Math.PI / 3);
 
@@ -127,8 +127,8 @@ namespace Experiments
 			bottomRight = new PointF(prismBounds.Right, prismBounds.Bottom);
 			bottomLeft = new PointF(prismBounds.X, prismBounds.Bottom);
 			entryPoint = new PointF(prismBounds.X + cos60 * R, prismBounds.Bottom - sin60 * R);
-			PointF BLph = new PointF(entryPoint.X - normalLength * sin60, entryPoint.Y - normalLength * cos60);
-			PointF BRph = new PointF(entryPoint.X + normalLength * sin60, entryPoint.Y + normalLength * cos60);
+			PointF entryNormalStart = new PointF(entryPoint.X - normalLength * sin60, entryPoint.Y - normalLength * cos60);
+			PointF entryNormalEnd = new PointF(entryPoint.X + normalLength * sin60, entryPoint.Y + normalLength * cos60);
 			
 			label1.ScaleBy(axlen / labelBounds.Width, 1, false);
 			label1.AlignTo(apex, ContentAlignment.BottomLeft, true);
@@ -136,7 +136,7 @@ namespace Experiments
 
 			ExperimentBase.AddBackgroundRectangle(prismGroup, prismBounds);
 			
-			ExperimentBase.SetLineEndpoints(ExperimentBase.AddOptionalBold(prismGroup, false, StringTable.GetNormalLineStyle()), BLph, BRph);
+			ExperimentBase.SetLineEndpoints(ExperimentBase.AddOptionalBold(prismGroup, false, StringTable.GetNormalLineStyle()), entryNormalStart, entryNormalEnd);
 
 			incidentRay = ExperimentBase.AddOptionalBold(prismGroup, false, StringTable.GetRayLineStyle());
 			refractedRay = ExperimentBase.AddOptionalBold(prismGroup, false, StringTable.GetRayLineStyle());
@@ -160,14 +160,14 @@ namespace Experiments
 			pin2Marker = ExperimentBase.AddPositionedText(prismGroup, StringTable.GetPin2Symbol(), entryPoint, 6);
 			pin3Marker = ExperimentBase.AddPositionedText(prismGroup, StringTable.GetPin3Symbol(), entryPoint, 6);
 			pin4Marker = ExperimentBase.AddPositionedText(prismGroup, StringTable.GetPin4Symbol(), entryPoint, 6);
-			viewerRay = ExperimentBase.AddOptionalBold(semicircle_auxiliary, false, StringTable.GetRayLineStyle());
-			viewerLabel2 = ExperimentBase.AddTextLabel(semicircle_auxiliary, StringTable.GetPin2Symbol());
-			viewerLabel1 = ExperimentBase.AddTextLabel(semicircle_auxiliary, StringTable.GetPin1Symbol());
-			GraphicsPath gpincpt = new GraphicsPath();
-			gpincpt.AddRectangle(viewBounds);
-			viewerRay.ClipPath = gpincpt;
-			viewerLabel1.ClipPath = gpincpt;
-			viewerLabel2.ClipPath = gpincpt;
+			viewerRay = ExperimentBase.AddOptionalBold(root, false, StringTable.GetRayLineStyle());
+			viewerLabel2 = ExperimentBase.AddTextLabel(root, StringTable.GetPin2Symbol());
+			viewerLabel1 = ExperimentBase.AddTextLabel(root, StringTable.GetPin1Symbol());
+			GraphicsPath viewClip = new GraphicsPath();
+			viewClip.AddRectangle(viewBounds);
+			viewerRay.ClipPath = viewClip;
+			viewerLabel1.ClipPath = viewClip;
+			viewerLabel2.ClipPath = viewClip;
 			viewerPoint = new PointF(viewBounds.X + viewBounds.Width / 2, viewBounds.Bottom);
 			float refractiveIndex = Graph.GetValue(StringTable.GetRefractiveIndexKey());
 			criticalAngle = ExperimentBase.ToDegrees((float)Math.Asin(1 / refractiveIndex));
@@ -221,13 +221,13 @@ namespace Experiments
 			exitLabel.AlignTo(exitPoint, ContentAlignment.TopRight, true);
 			imageLabel.AlignTo(imagePoint, ContentAlignment.BottomCenter, true);
 			
-			float r2d = 90 - Graph.GetValueByName(StringTable.GetIncidenceAngleKey());
+			float complement = 90 - Graph.GetValueByName(StringTable.GetIncidenceAngleKey());
 			observer.Attributes.Transform = null;
 			observer.AlignTo(observerPoint, ContentAlignment.MiddleCenter, true);
-			float angleOne_o_x = ExperimentBase.GetSlopeAngle(new PointF[] { pin3, pin4 });
-			if (angleOne_o_x < 0) angleOne_o_x += 180;
-			observer.Rotate(angleOne_o_x, observerPoint, true);
-			dial1.RotateDial(imagePoint, 0.2f, -60 + r2d + 180);
+			float pinLineAngle = ExperimentBase.GetSlopeAngle(new PointF[] { pin3, pin4 });
+			if (pinLineAngle < 0) pinLineAngle += 180;
+			observer.Rotate(pinLineAngle, observerPoint, true);
+			dial1.RotateDial(imagePoint, 0.2f, -60 + complement + 180);
 			dial2.RotateDial(exitPoint, 0.2f, totalReflection ? 270 : 150);
 		}
 
@@ -322,10 +322,10 @@ namespace Experiments
 			{
 				float a = Data.GetResults()[StringTable.GetIncidenceAngleKey()][i];
 				float sin = a;
-				float totAN = 2 * (60 - a);
+				float deviation = 2 * (60 - a);
 
 				Data.GetResults()[StringTable.GetAngleColumnKey()][i] = AcousticMath.RoundSignificant(sin);
-				Data.GetResults()[StringTable.GetDeviationColumnKey()][i] = AcousticMath.RoundSignificant(totAN);
+				Data.GetResults()[StringTable.GetDeviationColumnKey()][i] = AcousticMath.RoundSignificant(deviation);
 
 			}
 			return Data;
@@ -347,22 +347,22 @@ namespace Experiments
 		{
 			ExperimentSession Man = new ExperimentSession();
 			
-			ReadingItem totAN = new ReadingItem(StringTable.GetIncidenceAngleKey(), StringTable.GetIncidenceAngleLabel(), StringTable.GetDegreeUnit(), 5, Experiment.ConstantGroup.None, false);
-			totAN.Max = 60;
-			totAN.Min = 20;
-			totAN.Step = 0.1f;
-			Man.AddVariable(totAN);
-			Man.VariableNames.Add(totAN.Key);
-			ReadingItem theta_o_x = new ReadingItem(StringTable.GetObserverAngleKey(), StringTable.GetObserverAngleLabel(), StringTable.GetDegreeUnit(), 20, Experiment.ConstantGroup.None, false);
-			theta_o_x.Max = 82;
-			theta_o_x.Min = 2;
-			theta_o_x.Step = 0.1f;
-			Man.AddVariable(theta_o_x);
+			ReadingItem incidence = new ReadingItem(StringTable.GetIncidenceAngleKey(), StringTable.GetIncidenceAngleLabel(), StringTable.GetDegreeUnit(), 5, Experiment.ConstantGroup.None, false);
+			incidence.Max = 60;
+			incidence.Min = 20;
+			incidence.Step = 0.1f;
+			Man.AddVariable(incidence);
+			Man.VariableNames.Add(incidence.Key);
+			ReadingItem observerAngle = new ReadingItem(StringTable.GetObserverAngleKey(), StringTable.GetObserverAngleLabel(), StringTable.GetDegreeUnit(), 20, Experiment.ConstantGroup.None, false);
+			observerAngle.Max = 82;
+			observerAngle.Min = 2;
+			observerAngle.Step = 0.1f;
+			Man.AddVariable(observerAngle);
 			
-			Man.VariableNames.Add(theta_o_x.Key);
-			ReadingItem totOP = new ReadingItem(StringTable.GetString53(), StringTable.GetSideLengthLabel(), StringTable.GetCentimeterUnit(), 15, Experiment.ConstantGroup.None, true);
+			Man.VariableNames.Add(observerAngle.Key);
+			ReadingItem sideLength = new ReadingItem(StringTable.GetString53(), StringTable.GetSideLengthLabel(), StringTable.GetCentimeterUnit(), 15, Experiment.ConstantGroup.None, true);
 			ReadingItem refractiveIndex = new ReadingItem(StringTable.GetRefractiveIndexKey(), StringTable.GetRefractiveIndexLabel(), StringTable.GetString0(), 1.5f, Experiment.ConstantGroup.RefractiveIndex, false);
-			Man.AddVariable(totOP);
+			Man.AddVariable(sideLength);
 			Man.AddVariable(refractiveIndex);
 			
 			
