@@ -169,10 +169,10 @@ namespace Controls
             {
                 foreach (var label in labels)
                 {
-                    var bwopmat = label.Attributes.Transform;
+                    var savedTransform = label.Attributes.Transform;
                     label.Attributes.PrependTransform(matrix);
                     label.Render(g);
-                    label.Attributes.Transform = bwopmat;
+                    label.Attributes.Transform = savedTransform;
                 }
             }
             g.Dispose();
@@ -207,10 +207,10 @@ namespace Controls
             {
                 foreach (var label in labels)
                 {
-                    var label_bwopmat = label.Attributes.Transform;
+                    var savedTransform = label.Attributes.Transform;
                     label.Attributes.PrependTransform(matrix);
                     label.Render(g);
-                    label.Attributes.Transform = label_bwopmat;
+                    label.Attributes.Transform = savedTransform;
                 }
             }
             g.Dispose();
@@ -219,7 +219,7 @@ namespace Controls
             this.isRendering = false;
             return bm;
         }
-        public Bitmap CreateShadowBitmap(int bmpWidth, int bmpHeight, int Width, int Height, float offsetLeft, float offsetTop, Color aturaBackColor, ContentAlignment alignment, List<SvgElement> labels = null, bool appendTransform = false)
+        public Bitmap CreateShadowBitmap(int bmpWidth, int bmpHeight, int Width, int Height, float offsetLeft, float offsetTop, Color backColor, ContentAlignment alignment, List<SvgElement> labels = null, bool appendTransform = false)
         {
             this.isRendering = true;
             var rect = this.ComputeFitRect(bmpWidth, bmpHeight, alignment);
@@ -245,7 +245,7 @@ namespace Controls
             g.SmoothingMode = SmoothingMode.AntiAlias;
             g.InterpolationMode = InterpolationMode.HighQualityBilinear;
             g.CompositingQuality = CompositingQuality.HighQuality;
-            Brush aturaBrush = new SolidBrush(aturaBackColor);
+            Brush backBrush = new SolidBrush(backColor);
             GraphicsPath grPath = new GraphicsPath();
             grPath.AddEllipse(new RectangleF(0, 0, Width, Height));
             PathGradientBrush pthGr = new PathGradientBrush(grPath);
@@ -257,7 +257,7 @@ namespace Controls
             GraphicsPath path = new GraphicsPath();
             path.AddEllipse(rectop);
             g.SetClip(path, CombineMode.Replace);
-            g.FillEllipse(aturaBrush, rectop);
+            g.FillEllipse(backBrush, rectop);
             Pen p = new Pen(pthGr);
             p.Width = 6;
             p.Alignment = PenAlignment.Inset;
@@ -267,14 +267,14 @@ namespace Controls
             {
                 foreach (var label in labels)
                 {
-                    var label_bwopmat = label.Attributes.Transform;
+                    var savedTransform = label.Attributes.Transform;
                     label.Attributes.PrependTransform(matrix);
                     label.Render(g);
-                    label.Attributes.Transform = label_bwopmat;
+                    label.Attributes.Transform = savedTransform;
                 }
             }
             g.DrawEllipse(p, rectop);
-            aturaBrush.Dispose();
+            backBrush.Dispose();
             p.Dispose();
             pthGr.Dispose();
             g.Dispose();
