@@ -358,13 +358,13 @@ namespace Acoustics.Charting {
         #region JS Content
 
         private int[] GetPosFromId(string id) {
-            string[] sp = id.Split(new string[] { StringTable.GetString288() },
+            string[] parts = id.Split(new string[] { StringTable.GetString288() },
                 StringSplitOptions.RemoveEmptyEntries);
-            if (sp.Length != 2) {
+            if (parts.Length != 2) {
                 return new int[0];
             }
 
-            string posStr = sp[1];
+            string posStr = parts[1];
             int tem;
             if (posStr.Length != 2 || !int.TryParse(posStr, out tem)) {
                 return new int[0];
@@ -447,7 +447,7 @@ namespace Acoustics.Charting {
         }
 
         private void InitialzeJSContent() {
-            string[] numMsg = {StringTable.GetString877(), StringTable.GetString878(), StringTable.GetString879(), StringTable.GetString880(),
+            string[] labels = {StringTable.GetString877(), StringTable.GetString878(), StringTable.GetString879(), StringTable.GetString880(),
                 StringTable.GetString550(), StringTable.GetString881(), StringTable.GetString882(), StringTable.GetString883(),
                 StringTable.GetString884(), StringTable.GetString885(), StringTable.GetString886(), StringTable.GetString887(),
                 StringTable.GetString888(), StringTable.GetString889(), StringTable.GetString890(), StringTable.GetString891(),
@@ -457,7 +457,7 @@ namespace Acoustics.Charting {
                 StringTable.GetString365(), StringTable.GetString92(), StringTable.GetString896(), StringTable.GetString335(),
                 StringTable.GetString361(), StringTable.GetString362(), StringTable.GetString80(), StringTable.GetString897(),
                 StringTable.GetString105(), StringTable.GetString51(), StringTable.GetString180(), StringTable.GetString80()};
-            string[] funcMsg = {StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0(),
+            string[] shiftLabels = {StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString0(),
                 StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString898(), StringTable.GetString899(),
                 StringTable.GetString900(), StringTable.GetString0(), StringTable.GetString0(), StringTable.GetString901(),
                 StringTable.GetString902(), StringTable.GetString903(), StringTable.GetString0(), StringTable.GetString904(),
@@ -471,18 +471,18 @@ namespace Acoustics.Charting {
             for (int row = 1; row <= 8; row++) {
                 for (int col = 1; col <= 5; col++) {
                     string id = string.Format(StringTable.GetString908(), row, col);
-                    string bg = id + StringTable.GetString909();
-                    string ft = id + StringTable.GetString910();
-                    string norModal = numMsg[(row - 1) * 5 + (col - 1)];
-                    string funcModal = funcMsg[(row - 1) * 5 + (col - 1)];
+                    string labelId = id + StringTable.GetString909();
+                    string shiftLabelId = id + StringTable.GetString910();
+                    string label = labels[(row - 1) * 5 + (col - 1)];
+                    string shiftLabel = shiftLabels[(row - 1) * 5 + (col - 1)];
                     string textColor = (GetButtonColorGroup(id) == Scientific.CalcButtonColorGroup.Dark) ? StringTable.GetString823() : StringTable.GetString780();
 
                     if (row == 7 && col == 5) {
                         continue;
                     }
 
-                    contents[bg] = UpdateSvgItemContent(norModal, id, bg, numFont, textColor);
-                    contents[ft] = funcModal.Length == 0 ? StringTable.GetString0() : UpdateSvgItemContent(funcModal, id, ft, functionFont, StringTable.GetString875(), true);
+                    contents[labelId] = UpdateSvgItemContent(label, id, labelId, numFont, textColor);
+                    contents[shiftLabelId] = shiftLabel.Length == 0 ? StringTable.GetString0() : UpdateSvgItemContent(shiftLabel, id, shiftLabelId, functionFont, StringTable.GetString875(), true);
                 }
             }
         }
@@ -516,12 +516,12 @@ namespace Acoustics.Charting {
                     string content = contents[spId];
                     string content1 = contents[spId1];
                     if (calc.registry.Index().ContainsKey(spId)) {
-                        SvgElement csp = calc.registry.GetElement(spId);
-                        item.RemoveChild(csp);
+                        SvgElement oldLabel = calc.registry.GetElement(spId);
+                        item.RemoveChild(oldLabel);
                     }
                     if (calc.registry.Index().ContainsKey(spId1)) {
-                        SvgElement csp1 = calc.registry.GetElement(spId1);
-                        item.RemoveChild(csp1);
+                        SvgElement oldShiftLabel = calc.registry.GetElement(spId1);
+                        item.RemoveChild(oldShiftLabel);
                     }
                     item.AddChildFromXml(content, -1);
                     if (content1.Length > 0) {
