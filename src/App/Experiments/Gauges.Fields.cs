@@ -5,9 +5,9 @@ namespace App.Experiments
 {
     partial class PrismArcGauge
     {
-        private ArcDialScale hkp;
+        private ArcDialScale protractor;
 
-        private SvgPath hkl;
+        private SvgPath rayPath;
     }
 
     partial class PrismLinearGauge

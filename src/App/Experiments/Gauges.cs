@@ -38,9 +38,9 @@ namespace App.Experiments
             rootBounds = root.GetBounds2();
             prismBounds = prism.GetBounds2();
             groupId = RandomLetters(20);
-            hkp = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.jdf());
+            protractor = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.jdf());
             dialElements = new System.Collections.Generic.List<SvgElement>();
-            dialElements.Add(hkp.Canvas.GetRootElement());
+            dialElements.Add(protractor.Canvas.GetRootElement());
             root.AddChildFromXml(string.Format(StringTable.jwh(), groupId), 0);
             ApplyOptions(new System.Collections.Generic.Dictionary<string, object>());
         }
@@ -52,7 +52,7 @@ namespace App.Experiments
             UnitLabel = StringTable.jky();
             SvgElement group = Drawing.GetElementById(groupId);
             group.UnregisterChildren();
-            hkl = (SvgPath)group.AddChildFromXml(StringTable.jwi(), -1);
+            rayPath = (SvgPath)group.AddChildFromXml(StringTable.jwi(), -1);
             StartValue = 1f;
         }
 
@@ -127,13 +127,13 @@ namespace App.Experiments
         public override void Refresh(int width, int height)
         {
             SvgPathBuilder path = BuildRayPath();
-            hkl.Parse(path.ToString());
+            rayPath.Parse(path.ToString());
             if (!dialPlaced)
             {
                 dialPlaced = true;
-                hkp.Canvas.GetRootElement().ResetComputedStyles();
-                hkp.SetLabelsScale(0.3f);
-                hkp.RotateDial(entryPoint, prismBounds.Height / hkp.Canvas.GetHeight(), -60f);
+                protractor.Canvas.GetRootElement().ResetComputedStyles();
+                protractor.SetLabelsScale(0.3f);
+                protractor.RotateDial(entryPoint, prismBounds.Height / protractor.Canvas.GetHeight(), -60f);
             }
         }
 
