@@ -12,8 +12,8 @@ namespace App.Experiments
 
     partial class PrismLinearGauge
     {
-        private ArcDialScale hlc;
+        private ArcDialScale protractor;
 
-        private SvgPath hky;
+        private SvgPath rayPath;
     }
 }

@@ -216,9 +216,9 @@ namespace App.Experiments
             rootBounds = root.GetBounds2();
             slabBounds = slab.GetBounds2();
             groupId = RandomLetters(20);
-            hlc = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.jdf());
+            protractor = (ArcDialScale)ApparatusDefinition.CreateInstrument(StringTable.jdf());
             dialElements = new System.Collections.Generic.List<SvgElement>();
-            dialElements.Add(hlc.Canvas.GetRootElement());
+            dialElements.Add(protractor.Canvas.GetRootElement());
             root.AddChildFromXml(string.Format(StringTable.jwh(), groupId), 0);
             ApplyOptions(new System.Collections.Generic.Dictionary<string, object>());
         }
@@ -230,7 +230,7 @@ namespace App.Experiments
             UnitLabel = StringTable.jky();
             SvgElement group = Drawing.GetElementById(groupId);
             group.UnregisterChildren();
-            hky = (SvgPath)group.AddChildFromXml(StringTable.jwi(), -1);
+            rayPath = (SvgPath)group.AddChildFromXml(StringTable.jwi(), -1);
         }
 
         SvgPathBuilder BuildRayPath()
@@ -268,13 +268,13 @@ namespace App.Experiments
         public override void Refresh(int width, int height)
         {
             SvgPathBuilder path = BuildRayPath();
-            hky.Parse(path.ToString());
+            rayPath.Parse(path.ToString());
             if (!dialPlaced)
             {
                 dialPlaced = true;
-                hlc.Canvas.GetRootElement().ResetComputedStyles();
-                hlc.SetLabelsScale(0.3f);
-                hlc.RotateDial(entryPoint, slabBounds.Y / hlc.Canvas.GetHeight(), 0f);
+                protractor.Canvas.GetRootElement().ResetComputedStyles();
+                protractor.SetLabelsScale(0.3f);
+                protractor.RotateDial(entryPoint, slabBounds.Y / protractor.Canvas.GetHeight(), 0f);
             }
         }
 
