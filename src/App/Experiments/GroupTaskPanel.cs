@@ -358,8 +358,8 @@ namespace App.Experiments
             DataTable resultTable = BuildResultTable();
 
             resultsGrid.Columns.Clear();
-            resultsGrid.DataSource = resultTable;
             dataColumnCount = resultTable.Columns.Count;
+            resultsGrid.DataSource = resultTable;
 
             if (taskResults.Count > 0)
             {

@@ -368,8 +368,8 @@ namespace App.Experiments
             DataTable dataTable = getDataTable();
             gridView.CurrentCell = null;
             gridView.Columns.Clear();
-            gridView.DataSource = dataTable;
             columnsCount = dataTable.Columns.Count;
+            gridView.DataSource = dataTable;
             removeBtn.Visible = !IsAdmin;
         }
 
