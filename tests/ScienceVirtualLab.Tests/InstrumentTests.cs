@@ -42,6 +42,16 @@ namespace ScienceVirtualLab.Tests
         }
 
         [Fact]
+        public void ThePipettesUnitCaptionStandsAQuarterOfTheFrameRightOfItsScale()
+        {
+            ScaleBase pipette = ApparatusDefinition.CreateInstrument(StringTable.GetString919());
+            SvgDocument drawing = Field<SvgDocument>(pipette, "Drawing");
+            SvgElement caption = drawing.registry.GetElement(StringTable.GetString1480()).Children[0].Children[1].Children[0];
+            float expected = drawing.registry.GetElement(StringTable.GetString1417()).GetBounds2().X + drawing.GetRootElement().GetBounds2().Width / 4;
+            Assert.Equal(expected, caption.Attributes.X, 3);
+        }
+
+        [Fact]
         public void ReadingsSnapToTheStepAndRandomReadingsStayInRange()
         {
             foreach (string key in Keys)

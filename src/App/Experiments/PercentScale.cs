@@ -33,10 +33,10 @@ namespace App.Experiments
             int howManyVertical = System.Convert.ToInt32(this.maxRatio * 100);
             this.StepAngle = this.scaleRect.Height / howManyVertical;
 
-            __xamlTable.registry.GetElement(StringTable.GetString1480()).AddChildFromXml(this.BuildScale(howManyVertical + 1), -1);
             // 正式开始
             var theRect = __xamlTable.registry.transformTarget.GetBounds2();
             this.areaRect = theRect;
+            __xamlTable.registry.GetElement(StringTable.GetString1480()).AddChildFromXml(this.BuildScale(howManyVertical + 1), -1);
             __xamlTable.registry.transformTarget.AddChildFromXml(this.BuildFrame(theRect.X, theRect.Y, theRect.Width, theRect.Height), -1);
 
             UnitLabel = StringTable.GetString1418();
