@@ -202,7 +202,7 @@ namespace Controls
         public static List<int> Negate(this List<int> values, bool keepValues = true)
         {
             List<int> X1 = new List<int>();
-            if (keepValues) { X1 = values; }
+            if (keepValues) { X1.AddRange(values); }
             for (int n = values.Count, i = 0; i < n; i++) { X1.Add(values[i] * -1); }
             return X1;
         }

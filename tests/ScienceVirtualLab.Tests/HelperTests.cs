@@ -13,6 +13,15 @@ namespace ScienceVirtualLab.Tests
         }
 
         [Fact]
+        public void NegateGivesTheValuesAndTheirNegativesAndLeavesTheListAlone()
+        {
+            List<int> values = new List<int> { 2, 3 };
+            Assert.Equal(new[] { 2, 3, -2, -3 }, values.Negate());
+            Assert.Equal(new[] { -2, -3 }, values.Negate(false));
+            Assert.Equal(new[] { 2, 3 }, values);
+        }
+
+        [Fact]
         public void AxisScaleChoosesNiceRangeAndRoundTripsJson()
         {
             AxisScale scale = AxisScale.CreateScale(0, 50);
