@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Entity;
+using System.Data.SQLite;
 using System.Linq;
 using System.Threading.Tasks;
 using TELNOTIA;
@@ -74,7 +75,7 @@ namespace Acoustics.Charting
                     return data.Count == 0 ? defaultValue : data[0].Value;
                 }
             }
-            catch
+            catch (Exception e) when (e.GetBaseException() is SQLiteException sqlError && (sqlError.ResultCode == SQLiteErrorCode.NotADb || sqlError.ResultCode == SQLiteErrorCode.Corrupt || sqlError.ResultCode == SQLiteErrorCode.Error))
             {
                 if (System.IO.File.Exists(AppDbContext.dataSource))
                 {
