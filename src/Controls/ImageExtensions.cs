@@ -1334,6 +1334,40 @@ namespace Controls
                         curX = x2;
                         curY = y2;
                         break;
+                    case "t":
+
+                        ctrlX1 = curX * 2 - ctrlX2;
+                        ctrlY1 = curY * 2 - ctrlY2;
+
+                        ctrlX2 = ctrlX1;
+                        ctrlY2 = ctrlY1;
+                        x2 = floatList[0] + curX;
+                        y2 = floatList[1] + curY;
+
+                        points = new List<PointF>();
+                        points.Add(new PointF(curX, curY));
+                        points.Add(new PointF(ctrlX1, ctrlY1));
+                        points.Add(new PointF(ctrlX2, ctrlY2));
+                        points.Add(new PointF(x2, y2));
+                        gp.AddBeziers(points.ToArray());
+
+                        curX = x2;
+                        curY = y2;
+                        break;
+                    case "A":
+                        x2 = floatList[5];
+                        y2 = floatList[6];
+                        App.Controls.SvgPath.DrawArcHelper(gp, curX, curY, x2, y2, floatList[0], floatList[1], floatList[2], floatList[3], floatList[4]);
+                        curX = x2;
+                        curY = y2;
+                        break;
+                    case "a":
+                        x2 = floatList[5] + curX;
+                        y2 = floatList[6] + curY;
+                        App.Controls.SvgPath.DrawArcHelper(gp, curX, curY, x2, y2, floatList[0], floatList[1], floatList[2], floatList[3], floatList[4]);
+                        curX = x2;
+                        curY = y2;
+                        break;
                 }
             }
             return gp;

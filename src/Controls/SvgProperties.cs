@@ -876,7 +876,8 @@ namespace Controls
             {
                 _fs = FontStyle.Bold;
             }
-            return new Font(FontFamily ?? System.Drawing.FontFamily.GenericSansSerif.Name, FontSize, _fs, _uit);
+            // no font-size on the text or its ancestors: SVG's initial size (medium, 16px)
+            return new Font(FontFamily ?? System.Drawing.FontFamily.GenericSansSerif.Name, FontSize > 0 ? FontSize : 16, _fs, _uit);
         }
 
         public SizeF MeasureText(string _str)

@@ -117,6 +117,10 @@ namespace ScienceVirtualLab.Tests
         {
             SvgDocument doc = new SvgDocument("<svg width=\"100\" height=\"100\"><path id=\"p\" d=\"M0,0L10-5l.5.5h1e1\"/></svg>");
             Assert.Equal(new RectangleF(0, -5, 20.5f, 5), doc.GetElementById("p").GetBounds2());
+            RectangleF icon = ImageExtensions.ParseSvgPath("M0 0t10 0a5 5 0 0 1 10 0").GetBounds();   // the chart's own path reader
+            Assert.Equal(new[] { 0f, -5f, 20f, 5f }, new[] { icon.X, icon.Y, icon.Width, icon.Height }.Select(v => (float)System.Math.Round(v, 2)));
+            SvgDocument plain = new SvgDocument("<svg width=\"100\" height=\"100\"><text id=\"t\" x=\"10\" y=\"50\">Hi</text></svg>");
+            Assert.True(plain.GetElementById("t").GetBounds2().Height > 0);   // no font-size anywhere: the initial one
 
             SvgDocument inner = new SvgDocument("<svg width=\"20\" height=\"10\"><rect width=\"20\" height=\"10\" fill=\"#FF0000\"/></svg>");
             ContentAlignedShape frame = (ContentAlignedShape)doc.GetRootElement().AddChildFromXml("<frame x=\"60\" y=\"60\" width=\"40\" height=\"40\"/>");

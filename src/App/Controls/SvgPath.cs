@@ -437,7 +437,7 @@ namespace App.Controls
             return p;
         }
 
-        private void DrawArcHelper(GraphicsPath p, float x1, float y1, float x2, float y2, float rx, float ry, float phi, float fA, float fS)
+        internal static void DrawArcHelper(GraphicsPath p, float x1, float y1, float x2, float y2, float rx, float ry, float phi, float fA, float fS)
         {
             float[] arg = ArcHelp(x1, y1, x2, y2, rx, ry, phi, fA, fS);
             float cx = arg[0];
